@@ -1,0 +1,173 @@
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.Log;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading;
+
+namespace LCT.Utils.Helpers
+{
+    /// <summary>
+    /// Every 5 seconds, starts a DHCP server on an up Ethernet interface whose IPv4 address has no
+    /// gateway other than 0.0.0.0. It stops the server when no Ethernet interface is up.
+    /// </summary>
+    public class NetworkInterfaceChangeTracker
+    {
+        /// <summary>
+        /// DHCP服务管理集合
+        /// </summary>
+        public List<DhcpServerManagerT> dhcpServerManagerTs { get; set; } = new List<DhcpServerManagerT>();
+
+        /// <summary>
+        /// 计时器
+        /// </summary>
+        public Timer Timer { get; set; }
+
+        /// <summary>
+        /// While this is set, interfaces are not examined for a new server.
+        /// </summary>
+        DhcpServerManagerT dhcpServerManagerT;
+
+        /// <summary>
+        /// 开始跟踪网络变化
+        /// </summary>
+        public void StartTracking()
+        {
+            // Due time 0 runs the first check at once on a thread-pool thread.
+            Timer = new Timer(CheckNetworkChanges, null, 0, 5000);
+        }
+
+        public void StopTracking()
+        {
+            Timer.Dispose();
+            foreach (var item in dhcpServerManagerTs)
+            {
+                item.Stop();
+            }
+            dhcpServerManagerTs.Clear();
+        }
+
+        /// <summary>
+        /// 检查网络信息改变
+        /// </summary>
+        /// <param name="state"></param>
+        private void CheckNetworkChanges(object state)
+        {
+            PrintCurrentNetworkInfo();
+        }
+
+        /// <summary>
+        /// 打印当前网络信息
+        /// </summary>
+        private void PrintCurrentNetworkInfo()
+        {
+            var achieveKey = false;
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                // Only Ethernet counts; other interface types never start a server or keep one
+                // alive.
+                if (ni.NetworkInterfaceType == NetworkInterfaceType.Ethernet && ni.OperationalStatus == OperationalStatus.Up)
+                {
+                    if (dhcpServerManagerT == null)
+                    {
+                        GetFirstIPv4Address(ni);
+                    }
+                    achieveKey = true;
+                }
+            }
+            // Teardown happens only when no Ethernet interface is up, not when just the served one
+            // drops.
+            if (!achieveKey)
+            {
+                if (dhcpServerManagerT != null)
+                {
+                    var v2 = dhcpServerManagerTs.FirstOrDefault(t => t.MIp.ToString() == dhcpServerManagerT.MIp.ToString());
+                    dhcpServerManagerT.Stop();
+                    dhcpServerManagerT = null;
+                    if (v2 != null)
+                    {
+                        dhcpServerManagerTs.Remove(v2);
+                    }
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// 获取第一个IP
+        /// </summary>
+        /// <param name="ni"></param>
+        private void GetFirstIPv4Address(NetworkInterface ni)
+        {
+            IPInterfaceProperties iPInterface = ni.GetIPProperties();
+            foreach (UnicastIPAddressInformation address in iPInterface.UnicastAddresses)
+            {
+                if (address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                {
+                    //过滤回环地址或者网关为空的接口
+                    if ("127.0.0.1" == address.Address.ToString() || iPInterface.GatewayAddresses == null)
+                    {
+                        continue;
+                    }
+
+                    var achieveKey = false;
+
+                    //判断网关地址
+                    achieveKey = ChangeAddress(iPInterface, achieveKey);
+                    if (achieveKey)
+                    {
+                        continue;
+                    }
+
+                    GetDhcpManager(ni, address);
+                }
+            }
+        }
+
+        private static bool ChangeAddress(IPInterfaceProperties properties, bool key)
+        {
+            foreach (var item in properties.GatewayAddresses)
+            {
+                if ("0.0.0.0" != item.Address.ToString())
+                {
+                    key = true;
+                    break;
+                }
+            }
+
+            return key;
+        }
+
+        /// <summary>
+        /// 获取DHCP管理
+        /// </summary>
+        /// <param name="ni"></param>
+        /// <param name="address"></param>
+        private void GetDhcpManager(NetworkInterface ni, UnicastIPAddressInformation address)
+        {
+            var v = dhcpServerManagerTs.FirstOrDefault(t => t.MIp.ToString() == address.Address.ToString());
+            // A server already running for this address is not started twice. dhcpServerManagerT
+            // then stays null, so the next poll checks again.
+            if (v == null)
+            {
+                dhcpServerManagerT = new DhcpServerManagerT();
+                dhcpServerManagerT.MIp = address.Address;
+
+                dhcpServerManagerT.MnetworkInterface = ni;
+                try
+                {
+                    dhcpServerManagerT.Start();
+                    // Added only after a successful start. On failure the manager is dropped and
+                    // retried on the next poll.
+                    dhcpServerManagerTs.Add(dhcpServerManagerT);
+                }
+                catch (Exception)
+                {
+                    SystemLogCtrl.Error($"dhcpServerManagerT.Start:{dhcpServerManagerT.MIp}");
+                    dhcpServerManagerT = null;
+                }
+            }
+        }
+    }
+}
