@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-namespace ZALRANEX.Config.ConfigInformation
+namespace SelveTra.Config
 {
 	/// <summary>
 	/// 配置文件

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
-namespace ZALRANEX.Config.ConfigInformation
+namespace SelveTra.Config
 {
     public abstract class ConfigBase
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALRANEX.Config.ConfigInformation
+namespace SelveTra.Config
 {
     public static class ConfigValue
     {
