@@ -74,7 +74,7 @@ public class UtilsHelpersTests
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dir, "pkg", "fw", "v2", "a.bin")));
 
         File.WriteAllText(zip, "not a zip");
-        Assert.False(CommonHelper.UnZip(zip, "", Path.Combine(dir, "out"), out path) && Directory.GetFiles(Path.Combine(dir, "out")).Length > 0);
+        Assert.False(CommonHelper.UnZip(zip, "", Path.Combine(dir, "out"), out path));
     }
 
     [Fact]
@@ -141,6 +141,7 @@ public class UtilsHelpersTests
         string bad = Path.Combine(dir, "bad.zip");
         File.WriteAllText(bad, "garbage");
         Assert.False(helper.UnZipFiles(Path.Combine(dir, "missing.zip"), dir, true));
+        Assert.False(helper.UnZip(bad, Path.Combine(dir, "out")));
         Assert.False(helper.UnZip(Path.Combine(dir, "missing.zip"), dir));
         Assert.False(helper.ZipMoreFiles(new List<string> { Path.Combine(dir, "missing.txt") }, Path.Combine(dir, "x.zip")));
         Assert.False(helper.ZipMoreFiles(new List<string> { bad }, bad));   // 目标已存在
