@@ -94,10 +94,9 @@ namespace BaseDataManager.DataManager
         public bool ReadSenderConfig02(ScanBoardPositionNew scanBoardPosition)
         {
             byte[] currentResult = MarsDataSend.ReceiveCommandBySender(this._serverProxy, scanBoardPosition, 0x02000000, "", 512);
-            if (currentResult != null && currentResult.Length > 0)
+            if (currentResult != null && currentResult.Length >= 512)
             {
-                // Always copies 512 bytes, so a reply shorter than 512 but non-empty makes
-                // Array.Copy throw.
+                // Copies 512 bytes; a shorter reply takes the failure branch.
                 System.Array.Copy(currentResult, ComPortData.Instance.ScanBoardInfo.SenderInfo.SenderTwoRegister, 512);
                 if (ComPortData.Instance.ScanBoardInfo == null) ComPortData.Instance.ScanBoardInfo = new ScanBoardData();
                 if (ComPortData.Instance.ScanBoardInfo.SenderInfo == null) ComPortData.Instance.ScanBoardInfo.SenderInfo = new SenderData();
@@ -115,9 +114,9 @@ namespace BaseDataManager.DataManager
         public bool ReadScanBoardConfig02(ScanBoardPositionNew scanBoardPosition)
         {
             byte[] currentResult = MarsDataSend.ReceiveCommandByScanner(this._serverProxy, scanBoardPosition, AddressMappingScanner.Scanner_ParamAddr, "", AddressMappingScanner.Scanner_ParamAddr_length);
-            if (currentResult != null && currentResult.Length > 0)
+            if (currentResult != null && currentResult.Length >= AddressMappingScanner.Scanner_ParamAddr_length)
             {
-                // Copies the full parameter length, so a shorter non-empty reply throws here.
+                // Copies the full parameter length; a shorter reply takes the failure branch.
                 System.Array.Copy(currentResult, ComPortData.Instance.ScanBoardInfo.ScanBoradTwoRegister, AddressMappingScanner.Scanner_ParamAddr_length);
                 if (ComPortData.Instance.ScanBoardInfo == null) ComPortData.Instance.ScanBoardInfo = new ScanBoardData();
                 ComPortData.Instance.ScanBoardInfo.SBRegistSuccess = true;
