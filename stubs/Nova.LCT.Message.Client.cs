@@ -76,7 +76,7 @@ namespace Nova.LCT.Message.Client
         {
             SimulatedController controller = SimulatedController.Instance;
             serverVersion = string.Empty;
-            if (!controller.IsLoaded)
+            if (!controller.IsLoaded && !controller.Load())
             {
                 IsRegisted = false;
                 NotifyRegisterErrEvent?.Invoke(this, new NotifyRegisterErrorEventArgs("Server settings not found: " + SimulatedController.SettingsFile));
@@ -118,5 +118,10 @@ namespace Nova.LCT.Message.Client
             request.Complete(this, written);
             return true;
         }
+    }
+
+    /// <summary>Proxy of the demo mode: the same simulated server.</summary>
+    public partial class LCTServerProxyTest : LCTServerMessageProxy
+    {
     }
 }
