@@ -34,7 +34,7 @@ namespace Nova.LCT.Message.Client
         public List<EquipmentInfo> EquipmentInfoList { get; set; } = new List<EquipmentInfo>();
     }
 
-    public class ConnectEquipmentEventArgs : EventArgs
+    public partial class ConnectEquipmentEventArgs : EventArgs
     {
         public ConnectEquipmentEventArgs(string portName)
         {
@@ -44,7 +44,7 @@ namespace Nova.LCT.Message.Client
         public string PortName { get; private set; }
     }
 
-    public class NotifyRegisterErrorEventArgs : EventArgs
+    public partial class NotifyRegisterErrorEventArgs : EventArgs
     {
         public NotifyRegisterErrorEventArgs(string message)
         {

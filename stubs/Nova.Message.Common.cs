@@ -24,7 +24,7 @@ namespace Nova.Message.Common
 
     public delegate void CompletePackageRequestEventHandler(object sender, CompletePackageRequestEventArgs e);
 
-    public class CompletePackageRequestEventArgs : EventArgs
+    public partial class CompletePackageRequestEventArgs : EventArgs
     {
         public CompletePackageRequestEventArgs(PackageBase request)
         {
