@@ -31,7 +31,6 @@ using Nova.GigabitController.Core.Common;
 using Nova.GigabitController.Database;
 using Nova.GigabitController.InnerData.Screen;
 using Nova.GigabitController.InnerData.Window;
-using Nova.GigabitController.Resource;
 using Nova.GigabitController.UI;
 using Nova.GigabitController.UI.BaseForm;
 using Nova.GigabitController.UI.Firmware;

@@ -10,7 +10,6 @@ using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.NovaControl;
 using DevComponents.DotNetBar.Rendering;
 using Nova.Control.Module.LEDCabinet.Control.SetLedHardwareControl;
-using Nova.Drawing.FontAdjuster;
 using Nova.LCT.GigabitSystem;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.HardwareFiles;
@@ -108,7 +107,7 @@ namespace Nova.GigabitController
                     {
                         // Runs once right away, then again after each 6-hour sleep, keeping logs
                         // up to maxRemainDay days old.
-                        LogHelper.ClearHistoryLog(maxRemainDay);
+                        SelveTra.Log.LogHelpers.ClearHistoryLog(maxRemainDay);
                         Thread.Sleep(6 * 60 * 60 * 1000); //每6小时 
                     }
                 }
@@ -612,7 +611,7 @@ namespace Nova.GigabitController
         
         
 
-        private delegate void ReadSoftwareInfoCompeleteDele(object sender, CommonInfoAccessor.CommonInfoCompeleteArgs args);
+        private delegate void ReadSoftwareInfoCompeleteDele(object sender, Nova.LCT.GigabitSystem.CommonInfoAccessor.CommonInfoCompeleteArgs args);
 
 
         private delegate void CloseProcessFormDele();

@@ -21,7 +21,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using ConfigInformation = LCT.Config.ConfigInformation;
+using ConfigInformation = SelveTra.Config;
 
 namespace Nova.GigabitController
 {
@@ -417,7 +417,7 @@ namespace Nova.GigabitController
                 string version = (string)ds.Tables["CopyRightInfo"].Rows[0].ItemArray[1];
 
                 string shencePath = Path.Combine(ConstValue.CONFIG_FOLDER, "LCTMain");
-                LogHelper.RecordInfo_JSON(version, "LCTVersion", shencePath, true);
+                SelveTra.Log.LogHelpers.RecordInfo_JSON(version, "LCTVersion", shencePath, true);
                 return version;
             }
             else

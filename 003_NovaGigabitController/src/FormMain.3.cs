@@ -23,6 +23,7 @@ using Nova.LCT.GigabitSystem.DataClass;
 using Nova.LCT.GigabitSystem.EDID;
 using Nova.LCT.GigabitSystem.Log;
 using Nova.LCT.GigabitSystem.UI;
+using Nova.Windows.Forms;
 using Nova.LCT.GigabitSystem.UI.BLL;
 using Nova.LCT.GigabitSystem.UI.Common;
 using Nova.LCT.NCPF0016Processor;
@@ -75,6 +76,7 @@ using Nova.LCT.UI.SysScenceEffectConfig.Common.Extend;
 using Nova.Monitoring.Common;
 using InHardwareInfoInTable = LCT.DataManager.TGDataManager.MarsDataSend.InHardwareInfoInTable;
 using LctConst = Nova.LCT.GigabitSystem.Common.ConstValue;
+using ScanBdShowType = Nova.LCT.GigabitSystem.DataClass.NcpFileModel.ScanBdShowType;
 
 namespace Nova.GigabitController
 {

@@ -98,7 +98,7 @@ namespace Nova.GigabitController
                         }
                         // Controllers whose module ID is asynchronous are skipped and are not
                         // added to _DeviceList. A later call skips them again.
-                        if (HardwareInfo.HardwareInfoList.IsAsynchronous((int)device.ModuleID))
+                        if (Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.IsAsynchronous((int)device.ModuleID))
                         {
                             continue;
                         }

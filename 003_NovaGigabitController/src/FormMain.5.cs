@@ -11,6 +11,7 @@ using Nova.LCT.GigabitSystem.UI;
 using Nova.LCT.Message.Client;
 using SelveTra;
 using QuateRel;
+using QuateRel.UI;
 using Nova.Windows.Forms;
 
 namespace Nova.GigabitController

@@ -279,7 +279,7 @@ namespace Nova.GigabitController
                 }
 
                 //关闭Protocol进程
-                KillProcess(NEWPLUGNAME);
+                KillProgramProc(NEWPLUGNAME);
 
                 if (null != _frmPointDetect && !_frmPointDetect.IsDisposed)
                 {
@@ -834,7 +834,7 @@ namespace Nova.GigabitController
             // In demo mode the demo entry is run again so the demo state is rebuilt after logout.
             if (SystemType.Demo == _curSystemType)
             {
-                ToolStripMenuItem_Demo_Click(null, null);
+                ToolStripMenuItem_enterDemo_Click(null, null);
             }
             if (null != _displayAdjustment)
             {

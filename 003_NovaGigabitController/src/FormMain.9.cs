@@ -21,7 +21,6 @@ using Nova.LCT.GigabitSystem.Log;
 using Nova.LCT.GigabitSystem.MASystem;
 using Nova.LCT.GigabitSystem.Monitoring;
 using Nova.LCT.GigabitSystem.UI;
-using Nova.LCT.GigabitSystem.UI.DeviceDetail;
 using Nova.LCT.GigabitSystem.UI.Frm_ReadFrameToDisplay;
 using Nova.LCT.Message.DataClass;
 using SelveTra;

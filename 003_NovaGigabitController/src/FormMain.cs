@@ -1,3 +1,4 @@
+using QuateRel.UI;
 using System;
 using System.Collections;
 using System.Configuration;

@@ -68,6 +68,16 @@ namespace SelveTra.Config
         /// <summary>
         ///黑段是否是手动
         /// </summary>
-        IsBlackFieldDebug
+        IsBlackFieldDebug,
+
+        /// <summary>
+        /// 显示电压检测菜单（1 显示）
+        /// </summary>
+        DynamicHidingUI_ShowSolutionFile,
+
+        /// <summary>
+        /// 显示黑场调试菜单（1 显示）
+        /// </summary>
+        DynamicHidingUI_ShowPanelTesting
     }
 }

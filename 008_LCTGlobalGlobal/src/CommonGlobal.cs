@@ -47,5 +47,6 @@ namespace LCT.Global.Global
     {
        Mode65W = 0,
        Mode220W = 1,
+       ArchitectureMode = 2,
     }
 }

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using Helpers;
 using LCT.DataManager;
+using TGDataManager = LCT.DataManager.TGDataManager;
+using CommonDataManager = LCT.DataManager.CommonDataManager;
 using LCT.Utils.Helpers;
 using LCT.Utils.Models;
 using Newtonsoft.Json;

@@ -1,0 +1,141 @@
+// Stand-in for the parts of Nova.LCT.GigabitSystem.Common that sit on the LCT-server proxy: the proxy kind FormMain
+// creates for the local (synchronous) system, which also forwards monitoring settings to remote controllers, the
+// payloads it forwards, the sender's 2-megapixel work mode, and the readers/writers of many receiving cards at once.
+// They talk to the in-process stand-in controller through Nova.LCT.Message.Client and MarsDataSend.
+using System;
+using System.Collections.Generic;
+using LCT.Global.Global;
+using Nova.LCT.Message.Client;
+
+namespace Nova.LCT.GigabitSystem.Common
+{
+    /// <summary>本地系统的服务代理；另可把监控设置转给远程（异步）控制器</summary>
+    public class LCTServerMessageProxyAsyncDevice : LCTServerMessageProxy
+    {
+        public event EventHandler OnAsyncDeviceLoginStateChange;
+
+        /// <summary>转给远程控制器的监控设置（按 SN），本机没有远程控制器时只保存</summary>
+        public Dictionary<string, HWConfig> SentHWConfigs { get; } = new Dictionary<string, HWConfig>();
+        public Dictionary<string, AcquisitionConfig> SentAcquisitionConfigs { get; } = new Dictionary<string, AcquisitionConfig>();
+
+        public void SendAsynsHWConfig(string sn, HWConfig config)
+        {
+            SentHWConfigs[sn ?? string.Empty] = config;
+        }
+
+        public void SendAsyncAcquisitionConfig(string sn, AcquisitionConfig config)
+        {
+            SentAcquisitionConfigs[sn ?? string.Empty] = config;
+        }
+
+        public void LogOut()
+        {
+            OnAsyncDeviceLoginStateChange?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>下发给异步控制器的监控硬件配置</summary>
+    public class HWConfig
+    {
+        public string SN { get; set; }
+        public byte MonitoringType { get; set; }
+        public ParameterMonitoringConfig[] ConfigTable { get; set; }
+
+        public class ParameterMonitoringConfig
+        {
+            public byte ConfigType { get; set; }
+            public int GeneralParam { get; set; }
+            public bool MonitoringEnable { get; set; }
+            public byte ParamType { get; set; }
+            public int ExtendParam { get; set; }
+            public ParameterExtendedConfig[] AdvParam { get; set; }
+        }
+
+        public class ParameterExtendedConfig
+        {
+            public int ReceiveCardId { get; set; }
+            public int ParamContent { get; set; }
+        }
+    }
+
+    public class AcquisitionConfig
+    {
+        public int DataPeriod { get; set; }
+        public bool IsAutoRefresh { get; set; }
+        public int RetryCount { get; set; }
+    }
+
+    /// <summary>200 万像素发送卡的工作模式</summary>
+    public class TwoMillionContext
+    {
+        private readonly ILCTServerBaseProxy _proxy;
+        private readonly string _portName;
+
+        public TwoMillionContext(ILCTServerBaseProxy proxy, string portName)
+        {
+            _proxy = proxy;
+            _portName = portName;
+        }
+
+        /// <summary>读不到时为 Mode65W</summary>
+        public bool GetSendWorkMode(out CurWorkMode mode)
+        {
+            mode = CurWorkMode.Mode65W;
+            return false;
+        }
+    }
+
+    public class ScannerAddr
+    {
+        public ScannerAddr(string portName, int senderIndex, int portIndex, int scanBoardIndex)
+        {
+            PortName = portName;
+            SenderIndex = senderIndex;
+            PortIndex = portIndex;
+            ScanBoardIndex = scanBoardIndex;
+        }
+
+        public string PortName { get; }
+        public int SenderIndex { get; }
+        public int PortIndex { get; }
+        public int ScanBoardIndex { get; }
+    }
+
+    public class ReadDataStruct
+    {
+        public ReadDataStruct(uint addr, int length, string name, int timeout)
+        {
+            Addr = addr; Length = length; Name = name; Timeout = timeout;
+        }
+
+        public uint Addr { get; }
+        public int Length { get; }
+        public string Name { get; }
+        public int Timeout { get; }
+    }
+
+    public class WriteDataStruct
+    {
+        public WriteDataStruct(uint addr, byte[] data, string name, int timeout)
+        {
+            Addr = addr; Data = data; Name = name; Timeout = timeout;
+        }
+
+        public uint Addr { get; }
+        public byte[] Data { get; }
+        public string Name { get; }
+        public int Timeout { get; }
+    }
+
+    public class SpecifySendScannerData
+    {
+        public SpecifySendScannerData(ScannerAddr scanner, WriteDataStruct data)
+        {
+            Scanner = scanner;
+            Data = data;
+        }
+
+        public ScannerAddr Scanner { get; }
+        public WriteDataStruct Data { get; }
+    }
+}

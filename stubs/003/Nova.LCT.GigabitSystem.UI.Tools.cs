@@ -1,0 +1,169 @@
+// Stand-in for the small tool windows of other modules that FormMain opens from its menus (login and password dialogs,
+// program loading, relay and light tools, cabinet maintenance, external programs …): plain forms with the members
+// FormMain uses. The login dialog accepts only the password it was given; the password dialog hands back what the
+// user typed.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Nova.GigabitController.Bll;
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.UI;
+using Nova.LCT.Message.Client;
+using LedDisplayDic = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Nova.LCT.GigabitSystem.Common.ILEDDisplayInfo>>;
+using RedundancyDic = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Nova.LCT.GigabitSystem.Common.SenderRedundancyInfo>>;
+
+namespace Nova.LCT.GigabitSystem.UI
+{
+    /// <summary>带一个密码框和确定、取消按钮的对话框</summary>
+    public class PasswordDialog : ModuleForm
+    {
+        protected readonly TextBox PasswordBox = new TextBox { UseSystemPasswordChar = true, Dock = DockStyle.Top };
+
+        public PasswordDialog()
+        {
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            ClientSize = new Size(260, 70);
+            Button ok = new Button { Text = "OK", Dock = DockStyle.Left };
+            Button cancel = new Button { Text = "Cancel", Dock = DockStyle.Right, DialogResult = DialogResult.Cancel };
+            ok.Click += (s, e) => OnOk();
+            Controls.Add(ok);
+            Controls.Add(cancel);
+            Controls.Add(PasswordBox);
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        protected virtual void OnOk()
+        {
+            DialogResult = DialogResult.OK;
+        }
+    }
+
+    public class Frm_UserLogin : PasswordDialog
+    {
+        private readonly string _password;
+
+        public Frm_UserLogin(string password)
+        {
+            _password = password;
+        }
+
+        protected override void OnOk()
+        {
+            if (PasswordBox.Text == _password)
+            {
+                DialogResult = DialogResult.OK;
+            }
+            else
+            {
+                PasswordBox.SelectAll();
+            }
+        }
+    }
+
+    public class Frm_UserPwdUpdate : PasswordDialog
+    {
+        public Frm_UserPwdUpdate(string password)
+        {
+            PasswordBox.Text = password;
+        }
+
+        public string Password { get { return PasswordBox.Text; } }
+    }
+
+    public class Form_PingDrLogin : PasswordDialog
+    {
+    }
+
+    public class Frm_SetMainPosition : ModuleForm
+    {
+        public int StartX { get; set; }
+        public int StartY { get; set; }
+    }
+
+    public class Frm_ImportExportAllConfig : ModuleForm { }
+    public class Frm_TestToolSet : ModuleForm { }
+
+    public class Frm_LanMode : ModuleForm
+    {
+        public string FrmMainLangFile { get; set; }
+    }
+
+    public class Frm_COMSelect : ModuleForm
+    {
+        public Frm_COMSelect(ILCTServerBaseProxy proxy, LedDisplayDic ledDisplayDic) { ServerProxy = proxy; }
+        public string SelectedPortName { get; set; }
+        public List<ILEDDisplayInfo> LEDDisplayInfo { get; set; }
+    }
+
+    public class Frm_CabinetsMaintenance : ModuleForm
+    {
+        public Frm_CabinetsMaintenance(ILCTServerBaseProxy proxy, List<ILEDDisplayInfo> ledDisplayInfo, string portName) { ServerProxy = proxy; }
+    }
+
+    public class Form_ScreenEffectAdjust : ModuleForm
+    {
+        public void SetReLoadFileStr(string professorFile, string protocalFile, string langFlag) { }
+        public void Initialize(ILCTServerBaseProxy proxy, List<PhysicalDisplayInfo> phyDisplayInfo, Dictionary<string, SenderProperty> senderDict) { ServerProxy = proxy; }
+    }
+
+    public class LoadProgramsForm : ModuleForm
+    {
+        public LoadProgramsForm(ILCTServerBaseProxy proxy, int senderIndex, int portIndex, string portName) { ServerProxy = proxy; }
+        public string DistributorLangFile { get; set; }
+        public string Sender3DLangFile { get; set; }
+        public string HWInfoLangFileName { get; set; }
+        public bool IsEnableSender { get; set; }
+        public event EventHandler UpdateHardwareFromClosed;
+        public event EventHandler UpdateHardwareFromLoad;
+        public event EventHandler<UpdateProgramArgs> BegainUpdateProgramEvent;
+        public event EventHandler<UpdateProgramArgs> EndUpdateProgramEvent;
+    }
+
+    public class Frm_VoltageDetectionSet : ModuleForm
+    {
+        public Frm_VoltageDetectionSet(VoltageDetectionContext context) { }
+    }
+
+    public class Frm_BlackFieldDebug : ModuleForm
+    {
+        public Frm_BlackFieldDebug(VoltageDetectionContext context) { }
+    }
+}
+
+namespace Nova.Control.ExternalProgram
+{
+    public class Form_ExternalContaner : Nova.LCT.GigabitSystem.UI.ModuleForm
+    {
+        public string DefaultPageName { get; set; }
+        public bool IsUsedDefaultName { get; set; }
+        public event EventHandler<UC_ExternalProgram.RunExternalEventArgs> ClickRunExternalProgramEvent;
+        public void InitializeForm(string configFile) { }
+        public void SaveAsConfigurationFile(string configFile) { }
+    }
+}
+
+namespace KT8RelaySwitch
+{
+    public class RelayForm : Nova.LCT.GigabitSystem.UI.ModuleForm { public RelayForm(ILCTServerBaseProxy proxy) { ServerProxy = proxy; } }
+    public class LightForm : Nova.LCT.GigabitSystem.UI.ModuleForm { public LightForm(ILCTServerBaseProxy proxy) { ServerProxy = proxy; } }
+    public class ThresholdtForm : Nova.LCT.GigabitSystem.UI.ModuleForm { public ThresholdtForm(ILCTServerBaseProxy proxy) { ServerProxy = proxy; } }
+}
+
+namespace Nova.GigabitController.StateSetting
+{
+    public class SenderStateForm : Nova.LCT.GigabitSystem.UI.ModuleForm { public SenderStateForm(ILCTServerBaseProxy proxy) { ServerProxy = proxy; } }
+}
+
+namespace Nova.LCT.GigabitSystem.ProgramSetting
+{
+    public class Form_option : Nova.LCT.GigabitSystem.UI.ModuleForm
+    {
+        public Form_option(ILCTServerBaseProxy proxy, string portName, LedDisplayDic ledDisplayDic, RedundancyDic redundancyDic,
+            string langFile, string protocalFile, Font font)
+        {
+            ServerProxy = proxy;
+        }
+    }
+}
