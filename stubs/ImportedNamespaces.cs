@@ -184,7 +184,6 @@ namespace Nova.LCT.GigabitSystem.Files { internal static class ImportedNamespace
 namespace Nova.LCT.GigabitSystem.FirmwareUpgrade { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.GlobalSetting { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.GlobalSettingsAccessor { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.HWConfigAccessor.Accessors.PollingScannerRegister { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.HWConfigAccessor.PD { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.HWConfigAccessor.PD.Interface.MarsServiceCommunication { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.HWConfigAccessor.SI { internal static class ImportedNamespace { } }
@@ -420,3 +419,4 @@ namespace Testtools.Entity { internal static class ImportedNamespace { } }
 namespace Testtools.Service { internal static class ImportedNamespace { } }
 namespace Testtools.Util.Extension { internal static class ImportedNamespace { } }
 namespace datacollector.ViewModel { internal static class ImportedNamespace { } }
+namespace Nova.IO.Port { internal static class ImportedNamespace { } }

@@ -366,10 +366,6 @@ namespace Nova.LCT.GigabitSystem.Common
     {
     }
 
-    public class PhysicalDisplayInfo
-    {
-    }
-
     public class OEDiscriptionItem
     {
     }

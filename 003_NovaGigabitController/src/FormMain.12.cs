@@ -68,7 +68,7 @@ using Nova.LCT.GigabitSystem.UI.SenderForConfig;
 using Nova.LCT.GigabitSystem.ScreenSplits;
 using Nova.LCT.GigabitSystem.DataClass;
 using Nova.Control.Forms;
-using Nova.LCT.GigabitSystem.HWConfigAccessor.Accessors.PollingScannerRegister;
+using Nova.LCT.GigabitSystem.PollingScannerRegister;
 using Nova.LCT.GigabitSystem;
 using Nova.LCT.GigabitSystem.Assistant;
 using Nova.LCT.GigabitSystem.HWPointDetect;

@@ -450,10 +450,14 @@ namespace Nova.GigabitController
             {
                 try
                 {
+                    // The server program is started only where it is installed; the stand-in
+                    // server runs in process, so the monitor client and the proxy start either way.
                     if (File.Exists(SERVER_PATH))
                     {
                         //	服务端程序启动
                         Process.Start(SERVER_PATH);
+                    }
+                    {
 
                         // This gives the newly started server time to come up before the monitor
                         // client and the proxy connect to it.

@@ -74,9 +74,8 @@ using Nova.LCT.NCPF0049Processor;
 using Nova.LCT.UI.SysScenceEffectConfig;
 using Nova.LCT.UI.SysScenceEffectConfig.Common.Extend;
 using Nova.Monitoring.Common;
-using InHardwareInfoInTable = LCT.DataManager.TGDataManager.MarsDataSend.InHardwareInfoInTable;
 using LctConst = Nova.LCT.GigabitSystem.Common.ConstValue;
-using ScanBdShowType = Nova.LCT.GigabitSystem.DataClass.NcpFileModel.ScanBdShowType;
+using ScanBdShowType = Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType;
 
 namespace Nova.GigabitController
 {

@@ -21,7 +21,7 @@ using Nova.LCT.Message.Client;
 using Nova.Resource.Language;
 using Nova.Windows.Forms;
 using SystemType = SelveTra.SystemType;
-using ScanBdShowType = Nova.LCT.GigabitSystem.DataClass.NcpFileModel.ScanBdShowType;
+using ScanBdShowType = Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType;
 
 namespace Nova.GigabitController
 {

@@ -99,7 +99,7 @@ namespace Nova.LCT.GigabitSystem.UI
         public ScanBoardCardVer ScanBoardInfo { get; set; }
         public SaveDataToHWInfo SaveDataToHW { get; set; }
         public Dictionary<int, int> SenderMode_H { get; set; }
-        public Nova.LCT.GigabitSystem.DataClass.NcpFileModel.ScanBdShowType ScanBdShow { get; set; }
+        public Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType ScanBdShow { get; set; }
         public void SetCloseWindow(bool isClose) { }
         public void SetHWSolidifyStata(bool isSolidify, bool isEnable) { }
         public void SetQuickConfigButtonVisible(bool visible) { }

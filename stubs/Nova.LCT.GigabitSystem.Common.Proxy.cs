@@ -4,8 +4,11 @@
 // They talk to the in-process stand-in controller through Nova.LCT.Message.Client and MarsDataSend.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LCT.Global.Global;
 using Nova.LCT.Message.Client;
+using Nova.Message.Common;
+using RSG;
 
 namespace Nova.LCT.GigabitSystem.Common
 {
@@ -137,5 +140,50 @@ namespace Nova.LCT.GigabitSystem.Common
 
         public ScannerAddr Scanner { get; }
         public WriteDataStruct Data { get; }
+    }
+
+    public static class SystemAddress
+    {
+        public const int SCANBOARD_BROADCAST_ADDRESS = 0xFFFF;
+    }
+
+    /// <summary>读多张接收卡的同一段寄存器；每张卡一个结果（不应答的卡 Data 为 null）</summary>
+    public static class ScannerReader
+    {
+        public static IPromise<List<PackageRequestReadData>> ReadAllScannerData(ILCTServerBaseProxy proxy, List<ScannerAddr> scanners, ReadDataStruct read)
+        {
+            Promise<List<PackageRequestReadData>> promise = new Promise<List<PackageRequestReadData>>();
+            List<PackageRequestReadData> results = new List<PackageRequestReadData>();
+            foreach (ScannerAddr s in scanners)
+            {
+                PackageRequestReadData request = new PackageRequestReadData(s.PortName, 0xFE, (byte)s.SenderIndex, 1, (byte)s.PortIndex, (ushort)s.ScanBoardIndex,
+                    (ushort)(read.Addr >> 16), (ushort)read.Addr, 0, read.Timeout, read.Name, read.Length, null, null);
+                proxy.SendRequestReadData(request);
+                results.Add(request);
+            }
+            promise.Resolve(results);
+            return promise;
+        }
+    }
+
+    /// <summary>写多张接收卡的同一段寄存器；每张卡一个是否写成</summary>
+    public static class ScannerSender
+    {
+        public static IPromise<List<bool>> SendAllScannerData(ILCTServerBaseProxy proxy, List<ScannerAddr> scanners, WriteDataStruct write)
+        {
+            Promise<List<bool>> promise = new Promise<List<bool>>();
+            List<bool> results = new List<bool>();
+            foreach (ScannerAddr s in scanners)
+            {
+                bool ok = false;
+                PackageRequestWriteData request = new PackageRequestWriteData(s.PortName, 0xFE, (byte)s.SenderIndex, 1, (byte)s.PortIndex, (ushort)s.ScanBoardIndex,
+                    (ushort)(write.Addr >> 16), (ushort)write.Addr, 0, write.Timeout, write.Name, write.Data, null,
+                    (sender, e) => ok = e.Request.CommResult == CommResults.Ok && e.Request.PackResult == PackageResults.Ok);
+                proxy.SendRequestWriteData(request);
+                results.Add(ok);
+            }
+            promise.Resolve(results);
+            return promise;
+        }
     }
 }

@@ -23,7 +23,6 @@ namespace Nova.LCT.GigabitSystem.Common
     public class DetectPointPerformer { public DetectPointPerformer(string ramTableFile) { } }
     public enum MonitorDisplayType { None }
     public class LEDDisplayInfo { }
-    public class ComplexLEDDisplayInfo { }
     public class SupperDisplayInfo { }
 
     public class SaveDataToHWInfo
