@@ -1,0 +1,262 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Nova.GigabitController;
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.Message.Client;
+using Xunit;
+
+/// <summary>Part 003: the program's start and its main window, on the stand-in controller.</summary>
+public class NovaGigabitControllerTests
+{
+    static readonly BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+    static readonly Type ProgramType = typeof(FormMain).Assembly.GetType("Nova.GigabitController.Program");
+
+    static T Get<T>(object o, string name)
+    {
+        Type t = o as Type ?? o.GetType();
+        object target = o is Type ? null : o;
+        FieldInfo f = t.GetField(name, Any);
+        return (T)(f != null ? f.GetValue(target) : t.GetProperty(name, Any).GetValue(target));
+    }
+
+    static object Call(object o, string name, params object[] args)
+    {
+        Type t = o as Type ?? o.GetType();
+        return t.GetMethod(name, Any).Invoke(o is Type ? null : o, args);
+    }
+
+    static bool Pump(Func<bool> done, int ms = 20000)
+    {
+        var sw = Stopwatch.StartNew();
+        while (!done() && sw.ElapsedMilliseconds < ms)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    static bool Connected(FormMain f) => f.Proxy != null && f.Proxy.IsRegisted && Get<bool>(f, "_isConnectServer");
+
+    /// <summary>Runs body on an STA thread; a timer closes any modal window the program opens.</summary>
+    static void Sta(Action body)
+    {
+        Exception error = null;
+        var thread = new Thread(() =>
+        {
+            var closer = new System.Windows.Forms.Timer { Interval = 500 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Modal && !(x is FormMain)).ToList()) form.Close();
+            };
+            closer.Start();
+            try { body(); }
+            catch (Exception e) { error = e; }
+            closer.Dispose();
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(120000), "UI thread timed out");
+        if (error != null) throw new Exception("on the UI thread", error);
+    }
+
+    /// <summary>Opens the main window on the stand-in controller (settings text or the shipped file), runs body, closes it.</summary>
+    static void WithMainWindow(Action<FormMain> body, string settings = null)
+    {
+        if (settings == null) SimulatedController.Instance.Load();
+        else SimulatedController.Instance.LoadXml(settings);
+        Sta(() =>
+        {
+            using (var f = new FormMain())
+            {
+                f.Show();
+                Assert.True(Pump(() => Connected(f)), "main window did not connect");
+                Application.DoEvents();
+                body(f);
+                f.Close();
+            }
+        });
+    }
+
+    static string Sender(string port, string moduleId) =>
+        "<Port Name='" + port + "'><Sender ModuleID='" + moduleId + "' SN='SN-" + port + "'><Output Index='0' /></Sender></Port>";
+
+    [Fact]
+    public void C01_Main_RunsOneElevatedCopyWithItsMainWindow()
+    {
+        SimulatedController.Instance.Load();
+        bool sawConnected = false;
+        var watcher = new System.Threading.Timer(_ =>
+        {
+            FormMain f = Application.OpenForms.OfType<FormMain>().FirstOrDefault();
+            if (f != null && f.IsHandleCreated && Connected(f))
+            {
+                sawConnected = true;
+                f.BeginInvoke(new Action(f.Close));
+            }
+        }, null, 1000, 500);
+        Sta(() => ProgramType.GetMethod("Main", Any).Invoke(null, null));
+        watcher.Dispose();
+        Assert.True(sawConnected);
+    }
+
+    [Fact]
+    public void C02_ReadConfigFile_ReadsTheLanguageOfTheProgramConfig()
+    {
+        Call(ProgramType, "ReadConfigFile");
+        Hashtable table = Get<Hashtable>(ProgramType, "_hsLangTable");
+        Assert.Equal("程序已经启动！", table["ProgramHasStart"]);
+        Assert.EndsWith(@"Lang\zh-CN\FormMain.zh-CN.resources", Nova.Windows.Forms.CustomMessageBox.LangFileName);
+    }
+
+    [Fact]
+    public void C03_NetFwAddApps_LogsThatTheFirewallIsNotThere()
+    {
+        Call(ProgramType, "NetFwAddApps", "NovaLCT", "/tmp/none.exe");
+        string log = Path.Combine(Application.StartupPath, "LctLog", "Log", "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
+        Assert.Contains("NetFwAddApps >> 添加防火墙异常", File.ReadAllText(log));
+    }
+
+    [Fact]
+    public void C04_RunningInstance_FindsNoOtherCopyOnMono()
+    {
+        Assert.Null(Call(ProgramType, "RunningInstance", Process.GetCurrentProcess()));
+    }
+
+    [Fact]
+    public void A01_Load_RunsTheStartUpAndClosesTheSplash()
+    {
+        WithMainWindow(f =>
+        {
+            Assert.True(f.KeyPreview);
+            Assert.Empty(Application.OpenForms.OfType<Nova.LCT.GigabitSystem.UI.FrmInitial>());
+            Assert.Same(Get<GroupBox>(f, "groupBox_MonitorInfo"), Get<Control>(f, "_uc_MonitorInfo").Parent);
+        });
+    }
+
+    [Fact]
+    public void A02_Load_StartsTheMonitorClientAndRegistersTheProxy()
+    {
+        WithMainWindow(f =>
+        {
+            Assert.IsType<LCTServerMessageProxyAsyncDevice>(f.Proxy);
+            Assert.Equal(SelveTra.SystemType.Synchronous, QuateRel.Global.G_SystemType);
+            Assert.True(Pump(() => Nova.LCT.GigabitSystem.MonitorClientManager.MonitorClient.Instance().ApplicationPath == Application.StartupPath));
+        });
+    }
+
+    [Fact]
+    public void A03_Load_ReadsTheConfigFilesAndSetsReceivingCardDefaults()
+    {
+        WithMainWindow(f =>
+        {
+            Assert.Equal("zh-CN", Get<ProgramConfig>(f, "_programConfig").LastLangExtern);
+            Assert.True(Pump(() => f.ScanBoardProp != null && f.ScanBoardProp.GammaValue == 28));
+            Assert.Equal(ChipType.Chip_CommonBase, f.ScanBoardProp.StandardLedModuleProp.DriverChipType);
+            Assert.Equal("1.0.0", ChipVersionManagement.ChipLibVersionDict["Chip_CommonBase"]);
+            Assert.Equal(NSCardType.Gigabit, CustomTransform.ModelIdToNSCarType(0x1301));
+        });
+    }
+
+    [Fact]
+    public void A15_Password_ConfigTextFileComesBeforeTheDefaultFile()
+    {
+        string txt = ConstValue.CONFIG_FOLDER + "PassWord.txt";
+        File.WriteAllText(txt, "abc123\n");
+        try
+        {
+            WithMainWindow(f =>
+            {
+                Assert.Equal("abc123", Get<string>(f, "ADVANCED_USER_PW"));
+                XDocument created = XDocument.Load(Path.Combine(Application.StartupPath, "Resource", "PassWord.xml"));
+                Assert.Equal("666", created.Root.Element("超级密码").Value);
+            });
+        }
+        finally
+        {
+            File.Delete(txt);
+        }
+    }
+
+    [Fact]
+    public void bB_LanguageMenu_ListsTheLangFolders()
+    {
+        WithMainWindow(f =>
+        {
+            var items = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_language").DropDownItems.Cast<ToolStripMenuItem>().ToList();
+            Assert.Equal(new[] { "en", "zh-CN" }, items.Select(i => (string)i.Tag).OrderBy(t => t, StringComparer.Ordinal));
+            Assert.True(items.Single(i => (string)i.Tag == "zh-CN").Checked);
+        });
+    }
+
+    [Fact]
+    public void bD_Title_ShowsNameAndVersionFromCopyRight()
+    {
+        WithMainWindow(f => Assert.Equal("GigabitController 1.0.0", f.Text));
+    }
+
+    [Fact]
+    public void bE_Reregister_BuildsANewProxyAndShowsTheServerVersion()
+    {
+        string settings = "<Controller Version='2.5'>" + Sender("COM3", "0x1301") + "</Controller>";
+        WithMainWindow(f =>
+        {
+            var status = Get<ToolStripStatusLabel>(f, "toolStripStatusLabel_ServerStatus");
+            Assert.Equal("连接到底层服务,服务版本:2.5", status.Text);
+            ILCTServerBaseProxy first = f.Proxy;
+            Call(f, "TimerRegisterToServerCallBack", new object[] { null });
+            Assert.NotSame(first, f.Proxy);
+            Assert.True(Connected(f));
+            Assert.False(first.IsRegisted);
+        }, settings);
+    }
+
+    [Fact]
+    public void bG_DeviceCounters_ShowControllersAndOtherDevicesOfTheSettingsFile()
+    {
+        string settings = "<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM4", "0x1301") + Sender("COM5", "0x1401") + "</Controller>";
+        WithMainWindow(f =>
+        {
+            Assert.Equal("2", Get<Label>(f, "label_ControlSystemCount").Text);
+            Assert.Equal("1", Get<Label>(f, "label_OtherDeviceCount").Text);
+        }, settings);
+    }
+
+    [Fact]
+    public void bJ_ConnectionPanel_ShowsTheLocalSystem()
+    {
+        WithMainWindow(f =>
+        {
+            Assert.True(Get<Panel>(f, "panel_Syn").Visible);
+            Assert.False(Get<Panel>(f, "panel_Asyn").Visible);
+            Assert.Equal("本地系统连接信息", Get<GroupBox>(f, "groupBox_connectInfo").Text);
+            Assert.Equal("本地系统", Get<Label>(f, "label_sysTpey").Text);
+            Assert.Equal("进入演示模式", Get<ToolStripMenuItem>(f, "ToolStripMenuItem_enterDemo").Text);
+        });
+    }
+
+    [Fact]
+    public void C25_DemoMode_EnterAndLeaveThroughTheMenu()
+    {
+        WithMainWindow(f =>
+        {
+            var demo = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_enterDemo");
+            demo.PerformClick();
+            Assert.IsType<LCTServerProxyTest>(f.Proxy);
+            Assert.True(f.Proxy.IsRegisted);
+            Assert.Equal("退出演示模式", demo.Text);
+            Assert.Equal("GigabitController 1.0.0--演示模式", f.Text);
+            demo.PerformClick();
+            Assert.IsType<LCTServerMessageProxyAsyncDevice>(f.Proxy);
+            Assert.Equal("进入演示模式", demo.Text);
+            Assert.Equal("GigabitController 1.0.0", f.Text);
+        });
+    }
+}
