@@ -5,7 +5,6 @@ namespace BaseDataManager.Common { internal static class ImportedNamespace { } }
 namespace BaseDataManager.Mode.DataSource { internal static class ImportedNamespace { } }
 namespace BaseDataManager.Mode.Screen { internal static class ImportedNamespace { } }
 namespace CloudBuryPoint { internal static class ImportedNamespace { } }
-namespace CloudBuryPointManager { internal static class ImportedNamespace { } }
 namespace CloudBuryPointManager.Command { internal static class ImportedNamespace { } }
 namespace CloudBuryPointManager.Common { internal static class ImportedNamespace { } }
 namespace CloudBuryPointManager.Helper { internal static class ImportedNamespace { } }
@@ -32,7 +31,6 @@ namespace LCT.ProjectFileEncryption.Common { internal static class ImportedNames
 namespace LCT.Utils.Common { internal static class ImportedNamespace { } }
 namespace LCT.Utils.Mail { internal static class ImportedNamespace { } }
 namespace LCTServerBaseProxy { internal static class ImportedNamespace { } }
-namespace LightspotCorrectionTool { internal static class ImportedNamespace { } }
 namespace LocalizeResource { internal static class ImportedNamespace { } }
 namespace Models { internal static class ImportedNamespace { } }
 namespace ModuleHardwareInfoModule { internal static class ImportedNamespace { } }
@@ -40,12 +38,8 @@ namespace NcpManager { internal static class ImportedNamespace { } }
 namespace Nova.Agent.AgentHost { internal static class ImportedNamespace { } }
 namespace Nova.Agent.AgentHost.Model { internal static class ImportedNamespace { } }
 namespace Nova.Communication.Models { internal static class ImportedNamespace { } }
-namespace Nova.Control { internal static class ImportedNamespace { } }
-namespace Nova.Control.ExternalProgram { internal static class ImportedNamespace { } }
 namespace Nova.Control.Forms { internal static class ImportedNamespace { } }
 namespace Nova.Control.Module.LEDCabinet.Control.SetLedHardwareControl { internal static class ImportedNamespace { } }
-namespace Nova.Control.ModuleCabinetControl { internal static class ImportedNamespace { } }
-namespace Nova.Control.ModuleCabinetControl.Common { internal static class ImportedNamespace { } }
 namespace Nova.Control.ModuleCabinetControl.Helper { internal static class ImportedNamespace { } }
 namespace Nova.Control.ModuleCabinetControl.Models { internal static class ImportedNamespace { } }
 namespace Nova.ControlSystems.Configuration { internal static class ImportedNamespace { } }
@@ -56,8 +50,6 @@ namespace Nova.Data.Manager.Common { internal static class ImportedNamespace { }
 namespace Nova.Data.Manager.Common.MemoryData { internal static class ImportedNamespace { } }
 namespace Nova.Databases.Constants { internal static class ImportedNamespace { } }
 namespace Nova.Diagnostics { internal static class ImportedNamespace { } }
-namespace Nova.Drawing { internal static class ImportedNamespace { } }
-namespace Nova.Equipment.Protocol.TGProtocol { internal static class ImportedNamespace { } }
 namespace Nova.FuncCard { internal static class ImportedNamespace { } }
 namespace Nova.FuncCard.Common { internal static class ImportedNamespace { } }
 namespace Nova.FuncCard.DataClass { internal static class ImportedNamespace { } }
@@ -97,7 +89,6 @@ namespace Nova.GigabitController.UI.Firmware { internal static class ImportedNam
 namespace Nova.GigabitController.UI.QuicklyTest { internal static class ImportedNamespace { } }
 namespace Nova.LCT.AMCOM.BLL.Models.Proxy { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Agent { internal static class ImportedNamespace { } }
-namespace Nova.LCT.ChipToolCore { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Common.Models { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Communication.DataModel { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Communication.DataModel.Model.Screen { internal static class ImportedNamespace { } }
@@ -113,7 +104,6 @@ namespace Nova.LCT.GigabitSystem.BlackScreenSleep { internal static class Import
 namespace Nova.LCT.GigabitSystem.BoxDehumidification { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Business { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.CTConfigFile { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.CloudServerManager { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.CombineDisplayFileWatcher { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.ComplexScanBoard { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.ControllModel { internal static class ImportedNamespace { } }
@@ -126,7 +116,6 @@ namespace Nova.LCT.GigabitSystem.Common.FileManager { internal static class Impo
 namespace Nova.LCT.GigabitSystem.Common.Global { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.Hardware { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.HardwareFiles.PackageLib { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.Common.HardwareInfo { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.LED { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.LEDHardwareInfo { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.Log { internal static class ImportedNamespace { } }
@@ -139,7 +128,6 @@ namespace Nova.LCT.GigabitSystem.Common.PortUtility.SenderPort { internal static
 namespace Nova.LCT.GigabitSystem.Common.ReadFromScanner { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.SenderModel { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Common.WriteToScanner { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.CommonInfoAccessor { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.CommunicationMessageForm { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.CommunicationStyle { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Component { internal static class ImportedNamespace { } }
@@ -161,7 +149,6 @@ namespace Nova.LCT.GigabitSystem.DataAccess { internal static class ImportedName
 namespace Nova.LCT.GigabitSystem.DataAccessor { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.DataBase { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.DataBase.BLL { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.DataClass { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.DataClass.Monitor { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.DataManager { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.DataManager.Mode.ChipTable { internal static class ImportedNamespace { } }
@@ -196,7 +183,6 @@ namespace Nova.LCT.GigabitSystem.HardwareFiles.Model { internal static class Imp
 namespace Nova.LCT.GigabitSystem.HardwareFiles.Services { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ImageQuality { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Interface { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.LEDConfigAccessor { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.LEDScreenConfig { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Login { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.MASystem { internal static class ImportedNamespace { } }
@@ -205,9 +191,7 @@ namespace Nova.LCT.GigabitSystem.Message.Common { internal static class Imported
 namespace Nova.LCT.GigabitSystem.Models.PortDevice { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Models.ScreenManagent { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ModuleCabinetControl { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.ModuleCabinetDataBase { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ModuleCabinetDataBase.Accessor { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.MonitorClientManager { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.MonitorErrData { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.MonitorErrDisplay { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.MonitorInterface { internal static class ImportedNamespace { } }
@@ -221,7 +205,6 @@ namespace Nova.LCT.GigabitSystem.PonitDetect { internal static class ImportedNam
 namespace Nova.LCT.GigabitSystem.ProStrategyConfig { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ProfessorCfg { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ProfessorSetting { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.ProgramSetting { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ProtectCopyright { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Protocol.FiberMonitor { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.ProtocolEnum { internal static class ImportedNamespace { } }
@@ -246,7 +229,6 @@ namespace Nova.LCT.GigabitSystem.SocketSession { internal static class ImportedN
 namespace Nova.LCT.GigabitSystem.Software { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.SpecialProtocol.Tpc160 { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.SupperDisplayConstruct { internal static class ImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.SystemConfig { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.SystemConfig.Base { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.SystemConfig.Configuration { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.SystemConfig.HttpPackage { internal static class ImportedNamespace { } }
@@ -300,7 +282,6 @@ namespace Nova.LCT.GigabitSystem.UI.src.viewmodel.screencontrol.item { internal 
 namespace Nova.LCT.GigabitSystem.UILanguage { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.UserManageUI { internal static class ImportedNamespace { } }
 namespace Nova.LCT.GigabitSystem.Util { internal static class ImportedNamespace { } }
-namespace Nova.LCT.LctCommon { internal static class ImportedNamespace { } }
 namespace Nova.LCT.LctCommon.LctCommonUtil { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Ledset.Common.Dao { internal static class ImportedNamespace { } }
 namespace Nova.LCT.Message.Client.Constant.LCTServerConstant { internal static class ImportedNamespace { } }
@@ -402,12 +383,8 @@ namespace Nova.Monitoring.Device.Model { internal static class ImportedNamespace
 namespace Nova.Monitoring.Function.Mgr { internal static class ImportedNamespace { } }
 namespace Nova.Net.Mail { internal static class ImportedNamespace { } }
 namespace Nova.Net.Mail.MailSender { internal static class ImportedNamespace { } }
-namespace Nova.Resource.Language { internal static class ImportedNamespace { } }
 namespace Nova.Resources.UI { internal static class ImportedNamespace { } }
-namespace Nova.Windows.Forms { internal static class ImportedNamespace { } }
 namespace Nova.Windows.Forms.CustomerMessageBox { internal static class ImportedNamespace { } }
-namespace Nova.Xml { internal static class ImportedNamespace { } }
-namespace Nova.Xml.Serialization { internal static class ImportedNamespace { } }
 namespace NovaLct.LCTServer.Client { internal static class ImportedNamespace { } }
 namespace SelveTra.Common { internal static class ImportedNamespace { } }
 namespace SelveTra.ManageSystem { internal static class ImportedNamespace { } }

@@ -655,7 +655,7 @@ namespace Nova.GigabitController
             {
                 ShowProcessFormDele dele = ShowProcessForm;
 
-                Invoke(dele, new object[] { msg });
+                Invoke(dele, new object[] { msg, isShowCancelButton });
             }
         }
 

@@ -141,7 +141,7 @@ namespace Nova.GigabitController
                 {
                     SystemLogCtrl.Info("LW---找到进程名相同但不是本进程的ID:" + process.Id);
 
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         SystemLogCtrl.Info("LW---找到同一文件启动进程的ID:" + process.Id);
                         return process;
