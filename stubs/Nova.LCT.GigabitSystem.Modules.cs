@@ -178,9 +178,8 @@ namespace Nova.LCT.GigabitSystem.Common
 
     public static class DataEngine
     {
-        public static bool IsRunning { get; private set; }
-        public static void StartService() { IsRunning = true; }
-        public static void StopService() { IsRunning = false; }
+        public static void StartService() { }
+        public static void StopService() { }
     }
 
     /// <summary>设备连上后的升级检查</summary>

@@ -158,10 +158,13 @@ public class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             Assert.Equal("zh-CN", Get<ProgramConfig>(f, "_programConfig").LastLangExtern);
-            Assert.True(Pump(() => f.ScanBoardProp != null && f.ScanBoardProp.GammaValue == 28));
+            Assert.Equal("zh-CN", ConstValue.LangType);
+            // no receiving-card file in config\: the factory defaults of InitScanBDProp
+            Assert.True(Pump(() => f.ScanBoardProp != null && f.ScanBoardProp.GroupSwapInfo[1] == 1));
+            Assert.Equal(28, f.ScanBoardProp.GammaValue);
             Assert.Equal(ChipType.Chip_CommonBase, f.ScanBoardProp.StandardLedModuleProp.DriverChipType);
-            Assert.Equal("1.0.0", ChipVersionManagement.ChipLibVersionDict["Chip_CommonBase"]);
-            Assert.Equal(NSCardType.Gigabit, CustomTransform.ModelIdToNSCarType(0x1301));
+            Assert.Equal(32, f.ScanBoardProp.Width);
+            Assert.Equal(16, f.ScanBoardProp.Height);
         });
     }
 
