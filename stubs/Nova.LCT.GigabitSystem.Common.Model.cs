@@ -128,7 +128,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public static readonly string CHIP_RAMTABLE_FILENAME = CONFIG_FOLDER + "ChipRamTable.xml";
         public static readonly string EMAIL_NOTIFY_CONFIG_FILE = CONFIG_FOLDER + "EMailNotify.xml";
         public static readonly string External_Program_CONFIG_FILE = CONFIG_FOLDER + "ExternalProgram.xml";
-        public const string User_Defined = "User_Defined";
+        public static readonly string User_Defined = Application.StartupPath + "\\User_Defined\\";
         public static string _productName = "NovaLCT";
         public static string _productVersion = "";
         public static string LangType = "zh-CN";
