@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Nova.GigabitController.Bll;
 using Nova.LCT.GigabitSystem.Common;
@@ -76,10 +77,24 @@ namespace Nova.LCT.GigabitSystem.UI
     {
     }
 
+    /// <summary>主窗口启动位置：两个数值框，确定后交回输入的 X、Y</summary>
     public class Frm_SetMainPosition : ModuleForm
     {
-        public int StartX { get; set; }
-        public int StartY { get; set; }
+        private readonly NumericUpDown _x = new NumericUpDown { Minimum = -10000, Maximum = 10000, Dock = DockStyle.Top };
+        private readonly NumericUpDown _y = new NumericUpDown { Minimum = -10000, Maximum = 10000, Dock = DockStyle.Top };
+
+        public Frm_SetMainPosition()
+        {
+            ClientSize = new Size(200, 90);
+            Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            Controls.Add(ok);
+            Controls.Add(_y);
+            Controls.Add(_x);
+            AcceptButton = ok;
+        }
+
+        public int StartX { get { return (int)_x.Value; } set { _x.Value = value; } }
+        public int StartY { get { return (int)_y.Value; } set { _y.Value = value; } }
     }
 
     public class Frm_ImportExportAllConfig : ModuleForm { }
@@ -90,11 +105,41 @@ namespace Nova.LCT.GigabitSystem.UI
         public string FrmMainLangFile { get; set; }
     }
 
+    /// <summary>选择端口：列出各端口，确定后交回选中的端口和它的屏体</summary>
     public class Frm_COMSelect : ModuleForm
     {
-        public Frm_COMSelect(ILCTServerBaseProxy proxy, LedDisplayDic ledDisplayDic) { ServerProxy = proxy; }
-        public string SelectedPortName { get; set; }
-        public List<ILEDDisplayInfo> LEDDisplayInfo { get; set; }
+        private readonly ComboBox _ports = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
+        private readonly LedDisplayDic _ledDisplayDic;
+
+        public Frm_COMSelect(ILCTServerBaseProxy proxy, LedDisplayDic ledDisplayDic)
+        {
+            ServerProxy = proxy;
+            _ledDisplayDic = ledDisplayDic ?? new LedDisplayDic();
+            ClientSize = new Size(200, 60);
+            if (proxy != null)
+            {
+                _ports.Items.AddRange(proxy.EquipmentTable.Keys.ToArray());
+            }
+            if (_ports.Items.Count > 0)
+            {
+                _ports.SelectedIndex = 0;
+            }
+            Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            Controls.Add(ok);
+            Controls.Add(_ports);
+            AcceptButton = ok;
+        }
+
+        public string SelectedPortName { get { return (string)_ports.SelectedItem; } }
+
+        public List<ILEDDisplayInfo> LEDDisplayInfo
+        {
+            get
+            {
+                List<ILEDDisplayInfo> list;
+                return SelectedPortName != null && _ledDisplayDic.TryGetValue(SelectedPortName, out list) ? list : new List<ILEDDisplayInfo>();
+            }
+        }
     }
 
     public class Frm_CabinetsMaintenance : ModuleForm
