@@ -303,6 +303,9 @@ namespace Nova.GigabitController
             this.toolStripMenuItem_about.Text = "关于";
             this.toolStripMenuItem_about.Click += new System.EventHandler(this.toolStripMenuItem_help_Click);
             this.ThresholdToolStripMenuItem.Visible = false;
+            this.ToolStripMenuItem_AdvanceLogout.Visible = false;
+            this.ToolStripMenuItem_UpdatePassWord.Visible = false;
+            this.ToolStripMenuItem_debugPage.Visible = false;
             this.ToolStripMenuItem_Information.Visible = false;
             this.LightToolStripMenuItem.Visible = false;
             this.SenderRelayToolStripMenuItem.Visible = false;
