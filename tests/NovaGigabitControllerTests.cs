@@ -262,4 +262,79 @@ public class NovaGigabitControllerTests
             Assert.Equal("GigabitController 1.0.0", f.Text);
         });
     }
+
+    /// <summary>While body runs, a timer types text into the first open dialog of type TDialog and presses its OK.</summary>
+    static void Answer<TDialog>(string text, Action body) where TDialog : Form
+    {
+        var typer = new System.Windows.Forms.Timer { Interval = 200 };
+        typer.Tick += (s, e) =>
+        {
+            Form dialog = Application.OpenForms.OfType<TDialog>().FirstOrDefault();
+            if (dialog == null) return;
+            typer.Stop();
+            dialog.Controls.OfType<TextBox>().First().Text = text;
+            dialog.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+        };
+        typer.Start();
+        body();
+        typer.Dispose();
+    }
+
+    [Fact]
+    public void bA_LanguageItem_RelabelsTheWindow()
+    {
+        WithMainWindow(f =>
+        {
+            var language = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_language");
+            ToolStripMenuItem Item(string tag) => language.DropDownItems.Cast<ToolStripMenuItem>().Single(i => (string)i.Tag == tag);
+            Item("en").PerformClick();
+            Assert.Equal("&Language", language.Text);
+            Assert.Equal("Local system connection", Get<GroupBox>(f, "groupBox_connectInfo").Text);
+            Assert.True(Item("en").Checked);
+            Item("zh-CN").PerformClick();
+            Assert.Equal("语言(&L)", language.Text);
+            Assert.Equal("zh-CN", ConstValue.LangType);
+        });
+    }
+
+    [Fact]
+    public void bL_Reconnect_ShowsTheEquipmentTheControllerHasNow()
+    {
+        WithMainWindow(f =>
+        {
+            Assert.Equal("1", Get<Label>(f, "label_ControlSystemCount").Text);
+            SimulatedController.Instance.LoadXml("<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM4", "0x1301") + "</Controller>");
+            Get<ToolStripMenuItem>(f, "toolStripMenuItem_Reconnect").PerformClick();
+            Assert.True(Pump(() => Get<Label>(f, "label_ControlSystemCount").Text == "2"));
+        });
+    }
+
+    [Fact]
+    public void C18_AdvancedLogin_TakesTheStoredPasswordAndLogoutUndoesIt()
+    {
+        WithMainWindow(f =>
+        {
+            var login = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogin");
+            Answer<Nova.LCT.GigabitSystem.UI.Frm_UserLogin>("wrong", login.PerformClick);
+            Assert.Equal(UserLoginType.UserLogin_Default, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
+            Answer<Nova.LCT.GigabitSystem.UI.Frm_UserLogin>("666", login.PerformClick);
+            Assert.Equal(UserLoginType.Advanced, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
+            Assert.True(Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogout").Available);
+            Answer<Nova.LCT.GigabitSystem.UI.Frm_UserPwdUpdate>("777", Get<ToolStripMenuItem>(f, "ToolStripMenuItem_UpdatePassWord").PerformClick);
+            Assert.Equal("777", Get<string>(f, "ADVANCED_USER_PW"));
+        });
+    }
+
+    [Fact]
+    public void bQ_Logout_ReturnsToTheDefaultUser()
+    {
+        WithMainWindow(f =>
+        {
+            Answer<Nova.LCT.GigabitSystem.UI.Frm_UserLogin>("666", Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogin").PerformClick);
+            Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogout").PerformClick();
+            Assert.Equal(UserLoginType.UserLogin_Default, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
+            Assert.False(Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogout").Available);
+            Assert.True(Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogin").Available);
+        });
+    }
 }

@@ -158,7 +158,7 @@ namespace Nova.GigabitController
         #region 语言
 
         /// <summary>
-        /// 按主界面语言文件给本窗口的控件换文字（[FormMain] 节：控件名=文字），并重读语言串表
+        /// 按主界面语言文件给本窗口的控件换文字（[FormMain] 节：控件名=文字），重读语言串表，再刷新连接信息面板
         /// </summary>
         public void UpdateLanguage(string langFile, string protocalFile)
         {
@@ -167,6 +167,8 @@ namespace Nova.GigabitController
             MultiLanguageUtils.ReadLanguageResource(langFile, STR_FORMMAIN + "_String", out _hsLangTable);
             MultiLanguageUtils.ReadLanguageResource(protocalFile, "Protocal_String", out _hsProtocalTable);
             ApplyLanguage(Controls, controlTexts);
+            // the connection panel and the demo menu text come from the string table
+            ChangeSystemDisplay();
         }
 
         private static void ApplyLanguage(System.Windows.Forms.Control.ControlCollection controls, Hashtable texts)
