@@ -212,7 +212,7 @@ public class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             var status = Get<ToolStripStatusLabel>(f, "toolStripStatusLabel_ServerStatus");
-            Assert.Equal("连接到底层服务,服务版本:2.5", status.Text);
+            Assert.True(Pump(() => status.Text == "连接到底层服务,服务版本:2.5", 5000), status.Text);
             ILCTServerBaseProxy first = f.Proxy;
             Call(f, "TimerRegisterToServerCallBack", new object[] { null });
             Assert.NotSame(first, f.Proxy);
