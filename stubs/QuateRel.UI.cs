@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace QuateRel.UI
 {
-    public class Form_ProcessingEx : Form
+    public partial class Form_ProcessingEx : Form
     {
         private readonly Label _label = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter };
         private readonly Button _cancel = new Button { Text = "Cancel", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel, Visible = false };

@@ -1,8 +1,8 @@
-using SyveTra.GigabitSystem.Common;
-using SyveTra.GigabitSystem.DataFormat.Receive.SendCard;
-using SyveTra.GigabitSystem.DataFormat.Receive.ScanBoard;
-using SyveTra.GigabitSystem.HardwareUpdate;
-using SyveTra.GigabitSystem.Log;
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.DataFormat.Receive.SendCard;
+using Nova.LCT.GigabitSystem.DataFormat.Receive.ScanBoard;
+using Nova.LCT.GigabitSystem.HardwareUpdate;
+using Nova.LCT.GigabitSystem.Log;
 using System.Collections.Generic;
 
 namespace LCT.DataManager.UpdateFramwareAssist

@@ -1,4 +1,4 @@
-using SyveTra.GigabitSystem.DataFormat.Receive.SendCard;
+using Nova.LCT.GigabitSystem.DataFormat.Receive.SendCard;
 
 namespace LCT.DataManager.UpdateFramwareAssist
 {

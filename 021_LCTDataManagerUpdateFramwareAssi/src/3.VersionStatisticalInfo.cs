@@ -1,4 +1,4 @@
-using SyveTra.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.Common;
 using System.Collections.Generic;
 
 namespace LCT.DataManager.UpdateFramwareAssist

@@ -1,17 +1,13 @@
 using System;
+using Nova.LCT.GigabitSystem.Common;
 
 namespace LCT.DataManager.UpdateFramwareAssist
 {
     /// <summary>
     /// 发送发送卡程序成功
     /// </summary>
-    public class UpdateProgramNewEventArgs : EventArgs
+    public class UpdateProgramNewEventArgs : UpdateProgramArgs
     {
-        /// <summary>
-        /// 当前连接卡的端口号
-        /// </summary>
-        public string Comport { get; set; }
-
         /// <summary>
         /// True when the update on Comport succeeded.
         /// </summary>

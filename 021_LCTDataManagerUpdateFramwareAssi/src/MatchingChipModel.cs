@@ -4,10 +4,10 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using SyveTra.GigabitSystem.Log;
+using Nova.LCT.GigabitSystem.Log;
 using System.Windows.Forms;
-using SyveTra.GigabitSystem.Common.ChipData;
-using SyveTra.GigabitSystem.HardwareUpdate;
+using Nova.LCT.GigabitSystem.Common.ChipData;
+using Nova.LCT.GigabitSystem.HardwareUpdate;
 using SyveTra.FloorTileScreen.Common;
 
 namespace LCT.DataManager.UpdateFramwareAssist

@@ -218,9 +218,9 @@ namespace LCT.DataManager.UpdateFramwareAssist
 
         private void InitUpdateSource()
         {
-            // Fills _hsTable by ref. If it stays null, every lookup falls back to the given
+            // Fills _hsTable (out). Keys it lacks fall back to the given
             // default text.
-            MultiLanguageUtils.ReadLanguageResource(_languageFileName, "Form_LEDScreenConfig_String", ref _hsTable);
+            MultiLanguageUtils.ReadLanguageResource(_languageFileName, "Form_LEDScreenConfig_String", out _hsTable);
 
             _CURRUNTPROGRESS_STR = GetLanguageStringTip("CurruntUpdateProgressStr", "当前更新进度：");
             _DEVICEINDEX_STR = GetLanguageStringTip("DeviceIndxStr", "当前设备序号：");
@@ -384,7 +384,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
             }
             else
             {
-                if (this._isBatch)
+                if (this._isBatch && _devices?.Count > 0)
                 {
                     // Precondition: _param.PortName is always one of the _devices ports. It is set
                     // from the list, or matched against it, at start and on each advance.
@@ -472,7 +472,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
             }
             else
             {
-                if (this._isBatch)
+                if (this._isBatch && _devices?.Count > 0)
                 {
                     // A failed port still counts as ended, so the batch moves on to the remaining
                     // ports instead of stopping.
