@@ -153,7 +153,7 @@ namespace Nova.LCT.GigabitSystem.UI
         public void Initialize(ILCTServerBaseProxy proxy, List<PhysicalDisplayInfo> phyDisplayInfo, Dictionary<string, SenderProperty> senderDict) { ServerProxy = proxy; }
     }
 
-    public class LoadProgramsForm : ModuleForm
+    public partial class LoadProgramsForm : ModuleForm
     {
         public LoadProgramsForm(ILCTServerBaseProxy proxy, int senderIndex, int portIndex, string portName) { ServerProxy = proxy; }
         public string DistributorLangFile { get; set; }

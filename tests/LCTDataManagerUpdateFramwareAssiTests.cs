@@ -68,7 +68,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         ? SimulatedController.Instance.Scanner(port, 0, 0, index).Get(addr, length)
         : SimulatedController.Instance.Sender(port, 0).Get(addr, length);
 
-    [Fact] // 021-A, 021-C (one card)
+    [Fact] // 021-C (one card)
     public void Upgrade_WritesSenderFileAndChosenScannerFile()
     {
         var proxy = Sim.Connect(TwoPorts);
@@ -80,7 +80,39 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(new byte[3], Reg("COM4", false, 0, 0x08100000, 3));
     }
 
-    [Fact] // 021-C (broadcast, and cancel)
+    [Fact] // 021-A from the main window: program-update window, firmware button, FormMain's start/end handlers
+    public void Upgrade_FromMainWindowProgramUpdate()
+    {
+        SimulatedController.Instance.LoadXml(TwoPorts);
+        string dir = Package();
+        var seen = new List<string>();
+        TestUtil.RunSta(() =>
+        {
+            using (var f = new Nova.GigabitController.FormMain())
+            {
+                f.Show();
+                var until = DateTime.Now.AddSeconds(20);
+                while (!(f.Proxy != null && f.Proxy.IsRegisted) && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.OfType<CustomMessageBox>().ToList()) { seen.Add(box.Message); box.Close(); }
+                    foreach (var sc in Application.OpenForms.OfType<Frm_SpecifyScanner>().ToList()) sc.DialogResult = DialogResult.OK;
+                    var lp = Application.OpenForms.OfType<Nova.LCT.GigabitSystem.UI.LoadProgramsForm>().FirstOrDefault();
+                    if (lp != null && seen.Count == 0) { seen.Add("window"); lp.BeginInvoke(new Action(() => lp.UpgradeFirmware(dir))); }
+                };
+                timer.Start();
+                typeof(Nova.GigabitController.FormMain).GetMethod("LoadPrograms", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, null);
+                timer.Stop();
+                f.Close();
+            }
+        });
+        Assert.Equal(new[] { "window", "升级成功！" }, seen);
+        Assert.Equal(SenderBin, Reg("COM3", false, 0, 0x08100000, 300));
+        Assert.Equal(ScannerBin, Reg("COM3", true, 0, 0x08200000, 3));
+    }
+
+    [Fact] // 021-C (broadcast; cancel fails the upgrade)
     public void Upgrade_BroadcastWritesEveryScanner_CancelWritesNothing()
     {
         var proxy = Sim.Connect(TwoPorts);
@@ -98,7 +130,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         var proxy = Sim.Connect(TwoPorts);
         var ports = new List<DevicePortInfo> { new DevicePortInfo { PortName = "COM4" }, new DevicePortInfo { PortName = "COM3" } };
         var seen = Upgrade(Package(), sc => sc.ScannerIndex = 0, proxy, ports);
-        Assert.Equal("End COM3 True", seen.Last());
+        Assert.Equal(new[] { "更新通讯口共2个，成功2个，失败0个", "End COM3 True" }, seen);
         Assert.All(ports, p => Assert.True(p.IsEnd && p.IsSuccessed));
         Assert.Equal(SenderBin, Reg("COM4", false, 0, 0x08100000, 300));
         Assert.Equal(ScannerBin, Reg("COM4", true, 0, 0x08200000, 3));
@@ -121,6 +153,9 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(new byte[3], Reg("COM3", false, 0, 0x08100000, 3));
 
         Assert.Equal(new[] { "请选择正确的程序文件!", "End COM3 False" }, Upgrade(TestUtil.NewDir(), null, proxy));
+        string broken = Package();
+        File.WriteAllText(Path.Combine(broken, "HardwareConfig.xml"), "<DataPackage>");
+        Assert.Equal(new[] { "文件解析出错:", "End COM3 False" }, Upgrade(broken, null, proxy));
 
         proxy.UnRegister();
         Assert.Equal(new[] { "没有连接设备，请连接设备！", "End COM3 False" }, Upgrade(Package(), null, proxy));

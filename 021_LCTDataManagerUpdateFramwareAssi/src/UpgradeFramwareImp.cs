@@ -449,7 +449,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
 
             // The format arguments are total, succeeded, failed. Example: 5 ports with 3 successes
             // gives 5, 3, 2.
-            string msg = string.Format(GetLanguageInfo("UpgradeportStr"),
+            string msg = string.Format(GetLanguageStringTip("UpgradeportStr", "更新通讯口共{0}个，成功{1}个，失败{2}个"),
                 _devices.Count, successCout, _devices.Count - successCout);
 
             CustomMessageBox.ShowCustomMessageBox(_formImpl,
@@ -726,7 +726,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
             else
             {
                 ProcessFrmShow(ShowType.IsClose, "");
-                ShowMessageInfo("ParseFilError", MessageBoxIconType.Warning);
+                ShowMessageInfo(GetLanguageStringTip("ParseFilError", "文件解析出错:"), MessageBoxIconType.Warning);
                 OnEndUpdateProgram(false);
                 HardwareFileHandle.DeleteHardwareTampDirectory();
             }
