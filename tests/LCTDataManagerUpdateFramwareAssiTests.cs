@@ -180,13 +180,14 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.False(CommonMethod.GetFileInfoListFromDataPack(new DataPackage(), out files));
     }
 
-    [Fact] // 021-D (GroupPackConfig.ini lists packages per chip), 021-E
+    [Fact] // 021-D (GroupPackConfig.ini lists packages per chip; the upgrade takes the match), 021-E
     public void MatchingChipProgramPath_PicksPackageOfChipInChipIdCfg()
     {
         string cfg = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ChipID.cfg");
         string dir = TestUtil.NewDir();
         File.WriteAllText(Path.Combine(dir, "GroupPackConfig.ini"), "{'ScannerConfig':[{'PackagePath':'/A','ChipSupports':[{'ChipCode':'1A','ChipType':'0'}]},"
-            + "{'PackagePath':'/B','ChipSupports':[{'ChipCode':'2B','ChipType':'0'}]}]}");
+            + "{'PackagePath':'\\\\B','ChipSupports':[{'ChipCode':'2B','ChipType':'0'}]}]}");
+        Directory.Move(Package(), Path.Combine(dir, "B"));
         try
         {
             Assert.Equal(0, MatchingChipModel.LoadMatchingChip(cfg));
@@ -194,7 +195,10 @@ public class LCTDataManagerUpdateFramwareAssiTests
             Assert.Equal(43, MatchingChipModel.LoadMatchingChip(cfg));
             Assert.Equal("ICN2153", MatchingChipModel.MatchingChipName);
             Assert.True(MatchingChipModel.MatchingChipProgramPath(new FolderBrowserDialog { SelectedPath = dir }, out _));
-            Assert.Equal("/B", MatchingChipModel.MatchingChipPath);
+            Assert.Equal("\\B", MatchingChipModel.MatchingChipPath);
+            // the upgrade takes the matched package folder (the chosen folder + PackagePath)
+            Assert.Equal(new[] { "升级成功！", "End COM3 True" }, Upgrade(dir, sc => { }, Sim.Connect(TwoPorts)));
+            Assert.Equal(SenderBin, Reg("COM3", false, 0, 0x08100000, 300));
 
             File.WriteAllText(cfg, "[ChipID]\nMatchingChip={\"ChipType\":44,\"ChipName\":\"X\"}\n");
             Assert.False(MatchingChipModel.MatchingChipProgramPath(new FolderBrowserDialog { SelectedPath = dir }, out _));
