@@ -7,6 +7,8 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData;
+using Nova.LCT.GigabitSystem.ChipMaker;
 
 namespace Nova.LCT.GigabitSystem.Common
 {
@@ -57,22 +59,8 @@ namespace Nova.LCT.GigabitSystem.Common
         public const NSCardType NovaLsvLedCtrSystem = NSCardType.Gigabit;
     }
 
-    public enum ChipType
-    {
-        Unknown = 0,
-        Chip_CommonBase,
-        Chip_SCL8081,
-        Chip_XM11202G,
-        Chip_XM11203,
-        Chip_XM10480G,
-        Chip_XM10500G,
-        Chip_XM10550G,
-        Chip_TBS5367
-    }
-
     public enum DecodeType { BytesType_2, DecodeType9 }
-    public enum DataDirectionType { LEFT_TO_RIGHT }
-    public enum ScanType { ScanType_1_8 }
+    public enum DataDirectionType { LEFT_TO_RIGHT, L2R_T2B = LEFT_TO_RIGHT }
     public enum OEPolarityType { LowEmit }
     public enum ModuleCascadeDiretion { Left_To_Right }
     public enum GrayModeType { GrayMode_3840 }
@@ -102,7 +90,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public UserLoginType UserLoginType { get; set; } = UserLoginType.UserLogin_Default;
     }
 
-    public static class MaxValue
+    public static partial class MaxValue
     {
         public const int MAX_SCANNER_DATAGROUP = 32;
     }
@@ -210,12 +198,7 @@ namespace Nova.LCT.GigabitSystem.Common
     {
     }
 
-    public class ChipPropey
-    {
-        public ChipType ChipType { get; set; }
-    }
-
-    public class StandardLedModuleProperty
+    public partial class StandardLedModuleProperty
     {
         public DataDirectionType DataDirectType { get; set; }
         public int ModulePixelCols { get; set; }
@@ -234,7 +217,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>接收卡参数</summary>
-    public class ScanBoardProperty
+    public partial class ScanBoardProperty
     {
         public int GammaValue { get; set; }
         public int Brightness { get; set; }
@@ -243,7 +226,8 @@ namespace Nova.LCT.GigabitSystem.Common
         public int BlueBright { get; set; }
         public int VRedBright { get; set; }
         public StandardLedModuleProperty StandardLedModuleProp { get; set; } = new StandardLedModuleProperty();
-        public ChipPropey ChipPropey { get; set; } = new ChipPropey();
+        [XmlIgnore]
+        public ChipBaseExtendPropey ChipPropey { get; set; } = new ChipBaseExtendPropey();
         public int ModuleCols { get; set; }
         public int ModuleRows { get; set; }
         public int Width { get; set; }
@@ -254,7 +238,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public bool IsIrRegular { get; set; }
         public int LogicalDataGroupNum { get; set; }
         public int DriverFucntion { get; set; }
-        public int GrayDepth { get; set; }
+        public byte GrayDepth { get; set; }
         public GrayModeType GrayMode { get; set; }
         public GrayRealizeType GrayRealize { get; set; }
         public int RefNumPerVs { get; set; }
@@ -291,7 +275,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public int AddrExtend { get; set; }
         public bool TwentyDataGroupEnable { get; set; }
         public bool GroupSwapEnable { get; set; }
-        public byte[] GroupSwapInfo { get; set; } = new byte[MaxValue.MAX_SCANNER_DATAGROUP];
+        public byte[] GroupSwapInfo { get; set; } = new byte[MaxValue.MAX_SCANNER_DATAGROUP * 2];
         public bool IsChromaCorrentionLowGray { get; set; }
         public int CorrectionMode { get; set; }
         public bool IsEnableBrightDarkLine { get; set; }
@@ -308,7 +292,9 @@ namespace Nova.LCT.GigabitSystem.Common
             {
                 xs.Serialize(ms, this);
                 ms.Position = 0;
-                return xs.Deserialize(ms);
+                ScanBoardProperty copy = (ScanBoardProperty)xs.Deserialize(ms);
+                copy.CopyXmlIgnored(this);
+                return copy;
             }
         }
 
@@ -322,9 +308,9 @@ namespace Nova.LCT.GigabitSystem.Common
             }
         }
 
-        public static ChipPropey GetChipPropeyByChipType(ChipType chipType)
+        public static ChipBaseExtendPropey GetChipPropeyByChipType(ChipType chipType)
         {
-            return new ChipPropey { ChipType = chipType };
+            return ChipDataMaker.GetChipPropey(chipType);
         }
     }
 

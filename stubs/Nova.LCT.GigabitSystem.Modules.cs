@@ -225,7 +225,7 @@ namespace Nova.LCT.GigabitSystem.ChipMaker
         public static System.Windows.Forms.Control GetDecodeTypeBaseControl(DecodeType decodeType) { return null; }
     }
 
-    public static class ChipDataMaker
+    public static partial class ChipDataMaker
     {
         public static Type[] GetExtendPropertyTypeArr() { return new Type[0]; }
     }

@@ -75,8 +75,8 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             byte subFields = (byte)scanBdProp.SubFields;
 
             // Returns false when the chip property is missing or is not a
-            // ChipMBI6353ExtendProperty.
-            if (scanBdProp.ChipPropey == null || !(scanBdProp.ChipPropey is ChipMBI6353ExtendProperty))
+            // ChipMBI6353RGBVExtendProperty.
+            if (scanBdProp.ChipPropey == null || !(scanBdProp.ChipPropey is ChipMBI6353RGBVExtendProperty))
             {
                 return false;
             }
