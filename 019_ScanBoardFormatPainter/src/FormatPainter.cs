@@ -304,6 +304,7 @@ namespace ScanBoardFormatPainter
         /// </summary>
         private void AdditionalRegisterAddr()
         {
+            if (_registerAddrs.Exists(a => a.ScanboardAddr == 0x01000012u)) return;
             //移除实时状态
             _registerAddrs.Remove(_registerAddrs.Find(a => a.ScanboardAddr == 0x02000200u));
             //增加软件复位
@@ -1531,9 +1532,8 @@ namespace ScanBoardFormatPainter
         /// <returns></returns>
         public List<RegisterFormatInfo> GetBinListData()
         {
-            // Each call removes the 0x02000200 entry and appends a reset entry with a 2000 ms
-            // sleep. Calling it twice adds a second reset entry, and a later read pass would then
-            // find no second config block.
+            // The first call removes the 0x02000200 entry and appends a reset entry with a 2000 ms
+            // sleep; a later read pass would then find no second config block.
             AdditionalRegisterAddr();
             return _registerAddrs;
         }
