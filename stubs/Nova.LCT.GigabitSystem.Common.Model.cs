@@ -304,7 +304,7 @@ namespace Nova.LCT.GigabitSystem.Common
             ScanBoardProperty copy = (ScanBoardProperty)Clone();
             foreach (System.Reflection.PropertyInfo p in typeof(ScanBoardProperty).GetProperties())
             {
-                p.SetValue(target, p.GetValue(copy));
+                if (p.CanWrite) p.SetValue(target, p.GetValue(copy));
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Nova.LCT.Message.Client;
+using Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData;
 using Nova.LCT.GigabitSystem.Common;
 using ScanBoardFormatPainter;
 using ScanBoardFormatPainter.Mode;
@@ -94,6 +95,20 @@ public class ScanBoardFormatPainterTests
         Assert.Equal(ReadResult.Success, res);
         Assert.Equal(0x77, prop.LS9960Data.PmData[2047]);
         Assert.False(op.GetIsSendXML());
+    }
+
+    [Fact]
+    public void ReadScanBorad_ChipRegisterBlocksGoToTheChipProperty()
+    {
+        var proxy = Sim.Connect();
+        PrepareCard(ChipType.Chip_MBI5359.ChipCode).Set(0x1B000000, 0x35, 0x59);
+        new ScannerReaderOperate(proxy, Sim.Pos(0, 1, 0), false).ReadScanBorad(out ScanBoardProperty prop, out ReadResult res);
+        Assert.Equal(ReadResult.Success, res);
+        Assert.Equal(new byte[] { 0x35, 0x59 }, ((Chip5359RGBExtendProperty)prop.ChipPropey).RegisterData.AsSpanPrefix(2));
+
+        PrepareCard(ChipType.Chip_GW6808.ChipCode).Set(0x0F000000, 0x68, 0x08);
+        new ScannerReaderOperate(proxy, Sim.Pos(0, 1, 0), false).ReadScanBorad(out prop, out res);
+        Assert.Equal(0x08, ((ChipGW6808ExtendProperty)prop.ChipPropey).ConfigValue2);
     }
 
     [Fact]
