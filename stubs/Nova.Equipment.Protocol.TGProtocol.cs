@@ -11,3 +11,15 @@ namespace Nova.Equipment.Protocol.TGProtocol
         public const int NcpCabinetIDOccupancy = 16;
     }
 }
+
+namespace Nova.Equipment.Protocol.TGProtocol
+{
+    // Program-info blocks of the receiving card (part 015): version word at offset 4, remark text at 8.
+    public static partial class AddressMapping
+    {
+        public const uint Scanner_FPGAProgramInfoAddr = 0x08000000;
+        public const int Scanner_FPGAProgramInfoOccupancy = 256;
+        public const uint Scanner_McuProgramInfoAddr = 0x08000200;
+        public const int Scanner_McuProgramInfoOccupancy = 256;
+    }
+}

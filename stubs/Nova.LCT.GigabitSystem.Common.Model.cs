@@ -234,7 +234,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>接收卡参数</summary>
-    public class ScanBoardProperty
+    public partial class ScanBoardProperty
     {
         public int GammaValue { get; set; }
         public int Brightness { get; set; }

@@ -142,7 +142,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public WriteDataStruct Data { get; }
     }
 
-    public static class SystemAddress
+    public static partial class SystemAddress
     {
         public const int SCANBOARD_BROADCAST_ADDRESS = 0xFFFF;
     }

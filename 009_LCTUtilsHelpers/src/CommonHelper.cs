@@ -8,7 +8,7 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace LCT.Utils.Helpers
 {
-    public static class CommonHelper
+    public static partial class CommonHelper
     {
         /// <summary>
         /// 获取显示墙的宽和高

@@ -21,6 +21,9 @@ using Nova.Windows.Forms;
 using System.Threading;
 using System.Text;
 using System.Collections;
+using LCT.DataManager.UpdateFramwareAssist;
+using LCT.Utils.Helpers;
+using Form_ProcessingEx = QuateRel.UI.Form_ProcessingEx;
 
 namespace Nova.LCT.Ncp.Manager
 {

@@ -7,7 +7,7 @@ namespace QuateRel
     /// <summary>
     /// 程序全局状态
     /// </summary>
-    public static class Global
+    public static partial class Global
     {
         public static SystemType G_SystemType { get; set; } = SystemType.MERCURY;
         public static bool isSupportVirtualScreen { get; set; } = false;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using SyveTra.GigabitSystem.HardwareUpdate;
-using SyveTra.GigabitSystem.Log;
-using SyveTra.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.HardwareUpdate;
+using Nova.LCT.GigabitSystem.Log;
+using Nova.LCT.GigabitSystem.Common;
 
 namespace LCT.DataManager.UpdateFramwareAssist
 {

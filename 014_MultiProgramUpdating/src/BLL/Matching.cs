@@ -55,8 +55,8 @@ namespace MultiProgramUpdating.BLL
         private readonly string _selectedPortName = string.Empty;
 
         /// <summary>
-        /// Stays -1 until a read succeeds and goes back to -1 when a read fails. SortFile compares
-        /// it as four upper-case hex digits.
+        /// Stays -1 until a read succeeds and goes back to -1 when a read fails. Package ModuleIDs
+        /// are compared as its lower-case hex text.
         /// </summary>
         public static int ModelId { get; private set; } = -1;
 
@@ -565,9 +565,7 @@ namespace MultiProgramUpdating.BLL
             {
                 if (scannerConfig.PackagePath.Contains(matchFile[j]))
                 {
-                    // "X4" gives upper-case hex, while MatchIdAndIc builds lower-case ids. The two
-                    // agree only if ModuleID uses upper case here.
-                    if (scannerConfig.ModuleID == ModelId.ToString("X4"))
+                    if (scannerConfig.ModuleID == Convert.ToString(ModelId, 16))
                     {
                         hasModuleID.Add(matchFile[j]);
                     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MultiProgramUpdating.Model
 {
-    public class MultiPackage
+    public partial class MultiPackage
     {
         public string Name { get; set; }
         public string FileOtherName { get; set; }
@@ -17,8 +17,7 @@ namespace MultiProgramUpdating.Model
     public class ScannerConfigItem
     {
         /// <summary>
-        /// Compared as hex text: lower case without padding in matching, four upper-case digits in
-        /// sorting.
+        /// Compared as lower-case hex text without padding.
         /// </summary>
         public string ModuleID { get; set; }
         /// <summary>
@@ -36,7 +35,7 @@ namespace MultiProgramUpdating.Model
         public List<ChipSupportsItem> ChipSupports { get; set; }
     }
 
-    public class ChipSupportsItem
+    public partial class ChipSupportsItem
     {
         /// <summary>
         /// 1 means a decode chip and 0 means a driver chip, as used by Matching.

@@ -1,0 +1,36 @@
+// Stand-in for the cloud client Nova.LCT.GigabitSystem.CloudServerManager.BackupRestoreHttpClient of the absent rest
+// of the program. It posts the request JSON to <ServerAddress>/<node> and returns the reply text. The address comes
+// only from the setting "CloudServerAddress" (app config) or ServerAddress; with none set, nothing is called.
+using System;
+using System.Configuration;
+using System.Net;
+using System.Text;
+
+namespace Nova.LCT.GigabitSystem.CloudServerManager
+{
+    public partial class BackupRestoreHttpClient
+    {
+        public static string ServerAddress { get; set; } = ConfigurationManager.AppSettings["CloudServerAddress"];
+
+        /// <summary>Reply text of the cloud, or null when no address is set or the request fails.</summary>
+        public string GetUpgradeFile(string node, string json)
+        {
+            if (string.IsNullOrEmpty(ServerAddress))
+            {
+                return null;
+            }
+            try
+            {
+                using (var client = new WebClient { Encoding = Encoding.UTF8 })
+                {
+                    client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    return client.UploadString(ServerAddress.TrimEnd('/') + "/" + node, json);
+                }
+            }
+            catch (WebException)
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for the parts of Nova.LCT.GigabitSystem.Common (absent rest of the program) that parts 014 and 015 use:
+// version items of a card or package, the intelligent-query result, the progress-window command, the update
+// event delegate, the sender/port broadcast addresses, the first card of a display and a card's width/height.
+using System.Linq;
+
+namespace Nova.LCT.GigabitSystem.Common
+{
+    public enum EVersionType
+    {
+        MCU,
+        FPGA
+    }
+
+    /// <summary>One program version of a card or of a firmware package.</summary>
+    public partial class VersionItem
+    {
+        public string VersionName { get; set; }
+        public string Remark { get; set; }
+        public EVersionType VersionType { get; set; }
+        public string SendName { get; set; }
+        public string NetName { get; set; }
+        public string ScannerName { get; set; }
+        public bool IsMainVersion { get; set; }
+    }
+
+    /// <summary>FPGA and MCU versions of one receiving card.</summary>
+    public partial class ReceiveCardList
+    {
+        public string FpgaVersion { get; set; }
+        public string McuVersion { get; set; }
+    }
+
+    /// <summary>What to do with the progress window.</summary>
+    public enum ShowType
+    {
+        Open,
+        Reset,
+        Close
+    }
+
+    public delegate void UpdateProgramChangeEventHandle(object sender, UpdateProgramArgs e);
+
+    public static partial class SystemAddress
+    {
+        public const int SENDER_BROADCAST_ADDRESS = 0xFF;
+        public const int PORT_BROADCAST_ADDRESS = 0xFF;
+    }
+
+    public partial interface ILEDDisplayInfo
+    {
+        void GetFirstScanBoardInList(out ScanBoardRegionInfo scanBoardRegionInfo);
+    }
+
+    public partial class ComplexLEDDisplayInfo
+    {
+        public void GetFirstScanBoardInList(out ScanBoardRegionInfo scanBoardRegionInfo)
+        {
+            scanBoardRegionInfo = ScanBoardInfoList.FirstOrDefault() ?? new ScanBoardRegionInfo();
+        }
+    }
+
+    public partial class ScanBoardProperty
+    {
+        /// <summary>Takes width and height from the card's parameter block (0x02000000): 16 bits each, little-endian, at 0x17.</summary>
+        public void FromArray(byte[] data)
+        {
+            Width = data[0x17] | data[0x18] << 8;
+            Height = data[0x19] | data[0x1A] << 8;
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.SystemConfig
+{
+    public static class JSONHelper
+    {
+        public static string ToJson(object obj)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
+        }
+    }
+}
+
+namespace QuateRel
+{
+    // 017's Global lacks the flag that 015 sets during an NCP firmware update.
+    public static partial class Global
+    {
+        public static bool IsNCPUpdate { get; set; }
+    }
+}
+
+// Namespaces that 014's Matching.cs only imports.
+namespace Nova.LCT.GigabitSystem.Common.Chip { internal static class MultiProgramImportedNamespace { } }
+namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData { internal static class MultiProgramImportedNamespace { } }
