@@ -1,8 +1,7 @@
 // Stand-in for the cloud client Nova.LCT.GigabitSystem.CloudServerManager.BackupRestoreHttpClient of the absent rest
-// of the program. It posts the request JSON to <ServerAddress>/<node> and returns the reply text. The address comes
-// only from the setting "CloudServerAddress" (app config) or ServerAddress; with none set, nothing is called.
+// of the program. It posts the request JSON to <address>/<node> and returns the reply text. The address comes only
+// from ServerAddress or else the setting CloudServerUrl in ZalranexConfig\Config.xml; with none set, nothing is called.
 using System;
-using System.Configuration;
 using System.Net;
 using System.Text;
 
@@ -10,12 +9,13 @@ namespace Nova.LCT.GigabitSystem.CloudServerManager
 {
     public partial class BackupRestoreHttpClient
     {
-        public static string ServerAddress { get; set; } = ConfigurationManager.AppSettings["CloudServerAddress"];
+        public static string ServerAddress { get; set; }
 
         /// <summary>Reply text of the cloud, or null when no address is set or the request fails.</summary>
         public string GetUpgradeFile(string node, string json)
         {
-            if (string.IsNullOrEmpty(ServerAddress))
+            string address = ServerAddress ?? SelveTra.Config.Config.GetSetting("CloudServerUrl");
+            if (string.IsNullOrEmpty(address))
             {
                 return null;
             }
@@ -24,7 +24,7 @@ namespace Nova.LCT.GigabitSystem.CloudServerManager
                 using (var client = new WebClient { Encoding = Encoding.UTF8 })
                 {
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    return client.UploadString(ServerAddress.TrimEnd('/') + "/" + node, json);
+                    return client.UploadString(address.TrimEnd('/') + "/" + node, json);
                 }
             }
             catch (WebException)

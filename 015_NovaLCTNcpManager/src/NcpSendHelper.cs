@@ -1095,11 +1095,9 @@ namespace Nova.LCT.Ncp.Manager
                                 _locker.Set();
                             });
 
-                _serverProxy.SendRequestReadData(curPackageRequestRead);
+                serverProxy.SendRequestReadData(curPackageRequestRead);
 
-                // WaitOne replaces the callback's result, so a callback that signals a failed read
-                // still yields true. In that case workAddr stays null when it reaches FromArray.
-                result = _locker.WaitOne(1500, false);
+                result = _locker.WaitOne(1500, false) && result;
                 if (result)
                 {
                     _scanBoardProperty = new ScanBoardProperty();
