@@ -14,7 +14,7 @@ using Nova.LCT.GigabitSystem.Common.ChipCommon.Reflection;
 namespace Nova.LCT.GigabitSystem.Common
 {
     /// <summary>驱动芯片类型：芯片码（参数表中的 16 位值）与是否为箱体工具芯片；按芯片码比较</summary>
-    public class ChipType
+    public partial class ChipType
     {
         private static readonly List<ChipType> s_all = new List<ChipType>();
 

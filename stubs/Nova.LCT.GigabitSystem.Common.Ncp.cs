@@ -1,6 +1,6 @@
 // Stand-in for the parts of Nova.LCT.GigabitSystem.Common (absent rest of the program) that parts 014 and 015 use:
 // version items of a card or package, the intelligent-query result, the progress-window command, the update
-// event delegate, the sender/port broadcast addresses, the first card of a display and a card's width/height.
+// event delegate, the sender/port broadcast addresses and the first card of a display.
 using System.Linq;
 
 namespace Nova.LCT.GigabitSystem.Common
@@ -58,16 +58,6 @@ namespace Nova.LCT.GigabitSystem.Common
             scanBoardRegionInfo = ScanBoardInfoList.FirstOrDefault() ?? new ScanBoardRegionInfo();
         }
     }
-
-    public partial class ScanBoardProperty
-    {
-        /// <summary>Takes width and height from the card's parameter block (0x02000000): 16 bits each, little-endian, at 0x17.</summary>
-        public void FromArray(byte[] data)
-        {
-            Width = data[0x17] | data[0x18] << 8;
-            Height = data[0x19] | data[0x1A] << 8;
-        }
-    }
 }
 
 namespace Nova.LCT.GigabitSystem.SystemConfig
@@ -90,6 +80,3 @@ namespace QuateRel
     }
 }
 
-// Namespaces that 014's Matching.cs only imports.
-namespace Nova.LCT.GigabitSystem.Common.Chip { internal static class MultiProgramImportedNamespace { } }
-namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData { internal static class MultiProgramImportedNamespace { } }

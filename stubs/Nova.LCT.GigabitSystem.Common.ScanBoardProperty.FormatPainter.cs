@@ -15,7 +15,7 @@ namespace Nova.LCT.GigabitSystem.Common
     /// <summary>
     /// 接收卡参数表（0x02000000，512 字节）中本程序解析的字段：[0] 灰度表值，[4..5] 驱动芯片码，[6] 扫描行数，
     /// [7] 译码类型，[8] 芯片个数，[9] 灰度位数，[10] 子场数，[11] 位 0 为 64 组数据，[12] 通用异形箱体模式，
-    /// [14..15] 通道使能（20480 × 使能 + 通道数），[29..30] 点表点数，[33] 位 0 为异形箱体，[64..95] 扫描 ABCD 码。
+    /// [14..15] 通道使能（20480 × 使能 + 通道数），[23..26] 箱体宽、高（各 16 位，015 参数调整写入），[29..30] 点表点数，[33] 位 0 为异形箱体，[64..95] 扫描 ABCD 码。
     /// </summary>
     public partial class ScanBoardProperty
     {
@@ -26,6 +26,8 @@ namespace Nova.LCT.GigabitSystem.Common
                 return false;
             }
             GammaValue = data[0];
+            Width = data[0x17] | data[0x18] << 8;
+            Height = data[0x19] | data[0x1A] << 8;
             StandardLedModuleProp.DriverChipType = ChipTypeHelper.Parse((data[4] | data[5] << 8).ToString());
             StandardLedModuleProp.ScanType = data[6];
             StandardLedModuleProp.DecType = (DecodeType)data[7];

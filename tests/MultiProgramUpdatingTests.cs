@@ -7,6 +7,8 @@ using MultiProgramUpdating.BLL;
 using MultiProgramUpdating.Common;
 using MultiProgramUpdating.Model;
 using Nova.LCT.GigabitSystem.CloudServerManager;
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.Common.Chip;
 using Xunit;
 
 public class MultiProgramUpdatingTests
@@ -181,6 +183,26 @@ public class MultiProgramUpdatingTests
         var matching = new Matching();
         Assert.Equal("A4654_V4.2.0.3.rbf", matching.SelectBest(files, Package()));
         Assert.Equal(new[] { "B4A1B_V1.0.0.1.rbf", "A4654_V4.2.0.3.rbf", "A4654_V4.0.1.0.rbf" }, matching.GetDataSourse(files, Package()).Select(p => p.ProgramName));
+    }
+
+    [Fact] // 014-H
+    public void IcSelect_DropsOneByteChipsWithoutInfoClass_ThenChipsTheConfigDoesNotList()
+    {
+        List<ChipSource> Chips(params ChipType[] types) => types.Select(t => new ChipSource { ChipType = t }).ToList();
+        var list = Chips(ChipType.Chip_CommonBase, ChipType.Chip_MBI6353, ChipType.Chip_ICN2065);
+        new IcSelect().RemoveChipWithoutDll(list);
+        Assert.Equal(new[] { ChipType.Chip_MBI6353, ChipType.Chip_ICN2065 }, list.Select(c => c.ChipType));
+        new IcSelect().ChangeChipListWithConfig(list);
+        Assert.Equal(2, list.Count);
+        string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "config", "ChipsUsed.xml");
+        string shipped = System.IO.File.ReadAllText(path);
+        try
+        {
+            System.IO.File.WriteAllText(path, "<ChipsUsed><Chip Code='0x011F' Name='MBI6353'/></ChipsUsed>");
+            new IcSelect().ChangeChipListWithConfig(list);
+            Assert.Equal(new[] { ChipType.Chip_MBI6353 }, list.Select(c => c.ChipType));
+        }
+        finally { System.IO.File.WriteAllText(path, shipped); }
     }
 
     [Fact] // 014-I
