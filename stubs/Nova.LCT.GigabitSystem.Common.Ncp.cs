@@ -1,6 +1,5 @@
 // Stand-in for the parts of Nova.LCT.GigabitSystem.Common (absent rest of the program) that parts 014 and 015 use:
-// version items of a card or package, the intelligent-query result, the progress-window command, the update
-// event delegate, the sender/port broadcast addresses and the first card of a display.
+// version items of a card or package, the intelligent-query result and the first card of a display.
 using System.Linq;
 
 namespace Nova.LCT.GigabitSystem.Common
@@ -28,22 +27,6 @@ namespace Nova.LCT.GigabitSystem.Common
     {
         public string FpgaVersion { get; set; }
         public string McuVersion { get; set; }
-    }
-
-    /// <summary>What to do with the progress window.</summary>
-    public enum ShowType
-    {
-        Open,
-        Reset,
-        Close
-    }
-
-    public delegate void UpdateProgramChangeEventHandle(object sender, UpdateProgramArgs e);
-
-    public static partial class SystemAddress
-    {
-        public const int SENDER_BROADCAST_ADDRESS = 0xFF;
-        public const int PORT_BROADCAST_ADDRESS = 0xFF;
     }
 
     public partial interface ILEDDisplayInfo

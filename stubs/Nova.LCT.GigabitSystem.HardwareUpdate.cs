@@ -1,51 +1,41 @@
-// Stand-in for the firmware-update engine Nova.LCT.GigabitSystem.HardwareUpdate of the absent rest of the program
-// (the parts 015 uses). A package is a folder with HardwareConfig.xml (a DataPackage: one FileConfigInfo per
-// file) and the files it names. The engine asks for the card address, then "installs" each MCU/FPGA file on the
-// card(s) of the simulated controller by writing the file's version word (offset 4) and remark (offset 8) into the
-// card's program-info block, reporting each step through the callback as the real engine does.
+// Stand-in for Nova.LCT.GigabitSystem.HardwareUpdate, the firmware-update engine of the absent rest of the program.
+// A package folder holds HardwareConfig.xml (a DataPackage: the sending-card model it fits and its files, each with the
+// device it goes to and the register address it is written at) beside the files. The engine checks the package and the
+// equipment on the port, asks for the receiving-card address, writes every file in packets through the server proxy
+// (so they land in the simulated controller's card registers) and reports each step to a callback.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
+using System.Linq;
 using System.Xml.Serialization;
 using LCT.DataManager.TGDataManager;
 using LCT.Utils.Models;
 using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.Log;
 using Nova.LCT.Message.Client;
-using TGAddr = Nova.Equipment.Protocol.TGProtocol.AddressMapping;
 
 namespace Nova.LCT.GigabitSystem.HardwareUpdate
 {
+    /// <summary>CreateSetpError/CreateStepError, ServerEixt/ServerExit and Going/Send name one step each.</summary>
     public enum StepResultType
     {
-        ParseFileError, NoFile, DecryptError, HaveNoneEquipment, CreateStepError, ServerExit, PortConfilError,
-        MatchingSenderModuleIDError, BeginMatch, Mismatching, TurnToStartUpdate, StartUpdate, Fail, Complete, Send,
+        ParseFileError, NoFile, DecryptError, HaveNoneEquipment,
+        CreateSetpError, CreateStepError = CreateSetpError,
+        ServerEixt, ServerExit = ServerEixt,
+        PortConfilError, MatchingSenderModuleIDError, BeginMatch, Mismatching, TurnToStartUpdate, StartUpdate, Fail, Complete,
+        Going, Send = Going,
         BeginDeviceReload, BeginDeviceSave, BeginDeviceRestart, BeginSoftwareHandshake, NcpOptionError
     }
 
-    /// <summary>Address of the card(s) an update goes to (255 / 65535: broadcast).</summary>
-    public partial class ScannerInfo
-    {
-        public string PortName { get; set; }
-        public byte SenderAddr { get; set; }
-        public byte PortAddr { get; set; }
-        public ushort ScanBoardAddr { get; set; }
-    }
-
-    public partial class SelectIndexEventArgs : EventArgs
-    {
-        public ScannerInfo ScannerInfo { get; set; }
-        public DeviceTypes DeviceTypes { get; set; }
-    }
-
-    public partial class StepResultBase
+    public class StepResultBase
     {
         public StepResultType StepResultType { get; set; }
         public DeviceTypes DeviceTypes { get; set; }
-        public ScannerInfo DeviceAddr { get; set; } = new ScannerInfo();
+        public ScannerInfo DeviceAddr { get; set; }
     }
 
-    public partial class FileSendStepResult : StepResultBase
+    /// <summary>Progress of the file being sent.</summary>
+    public class FileSendStepResult : StepResultBase
     {
         public double SentPercent { get; set; }
         public int CurrntFileIndex { get; set; }
@@ -54,51 +44,75 @@ namespace Nova.LCT.GigabitSystem.HardwareUpdate
 
     public delegate void HardwareUpdateCompeletCallBack(StepResultBase result);
 
-    public delegate bool SelectDeviceAddrEventHandler(object sender, SelectIndexEventArgs args);
+    public delegate void UpdateProgramChangeEventHandle(object sender, UpdateProgramArgs e);
 
-    public partial class HWUpdateProcessorParam
+    public delegate bool SelectDeviceAddrEventHandle(object sender, SelectIndexEventArgs e);
+
+    /// <summary>The receiving-card address to write to; the handler fills ScannerInfo.</summary>
+    public class SelectIndexEventArgs : EventArgs
+    {
+        public ScannerInfo ScannerInfo { get; set; }
+        public DeviceTypes DeviceTypes { get; set; }
+    }
+
+    public class HWUpdateProcessorParam
     {
         public string PackPath { get; set; }
         public string PortName { get; set; }
         public ILCTServerBaseProxy ServerProxy { get; set; }
+        /// <summary>File names of the package that are not sent (null: send all).</summary>
         public List<string> UnSendFileList { get; set; }
     }
 
-    public partial class FileConfigInfo
+    /// <summary>HardwareConfig.xml of a package.</summary>
+    public class DataPackage
+    {
+        /// <summary>Sending-card model the package fits (hex); empty: any.</summary>
+        [XmlAttribute]
+        public string ModuleID { get; set; }
+
+        public List<FileConfigInfo> FileConfigInfoList { get; set; }
+    }
+
+    public class FileConfigInfo
     {
         [XmlAttribute] public string FileLabel { get; set; }
         [XmlAttribute] public string FileName { get; set; }
         [XmlAttribute] public string Version { get; set; }
         [XmlAttribute] public string Remark { get; set; }
+        /// <summary>Sender or ScanBoard.</summary>
+        [XmlAttribute] public string Device { get; set; }
+        /// <summary>Register address the file is written at (hex).</summary>
+        [XmlAttribute] public string Addr { get; set; }
     }
 
-    public partial class DataPackage
+    public static class HardwareFileHandle
     {
-        public List<FileConfigInfo> FileConfigInfoList { get; set; } = new List<FileConfigInfo>();
-    }
-
-    public static partial class HardwareFileHandle
-    {
-        /// <summary>Unpacked package files of the last update.</summary>
-        public static readonly string TempDirectory = Path.Combine(Path.GetTempPath(), "HardwareUpdateTemp");
+        /// <summary>Working folder of an update.</summary>
+        public static string TempDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "HardwareUpdateTemp");
 
         public static string GetHardwareConfigFilePath(string packPath)
         {
-            return Path.Combine(packPath ?? "", "HardwareConfig.xml");
+            return Path.Combine(packPath, "HardwareConfig.xml");
         }
 
-        public static bool ParamDeSerializedXmlFromFile<T>(string path, ref T obj)
+        public static bool ParamDeSerializedXmlFromFile<T>(string fileName, ref T obj)
         {
             try
             {
-                using (var stream = File.OpenRead(path))
+                if (!File.Exists(fileName))
+                {
+                    return false;
+                }
+                using (FileStream stream = File.OpenRead(fileName))
                 {
                     obj = (T)new XmlSerializer(typeof(T)).Deserialize(stream);
                 }
                 return obj != null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SystemLogCtrl.Error(ex.Message);
                 return false;
             }
         }
@@ -112,88 +126,128 @@ namespace Nova.LCT.GigabitSystem.HardwareUpdate
         }
     }
 
-    public partial class HardwareUpdateProcessorStep
+    public class HardwareUpdateProcessorStep
     {
-        public event SelectDeviceAddrEventHandler SelectDeviceAddrEvent;
+        private const int PacketSize = 256;
 
+        public event SelectDeviceAddrEventHandle SelectDeviceAddrEvent;
+
+        /// <summary>Runs the update and reports every step; the last report is the result.</summary>
         public void StartUpdateStep(HWUpdateProcessorParam param, HardwareUpdateCompeletCallBack callBack)
         {
-            var pack = new DataPackage();
-            if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(HardwareFileHandle.GetHardwareConfigFilePath(param.PackPath), ref pack))
+            ScannerInfo all = new ScannerInfo { PortName = param.PortName, SenderAddr = 0xFF, PortAddr = 0xFF, ScanBoardAddr = 0xFFFF };
+            StepResultType result;
+            try
             {
-                callBack(new StepResultBase { StepResultType = StepResultType.ParseFileError });
-                return;
+                result = Run(param, all, callBack);
             }
-            if (pack.FileConfigInfoList.Count == 0)
+            catch (Exception ex)
             {
-                callBack(new StepResultBase { StepResultType = StepResultType.NoFile });
-                return;
+                SystemLogCtrl.Error(ex.ToString());
+                result = StepResultType.Fail;
             }
-            if (param.ServerProxy == null || param.ServerProxy.EquipmentTable == null)
-            {
-                callBack(new StepResultBase { StepResultType = StepResultType.ServerExit });
-                return;
-            }
-            if (!param.ServerProxy.EquipmentTable.ContainsKey(param.PortName ?? ""))
-            {
-                callBack(new StepResultBase { StepResultType = StepResultType.HaveNoneEquipment });
-                return;
-            }
-            callBack(new StepResultBase { StepResultType = StepResultType.BeginMatch });
-            var args = new SelectIndexEventArgs { ScannerInfo = new ScannerInfo(), DeviceTypes = DeviceTypes.Scanner };
-            if (SelectDeviceAddrEvent != null && !SelectDeviceAddrEvent(this, args))
-            {
-                callBack(new StepResultBase { StepResultType = StepResultType.Fail });
-                return;
-            }
-            callBack(new StepResultBase { StepResultType = StepResultType.TurnToStartUpdate });
-            var pos = new ScanBoardPositionNew
-            {
-                SelectedPortName = param.PortName,
-                SenderIndex = args.ScannerInfo.SenderAddr,
-                PortIndex = args.ScannerInfo.PortAddr,
-                ScanBdIndex = args.ScannerInfo.ScanBoardAddr
-            };
-            for (int i = 0; i < pack.FileConfigInfoList.Count; i++)
-            {
-                FileConfigInfo file = pack.FileConfigInfoList[i];
-                if (!File.Exists(Path.Combine(param.PackPath, file.FileName ?? "")))
-                {
-                    callBack(new StepResultBase { StepResultType = StepResultType.Fail });
-                    return;
-                }
-                if ((file.FileLabel == "FPGA" || file.FileLabel == "MCU")
-                    && !MarsDataSend.SendCommandByScanner(param.ServerProxy, pos,
-                        file.FileLabel == "FPGA" ? TGAddr.Scanner_FPGAProgramInfoAddr : TGAddr.Scanner_McuProgramInfoAddr, "HardwareUpdate", ProgramInfo(file)))
-                {
-                    callBack(new StepResultBase { StepResultType = StepResultType.Fail, DeviceTypes = DeviceTypes.Scanner, DeviceAddr = args.ScannerInfo });
-                    return;
-                }
-                callBack(new FileSendStepResult
-                {
-                    StepResultType = StepResultType.Send,
-                    DeviceTypes = DeviceTypes.Scanner,
-                    DeviceAddr = args.ScannerInfo,
-                    SentPercent = 100.0 * (i + 1) / pack.FileConfigInfoList.Count,
-                    CurrntFileIndex = i + 1,
-                    FileCount = pack.FileConfigInfoList.Count
-                });
-            }
-            callBack(new StepResultBase { StepResultType = StepResultType.Complete });
+            callBack(new StepResultBase { StepResultType = result, DeviceAddr = all });
         }
 
-        /// <summary>256-byte program-info block: version "a.b.c.d" (hex) at 4, remark (UTF-8) at 8.</summary>
-        private static byte[] ProgramInfo(FileConfigInfo file)
+        private StepResultType Run(HWUpdateProcessorParam param, ScannerInfo all, HardwareUpdateCompeletCallBack callBack)
         {
-            var block = new byte[TGAddr.Scanner_FPGAProgramInfoOccupancy];
-            string[] parts = (file.Version ?? "").TrimStart('V', 'v').Split('.');
-            for (int i = 0; i < 4 && i < parts.Length; i++)
+            ILCTServerBaseProxy proxy = param.ServerProxy;
+            if (proxy == null)
             {
-                block[4 + i] = Convert.ToByte(parts[i], 16);
+                return StepResultType.ServerEixt;
             }
-            byte[] remark = Encoding.UTF8.GetBytes(file.Remark ?? "");
-            Array.Copy(remark, 0, block, 8, Math.Min(remark.Length, 122));
-            return block;
+            DataPackage pack = new DataPackage();
+            if (string.IsNullOrEmpty(param.PackPath) || !File.Exists(HardwareFileHandle.GetHardwareConfigFilePath(param.PackPath)))
+            {
+                return StepResultType.NoFile;
+            }
+            if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(HardwareFileHandle.GetHardwareConfigFilePath(param.PackPath), ref pack) || pack.FileConfigInfoList == null)
+            {
+                return StepResultType.ParseFileError;
+            }
+            if (proxy.EquipmentTable == null || proxy.EquipmentTable.Count == 0)
+            {
+                return StepResultType.HaveNoneEquipment;
+            }
+            EquipmentInfo equipment;
+            if (param.PortName == null || !proxy.EquipmentTable.TryGetValue(param.PortName, out equipment))
+            {
+                return StepResultType.PortConfilError;
+            }
+
+            callBack(new StepResultBase { StepResultType = StepResultType.BeginMatch, DeviceAddr = all });
+            if (equipment.EquipmentInfoList.Any(e => e.ModuleID != equipment.ModuleID))
+            {
+                return StepResultType.Mismatching;
+            }
+            if (!string.IsNullOrEmpty(pack.ModuleID) && Convert.ToUInt16(pack.ModuleID, 16) != equipment.ModuleID)
+            {
+                return StepResultType.MatchingSenderModuleIDError;
+            }
+
+            List<FileConfigInfo> files = pack.FileConfigInfoList
+                .Where(f => param.UnSendFileList == null || !param.UnSendFileList.Contains(f.FileName)).ToList();
+            if (files.Count == 0 || files.Any(f => !File.Exists(Path.Combine(param.PackPath, f.FileName))))
+            {
+                return StepResultType.NoFile;
+            }
+
+            ScannerInfo scanner = all;
+            if (files.Any(f => DeviceOf(f) == DeviceTypes.ScanBoard))
+            {
+                SelectIndexEventArgs args = new SelectIndexEventArgs
+                {
+                    DeviceTypes = DeviceTypes.ScanBoard,
+                    ScannerInfo = new ScannerInfo { PortName = all.PortName, SenderAddr = 0xFF, PortAddr = 0xFF, ScanBoardAddr = 0xFFFF }
+                };
+                if (SelectDeviceAddrEvent != null && !SelectDeviceAddrEvent(this, args))
+                {
+                    return StepResultType.Fail;
+                }
+                scanner = args.ScannerInfo;
+            }
+
+            callBack(new StepResultBase { StepResultType = StepResultType.TurnToStartUpdate, DeviceAddr = all });
+            for (int i = 0; i < files.Count; i++)
+            {
+                DeviceTypes device = DeviceOf(files[i]);
+                ScannerInfo target = device == DeviceTypes.ScanBoard ? scanner : all;
+                ScanBoardPositionNew pos = new ScanBoardPositionNew
+                {
+                    SelectedPortName = target.PortName,
+                    SenderIndex = target.SenderAddr,
+                    PortIndex = target.PortAddr,
+                    ScanBdIndex = target.ScanBoardAddr
+                };
+                byte[] data = File.ReadAllBytes(Path.Combine(param.PackPath, files[i].FileName));
+                uint addr = Convert.ToUInt32(files[i].Addr, 16);
+                int sent = 0;
+                do
+                {
+                    byte[] packet = data.Skip(sent).Take(PacketSize).ToArray();
+                    if (!MarsDataSend.Send(proxy, pos, (byte)device, addr + (uint)sent, "HardwareUpdate", packet))
+                    {
+                        return StepResultType.Fail;
+                    }
+                    sent += packet.Length;
+                    callBack(new FileSendStepResult
+                    {
+                        StepResultType = StepResultType.Going,
+                        DeviceTypes = device,
+                        DeviceAddr = target,
+                        SentPercent = data.Length == 0 ? 100 : sent * 100.0 / data.Length,
+                        CurrntFileIndex = i + 1,
+                        FileCount = files.Count
+                    });
+                } while (sent < data.Length);
+            }
+            callBack(new StepResultBase { StepResultType = StepResultType.BeginDeviceReload, DeviceAddr = all });
+            return StepResultType.Complete;
+        }
+
+        private static DeviceTypes DeviceOf(FileConfigInfo file)
+        {
+            return string.IsNullOrEmpty(file.Device) ? DeviceTypes.Sender : (DeviceTypes)Enum.Parse(typeof(DeviceTypes), file.Device);
         }
     }
 }

@@ -41,13 +41,16 @@ public class NcpManagerTests
 
     private const uint ParamAddr = 0x02000000, FpgaInfoAddr = 0x08000000;
 
-    /// <summary>A cabinet package: firmware folder (HardwareConfig.xml + an FPGA file), cabinet bin and one mode file.</summary>
+    /// <summary>A cabinet package: firmware folder (HardwareConfig.xml + the FPGA program-info block for the card), cabinet bin and one mode file.</summary>
     private static NcpFileModel.NCPFileModel_Cabinet Cabinet(string fpgaVersion = "4.2.0.1")
     {
         string dir = TestUtil.NewDir();
         File.WriteAllText(Path.Combine(dir, "HardwareConfig.xml"), "<DataPackage><FileConfigInfoList><FileConfigInfo FileLabel='FPGA' FileName='fpga.bin' Version='"
-            + fpgaVersion + "' Remark='RC A4654_V4.2' /></FileConfigInfoList></DataPackage>");
-        File.WriteAllBytes(Path.Combine(dir, "fpga.bin"), new byte[] { 1 });
+            + fpgaVersion + "' Remark='RC A4654_V4.2' Device='ScanBoard' Addr='08000000' /></FileConfigInfoList></DataPackage>");
+        var programInfo = new byte[256];
+        fpgaVersion.Split('.').Select(v => System.Convert.ToByte(v, 16)).ToArray().CopyTo(programInfo, 4);
+        System.Text.Encoding.UTF8.GetBytes("RC A4654_V4.2").CopyTo(programInfo, 8);
+        File.WriteAllBytes(Path.Combine(dir, "fpga.bin"), programInfo);
         File.WriteAllBytes(Path.Combine(dir, "cabinet.bin"), new byte[] { 0xCA, 0xB1 });
         File.WriteAllBytes(Path.Combine(dir, "mode1.bin"), new byte[] { 0x3E });
         return new NcpFileModel.NCPFileModel_Cabinet

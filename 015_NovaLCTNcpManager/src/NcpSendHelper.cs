@@ -23,6 +23,7 @@ using System.Text;
 using System.Collections;
 using LCT.DataManager.UpdateFramwareAssist;
 using LCT.Utils.Helpers;
+using LCT.Utils.Enumerate;
 using Form_ProcessingEx = QuateRel.UI.Form_ProcessingEx;
 
 namespace Nova.LCT.Ncp.Manager
