@@ -353,8 +353,8 @@ namespace Nova.LCT.GigabitSystem.Common
     {
         public int MasterSenderIndex { get; set; }
         public int MasterPortIndex { get; set; }
-        public int SlaveSenderIndex { get; set; }
-        public int SlavePortIndex { get; set; }
+        public byte SlaveSenderIndex { get; set; }
+        public byte SlavePortIndex { get; set; }
 
         public SenderRedundancyInfo Clone()
         {

@@ -191,7 +191,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>Mars 服务的窗口消息适配器：按软件系统类型保存服务代理</summary>
-    public class MarsServiceCommunicationWindowsMessageAdapter
+    public partial class MarsServiceCommunicationWindowsMessageAdapter
     {
         private static readonly MarsServiceCommunicationWindowsMessageAdapter _instance = new MarsServiceCommunicationWindowsMessageAdapter();
         private readonly Dictionary<SelveTra.SoftwareSystemType, ILCTServerBaseProxy> _proxyDic = new Dictionary<SelveTra.SoftwareSystemType, ILCTServerBaseProxy>();
@@ -199,7 +199,7 @@ namespace Nova.LCT.GigabitSystem.Common
         public void SetServerProxyDic(SelveTra.SoftwareSystemType type, ILCTServerBaseProxy proxy) { _proxyDic[type] = proxy; }
     }
 
-    public class ApplicationService
+    public partial class ApplicationService
     {
         private static readonly ApplicationService _instance = new ApplicationService();
         public static ApplicationService Instance() { return _instance; }

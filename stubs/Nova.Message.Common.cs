@@ -10,6 +10,7 @@ namespace Nova.Message.Common
         Ok = 0,
         Success = 0,
         Successful = 0,
+        PackOK = 0,
         Fail = 1
     }
 
@@ -19,6 +20,7 @@ namespace Nova.Message.Common
         Ok = 0,
         Read = 0,
         Successed = 0,
+        Succeed = 0,
         Timeout = 1
     }
 

@@ -5,6 +5,7 @@ using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.Log;
 using Nova.LCT.Message.Client;
 using LCT.DataManager;
+using TGDataManager = LCT.DataManager.TGDataManager;
 using LCT.Utils.Models;
 
 namespace GammaCoreProcess

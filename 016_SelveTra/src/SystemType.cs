@@ -29,6 +29,7 @@ namespace SelveTra
     public enum SoftwareSystemType
     {
         LCT,
-        Monitoring
+        Monitoring,
+        Server
     }
 }

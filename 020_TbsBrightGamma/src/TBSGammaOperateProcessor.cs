@@ -16,6 +16,8 @@ using Nova.Message.Common;
 using Nova.IO.Port;
 using Nova.LCT.Message.Client;
 using Nova.Equipment.Protocol;
+using TGProtocol = Nova.Equipment.Protocol.TGProtocol;
+using Nova.LCT.GigabitSystem.LCTWebService;
 
 namespace TbsBrightGamma
 {
