@@ -155,7 +155,9 @@ namespace Nova.LCT.GigabitSystem.Common
     public enum ChipEffectiveType
     {
         HighEffective,
-        LowEffective
+        LowEffective,
+        ChipHighEffective = HighEffective,
+        ChipLowEffective = LowEffective
     }
 
     /// <summary>芯片输出高/低有效信息</summary>
@@ -232,7 +234,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData
     using Nova.LCT.GigabitSystem.Common;
 
     /// <summary>芯片固有信息的基类</summary>
-    public abstract class ChipInfoBase
+    public abstract partial class ChipInfoBase
     {
         public abstract IScanBoardNewCapability ScanBdCap { get; }
         public abstract ICommonCaculator CommonCaculator { get; }

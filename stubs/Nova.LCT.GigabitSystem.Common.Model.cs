@@ -106,7 +106,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>程序的路径与全局值</summary>
-    public static class ConstValue
+    public static partial class ConstValue
     {
         public static readonly string CONFIG_FOLDER = Application.StartupPath + "\\config\\";
         public static readonly string APPLICATION_CONFIG_FILE = CONFIG_FOLDER + "NovaLCTConfig.xml";
@@ -219,7 +219,7 @@ namespace Nova.LCT.GigabitSystem.Common
     /// <summary>接收卡参数</summary>
     public partial class ScanBoardProperty
     {
-        public int GammaValue { get; set; }
+        public byte GammaValue { get; set; }
         public int Brightness { get; set; }
         public int RedBright { get; set; }
         public int GreenBright { get; set; }

@@ -51,4 +51,72 @@ public class GammaCoreProcessTests
         Assert.False(new GammaReadFromScan(proxy, Sim.Port, new List<ScreenPortAddrInfo>(), false, false, HDEnableMode.HD8Bit,
             GammaSource.GetBoxGamma).GetGammaTableFromHardware(out t));
     }
+
+    private static ScanBoardProperty Board(byte grayDepth = 16) =>
+        new ScanBoardProperty { GammaValue = 22, GrayDepth = grayDepth, GammaDepth = 16, MaxGammaValue = 4000 };
+
+    [Fact] // 012-B
+    public void GenerateGammaTable_FillsTheBoardsColourTables()
+    {
+        var board = Board();
+        byte[] gamma = GammaDealCore.GenerateGammaTable(board);
+        Assert.Equal(512, gamma.Length);
+        Assert.Equal(new byte[] { 0xA0, 0x0F }, gamma.Skip(510));
+        Assert.Equal(gamma, board.BlueGammaTable);
+    }
+
+    [Fact]
+    public void GenerateGammaTable_DepthsFollowSendWayEffectiveTypeAndChip()
+    {
+        int[] t;
+        var board = Board(14);
+        Assert.True(GammaDealCore.GenerateGammaTable(out t, board, 8));
+        Assert.Equal(16000, t[255]); // 14-bit panel in a 16-bit path
+        board.IsSetLowEffectGamma = true;
+        Assert.True(GammaDealCore.GenerateGammaTable(out t, board, 8));
+        Assert.Equal(4000, t[255]); // low-effective, parallel: the path takes the panel depth
+        Assert.True(GammaDealCore.GenerateGammaTable(out t, true, board, 22, 8, 0, 1.0, DistrubutedModel.Serial_Send));
+        Assert.Equal(4000 << 8, t[255]); // serial send: a 24-bit path
+        Assert.True(board.Enable22BitModel);
+
+        var ls = Board();
+        ls.StandardLedModuleProp.DriverChipType = ChipType.Chip_LS9918;
+        ls.LS9918Data.GammaMaxValue = 1000;
+        ls.LS9918Data.GammaStartValue = 10;
+        ls.LS9918Data.GammaShift = 1;
+        Assert.True(GammaDealCore.GenerateGammaTable(out t, ls));
+        Assert.Equal(new[] { 0, 10, 1000 }, new[] { t[0], t[1], t[255] });
+
+        byte[] table;
+        var one = Board();
+        Assert.True(GammaDealCore.ChangeGammaTo1(10, out table, ref one));
+        Assert.Equal(10, one.GammaValue);
+        Assert.Equal(new byte[] { 0x10, 0 }, one.RedGammaTable.Skip(2).Take(2)); // gamma 1.0: 4000 / 255 a step
+        Assert.Equal(new byte[512], one.GreenGammaTable);
+
+        var broken = Board(0);
+        Assert.Null(GammaDealCore.GenerateGammaTable(broken));
+        Assert.Equal(new byte[512], broken.RedGammaTable);
+    }
+
+    [Fact] // 012-C
+    public void GenerateHDRGammaTable_Core_MapsThePqSignalToThePeak()
+    {
+        int[] t;
+        Assert.True(GammaDealCore.GenerateHDRGammaTable_Core(0, 1000, 50, 50, 50, 0, out t));
+        Assert.Equal(1024, t.Length);
+        Assert.Equal(new[] { 0, 0x3FFFF }, new[] { t[0], t[1023] });
+        Assert.False(GammaDealCore.GenerateHDRGammaTable_Core(0, 0, 50, 50, 50, 0, out t));
+    }
+
+    [Fact] // 012-D
+    public void SmallMaths_GreyLevelsDepthAndXbitPick()
+    {
+        Assert.Equal(new byte[] { 11, 13, 16, 12 }, new[] { 1000, 5000, 65536, 70000 }.Select(GammaDealCore.GetGrayScaleByGclkNumPerRef));
+        var board = Board();
+        Assert.Equal(14, GammaDealCore.TransforGrayDepth18Bit(board, 14));
+        board.IsSupport18BitGammaV2 = board.Enable18BitModel = true;
+        Assert.Equal(new[] { 16, 16 }, new[] { GammaDealCore.TransforGrayDepth18Bit(board, 14), GammaDealCore.TransforGrayDepth18Bit(board, 15) });
+        Assert.Equal(1, GammaDealCore.GetLowXbitParamValue(true, 1, 2));
+    }
 }
