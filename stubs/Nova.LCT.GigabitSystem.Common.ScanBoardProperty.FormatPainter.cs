@@ -190,7 +190,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>LS9918 的 PM 参数</summary>
-    public class LS9918Data
+    public partial class LS9918Data
     {
         public byte[] PmData { get; set; }
 
@@ -208,7 +208,7 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>LS9960 的 PM 参数</summary>
-    public class LS9960Data
+    public partial class LS9960Data
     {
         public byte[] PmData { get; set; }
 
