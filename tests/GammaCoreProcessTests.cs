@@ -75,6 +75,8 @@ public class GammaCoreProcessTests
         board.IsSetLowEffectGamma = true;
         Assert.True(GammaDealCore.GenerateGammaTable(out t, board, 8));
         Assert.Equal(4000, t[255]); // low-effective, parallel: the path takes the panel depth
+        Assert.True(GammaDealCore.GenerateGammaTable(out t, Board(14), true));
+        Assert.Equal(4000, t[255]); // small system, low-effective
         Assert.True(GammaDealCore.GenerateGammaTable(out t, true, board, 22, 8, 0, 1.0, DistrubutedModel.Serial_Send));
         Assert.Equal(4000 << 8, t[255]); // serial send: a 24-bit path
         Assert.True(board.Enable22BitModel);

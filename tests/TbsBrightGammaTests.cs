@@ -63,12 +63,14 @@ public class TbsBrightGammaTests
         Assert.Equal(ReplyPackageResult.Succeed, Run(p).ReplyPackageResult);
         Assert.Equal(4000 << 16, System.BitConverter.ToInt32(Sim.Scanner(1, 0).Get(AddressMapping.Scanner8BitVideoSource24BitGammaAddr + 1020, 4), 0));
 
-        // an unlinked port, no target at all, and a gamma the library refuses
+        // an unlinked port, no target at all, a gamma the library refuses
         Assert.Equal(ReplyPackageResult.Fail, Run(New(Ports(2), Param)).ReplyPackageResult);
         Assert.Equal(ReplyPackageResult.Fail, Run(New(null, Param)).ReplyPackageResult);
         var bad = Param;
         bad.gamma = 0;
         Assert.Equal("SendGammaTableFail", Run(New(Ports(0), bad)).ResultMsg);
+        var throws = new TBSGammaOperateProcessor(Ports(0), Sim.Connect(), Param, null) { distrubuted = DistrubutedModel.Inner, gray = new[] { 16, 16 } };
+        Assert.Equal("SendGammaTableFail", Run(throws).ResultMsg); // no redundancy map: the exception branch
     }
 
     [Fact] // 020-B

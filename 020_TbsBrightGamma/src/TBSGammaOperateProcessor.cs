@@ -124,7 +124,7 @@ namespace TbsBrightGamma
                 _resultData = new ResultData()
                 {
                     ReplyPackageResult = ReplyPackageResult.Fail,
-                    ResultMsg = "SendGammaTableSucceed" + ReplyPackageResult.Fail.ToString()
+                    ResultMsg = "SendGammaTable" + ReplyPackageResult.Fail.ToString()
                 };
             }
             finally
