@@ -35,6 +35,7 @@ public class TbsBrightGammaTests
     [Fact] // 020-A
     public void Run_WritesTheTablesToEveryCardOfThePortAndSavesTheSettings()
     {
+        GammaConfig.SetSetting("gamma_max", "0");
         var result = Run(New(Ports(0), Param));
 
         Assert.Equal(ReplyPackageResult.Succeed, result.ReplyPackageResult);
