@@ -21,6 +21,10 @@ using Nova.Windows.Forms;
 using System.Threading;
 using System.Text;
 using System.Collections;
+using LCT.DataManager.UpdateFramwareAssist;
+using LCT.Utils.Helpers;
+using LCT.Utils.Enumerate;
+using Form_ProcessingEx = QuateRel.UI.Form_ProcessingEx;
 
 namespace Nova.LCT.Ncp.Manager
 {
@@ -1092,11 +1096,9 @@ namespace Nova.LCT.Ncp.Manager
                                 _locker.Set();
                             });
 
-                _serverProxy.SendRequestReadData(curPackageRequestRead);
+                serverProxy.SendRequestReadData(curPackageRequestRead);
 
-                // WaitOne replaces the callback's result, so a callback that signals a failed read
-                // still yields true. In that case workAddr stays null when it reaches FromArray.
-                result = _locker.WaitOne(1500, false);
+                result = _locker.WaitOne(1500, false) && result;
                 if (result)
                 {
                     _scanBoardProperty = new ScanBoardProperty();
