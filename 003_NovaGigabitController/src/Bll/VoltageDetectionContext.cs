@@ -218,8 +218,7 @@ namespace Nova.GigabitController.Bll
             Array.Copy(data, 322, dataTemp, 0, 2); 
             blackFieldInfo.FourValue = BitConverter.ToUInt16(dataTemp, 0);//绿色亮度
 
-            // These two bytes overlap the previous field by one byte, at offset 323.
-            Array.Copy(data, 323, dataTemp, 0, 2);
+            Array.Copy(data, 324, dataTemp, 0, 2);
             blackFieldInfo.FiveValue = BitConverter.ToUInt16(dataTemp, 0);//蓝色亮度
 
             // The table is read as 8176 bytes, which is 511 records of sixteen bytes.
@@ -320,10 +319,8 @@ namespace Nova.GigabitController.Bll
                     break;
                 case BlackFieldStep.StepFive:
                     data = BitConverter.GetBytes(blackFieldInfo.FiveValue);
-                    // This step shares byte 9 with step four, so applying both leaves the later
-                    // write in that byte.
-                    _originalData[9] = data[0];
-                    _originalData[10] = data[1];
+                    _originalData[10] = data[0];
+                    _originalData[11] = data[1];
                     break;
                 default: break;
             }
