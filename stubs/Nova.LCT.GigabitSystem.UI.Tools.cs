@@ -177,18 +177,6 @@ namespace Nova.LCT.GigabitSystem.UI
     }
 }
 
-namespace Nova.Control.ExternalProgram
-{
-    public class Form_ExternalContaner : Nova.LCT.GigabitSystem.UI.ModuleForm
-    {
-        public string DefaultPageName { get; set; }
-        public bool IsUsedDefaultName { get; set; }
-        public event EventHandler<UC_ExternalProgram.RunExternalEventArgs> ClickRunExternalProgramEvent;
-        public void InitializeForm(string configFile) { }
-        public void SaveAsConfigurationFile(string configFile) { }
-    }
-}
-
 namespace KT8RelaySwitch
 {
     public class RelayForm : Nova.LCT.GigabitSystem.UI.ModuleForm { public RelayForm(ILCTServerBaseProxy proxy) { ServerProxy = proxy; } }

@@ -262,9 +262,9 @@ namespace Nova.LCT.GigabitSystem.UI
         public void UpdateSerialPortComBox() { }
     }
 
-    public class Form_ProfessorSetting : ModuleForm
+    public partial class Form_ProfessorSetting : ModuleForm
     {
-        public Form_ProfessorSetting(RedundancyDic redundancyDict) { }
+        public Form_ProfessorSetting(RedundancyDic redundancyDict) { StartReading(); }
         public event Action ReadDataFinishEvent;
         public SaveDataToHWInfo SaveInfoToHW { get; set; }
         public ChipDic ScreenGainStepInfoDict { get; set; }
@@ -308,12 +308,12 @@ namespace Nova.LCT.GigabitSystem.UI
         public LedDisplayDic AllLedDisplayDic { get; set; }
     }
 
-    public class FrmConnectInfo : ModuleForm
+    public partial class FrmConnectInfo : ModuleForm
     {
         public bool isDemoMode { get; set; }
         public void SetFrmRegion() { }
         public void InitializationDataGridView() { }
-        public void UpdateConnectInfo(Dictionary<string, EquipmentInfo> equipmentTable) { }
+        public void UpdateConnectInfo(Dictionary<string, EquipmentInfo> equipmentTable) { ShowConnectInfo(equipmentTable); }
     }
 
     public class Form_ComplexScanBoardList : ModuleForm
