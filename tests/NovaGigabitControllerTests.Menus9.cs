@@ -150,6 +150,7 @@ public partial class NovaGigabitControllerTests
             Assert.False(info.isDemoMode);
 
             click(MouseButtons.Right);
+            Assert.Equal(3000, Get<System.Windows.Forms.Timer>(f, "timerRefrshScanCard").Interval);
             var timer = Get<System.Windows.Forms.Timer>(f, "timerRefrshScanCard");
             var list = Get<Form_ComplexScanBoardList>(f, "_frm_ComplexScanBoardList");
             Assert.True(timer.Enabled && list.Visible);
@@ -266,7 +267,8 @@ public partial class NovaGigabitControllerTests
             Dialog<Frm_COMSelect>(d => Press(d, "OK"), () => maintenance = Opened<Frm_CabinetsMaintenance>(Click(f, "ToolStripMenuItem_CabinetsMaintenance")));
             Assert.Same(f.Proxy, maintenance.ServerProxy);
             Assert.Equal("COM3", f.SelectedPortName);
-        });
+            Assert.True(Get<ToolStripMenuItem>(f, "SenderRelayToolStripMenuItem").Available);
+        }, "<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM4", "0x000C") + "</Controller>");
     }
 
     [Fact]
@@ -289,5 +291,21 @@ public partial class NovaGigabitControllerTests
         {
             File.WriteAllText(file, original);
         }
+    }
+}
+
+public partial class NovaGigabitControllerTests
+{
+    [Fact]
+    public void C22_C19_WithoutEquipment_RightClickStartsNoRefreshAndScreenConfigIsOn()
+    {
+        WithOwnDialogs(f =>
+        {
+            Assert.True(Get<ToolStripButton>(f, "toolStripButton_LED").Enabled);
+            var link = Get<LinkLabel>(f, "linkLabel_DetailInfo");
+            Call(f, "linkLabel_DetailInfo_LinkClicked", link, new LinkLabelLinkClickedEventArgs(null, MouseButtons.Right));
+            Assert.False(Get<System.Windows.Forms.Timer>(f, "timerRefrshScanCard").Enabled);
+            Assert.Null(Get<Form_ComplexScanBoardList>(f, "_frm_ComplexScanBoardList"));
+        }, "<Controller Version='1.0.0'/>");
     }
 }
