@@ -166,14 +166,14 @@ namespace Nova.LCT.GigabitSystem.UI
         public event EventHandler<UpdateProgramArgs> EndUpdateProgramEvent;
     }
 
-    public class Frm_VoltageDetectionSet : ModuleForm
+    public partial class Frm_VoltageDetectionSet : ModuleForm
     {
-        public Frm_VoltageDetectionSet(VoltageDetectionContext context) { }
+        public Frm_VoltageDetectionSet(VoltageDetectionContext context) { Context = context; }
     }
 
-    public class Frm_BlackFieldDebug : ModuleForm
+    public partial class Frm_BlackFieldDebug : ModuleForm
     {
-        public Frm_BlackFieldDebug(VoltageDetectionContext context) { }
+        public Frm_BlackFieldDebug(VoltageDetectionContext context) { Context = context; }
     }
 }
 

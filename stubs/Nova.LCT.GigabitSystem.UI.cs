@@ -56,7 +56,7 @@ namespace Nova.LCT.GigabitSystem.UI
     }
 
     /// <summary>高级配屏窗口</summary>
-    public class Form_LEDScreenConfig : ModuleForm
+    public partial class Form_LEDScreenConfig : ModuleForm
     {
         public static bool IsOnlineCheck { get; set; }
         public static string LanguageFileName { get; set; } = string.Empty;
@@ -129,7 +129,7 @@ namespace Nova.LCT.GigabitSystem.UI
     }
 
     /// <summary>一键配屏窗口</summary>
-    public class Frm_SmartConfigScreen : ModuleForm
+    public partial class Frm_SmartConfigScreen : ModuleForm
     {
         public Frm_SmartConfigScreen(ILCTServerBaseProxy proxy, SenderProperty senderProp, ScanBoardProperty scanBoardProp, CabinetDataBase db,
             ChipDic chipDict, NSCardType cardType, string portName, ProgramConfig programConfig, bool isAsynchronous)
@@ -383,7 +383,7 @@ namespace Nova.Control.ModuleCabinetControl
 
 namespace LightspotCorrectionTool
 {
-    public class Form_LightspotCorrection : Nova.LCT.GigabitSystem.UI.ModuleForm
+    public partial class Form_LightspotCorrection : Nova.LCT.GigabitSystem.UI.ModuleForm
     {
         public delegate void SetScreenLum(int selectedScreen, int lum);
         public delegate void StartLightspotCorrection();

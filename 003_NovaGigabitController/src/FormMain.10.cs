@@ -257,15 +257,15 @@ namespace Nova.GigabitController
         /// <summary>
         /// 用于关闭画质引擎
         /// </summary>
-        private void toolStripButton_ImagequalityEngine_Click(object sender, EventArgs e)
+        private async void toolStripButton_ImagequalityEngine_Click(object sender, EventArgs e)
         {
             this.toolStripButton_ImagequalityEngine.Enabled = false;
             try
             {
                 // The process scan and the wait for exit run on a worker task so the UI thread is
-                // never blocked. Any exception thrown inside this task is not caught by the
-                // surrounding catch. That catch only covers starting the task.
-                Task.Factory.StartNew(() =>
+                // never blocked. The task is awaited, so an exception inside it (a missing exe)
+                // reaches the catch below on the UI thread.
+                await Task.Factory.StartNew(() =>
                 {
                     Process[] processes = Process.GetProcesses();
                     foreach (Process process in processes)
