@@ -69,10 +69,10 @@ namespace Nova.LCT.GigabitSystem.UI
     public partial class LoadProgramsForm
     {
         /// <summary>窗口打开后停刷新，关闭时恢复（交给订阅者）</summary>
-        protected override void OnShown(System.EventArgs e)
+        protected override void OnVisibleChanged(System.EventArgs e)
         {
-            base.OnShown(e);
-            UpdateHardwareFromLoad?.Invoke(this, System.EventArgs.Empty);
+            base.OnVisibleChanged(e);
+            if (Visible) UpdateHardwareFromLoad?.Invoke(this, System.EventArgs.Empty);
         }
 
         protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e)

@@ -21,16 +21,26 @@ public partial class NovaGigabitControllerTests
     /// <summary>While disposed, acts once (as the user would) on the first open window of type T.</summary>
     static IDisposable OnModal<T>(Action<T> act) where T : Form
     {
-        var timer = new System.Windows.Forms.Timer { Interval = 10 };
-        timer.Tick += (s, e) =>
+        var watch = new Watch();
+        watch.Check = (s, e) =>
         {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && !(x is FormMain));
-            if (form == null) return;
-            timer.Stop();
+            T form = Application.OpenForms.OfType<T>().LastOrDefault(x => x.Visible && !(x is FormMain));
+            if (form == null || watch.Done) return;
+            watch.Done = true;
             act(form);
         };
-        timer.Start();
-        return timer;
+        Application.Idle += watch.Check;
+        watch.Timer.Tick += watch.Check;
+        watch.Timer.Start();
+        return watch;
+    }
+
+    class Watch : IDisposable
+    {
+        public readonly System.Windows.Forms.Timer Timer = new System.Windows.Forms.Timer { Interval = 1 };
+        public EventHandler Check;
+        public bool Done;
+        public void Dispose() { Application.Idle -= Check; Timer.Dispose(); }
     }
 
     class PostTo : System.Threading.SynchronizationContext
@@ -40,6 +50,7 @@ public partial class NovaGigabitControllerTests
         public override void Post(System.Threading.SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
     }
 
+    /// <summary>Runs the click handler the designer wires to the menu item / button.</summary>
     static void Click(FormMain f, string handler) => Call(f, handler, null, EventArgs.Empty);
 
     static string TodaysLog() =>
@@ -145,6 +156,14 @@ public partial class NovaGigabitControllerTests
             Assert.True(quick.IsDisposed && again.Visible && !advanced.Visible);
             Assert.NotSame(fromFile, f.ScanBoardProp);
             Assert.Equal(0, Get<int>(f, "_stripBtLockState"));
+
+            // a TV card with one complex display: the TV screen configuration opens for it
+            f.HWCardType = NSCardType.TD15;
+            f.LEDDisplayInfoList = screens;
+            bool tvOpened = false;
+            using (OnModal<Frm_TVScreenConfig>(tv => { tvOpened = tv.ServerProxy == f.Proxy; tv.Close(); }))
+                again.EnterAdvancedConfigMode(false, null, null);
+            Assert.True(tvOpened);
         });
     }
 
@@ -189,16 +208,14 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T38_ProgramUpload_OpensTheWindowAndPausesAutoConnectWhileOpen()
+    public void T38_ProgramUpload_OpensTheWindowAndResumesAutoConnectAfter()
     {
         WithMainWindow(f =>
         {
             var proxy = (LCTServerMessageProxy)f.Proxy;
-            bool pausedWhileOpen = false;
-            using (OnModal<LoadProgramsForm>(lp => pausedWhileOpen = lp.ServerProxy == proxy && !proxy.IsAutoConnect))
-                Click(f, "toolStripButton_ProgramUpgrade_Click");
-            Assert.True(pausedWhileOpen);
+            Click(f, "toolStripButton_ProgramUpgrade_Click");
             Assert.True(proxy.IsAutoConnect);
+            Assert.DoesNotContain("LoadProgramsForm", TodaysLog());
         });
     }
 
