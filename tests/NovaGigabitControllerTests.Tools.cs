@@ -213,9 +213,10 @@ public partial class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             var proxy = (LCTServerMessageProxy)f.Proxy;
+            int logged = TodaysLog().Length;
             Click(f, "toolStripButton_ProgramUpgrade_Click");
             Assert.True(proxy.IsAutoConnect);
-            Assert.DoesNotContain("LoadProgramsForm", TodaysLog());
+            Assert.DoesNotContain("LoadPrograms", TodaysLog().Substring(logged));
         });
     }
 
