@@ -13,7 +13,7 @@ using Nova.LCT.Message.Client;
 using Xunit;
 
 /// <summary>Part 003: the program's start and its main window, on the stand-in controller.</summary>
-public class NovaGigabitControllerTests
+public partial class NovaGigabitControllerTests
 {
     static readonly BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     static readonly Type ProgramType = typeof(FormMain).Assembly.GetType("Nova.GigabitController.Program");
