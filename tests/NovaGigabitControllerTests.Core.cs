@@ -18,7 +18,7 @@ using Xunit;
 public partial class NovaGigabitControllerTests
 {
     /// <summary>Runs act and returns the first window of type T that was open meanwhile (Sta's timer closes a modal one).</summary>
-    static T Opened<T>(Action act, Action<T> whileOpen = null) where T : Form
+    static T SpyOpened<T>(Action act, Action<T> whileOpen = null) where T : Form
     {
         // Mono fires an overdue timer at the first wait of a modal loop: let Sta's closing timer tick on a blank dialog first.
         using (var blank = new Form { ShowInTaskbar = false })
@@ -94,9 +94,9 @@ public partial class NovaGigabitControllerTests
             Assert.False(selfTest.Available);
             Type(f, "pingboss");
             Assert.True(Get<ToolStripButton>(f, "toolStripButton_selfConfig").Available);
-            Assert.Null(Opened<Form_WriteEDID>(() => Type(f, "writeedid")));
+            Assert.Null(SpyOpened<Form_WriteEDID>(() => Type(f, "writeedid")));
             Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType = UserLoginType.UserTypeDeveloper;
-            Form_WriteEDID edid = Opened<Form_WriteEDID>(() => Type(f, "writeedid"));
+            Form_WriteEDID edid = SpyOpened<Form_WriteEDID>(() => Type(f, "writeedid"));
             Assert.Same(f.Proxy, edid.LCTServerProxy);
         });
     }
@@ -108,7 +108,7 @@ public partial class NovaGigabitControllerTests
         {
             Assert.True(Pump(() => f.HWCardType == NSCardType.Gigabit)); // from the port reads
             var led = Get<ToolStripButton>(f, "toolStripButton_LED");
-            FrmSysConfigMode dialog = Opened<FrmSysConfigMode>(led.PerformClick);
+            FrmSysConfigMode dialog = SpyOpened<FrmSysConfigMode>(led.PerformClick);
             Assert.Same(f.Proxy, dialog.ServerProxy);
             Assert.Equal(ScreenConfigType.AdvancedScreenConfig, dialog.ScreenConfigType);
         });
@@ -243,7 +243,7 @@ public partial class NovaGigabitControllerTests
     {
         WithMainWindow(f =>
         {
-            Form_ErrorNotice notice = Opened<Form_ErrorNotice>(() => Call(f, "OnExceptionProcess", null, new Exception("x"), "boom"));
+            Form_ErrorNotice notice = SpyOpened<Form_ErrorNotice>(() => Call(f, "OnExceptionProcess", null, new Exception("x"), "boom"));
             Assert.Equal("boom", notice.ExceptionMsg);
             Assert.Equal(f.Text, notice.SoftwareName);
             Assert.True(notice.bAlert);
@@ -338,7 +338,7 @@ public partial class NovaGigabitControllerTests
             Sim.Sender().Set(0, 0x01, 0x14);
             Request(f, "COM3", "ReadControllerModelId");
             Assert.Equal(NSCardType.FunctionCard, f.HWCardType);
-            var box = Opened<Nova.Windows.Forms.CustomMessageBox>(() => Request(f, "COM9", "ReadControllerModelId"));
+            var box = SpyOpened<Nova.Windows.Forms.CustomMessageBox>(() => Request(f, "COM9", "ReadControllerModelId"));
             Assert.Equal("读取硬件类型失败，无法判断硬件种类！", box.Message);
             Assert.False(Get<ToolStripButton>(f, "toolStripButton_Brightness").Enabled);
         });
@@ -359,7 +359,7 @@ public partial class NovaGigabitControllerTests
     {
         WithMainWindow(f =>
         {
-            var box = Opened<Nova.Windows.Forms.CustomMessageBox>(Get<ToolStripMenuItem>(f, "ToolStripMenuItem_caculator").PerformClick);
+            var box = SpyOpened<Nova.Windows.Forms.CustomMessageBox>(Get<ToolStripMenuItem>(f, "ToolStripMenuItem_caculator").PerformClick);
             Assert.Equal("在系统目录下找不到计算器！", box.Message);
             Assert.Empty(Get<List<System.Diagnostics.Process>>(f, "_myStartProcessList"));
         });
@@ -387,7 +387,7 @@ public partial class NovaGigabitControllerTests
         Listen("MonitorServerUrl", posted => WithMainWindow(f =>
         {
             object errors = Get<object>(Get<object>(f, "_uc_MonitorInfo"), "OneErrInfoFrm");
-            Assert.NotNull(Opened<QuateRel.UI.Form_ProcessingEx>(() => Raise(errors, "ClickFaultOrAlarmInfoEvent", "Screen1", default(MonitorDisplayType))));
+            Assert.NotNull(SpyOpened<QuateRel.UI.Form_ProcessingEx>(() => Raise(errors, "ClickFaultOrAlarmInfoEvent", "Screen1", default(MonitorDisplayType))));
             Assert.True(posted(b => b.Contains("OpenMonitoring|Screen1,0")));
         }));
     }
@@ -405,7 +405,7 @@ public partial class NovaGigabitControllerTests
         {
             var proxy = (Nova.LCT.Message.Client.LCTServerMessageProxy)f.Proxy;
             bool whileOpen = true;
-            Opened<LoadProgramsForm>(() => Get<ToolStripButton>(f, "toolStripButton_ProgramUpgrade").PerformClick(), form => form.FormClosing += (s, e) => whileOpen = proxy.IsAutoConnect);
+            SpyOpened<LoadProgramsForm>(() => Get<ToolStripButton>(f, "toolStripButton_ProgramUpgrade").PerformClick(), form => form.FormClosing += (s, e) => whileOpen = proxy.IsAutoConnect);
             Assert.False(whileOpen);
             Assert.True(proxy.IsAutoConnect);
         });
