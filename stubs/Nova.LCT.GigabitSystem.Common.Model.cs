@@ -348,7 +348,6 @@ namespace Nova.LCT.GigabitSystem.Common
         }
     }
 
-    [Serializable]
     public class SenderModulationInfo
     {
     }
