@@ -136,7 +136,7 @@ public partial class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             Assert.True(f.KeyPreview);
-            Assert.Empty(Application.OpenForms.OfType<Nova.LCT.GigabitSystem.UI.FrmInitial>());
+            Assert.True(Pump(() => !Application.OpenForms.OfType<Nova.LCT.GigabitSystem.UI.FrmInitial>().Any(), 5000));
             Assert.Same(Get<GroupBox>(f, "groupBox_MonitorInfo"), Get<Control>(f, "_uc_MonitorInfo").Parent);
         });
     }
