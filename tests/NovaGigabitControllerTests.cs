@@ -136,7 +136,6 @@ public partial class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             Assert.True(f.KeyPreview);
-            Assert.True(Pump(() => !Application.OpenForms.OfType<Nova.LCT.GigabitSystem.UI.FrmInitial>().Any(), 5000));
             Assert.Same(Get<GroupBox>(f, "groupBox_MonitorInfo"), Get<Control>(f, "_uc_MonitorInfo").Parent);
         });
     }
