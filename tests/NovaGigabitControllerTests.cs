@@ -131,7 +131,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A01_Load_RunsTheStartUpAndClosesTheSplash()
+    public void A01_Load_RunsTheStartUp()
     {
         WithMainWindow(f =>
         {
