@@ -348,6 +348,7 @@ namespace Nova.LCT.GigabitSystem.Common
         }
     }
 
+    [Serializable]
     public class SenderModulationInfo
     {
     }

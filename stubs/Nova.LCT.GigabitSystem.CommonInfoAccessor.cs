@@ -1,8 +1,12 @@
 // Stand-in for Nova.LCT.GigabitSystem.CommonInfoAccessor, the accessors that read a port's screen layout, backup links,
-// splitter modules and sending-card settings from the hardware. The stand-in controller keeps no such layout, so each
-// read answers on a worker thread that nothing was read (Failed), and the caller's own failure path runs.
+// splitter modules and sending-card settings from the hardware. Each read asks the stand-in controller through the proxy
+// on a worker thread: the display = every receiving card that answers; a sending card whose role byte 0x0200009D is A5
+// backs up the card before it; no splitter modules; model ID / company ID = 0x00000000 / 0x00000002 (2 bytes, little
+// endian); HDMI = audio, DVI select, HD enable at 0x02000040. A port whose first sending card does not answer: Failed.
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LCT.DataManager.TGDataManager;
+using LCT.Utils.Models;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.Message.Client;
 
@@ -64,9 +68,19 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
         public NSCardType HWCardType { get; }
         public string SelectedPortName { get; }
 
-        protected HWSoftwareSpaceRes AnswerFailed(CommonInfoCompeleteEventHandler callBack)
+        protected byte[] ReadSender(int sender, uint addr, int length)
         {
-            Task.Run(() => callBack?.Invoke(this, new CommonInfoCompeleteArgs { Result = CommonInfoCompeleteResult.Failed }));
+            return MarsDataSend.ReceiveCommandBySender(ServerProxy, new ScanBoardPositionNew { SelectedPortName = SelectedPortName, SenderIndex = sender }, addr, "CommonInfo", length);
+        }
+
+        /// <summary>Answers on a worker thread: OK with read()'s object, Failed when the first sending card does not answer.</summary>
+        protected HWSoftwareSpaceRes Answer(CommonInfoCompeleteEventHandler callBack, System.Func<object> read)
+        {
+            Task.Run(() =>
+            {
+                bool ok = ReadSender(0, 0, 2) != null;
+                callBack?.Invoke(this, new CommonInfoCompeleteArgs { Result = ok ? CommonInfoCompeleteResult.OK : CommonInfoCompeleteResult.Failed, SoftwareSpaceObj = ok ? read() : null });
+            });
             return HWSoftwareSpaceRes.OK;
         }
     }
@@ -77,7 +91,17 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
 
         public HWSoftwareSpaceRes LoadDviScreenInfoFromHW(CommonInfoCompeleteEventHandler callBack)
         {
-            return AnswerFailed(callBack);
+            return Answer(callBack, () =>
+            {
+                var display = new ComplexLEDDisplayInfo();
+                for (int s = 0; ReadSender(s, 0, 2) != null; s++)
+                    for (int p = 0; p < 4; p++)
+                        for (int c = 0; MarsDataSend.ReceiveCommandByScanner(ServerProxy, new ScanBoardPositionNew { SelectedPortName = SelectedPortName, SenderIndex = s, PortIndex = p, ScanBdIndex = c }, 0, "CommonInfo", 2) != null; c++)
+                            display.ScanBoardInfoList.Add(new ScanBoardRegionInfo { SenderIndex = (byte)s, PortIndex = (byte)p, ConnectIndex = (ushort)c });
+                var obj = new ScreenDviInfoObj();
+                if (display.ScanBoardInfoList.Count > 0) obj.DisplayInfoList.Add(display);
+                return obj;
+            });
         }
     }
 
@@ -87,7 +111,14 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
 
         public HWSoftwareSpaceRes LoadReduInfoFromHW(CommonInfoCompeleteEventHandler callBack)
         {
-            return AnswerFailed(callBack);
+            return Answer(callBack, () =>
+            {
+                var obj = new RedundancyInfoObject();
+                byte[] role;
+                for (int s = 1; (role = ReadSender(s, 0x0200009D, 1)) != null; s++)
+                    if (role[0] == 0xA5) obj.SenderReduInfoList.Add(new SenderRedundancyInfo { MasterSenderIndex = s - 1, SlaveSenderIndex = (byte)s });
+                return obj;
+            });
         }
     }
 
@@ -97,24 +128,30 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
 
         public HWSoftwareSpaceRes LoadSenderModulationInfoFromHW(CommonInfoCompeleteEventHandler callBack)
         {
-            return AnswerFailed(callBack);
+            return Answer(callBack, () => new SenderModulationInfoObject());
         }
     }
 
-    public class SenderPropertyAccessor
+    public class SenderPropertyAccessor : PortInfoAccessor
     {
-        public SenderPropertyAccessor(ILCTServerBaseProxy proxy, string portName)
-        {
-        }
+        public SenderPropertyAccessor(ILCTServerBaseProxy proxy, string portName) : base(proxy, NSCardType.Unknown, portName) { }
 
         public void GetInherentSetting(int senderIndex, System.Action<SenderInherentCallBackInfo, object> callBack, object userToken)
         {
-            Task.Run(() => callBack(new SenderInherentCallBackInfo(), userToken));
+            Task.Run(() =>
+            {
+                byte[] ids = ReadSender(senderIndex, 0, 4);
+                callBack(ids == null ? new SenderInherentCallBackInfo() : new SenderInherentCallBackInfo { ReadRes = ReadConfigRes.OK, ModelID = ids[0] | ids[1] << 8, CompanyID = ids[2] | ids[3] << 8 }, userToken);
+            });
         }
 
         public void GetHDMISetting(int senderIndex, System.Action<HDMIConfigCallBackInfo, object> callBack, object userToken)
         {
-            Task.Run(() => callBack(new HDMIConfigCallBackInfo(), userToken));
+            Task.Run(() =>
+            {
+                byte[] hdmi = ReadSender(senderIndex, 0x02000040, 3);
+                callBack(hdmi == null ? new HDMIConfigCallBackInfo() : new HDMIConfigCallBackInfo { ReadRes = ReadConfigRes.OK, AudioControl = hdmi[0], DviSelected = hdmi[1], HDEnableType = hdmi[2] }, userToken);
+            });
         }
     }
 

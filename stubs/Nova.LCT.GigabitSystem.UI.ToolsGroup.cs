@@ -54,21 +54,3 @@ namespace LightspotCorrectionTool
     }
 }
 
-namespace Nova.LCT.GigabitSystem.UI
-{
-    public partial class LoadProgramsForm
-    {
-        /// <summary>窗口打开后停刷新，关闭时恢复（交给订阅者）</summary>
-        protected override void OnVisibleChanged(System.EventArgs e)
-        {
-            base.OnVisibleChanged(e);
-            if (Visible) UpdateHardwareFromLoad?.Invoke(this, System.EventArgs.Empty);
-        }
-
-        protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e)
-        {
-            UpdateHardwareFromClosed?.Invoke(this, System.EventArgs.Empty);
-            base.OnFormClosed(e);
-        }
-    }
-}

@@ -546,6 +546,7 @@ namespace Nova.GigabitController
                                 NSCardType cardtype = CustomTransform.ModelIdToNSCarType((int)(device.ModuleID));
 
                                 this.SelectedPortName = FirstPortName;
+                                this.HWCardType = cardtype;
 
                                 if (_tempRedundancyDict != null && _tempRedundancyDict.ContainsKey(FirstPortName))
                                 {
