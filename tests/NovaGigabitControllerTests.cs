@@ -18,6 +18,18 @@ public partial class NovaGigabitControllerTests
     static readonly BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     static readonly Type ProgramType = typeof(FormMain).Assembly.GetType("Nova.GigabitController.Program");
 
+    /// <summary>
+    /// Each main window leaves pool threads behind: the six-hourly log cleaning loop, and on Mono an
+    /// Invoke into a closed window never returns. The program opens one window; the tests open dozens.
+    /// Mono's pool stops at 200 threads and adds one about every half second, so a late window's
+    /// start-up tasks waited past FormMain_Load's 15-second wait. The pool gets room for them all.
+    /// </summary>
+    static NovaGigabitControllerTests()
+    {
+        ThreadPool.SetMaxThreads(1000, 1000);
+        ThreadPool.SetMinThreads(400, 400);
+    }
+
     static T Get<T>(object o, string name)
     {
         Type t = o as Type ?? o.GetType();
