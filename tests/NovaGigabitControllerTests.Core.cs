@@ -399,7 +399,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bV_ProgramUpdate_PausesAutoConnectWhileItsWindowIsOpen()
+    public void C38_bV_ProgramUpload_PausesAutoConnectWhileItsWindowIsOpen()
     {
         WithMainWindow(f =>
         {

@@ -208,19 +208,6 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T38_ProgramUpload_OpensTheWindowAndResumesAutoConnectAfter()
-    {
-        WithMainWindow(f =>
-        {
-            var proxy = (LCTServerMessageProxy)f.Proxy;
-            int logged = TodaysLog().Length;
-            ClickHandler(f, "toolStripButton_ProgramUpgrade_Click");
-            Assert.True(proxy.IsAutoConnect);
-            Assert.DoesNotContain("LoadPrograms", TodaysLog().Substring(logged));
-        });
-    }
-
-    [Fact]
     public void T40_LogCleaning_DeletesLogFoldersOlderThanFiveDays()
     {
         string old = Path.Combine(Environment.CurrentDirectory, "log", "2000-01-01");
