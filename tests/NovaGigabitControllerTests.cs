@@ -274,6 +274,22 @@ public partial class NovaGigabitControllerTests
         });
     }
 
+    [Fact]
+    public void C25_bA_AfterAdvancedLogin_LanguageAndDemoModeKeepTheLocalSystem()
+    {
+        WithMainWindow(f =>
+        {
+            Answer<Nova.LCT.GigabitSystem.UI.Frm_UserLogin>("666", Get<ToolStripMenuItem>(f, "ToolStripMenuItem_AdvanceLogin").PerformClick);
+            f.UpdateLanguage(Get<string>(f, "_frmMainLangFile"), Get<string>(f, "_protocalLangFile"));
+            Assert.True(Get<Panel>(f, "panel_Syn").Visible);
+            var demo = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_enterDemo");
+            demo.PerformClick();
+            demo.PerformClick();
+            Assert.IsType<LCTServerMessageProxyAsyncDevice>(f.Proxy);
+            Assert.True(f.Proxy.IsRegisted);
+        });
+    }
+
     /// <summary>While body runs, a timer types text into the first open dialog of type TDialog and presses its OK.</summary>
     static void Answer<TDialog>(string text, Action body) where TDialog : Form
     {

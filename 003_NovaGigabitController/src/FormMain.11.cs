@@ -411,8 +411,8 @@ namespace Nova.GigabitController
                         this._ledScreenConfig.CurUserLoginType = this._userLoginInfo.UserLoginType;
                     }
 
-                    // Resets the system type to None so that a later detection sets it again under
-                    // the new login.
+                    // None is a name of the synchronous system (SelveTra.SystemType): the start's
+                    // proxy is the only detection, so the type stays the local system's.
                     this._curSystemType = SystemType.None;
 
                     //Hide Device Detection

@@ -2,7 +2,7 @@ namespace SelveTra
 {
     /// <summary>
     /// 系统类型。同一种系统在各处有不同的名字：
-    /// 千兆同步系统 = GigabitLCT = Gigabit = RectifierCard = Synchronous，
+    /// 千兆同步系统 = GigabitLCT = Gigabit = RectifierCard = Serial = None = Synchronous，
     /// 演示系统 = CICSoftware = DisplayDemo = Demo，异步（网卡）系统 = NetcardGigabit = Asynchronouss。
     /// </summary>
     public enum SystemType
@@ -21,8 +21,8 @@ namespace SelveTra
         Virtual = 5,
         Nova = 6,
         Nova_4K_Nova_Dirive = 7,
-        Serial = 8,
-        None = 9
+        Serial = Synchronous,
+        None = Synchronous
     }
 
     /// <summary>软件系统类型（消息适配器按它区分代理）</summary>
