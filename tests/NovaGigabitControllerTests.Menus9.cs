@@ -272,7 +272,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C30_SetStart_MovesTheWindowAndSavesThePosition()
+    public void C30_SetStart_MovesTheWindowAndTheNextStartOpensThere()
     {
         string file = ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml";
         string original = File.ReadAllText(file);
@@ -282,10 +282,11 @@ public partial class NovaGigabitControllerTests
             {
                 Dialog<Frm_SetMainPosition>(d => { d.StartX = 40; d.StartY = 30; Press(d, "OK"); }, Click(f, "ToolStripMenuItem_SetStart"));
                 Assert.Equal(new System.Drawing.Point(40, 30), f.Location);
-                XElement start = XDocument.Load(file).Root.Element("StartPosition");
-                Assert.Equal("40", (string)start.Attribute("X"));
-                Assert.Equal("30", (string)start.Attribute("Y"));
             });
+            XElement start = XDocument.Load(file).Root.Element("StartPosition");
+            Assert.Equal("40", (string)start.Attribute("X"));
+            Assert.Equal("30", (string)start.Attribute("Y"));
+            WithMainWindow(f => Assert.Equal(new System.Drawing.Point(40, 30), f.Location));
         }
         finally
         {

@@ -515,7 +515,6 @@ namespace Nova.GigabitController
             this.Click += new System.EventHandler(this.FormMain_Click);
             this.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.FormMain_KeyPress);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormMain_FormClosing);
-            this.LocationChanged += new System.EventHandler(this.FormMain_LocationUpdateChanged);
             this.menuStrip_Main.ResumeLayout(false);
             this.menuStrip_Main.PerformLayout();
             this.toolStrip_Main.ResumeLayout(false);
