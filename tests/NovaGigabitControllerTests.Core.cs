@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Nova.GigabitController;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.MonitorClientManager;
@@ -233,9 +235,26 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A14_Telemetry_SendsTheConnectedControllerToTheSettingsAddress()
+    public void A14_FirstStart_ReportsTheInstallAndTheConnectedControllerAndClearsTheFlag()
     {
-        Listen("ShenceServerUrl", posted => WithMainWindow(f => Assert.True(posted(b => b.Contains("连屏") && b.Contains("SIM-0001")))));
+        // Mono reads appSettings once per process (RefreshSection does not reload them): the first start runs as its own process.
+        string config = Path.Combine(Application.StartupPath, "GigabitController.exe.config");
+        XDocument doc = XDocument.Load(config);
+        doc.Root.Element("appSettings").Elements("add").Single(e => (string)e.Attribute("key") == "FirstLaunch").SetAttributeValue("value", "true");
+        doc.Save(config);
+        Listen("ShenceServerUrl", posted =>
+        {
+            using (Process program = Process.Start(new ProcessStartInfo("mono", "GigabitController.exe") { WorkingDirectory = Application.StartupPath, UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.True(posted(b => b.Contains("安装")));
+                    Assert.True(posted(b => b.Contains("连屏") && b.Contains("SIM-0001")));
+                }
+                finally { program.Kill(); }
+            }
+        });
+        Assert.Contains("key=\"FirstLaunch\" value=\"false\"", File.ReadAllText(config));
     }
 
     [Fact]
