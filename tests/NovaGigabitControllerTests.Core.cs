@@ -401,12 +401,19 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bT_FaultClick_OpensMonitoringForThatDisplay()
+    public void bT_FaultClick_OpensMonitoringForThatDisplayAndClosesItsWaitBox()
     {
-        Listen("MonitorServerUrl", posted => WithMainWindow(f =>
+        Listen("MonitorServerUrl", posted => WithOwnDialogs(f =>
         {
             object errors = Get<object>(Get<object>(f, "_uc_MonitorInfo"), "OneErrInfoFrm");
-            Assert.NotNull(SpyOpened<QuateRel.UI.Form_ProcessingEx>(() => Raise(errors, "ClickFaultOrAlarmInfoEvent", "Screen1", default(MonitorDisplayType))));
+            bool forced = false;
+            var guard = new System.Windows.Forms.Timer { Interval = 10000 };
+            guard.Tick += (s, e) => { guard.Stop(); forced = true; Get<Form>(f, "_processForm").Close(); };
+            guard.Start();
+            Raise(errors, "ClickFaultOrAlarmInfoEvent", "Screen1", default(MonitorDisplayType)); // returns when the wait box closes
+            guard.Dispose();
+            Assert.False(forced);
+            Assert.True(Get<Form>(f, "_processForm").IsDisposed);
             Assert.True(posted(b => b.Contains("OpenMonitoring|Screen1,0")));
         }));
     }

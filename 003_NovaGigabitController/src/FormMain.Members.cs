@@ -289,6 +289,8 @@ namespace Nova.GigabitController
             {
                 MonitorClient.Instance().OpenMonitor(display);
                 MonitorClient.Instance().SendCommand(1, text, null);
+                // 监控已通知：关掉点击故障信息时弹出的等待框
+                CloseProcessForm();
             };
             dele.BeginInvoke(isDisplay, commandText, null, null);
         }
