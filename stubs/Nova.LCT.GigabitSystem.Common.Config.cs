@@ -12,17 +12,19 @@ using Nova.Xml.Serialization;
 
 namespace Nova.LCT.GigabitSystem.Common.HardwareInfo
 {
-    /// <summary>一种卡型：型号 ID、卡型名、是否控制系统、是否异步</summary>
+    /// <summary>一种卡型：型号 ID、卡型名、是否控制系统、是否异步、输出口数</summary>
     public class HardwareInfo
     {
         public int ModelId { get; set; }
         public NSCardType CardType { get; set; }
         public bool IsSystemController { get; set; }
         public bool IsAsynchronous { get; set; }
+        public int PortNumber { get; set; }
     }
 
     /// <summary>
-    /// config\HardwareInfo.xml：&lt;HardwareInfoList&gt;&lt;Card ModelId="…" Name="NSCardType 名" IsSystemController="true" IsAsynchronous="false"/&gt;…
+    /// config\HardwareInfo.xml：&lt;HardwareInfoList&gt;&lt;Card ModelId="…" Name="NSCardType 名" IsSystemController="true" IsAsynchronous="false" PortNumber="4"/&gt;…
+    /// PortNumber（属性名为此处所选, chosen）：发送卡输出口数，缺省 4
     /// </summary>
     public static class HardwareInfoList
     {
@@ -49,7 +51,8 @@ namespace Nova.LCT.GigabitSystem.Common.HardwareInfo
                         ModelId = Convert.ToInt32((string)e.Attribute("ModelId"), ((string)e.Attribute("ModelId")).StartsWith("0x") ? 16 : 10),
                         CardType = type,
                         IsSystemController = (bool?)e.Attribute("IsSystemController") ?? false,
-                        IsAsynchronous = (bool?)e.Attribute("IsAsynchronous") ?? false
+                        IsAsynchronous = (bool?)e.Attribute("IsAsynchronous") ?? false,
+                        PortNumber = (int?)e.Attribute("PortNumber") ?? 4
                     });
                 }
                 _list = list;
@@ -87,6 +90,12 @@ namespace Nova.LCT.GigabitSystem.Common.HardwareInfo
         {
             HardwareInfo info = Find(modelId);
             return info != null && info.IsAsynchronous;
+        }
+
+        public static int GetPortNumber(int modelId)
+        {
+            HardwareInfo info = Find(modelId);
+            return info == null ? 4 : info.PortNumber;
         }
     }
 }

@@ -45,10 +45,10 @@ namespace Nova.LCT.GigabitSystem.Common
 
     public static partial class CustomTransform
     {
-        /// <summary>Output (Ethernet) ports of a sending-card model: four on every model this stand-in knows.</summary>
+        /// <summary>Output (Ethernet) ports of a sending-card model: its PortNumber in config\HardwareInfo.xml, 4 where absent.</summary>
         public static int GetPortNumber(int moduleID)
         {
-            return 4;
+            return HardwareInfo.HardwareInfoList.GetPortNumber(moduleID);
         }
     }
 
