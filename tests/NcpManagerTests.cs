@@ -201,11 +201,17 @@ public class NcpManagerTests
         Assert.Equal(("FPGA", "fpga.bin", 2), (files[0].FileLabel, files[0].FileName, bin.Length));
         Assert.True(helper.ParseModeFile(cabinet, "m1", out var mode));
         Assert.Equal(new byte[] { 0x3E }, mode);
-        Assert.Throws<System.InvalidOperationException>(() => helper.ParseModeFile(cabinet, "m2", out mode));
         Assert.False(helper.GetNcpFileVersion("none", out _));
         cabinet.cabinetBinFilePath = "none.bin";
         Assert.False(helper.ParseBinFile(cabinet, out _));
         Assert.True(helper.ParseUpdateFile(cabinet, out _));
+    }
+
+    [Fact] // 015-O
+    public void ParseModeFile_UnknownMode_TakesTheNoSuchModeBranch()
+    {
+        Assert.True(new NcpSendHelper(Sim.Connect(), Sim.Port).ParseModeFile(Cabinet(), "m2", out var mode));
+        Assert.Null(mode);
     }
 
     [Fact] // 015-M

@@ -159,10 +159,7 @@ namespace Nova.LCT.Ncp.Manager
 
         public bool ParseModeFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, string modeName, out byte[] modeArray)
         {
-            // First throws InvalidOperationException when no mode matches modeName, so the null
-            // branch below is never reached. Catch the exception, or switch to FirstOrDefault,
-            // before relying on the "return true on missing mode" path.
-            var fileModel = curCabinetIfno.modelFileInfoList.First(m => m.modeName.Equals(modeName));
+            var fileModel = curCabinetIfno.modelFileInfoList.FirstOrDefault(m => m.modeName.Equals(modeName));
 
             modeArray = null;
             if (fileModel != null)
