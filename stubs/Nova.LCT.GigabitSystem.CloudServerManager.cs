@@ -1,6 +1,6 @@
 // Stand-in for the cloud client Nova.LCT.GigabitSystem.CloudServerManager.BackupRestoreHttpClient of the absent rest
 // of the program. It posts the request JSON to <address>/<node> and returns the reply text. The address comes only
-// from ServerAddress or else the setting CloudServerUrl in ZalranexConfig\Config.xml; with none set, nothing is called.
+// from the setting CloudServerUrl in ZalranexConfig\Config.xml; with none set, nothing is called.
 using System;
 using System.Net;
 using System.Text;
@@ -9,12 +9,10 @@ namespace Nova.LCT.GigabitSystem.CloudServerManager
 {
     public partial class BackupRestoreHttpClient
     {
-        public static string ServerAddress { get; set; }
-
         /// <summary>Reply text of the cloud, or null when no address is set or the request fails.</summary>
         public string GetUpgradeFile(string node, string json)
         {
-            string address = ServerAddress ?? SelveTra.Config.Config.GetSetting("CloudServerUrl");
+            string address = SelveTra.Config.Config.GetSetting("CloudServerUrl");
             if (string.IsNullOrEmpty(address))
             {
                 return null;

@@ -89,7 +89,7 @@ namespace Nova.LCT.GigabitSystem.HardwareUpdate
     public static class HardwareFileHandle
     {
         /// <summary>Working folder of an update.</summary>
-        public static string TempDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "HardwareUpdateTemp");
+        public static string TempDirectory { get; } = Path.Combine(Path.GetTempPath(), "HardwareUpdateTemp");
 
         public static string GetHardwareConfigFilePath(string packPath)
         {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using MultiProgramUpdating.BLL;
 using MultiProgramUpdating.Common;
 using MultiProgramUpdating.Model;
-using Nova.LCT.GigabitSystem.CloudServerManager;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.Common.Chip;
 using Xunit;
@@ -45,9 +44,9 @@ public class MultiProgramUpdatingTests
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
         });
-        BackupRestoreHttpClient.ServerAddress = $"http://127.0.0.1:{port}";
+        SelveTra.Config.Config.SetSetting("CloudServerUrl", $"http://127.0.0.1:{port}");
         try { call(); serve.Wait(5000); }
-        finally { listener.Stop(); BackupRestoreHttpClient.ServerAddress = null; }
+        finally { listener.Stop(); SelveTra.Config.Config.SetSetting("CloudServerUrl", ""); }
         return (node, body);
     }
 
