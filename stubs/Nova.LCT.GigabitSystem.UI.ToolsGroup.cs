@@ -1,6 +1,9 @@
 // Stand-in for what the user does in other modules' windows that FormMain's tool jobs open: starting and leaving the
 // bright-spot correction tool and setting a screen's brightness there, going from quick (one-key) screen configuration
-// to the advanced one and back, and the context the voltage/black-field dialogs get.
+// to the advanced one and back, changing the screens, splitter modules, backups or cabinet database of the advanced
+// screen configuration's port, and the context the voltage/black-field dialogs get.
+using System;
+using System.Collections.Generic;
 using BaseDataManager.Mode.ScanBorad;
 using Nova.GigabitController.Bll;
 using Nova.LCT.GigabitSystem.Common;
@@ -25,6 +28,34 @@ namespace Nova.LCT.GigabitSystem.UI
         public void ReturnToQuickConfigMode(ScanBoardProperty scanBoardProp)
         {
             ReturnToQuickConfigModeEvent?.Invoke(this, scanBoardProp);
+        }
+
+        /// <summary>用户改了本端口的屏幕配置</summary>
+        public void ChangeScreenInfo(List<ILEDDisplayInfo> screens)
+        {
+            LEDDisplayInfo = screens;
+            ScreenInfoChangedEvent?.Invoke(this, new ScreenInfoChangedEventArgs { IsSuccessful = true, LEDDisplayInfoList = screens, CommPortName = SelectedPortName });
+        }
+
+        /// <summary>用户改了本端口的分路模块</summary>
+        public void ChangeSenderModulationInfo(List<SenderModulationInfo> modulation)
+        {
+            SenderModulationInfoList = modulation;
+            SenderModulationInfoChangedEvent?.Invoke(this, new SenderModulationInfoChangedEventArgs { IsSuccessful = true, SenderModulationInfoList = modulation, CommPortName = SelectedPortName });
+        }
+
+        /// <summary>用户改了本端口的发送卡备份</summary>
+        public void ChangeReduInfo(List<SenderRedundancyInfo> redundancy)
+        {
+            SenderReduInfoList = redundancy;
+            ReduInformationChangeEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>用户换了箱体库</summary>
+        public void ChangeDataBase(Nova.LCT.GigabitSystem.Common.ModuleCabinetDataBase db)
+        {
+            ModuleCabinetDB = db;
+            DataBaseChangeEvent?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -325,21 +325,31 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bI_ScreenChange_UpdatesThePortCachesAndTheNoScreenPanel()
+    public void bI_ScreenConfigChanges_UpdateThePortCachesAndTheNoScreenPanel()
     {
         WithMainWindow(f =>
         {
+            Assert.True(Pump(() => f.HWCardType == NSCardType.Gigabit));
+            using (OnModal<FrmSysConfigMode>(m => { m.SelectedPortName = "COM3"; m.DialogResult = DialogResult.Yes; }))
+                Get<ToolStripButton>(f, "toolStripButton_LED").PerformClick();
+            Form_LEDScreenConfig config = null;
+            Assert.True(Pump(() => (config = Get<Form_LEDScreenConfig>(f, "_ledScreenConfig")) != null));
             var panel = Get<Panel>(f, "panel_noScreenInfo");
-            Call(f, "OnScreenInfoChangedEvent", null, new ScreenInfoChangedEventArgs { IsSuccessful = true, CommPortName = "COM3", LEDDisplayInfoList = new List<ILEDDisplayInfo>() });
+            config.ChangeScreenInfo(new List<ILEDDisplayInfo>());
             Assert.True(panel.Visible);
             var screens = new List<ILEDDisplayInfo> { new ComplexLEDDisplayInfo() };
-            Call(f, "OnScreenInfoChangedEvent", null, new ScreenInfoChangedEventArgs { IsSuccessful = true, CommPortName = "COM4", LEDDisplayInfoList = screens });
+            config.ChangeScreenInfo(screens);
             Assert.False(panel.Visible);
-            Assert.Same(screens, f.AllCommPortLedDisplayDic["COM4"]);
-            Assert.Empty(f.AllCommPortLedDisplayDic["COM3"]);
+            Assert.Same(screens, f.AllCommPortLedDisplayDic["COM3"]);
             var modulation = new List<SenderModulationInfo> { new SenderModulationInfo() };
-            Call(f, "OnSenderModulationInfoChangedEvent", null, new SenderModulationInfoChangedEventArgs { IsSuccessful = true, CommPortName = "COM4", SenderModulationInfoList = modulation });
-            Assert.Same(modulation, f.SenderModulationInfoDic["COM4"]);
+            config.ChangeSenderModulationInfo(modulation);
+            Assert.Same(modulation, f.SenderModulationInfoDic["COM3"]);
+            var redundancy = new List<SenderRedundancyInfo> { new SenderRedundancyInfo() };
+            config.ChangeReduInfo(redundancy);
+            Assert.Same(redundancy, f.SenderReduInfoDic["COM3"]);
+            var db = new ModuleCabinetDataBase();
+            config.ChangeDataBase(db);
+            Assert.Same(db, Get<ModuleCabinetDataBase>(f, "_moduleCabinetDB"));
         });
     }
 
