@@ -12,7 +12,14 @@ using Nova.LCT.Message.Client;
 namespace Nova.LCT.GigabitSystem.Common
 {
     public class AsyncDeviceInfo { }
-    public class EquipmentStateInfo { }
+    /// <summary>级联扫描板列表的一行：发送卡、输出口与其后的接收卡数</summary>
+    public class EquipmentStateInfo
+    {
+        public int SenderIndex { get; set; }
+        public int PortIndex { get; set; }
+        public int ScannerCount { get; set; }
+    }
+
     public enum ScannerFunctionListEnum { None }
     public class TimePointDetectInfo { }
     public class PointDetectConfig { }

@@ -316,10 +316,29 @@ namespace Nova.LCT.GigabitSystem.UI
         public void UpdateConnectInfo(Dictionary<string, EquipmentInfo> equipmentTable) { ShowConnectInfo(equipmentTable); }
     }
 
+    /// <summary>级联扫描板列表：每行一张发送卡的一个输出口及其接收卡数，下方为上次刷新时间</summary>
     public class Form_ComplexScanBoardList : ModuleForm
     {
+        private readonly DataGridView _grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false };
+        private readonly Label _lastRefresh = new Label { Dock = DockStyle.Bottom };
+
+        public Form_ComplexScanBoardList()
+        {
+            _grid.Columns.Add("Sender", "发送卡");
+            _grid.Columns.Add("Port", "输出口");
+            _grid.Columns.Add("ScannerCount", "接收卡数");
+            Controls.Add(_grid);
+            Controls.Add(_lastRefresh);
+        }
+
         public void SetFrmRegion() { }
-        public void InitGridData(List<EquipmentStateInfo> portList, DateTime? lastRefresh) { }
+
+        public void InitGridData(List<EquipmentStateInfo> portList, DateTime? lastRefresh)
+        {
+            _grid.Rows.Clear();
+            portList.ForEach(p => _grid.Rows.Add(p.SenderIndex + 1, p.PortIndex + 1, p.ScannerCount));
+            _lastRefresh.Text = "刷新时间：" + (lastRefresh.HasValue ? lastRefresh.Value.ToString("yyyy-MM-dd HH:mm:ss") : "-");
+        }
     }
 
     public class Frm_SelectDataBase : ModuleForm

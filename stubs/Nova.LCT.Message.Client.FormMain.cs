@@ -26,7 +26,7 @@ namespace Nova.LCT.Message.Client
         public int HandshakeServerProviderInterval { get; set; }
         public bool IsAutoConnect { get; private set; } = true;
 
-        /// <summary>The server process restarted (the in-process server never does).</summary>
+        /// <summary>The server process restarted (raised when the simulated server starts again).</summary>
         public event EventHandler ServerProcessChanged;
 
         public bool Initalize()

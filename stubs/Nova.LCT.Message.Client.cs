@@ -59,7 +59,9 @@ namespace Nova.LCT.Message.Client
     /// <summary>
     /// Proxy of a local connection. Register connects to the simulated server: it takes the
     /// equipment table and raises CompleteConnectEquipment per port, CompleteConnectAllController and
-    /// EquipmentChangeEvent; when the server's settings cannot be had it raises NotifyRegisterErrEvent.
+    /// EquipmentChangeEvent; when the server's settings cannot be had it raises NotifyRegisterErrEvent;
+    /// while the server is stopped it fails. Until UnRegister the server tells it of a new layout, a stop
+    /// (NotifyRegisterErrEvent) and a start (ServerProcessChanged).
     /// </summary>
     public partial class LCTServerMessageProxy : ILCTServerBaseProxy
     {
@@ -76,6 +78,11 @@ namespace Nova.LCT.Message.Client
         {
             SimulatedController controller = SimulatedController.Instance;
             serverVersion = string.Empty;
+            if (!controller.IsRunning)
+            {
+                IsRegisted = false;
+                return false;
+            }
             if (!controller.IsLoaded && !controller.Load())
             {
                 IsRegisted = false;
@@ -85,6 +92,7 @@ namespace Nova.LCT.Message.Client
             serverVersion = controller.Version;
             EquipmentTable = controller.GetEquipmentTable();
             IsRegisted = true;
+            controller.Attach(this);
             foreach (string portName in EquipmentTable.Keys)
             {
                 CompleteConnectEquipment?.Invoke(this, new ConnectEquipmentEventArgs(portName));
@@ -98,6 +106,30 @@ namespace Nova.LCT.Message.Client
         {
             IsRegisted = false;
             EquipmentTable = new Dictionary<string, EquipmentInfo>();
+            SimulatedController.Instance.Detach(this);
+        }
+
+        /// <summary>The server loaded its layout again: the table is taken anew and EquipmentChangeEvent raised.</summary>
+        internal void OnLayoutLoaded()
+        {
+            lock (EquimentObject)
+            {
+                EquipmentTable = SimulatedController.Instance.GetEquipmentTable();
+            }
+            EquipmentChangeEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The server stopped: the registration is lost and NotifyRegisterErrEvent raised.</summary>
+        internal void OnServerStopped()
+        {
+            IsRegisted = false;
+            NotifyRegisterErrEvent?.Invoke(this, new NotifyRegisterErrorEventArgs("Server stopped"));
+        }
+
+        /// <summary>The server started again (a new server process).</summary>
+        internal void OnServerStarted()
+        {
+            ServerProcessChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public bool SendRequestReadData(PackageRequestReadData request)

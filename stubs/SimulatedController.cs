@@ -6,6 +6,8 @@
 // nothing is), a write stores. Sender 0xFF, output 0xFF and receiving card 0xFFFF (or -1) are broadcast
 // addresses: a write reaches every card they cover, a read is answered by the first of them. A card that
 // is not there, or a receiving card behind an output without link, does not answer (at once).
+// Registered proxies are told when the layout is loaded again and when the server stops or starts; a
+// sending card asked to count (a write at Sender_CountScannerAddr) stores its receiving cards per output.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,6 +70,7 @@ namespace Nova.LCT.Message.Client
                 Version = (string)root.Attribute("Version") ?? string.Empty;
                 IsLoaded = true;
             }
+            Proxies().Where(p => p.IsRegisted).ToList().ForEach(p => p.OnLayoutLoaded());
         }
 
         /// <summary>The sending card at this exact address, or null.</summary>
@@ -122,6 +125,10 @@ namespace Nova.LCT.Message.Client
             {
                 card.Set(addr, data ?? new byte[0]);
             }
+            if (!toScanner && addr == Nova.Equipment.Protocol.TGProtocol.AddressMapping.Sender_CountScannerAddr)
+            {
+                CountScanners(port, sender);
+            }
             return cards.Count > 0;
         }
 
@@ -138,6 +145,60 @@ namespace Nova.LCT.Message.Client
                 .Where(o => o.Link && (allOutputs || o.Index == output))
                 .SelectMany(o => allScanners ? o.Scanners : o.Scanners.Skip(scanner).Take(1));
         }
+
+        #region 已连接的代理：重新载入、停止、启动
+        private readonly List<LCTServerMessageProxy> _proxies = new List<LCTServerMessageProxy>();
+
+        /// <summary>False between Stop and Start: no proxy can register.</summary>
+        public bool IsRunning { get; private set; } = true;
+
+        internal void Attach(LCTServerMessageProxy proxy)
+        {
+            lock (_proxies)
+            {
+                if (!_proxies.Contains(proxy)) _proxies.Add(proxy);
+            }
+        }
+
+        internal void Detach(LCTServerMessageProxy proxy)
+        {
+            lock (_proxies) _proxies.Remove(proxy);
+        }
+
+        /// <summary>The server goes away: each connected proxy loses its registration and raises NotifyRegisterErrEvent.</summary>
+        public void Stop()
+        {
+            IsRunning = false;
+            Proxies().ForEach(p => p.OnServerStopped());
+        }
+
+        /// <summary>The server runs again: proxies can register; each proxy still attached raises ServerProcessChanged.</summary>
+        public void Start()
+        {
+            IsRunning = true;
+            Proxies().ForEach(p => p.OnServerStarted());
+        }
+
+        private List<LCTServerMessageProxy> Proxies()
+        {
+            lock (_proxies) return _proxies.ToList();
+        }
+        #endregion
+
+        #region 接收卡计数（级联扫描板列表）
+        /// <summary>Each addressed sending card stores, per output, how many receiving cards answer behind it (2 bytes, little-endian).</summary>
+        private void CountScanners(string port, int sender)
+        {
+            foreach (SimSender s in FindSenders(port, sender))
+            {
+                foreach (SimOutput o in s.Outputs)
+                {
+                    int count = o.Link ? o.Scanners.Count : 0;
+                    s.Card.Set(Nova.Equipment.Protocol.TGProtocol.AddressMapping.Sender_ScannerCountAddr + (uint)o.Index * 2, (byte)count, (byte)(count >> 8));
+                }
+            }
+        }
+        #endregion
 
         private List<SimSender> FindSenders(string port, int sender)
         {

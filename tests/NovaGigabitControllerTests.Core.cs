@@ -11,6 +11,7 @@ using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.MonitorClientManager;
 using Nova.LCT.GigabitSystem.DataClass;
 using Nova.LCT.GigabitSystem.UI;
+using Nova.LCT.Message.Client;
 using LCT.Global.Global;
 using Xunit;
 
@@ -287,20 +288,30 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bF_bR_ServerLoss_CountsDownAndClosesTheToolWindows()
+    public void bF_bR_ServerLoss_CountsDownAndClosesTheToolWindowsThenReconnects()
     {
         WithMainWindow(f =>
         {
             Assert.True(Pump(() => f.HWCardType == NSCardType.Gigabit));
             Get<ToolStripButton>(f, "toolStripButton_correction").PerformClick();
             var correction = Get<Frm_CorrectionConfig>(f, "_correctionFrm");
-            Raise(f.Proxy, "NotifyRegisterErrEvent", f.Proxy, null);
-            Assert.True(Pump(() => Get<Nova.Windows.Forms.CustomMessageBox>(f, "_countdownForm")?.Visible == true, 3000));
-            Assert.Contains("倒计时：5 s", Get<Nova.Windows.Forms.CustomMessageBox>(f, "_countdownForm").Message);
-            f.GetType().GetField("_currentCount", Any).SetValue(f, 0);
-            Assert.True(Pump(() => correction.IsDisposed, 3000));
-            Assert.False(Get<System.Windows.Forms.Timer>(f, "timer_countDown").Enabled);
-            Get<System.Threading.Timer>(f, "_reRegisterTimer").Change(-1, -1); // no reconnect after this window has gone
+            ILCTServerBaseProxy lost = f.Proxy;
+            try
+            {
+                SimulatedController.Instance.Stop();
+                Assert.True(Pump(() => Get<Nova.Windows.Forms.CustomMessageBox>(f, "_countdownForm")?.Visible == true, 3000));
+                Assert.Contains("倒计时：5 s", Get<Nova.Windows.Forms.CustomMessageBox>(f, "_countdownForm").Message);
+                f.GetType().GetField("_currentCount", Any).SetValue(f, 0);
+                Assert.True(Pump(() => correction.IsDisposed, 3000));
+                Assert.False(Get<System.Windows.Forms.Timer>(f, "timer_countDown").Enabled);
+            }
+            finally
+            {
+                SimulatedController.Instance.Start();
+            }
+            // the retry timer (first try 7 s after the loss) registers a new proxy with the server
+            Assert.True(Pump(() => Connected(f) && f.Proxy != lost, 15000));
+            Get<System.Windows.Forms.Timer>(f, "timer_countDown").Stop();
             Get<Nova.Windows.Forms.CustomMessageBox>(f, "_countdownForm").Dispose(); // the hidden countdown box is not left to later tests
         });
     }

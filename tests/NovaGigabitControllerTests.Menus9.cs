@@ -163,6 +163,11 @@ public partial class NovaGigabitControllerTests
             }
             Call(f, "timerRefrshScanCard_Tick", null, null);
             Assert.True(Get<bool>(f, "AutoRefreshIsFinish"));
+            // the sending card counted the receiving cards behind each output of the shipped layout
+            Assert.Equal(new[] { 2, 1, 0, 0 }, Get<List<EquipmentStateInfo>>(f, "_portListInfo").Select(p => p.ScannerCount));
+            var grid = Get<DataGridView>(list, "_grid");
+            Assert.Equal(new object[] { 1, 2, 1 }, grid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+            Assert.Equal("刷新时间：" + Get<DateTime?>(f, "LastAutoRefreshScanCardFinishDate").Value.ToString("yyyy-MM-dd HH:mm:ss"), Get<Label>(list, "_lastRefresh").Text);
             list.Close();
             Assert.False(timer.Enabled);
             Assert.Equal(0, Get<int>(f, "CurrentRefreshCount"));

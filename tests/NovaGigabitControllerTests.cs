@@ -233,14 +233,16 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bG_DeviceCounters_ShowControllersAndOtherDevicesOfTheSettingsFile()
+    public void bG_DeviceCounters_FollowTheLayoutTheServerLoadsAgain()
     {
-        string settings = "<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM4", "0x1301") + Sender("COM5", "0x1401") + "</Controller>";
         WithMainWindow(f =>
         {
+            Assert.Equal("1", Get<Label>(f, "label_ControlSystemCount").Text);
+            SimulatedController.Instance.LoadXml("<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM4", "0x1301") + Sender("COM5", "0x1401") + "</Controller>");
+            Assert.Equal(3, f.Proxy.EquipmentTable.Count);
             Assert.Equal("2", Get<Label>(f, "label_ControlSystemCount").Text);
             Assert.Equal("1", Get<Label>(f, "label_OtherDeviceCount").Text);
-        }, settings);
+        }, "<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + "</Controller>");
     }
 
     [Fact]

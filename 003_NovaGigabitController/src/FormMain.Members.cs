@@ -420,14 +420,45 @@ namespace Nova.GigabitController
             StartOutsideProgram(Path.Combine(Application.StartupPath, "iCare", "iCare.exe"), _curLangFlag);
         }
 
+        /// <summary>
+        /// 让所选端口的每张发送卡（广播）统计各输出口后的接收卡数，之后的读取取回结果
+        /// </summary>
         private void WriteSenderCardToGetScanerCount()
         {
             SystemLogCtrl.Info(WriteSenderCardToGetScanerCountTag);
+            ScanBoardPosition allSenders = new ScanBoardPosition { SenderIndex = 0xFF, PortIndex = 0xFF, ScanBdIndex = 0xFFFF };
+            CommonMarsTransportOperate.CommonSendCommand(_proxy, SelectedPortNameDefault, DeviceTypes.Sender, allSenders,
+                (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Sender_CountScannerAddr, WriteSenderCardToGetScanerCountTag, new byte[] { 1 });
         }
 
+        /// <summary>
+        /// 读所选端口每张发送卡各输出口的接收卡数（每口 2 字节）到 _portListInfo；本轮最后一次读记下完成时间并刷新列表
+        /// </summary>
         private void ReadScanerCountOfSenderCard()
         {
             SystemLogCtrl.Info(ReadScanerCountOfSenderCardTag);
+            ILCTServerBaseProxy proxy = _proxy;
+            List<EquipmentStateInfo> portList = new List<EquipmentStateInfo>();
+            EquipmentInfo info;
+            if (proxy != null && proxy.EquipmentTable.TryGetValue(SelectedPortNameDefault, out info))
+            {
+                for (int sender = 0; sender < info.EquipmentInfoList.Count; sender++)
+                {
+                    int outputCount = CustomTransform.GetPortNumber(info.EquipmentInfoList[sender].ModuleID);
+                    byte[] counts = CommonMarsTransportOperate.CommonReceiveCommand(proxy, SelectedPortNameDefault, DeviceTypes.Sender, new ScanBoardPosition { SenderIndex = sender },
+                        (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Sender_ScannerCountAddr, ReadScanerCountOfSenderCardTag, outputCount * 2);
+                    for (int output = 0; counts != null && output < outputCount; output++)
+                    {
+                        portList.Add(new EquipmentStateInfo { SenderIndex = sender, PortIndex = output, ScannerCount = counts[output * 2] | counts[output * 2 + 1] << 8 });
+                    }
+                }
+            }
+            _portListInfo = portList;
+            if (CurrentRefreshCount == AutoRefreshMaxCount)
+            {
+                LastAutoRefreshScanCardFinishDate = DateTime.Now;
+                _frm_ComplexScanBoardList.InitGridData(_portListInfo, LastAutoRefreshScanCardFinishDate);
+            }
         }
 
         #endregion
