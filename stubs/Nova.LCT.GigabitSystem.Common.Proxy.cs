@@ -1,11 +1,14 @@
 // Stand-in for the parts of Nova.LCT.GigabitSystem.Common that sit on the LCT-server proxy: the proxy kind FormMain
 // creates for the local (synchronous) system, which also forwards monitoring settings to remote controllers, the
-// payloads it forwards, the sender's 2-megapixel work mode, and the readers/writers of many receiving cards at once.
+// payloads it forwards, the sender's 2-megapixel work mode (read from the port's first sending card at 0x020001E0, an
+// address chosen for the stand-in), and the readers/writers of many receiving cards at once.
 // They talk to the in-process stand-in controller through Nova.LCT.Message.Client and MarsDataSend.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LCT.DataManager.TGDataManager;
 using LCT.Global.Global;
+using LCT.Utils.Models;
 using Nova.LCT.Message.Client;
 using Nova.Message.Common;
 using RSG;
@@ -80,11 +83,15 @@ namespace Nova.LCT.GigabitSystem.Common
             _portName = portName;
         }
 
-        /// <summary>读不到时为 Mode65W</summary>
+        /// <summary>工作模式在发送卡的这个地址（1 字节，01 = Mode220W，其余 = Mode65W；地址为替身所选）</summary>
+        private const uint WorkModeAddr = 0x020001E0;
+
+        /// <summary>读端口第一张发送卡的工作模式；读不到时为 Mode65W，返回 false</summary>
         public bool GetSendWorkMode(out CurWorkMode mode)
         {
-            mode = CurWorkMode.Mode65W;
-            return false;
+            byte[] data = MarsDataSend.ReceiveCommandBySender(_proxy, new ScanBoardPositionNew { SelectedPortName = _portName }, WorkModeAddr, "GetSendWorkMode", 1);
+            mode = data != null && data[0] == 1 ? CurWorkMode.Mode220W : CurWorkMode.Mode65W;
+            return data != null;
         }
     }
 

@@ -1,8 +1,10 @@
 // Stand-in for Nova.LCT.GigabitSystem.CommonInfoAccessor, the accessors that read a port's screen layout, backup links,
 // splitter modules and sending-card settings from the hardware. Each read asks the stand-in controller through the proxy
-// on a worker thread: the display = every receiving card that answers; a sending card whose role byte 0x0200009D is A5
-// backs up the card before it; no splitter modules; model ID / company ID = 0x00000000 / 0x00000002 (2 bytes, little
-// endian); HDMI = audio, DVI select, HD enable at 0x02000040. A port whose first sending card does not answer: Failed.
+// on a worker thread: the display = every receiving card that answers on the outputs of each sending card (as many as
+// CustomTransform.GetPortNumber gives for its model); a sending card whose role byte 0x0200009D is A5 backs up the card
+// before it; a splitter module = a non-zero byte of output N at 0x02000300 + N (address chosen for the stand-in), one
+// SenderModulationInfo each; model ID / company ID = 0x00000000 / 0x00000002 (2 bytes, little endian); HDMI = audio,
+// DVI select, HD enable at 0x02000040. A port whose first sending card does not answer: Failed.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using LCT.DataManager.TGDataManager;
@@ -94,8 +96,9 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
             return Answer(callBack, () =>
             {
                 var display = new ComplexLEDDisplayInfo();
-                for (int s = 0; ReadSender(s, 0, 2) != null; s++)
-                    for (int p = 0; p < 4; p++)
+                byte[] id;
+                for (int s = 0; (id = ReadSender(s, 0, 2)) != null; s++)
+                    for (int p = 0; p < CustomTransform.GetPortNumber(id[0] | id[1] << 8); p++)
                         for (int c = 0; MarsDataSend.ReceiveCommandByScanner(ServerProxy, new ScanBoardPositionNew { SelectedPortName = SelectedPortName, SenderIndex = s, PortIndex = p, ScanBdIndex = c }, 0, "CommonInfo", 2) != null; c++)
                             display.ScanBoardInfoList.Add(new ScanBoardRegionInfo { SenderIndex = (byte)s, PortIndex = (byte)p, ConnectIndex = (ushort)c });
                 var obj = new ScreenDviInfoObj();
@@ -124,11 +127,23 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
 
     public class SenderModulationInfoAccessor : PortInfoAccessor
     {
+        /// <summary>每个输出口一字节（从 0 号口起），非 0 = 接有分线器模组（地址为替身所选）</summary>
+        private const uint ModulationAddr = 0x02000300;
+
         public SenderModulationInfoAccessor(ILCTServerBaseProxy proxy, NSCardType cardType, string portName) : base(proxy, cardType, portName) { }
 
         public HWSoftwareSpaceRes LoadSenderModulationInfoFromHW(CommonInfoCompeleteEventHandler callBack)
         {
-            return Answer(callBack, () => new SenderModulationInfoObject());
+            return Answer(callBack, () =>
+            {
+                var obj = new SenderModulationInfoObject();
+                byte[] id, modules;
+                for (int s = 0; (id = ReadSender(s, 0, 2)) != null; s++)
+                    if ((modules = ReadSender(s, ModulationAddr, CustomTransform.GetPortNumber(id[0] | id[1] << 8))) != null)
+                        foreach (byte module in modules)
+                            if (module != 0) obj.SenderModulationInfoList.Add(new SenderModulationInfo());
+                return obj;
+            });
         }
     }
 

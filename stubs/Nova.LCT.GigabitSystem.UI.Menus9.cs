@@ -1,6 +1,8 @@
 // Stand-in for what FormMain's tool menus (FormMain.9) get back from other modules' windows: the advanced
-// colour window reports that its data is read, the connection-info popup lists the equipment it is handed,
-// and the external-program window keeps a list of programs in a config file and runs the one the user picks.
+// colour window reads the parameter block of a receiving card on the main window's selected port through its
+// proxy and reports when a card has answered (none answering: no report, FormMain's progress box waits for its
+// Cancel), the connection-info popup lists the equipment it is handed, and the external-program window keeps a
+// list of programs in a config file and runs the one the user picks.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,20 +10,28 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using LCT.DataManager.TGDataManager;
+using LCT.Utils.Models;
+using Nova.GigabitController;
 using Nova.LCT.Message.Client;
 
 namespace Nova.LCT.GigabitSystem.UI
 {
     public partial class Form_ProfessorSetting
     {
-        /// <summary>读取数据：读完（界面消息循环中）发出 ReadDataFinishEvent</summary>
+        /// <summary>读取数据（界面消息循环中）：经 ServerProxy 读主窗口所选端口接收卡的参数块，有卡应答才发出 ReadDataFinishEvent</summary>
         private void StartReading()
         {
             Timer reading = new Timer { Interval = 100 };
             reading.Tick += (s, e) =>
             {
                 reading.Dispose();
-                ReadDataFinishEvent?.Invoke();
+                FormMain main = Application.OpenForms.OfType<FormMain>().FirstOrDefault();
+                ScanBoardPositionNew anyScanner = new ScanBoardPositionNew { SelectedPortName = main?.SelectedPortName, SenderIndex = 0xFF, PortIndex = 0xFF, ScanBdIndex = 0xFFFF };
+                if (MarsDataSend.ReceiveCommandByScanner(ServerProxy, anyScanner, AddressMappingScanner.Scanner_ParamAddr, "ProfessorSetting", AddressMappingScanner.Scanner_ParamAddr_length) != null)
+                {
+                    ReadDataFinishEvent?.Invoke();
+                }
             };
             reading.Start();
         }

@@ -1,12 +1,15 @@
 // Stand-in for the small tool windows of other modules that FormMain opens from its menus (login and password dialogs,
 // program loading, relay and light tools, cabinet maintenance, external programs …): plain forms with the members
-// FormMain uses. The login dialog accepts only the password it was given; the password dialog hands back what the
-// user typed.
+// FormMain uses. The user-login dialog accepts only the password it was given, the Ping DR login (no password) only when
+// the selected port's sending card answers; the password dialog hands back what the user typed.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using LCT.DataManager.TGDataManager;
+using LCT.Utils.Models;
+using Nova.GigabitController;
 using Nova.GigabitController.Bll;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.UI;
@@ -16,12 +19,10 @@ using RedundancyDic = System.Collections.Generic.Dictionary<string, System.Colle
 
 namespace Nova.LCT.GigabitSystem.UI
 {
-    /// <summary>带一个密码框和确定、取消按钮的对话框</summary>
-    public class PasswordDialog : ModuleForm
+    /// <summary>带确定、取消按钮的对话框</summary>
+    public class OkCancelDialog : ModuleForm
     {
-        protected readonly TextBox PasswordBox = new TextBox { UseSystemPasswordChar = true, Dock = DockStyle.Top };
-
-        public PasswordDialog()
+        public OkCancelDialog()
         {
             FormBorderStyle = FormBorderStyle.FixedDialog;
             ClientSize = new Size(260, 70);
@@ -30,7 +31,6 @@ namespace Nova.LCT.GigabitSystem.UI
             ok.Click += (s, e) => OnOk();
             Controls.Add(ok);
             Controls.Add(cancel);
-            Controls.Add(PasswordBox);
             AcceptButton = ok;
             CancelButton = cancel;
         }
@@ -38,6 +38,17 @@ namespace Nova.LCT.GigabitSystem.UI
         protected virtual void OnOk()
         {
             DialogResult = DialogResult.OK;
+        }
+    }
+
+    /// <summary>带一个密码框和确定、取消按钮的对话框</summary>
+    public class PasswordDialog : OkCancelDialog
+    {
+        protected readonly TextBox PasswordBox = new TextBox { UseSystemPasswordChar = true, Dock = DockStyle.Top };
+
+        public PasswordDialog()
+        {
+            Controls.Add(PasswordBox);
         }
     }
 
@@ -73,8 +84,17 @@ namespace Nova.LCT.GigabitSystem.UI
         public string Password { get { return PasswordBox.Text; } }
     }
 
-    public class Form_PingDrLogin : PasswordDialog
+    /// <summary>Ping DR 登录（Ping DR + 登录桢 + 版信息桢）：确定时经主窗口的代理读所选端口的发送卡，应答才确定</summary>
+    public class Form_PingDrLogin : OkCancelDialog
     {
+        protected override void OnOk()
+        {
+            FormMain main = Owner as FormMain;
+            if (main != null && MarsDataSend.ReceiveCommandBySender(main.Proxy, new ScanBoardPositionNew { SelectedPortName = main.SelectedPortName }, 0, "PingDrLogin", 2) != null)
+            {
+                DialogResult = DialogResult.OK;
+            }
+        }
     }
 
     /// <summary>主窗口启动位置：两个数值框，确定后交回输入的 X、Y</summary>

@@ -11,6 +11,7 @@ using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.MonitorClientManager;
 using Nova.LCT.GigabitSystem.DataClass;
 using Nova.LCT.GigabitSystem.UI;
+using Nova.LCT.Message.Client;
 using LCT.Global.Global;
 using Xunit;
 
@@ -115,15 +116,20 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A09_DeviceInfo_ReadsTheReceivingCardFunctions()
+    public void A09_DeviceInfo_ReadsTheReceivingCardFunctionsAndTheSendersWorkMode()
     {
+        string settings = File.ReadAllText(SimulatedController.SettingsFile).Replace("<Register Addr=\"0x08000100\">01</Register>",
+            "<Register Addr=\"0x08000100\">03</Register><Register Addr=\"0x020001E0\">01</Register>"); // sender: 2-megapixel, Mode220W
         WithMainWindow(f =>
         {
             Assert.True(Pump(() => f.SelectedPortName == "COM3"));
             Call(f, "DeviceInfoOpreate");
+            CurWorkMode mode = CommonGlobal.TwoMillionMode;
             CommonGlobal.TwoMillionMode = CurWorkMode.Mode65W; // DeviceInfoOpreate's process-wide mode, back for the other tests
+            CommonGlobal.IsSupportTwoMillionSend = false;
+            Assert.Equal(CurWorkMode.Mode220W, mode);
             Assert.Equal(Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType.CurNcpFile, Get<Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType>(f, "_curScanBdState"));
-        });
+        }, settings);
     }
 
     [Fact]
@@ -150,7 +156,8 @@ public partial class NovaGigabitControllerTests
     public void A11_bH_bI_PortReads_CollectTheScreenBackupAndModulationOfEachPort()
     {
         string settings = "<Controller Version='1.0.0'><Port Name='COM3'>"
-            + "<Sender ModuleID='0x1301' SN='A'><Output Index='0'><Scanner /><Scanner /></Output><Output Index='1'><Scanner /></Output></Sender>"
+            + "<Sender ModuleID='0x1301' SN='A'><Register Addr='0x02000300'>00 01</Register>" // a splitter module on output 1
+            + "<Output Index='0'><Scanner /><Scanner /></Output><Output Index='1'><Scanner /></Output></Sender>"
             + "<Sender ModuleID='0x1301' SN='B'><Register Addr='0x0200009D'>A5</Register></Sender></Port></Controller>";
         WithMainWindow(f =>
         {
@@ -159,7 +166,9 @@ public partial class NovaGigabitControllerTests
             Assert.Equal(new[] { "0/0/0", "0/0/1", "0/1/0" }, display.ScanBoardInfoList.Select(r => r.SenderIndex + "/" + r.PortIndex + "/" + r.ConnectIndex));
             Assert.Equal(1, f.SenderReduInfoDic["COM3"].Single().SlaveSenderIndex);
             Assert.Equal("COM3", f.SelectedPortName);
-            Assert.True(Pump(() => f.SenderModulationInfoDic != null && f.SenderModulationInfoDic["COM3"].Count == 0));
+            Assert.True(Pump(() => f.SenderModulationInfoDic != null && f.SenderModulationInfoDic.ContainsKey("COM3")));
+            Assert.Single(f.SenderModulationInfoDic["COM3"]);
+            Assert.Contains("COM3", f._notifyList);
         }, settings);
     }
 

@@ -194,16 +194,25 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C26_ColorRestore_WaitsForTheReadThenOpensTheProfessorWindow()
+    public void C26_ColorRestore_WaitsForAReceivingCardsAnswerThenOpensTheProfessorWindow()
     {
         WithOwnDialogs(f =>
         {
+            bool waited = false;
+            Dialog<QuateRel.UI.Form_ProcessingEx>(d =>
+            {
+                Pump(() => false, 1000); // no receiving card answers: the progress box stays until cancelled
+                waited = !d.IsDisposed && d.Visible;
+                Press(d, "Cancel");
+            }, () => Opened<Form_ProfessorSetting>(Click(f, "ToolStripMenuItem_colorRestore")).Dispose());
+            Assert.True(waited);
+            SimulatedController.Instance.Load(); // the shipped layout, with receiving cards
             var professor = Opened<Form_ProfessorSetting>(Click(f, "ToolStripMenuItem_colorRestore"));
             Assert.True(Get<Form>(f, "_processForm").IsDisposed);
             Assert.Same(f.Proxy, professor.ServerProxy);
             Assert.Same(Get<object>(f, "_chipInherentPropertyDict"), professor.ScreenGainStepInfoDict);
             Assert.Equal(0, Get<int>(f, "_stripBtLockState"));
-        });
+        }, "<Controller Version='1.0.0'><Port Name='COM3'><Sender ModuleID='0x1301' SN='A'><Output Index='0' /></Sender></Port></Controller>");
     }
 
     [Fact]

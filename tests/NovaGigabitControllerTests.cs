@@ -337,6 +337,23 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
+    public void C18_PingDrLogin_StandsOnlyWhenTheSelectedPortsSendingCardAnswers()
+    {
+        WithMainWindow(f =>
+        {
+            Action login = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_PingDrLogin").PerformClick;
+            bool refused = false;
+            SimulatedController.Instance.LoadXml("<Controller Version='1.0.0'>" + Sender("COM4", "0x1301") + "</Controller>"); // COM3's card is gone
+            Dialog<Nova.LCT.GigabitSystem.UI.Form_PingDrLogin>(d => { Press(d, "OK"); refused = d.DialogResult == DialogResult.None; d.Close(); }, login);
+            Assert.True(refused);
+            Assert.Equal(UserLoginType.UserLogin_Default, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
+            SimulatedController.Instance.Load();
+            Dialog<Nova.LCT.GigabitSystem.UI.Form_PingDrLogin>(d => Press(d, "OK"), login);
+            Assert.Equal(UserLoginType.Development, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
+        });
+    }
+
+    [Fact]
     public void bQ_Logout_ReturnsToTheDefaultUser()
     {
         WithMainWindow(f =>
