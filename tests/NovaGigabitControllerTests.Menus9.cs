@@ -31,8 +31,8 @@ public partial class NovaGigabitControllerTests
                 {
                     f.Show();
                     Assert.True(Pump(() => Connected(f)), "main window did not connect");
-                    body(f);
-                    f.Close();
+                    try { body(f); }
+                    finally { f.Close(); }
                 }
             }
             catch (Exception e) { error = e; }

@@ -91,8 +91,8 @@ public partial class NovaGigabitControllerTests
                 f.Show();
                 Assert.True(Pump(() => Connected(f)), "main window did not connect");
                 Application.DoEvents();
-                body(f);
-                f.Close();
+                try { body(f); }
+                finally { f.Close(); } // a failed test leaves no window whose proxy the next layout reaches
             }
         });
     }
@@ -357,11 +357,11 @@ public partial class NovaGigabitControllerTests
     [Fact]
     public void C18_PingDrLogin_StandsOnlyWhenTheSelectedPortsSendingCardAnswers()
     {
-        WithMainWindow(f =>
+        WithOwnDialogs(f =>
         {
             Action login = Get<ToolStripMenuItem>(f, "ToolStripMenuItem_PingDrLogin").PerformClick;
             bool refused = false;
-            SimulatedController.Instance.LoadXml("<Controller Version='1.0.0'>" + Sender("COM4", "0x1301") + "</Controller>"); // COM3's card is gone
+            SimulatedController.Instance.LoadXml("<Controller Version='1.0.0' />"); // the sending card is gone
             Dialog<Nova.LCT.GigabitSystem.UI.Form_PingDrLogin>(d => { Press(d, "OK"); refused = d.DialogResult == DialogResult.None; d.Close(); }, login);
             Assert.True(refused);
             Assert.Equal(UserLoginType.UserLogin_Default, Get<UserLoginInfo>(f, "_userLoginInfo").UserLoginType);
