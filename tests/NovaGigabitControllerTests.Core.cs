@@ -159,7 +159,7 @@ public partial class NovaGigabitControllerTests
     {
         string settings = "<Controller Version='1.0.0'><Port Name='COM3'>"
             + "<Sender ModuleID='0x1301' SN='A'><Register Addr='0x02000380'>00 01</Register>" // a splitter module on output 1
-            + "<Output Index='0'><Scanner /><Scanner /></Output><Output Index='1'><Scanner /></Output></Sender>"
+            + "<Output Index='0'><Scanner /><Scanner /></Output><Output Index='1'><Scanner /></Output><Output Index='5'><Scanner /></Output></Sender>"
             + "<Sender ModuleID='0x1301' SN='B'><Register Addr='0x0200009D'>A5</Register></Sender></Port></Controller>";
         WithMainWindow(f =>
         {
@@ -171,6 +171,16 @@ public partial class NovaGigabitControllerTests
             Assert.True(Pump(() => f.SenderModulationInfoDic != null && f.SenderModulationInfoDic.ContainsKey("COM3")));
             Assert.Single(f.SenderModulationInfoDic["COM3"]);
             Assert.Contains("COM3", f._notifyList);
+            // a model with six outputs: the read walks them all
+            string models = Path.Combine(TestUtil.NewDir(), "HardwareInfo.xml");
+            File.WriteAllText(models, "<HardwareInfoList><Card ModelId='0x1301' Name='Gigabit' IsSystemController='true' PortNumber='6' /></HardwareInfoList>");
+            Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(models);
+            try
+            {
+                Nova.LCT.Message.Client.SimulatedController.Instance.LoadXml(settings);
+                Assert.True(Pump(() => ((ComplexLEDDisplayInfo)f.AllCommPortLedDisplayDic["COM3"].Single()).ScanBoardInfoList.Any(r => r.PortIndex == 5)));
+            }
+            finally { Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(ConstValue.CONFIG_FOLDER + "HardwareInfo.xml"); }
         }, settings);
     }
 
