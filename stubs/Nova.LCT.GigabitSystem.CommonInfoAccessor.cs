@@ -75,6 +75,13 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
             return MarsDataSend.ReceiveCommandBySender(ServerProxy, new ScanBoardPositionNew { SelectedPortName = SelectedPortName, SenderIndex = sender }, addr, "CommonInfo", length);
         }
 
+        /// <summary>Outputs of the sending card, by the model ID at its register 0; -1 when it does not answer.</summary>
+        protected int SenderOutputs(int sender)
+        {
+            byte[] id = ReadSender(sender, 0, 2);
+            return id == null ? -1 : CustomTransform.GetPortNumber(id[0] | id[1] << 8);
+        }
+
         /// <summary>Answers on a worker thread: OK with read()'s object, Failed when the first sending card does not answer.</summary>
         protected HWSoftwareSpaceRes Answer(CommonInfoCompeleteEventHandler callBack, System.Func<object> read)
         {
@@ -96,9 +103,8 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
             return Answer(callBack, () =>
             {
                 var display = new ComplexLEDDisplayInfo();
-                byte[] id;
-                for (int s = 0; (id = ReadSender(s, 0, 2)) != null; s++)
-                    for (int p = 0; p < CustomTransform.GetPortNumber(id[0] | id[1] << 8); p++)
+                for (int s = 0, outputs; (outputs = SenderOutputs(s)) >= 0; s++)
+                    for (int p = 0; p < outputs; p++)
                         for (int c = 0; MarsDataSend.ReceiveCommandByScanner(ServerProxy, new ScanBoardPositionNew { SelectedPortName = SelectedPortName, SenderIndex = s, PortIndex = p, ScanBdIndex = c }, 0, "CommonInfo", 2) != null; c++)
                             display.ScanBoardInfoList.Add(new ScanBoardRegionInfo { SenderIndex = (byte)s, PortIndex = (byte)p, ConnectIndex = (ushort)c });
                 var obj = new ScreenDviInfoObj();
@@ -137,9 +143,9 @@ namespace Nova.LCT.GigabitSystem.CommonInfoAccessor
             return Answer(callBack, () =>
             {
                 var obj = new SenderModulationInfoObject();
-                byte[] id, modules;
-                for (int s = 0; (id = ReadSender(s, 0, 2)) != null; s++)
-                    if ((modules = ReadSender(s, ModulationAddr, CustomTransform.GetPortNumber(id[0] | id[1] << 8))) != null)
+                byte[] modules;
+                for (int s = 0, outputs; (outputs = SenderOutputs(s)) >= 0; s++)
+                    if ((modules = ReadSender(s, ModulationAddr, outputs)) != null)
                         foreach (byte module in modules)
                             if (module != 0) obj.SenderModulationInfoList.Add(new SenderModulationInfo());
                 return obj;

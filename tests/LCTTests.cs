@@ -3,7 +3,6 @@ using System.Linq;
 using LCT.DataManager.CommonDataManager;
 using LCT.DataManager.TGDataManager;
 using Nova.LCT.GigabitSystem.Common;
-using Nova.LCT.GigabitSystem.Common.HardwareInfo;
 using Nova.LCT.GigabitSystem.UI;
 using Xunit;
 
@@ -30,10 +29,7 @@ public class LCTTests
     [Fact] // 004-A, 006-A
     public void SenderPortLink_ModelWithTwentyOutputs_ReadsTheLinkPastOutput16()
     {
-        string file = System.IO.Path.Combine(TestUtil.NewDir(), "HardwareInfo.xml");
-        System.IO.File.WriteAllText(file, "<HardwareInfoList><Card ModelId='0x1320' PortNumber='20'/></HardwareInfoList>"); // 0x1320: a model ID chosen here
-        Assert.True(HardwareInfoList.ReadFromFile(file));
-        try
+        TestUtil.WithCardModels("<Card ModelId='0x1320' PortNumber='20'/>", () => // 0x1320: a model ID chosen here
         {
             var proxy = Sim.Connect("<Controller><Port Name='COM3'><Sender ModuleID='0x1320'><Output Index='18'/></Sender></Port></Controller>");
             var linked = Enumerable.Range(0, 20).Select(i => i == 18);
@@ -41,8 +37,7 @@ public class LCTTests
             Assert.Equal(linked, links.Single().LinkList);
             Assert.True(new LCT.DataManager.EquipmentManager.EquipmentAcquisition(proxy).DataAcquisition(out var status));
             Assert.Equal(linked, status.Single().PortStatusList.Select(p => p.PortLink));
-        }
-        finally { HardwareInfoList.ReadFromFile(System.AppDomain.CurrentDomain.BaseDirectory + @"config\HardwareInfo.xml"); }
+        });
     }
 
     [Fact]

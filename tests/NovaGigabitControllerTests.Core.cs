@@ -172,15 +172,11 @@ public partial class NovaGigabitControllerTests
             Assert.Single(f.SenderModulationInfoDic["COM3"]);
             Assert.Contains("COM3", f._notifyList);
             // a model with six outputs: the read walks them all
-            string models = Path.Combine(TestUtil.NewDir(), "HardwareInfo.xml");
-            File.WriteAllText(models, "<HardwareInfoList><Card ModelId='0x1301' Name='Gigabit' IsSystemController='true' PortNumber='6' /></HardwareInfoList>");
-            Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(models);
-            try
+            TestUtil.WithCardModels("<Card ModelId='0x1301' Name='Gigabit' IsSystemController='true' PortNumber='6' />", () =>
             {
-                Nova.LCT.Message.Client.SimulatedController.Instance.LoadXml(settings);
+                SimulatedController.Instance.LoadXml(settings);
                 Assert.True(Pump(() => ((ComplexLEDDisplayInfo)f.AllCommPortLedDisplayDic["COM3"].Single()).ScanBoardInfoList.Any(r => r.PortIndex == 5)));
-            }
-            finally { Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(ConstValue.CONFIG_FOLDER + "HardwareInfo.xml"); }
+            });
         }, settings);
     }
 

@@ -27,6 +27,16 @@ static class TestUtil
         return dir;
     }
 
+    /// <summary>以给定的卡型表（&lt;Card …/&gt; 行）运行 body，之后重读程序自带的 config\HardwareInfo.xml</summary>
+    public static void WithCardModels(string cards, Action body)
+    {
+        string file = Path.Combine(NewDir(), "HardwareInfo.xml");
+        File.WriteAllText(file, "<HardwareInfoList>" + cards + "</HardwareInfoList>");
+        if (!Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(file)) throw new InvalidOperationException("card models not read");
+        try { body(); }
+        finally { Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(AppDomain.CurrentDomain.BaseDirectory + @"config\HardwareInfo.xml"); }
+    }
+
     /// <summary>日志目录：在 Linux 上路径中的反斜杠经 MONO_IOMAP 映射</summary>
     public static string Under(string root, string rel) => Path.Combine(root, rel.Replace('\\', Path.DirectorySeparatorChar));
 
