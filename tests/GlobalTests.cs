@@ -24,9 +24,9 @@ public class GlobalTests
     [Fact]
     public void CommonGlobal_HoldsProcessWideFlags()
     {
-        Assert.Equal(CurWorkMode.Mode65W, CommonGlobal.TwoMillionMode);
+        CurWorkMode before = CommonGlobal.TwoMillionMode; // other tests' main windows set it too
         CommonGlobal.TwoMillionMode = CurWorkMode.ArchitectureMode;
         Assert.Equal(CurWorkMode.ArchitectureMode, CommonGlobal.TwoMillionMode);
-        CommonGlobal.TwoMillionMode = CurWorkMode.Mode65W;
+        CommonGlobal.TwoMillionMode = before;
     }
 }
