@@ -57,16 +57,17 @@ public partial class NovaGigabitControllerTests
 
     static bool Connected(FormMain f) => f.Proxy != null && f.Proxy.IsRegisted && Get<bool>(f, "_isConnectServer");
 
-    /// <summary>Runs body on an STA thread; a timer closes any modal window the program opens.</summary>
+    /// <summary>Runs body on an STA thread; a timer closes any modal window the program opens once it was open a whole tick, so a test's own answer comes first.</summary>
     static void Sta(Action body)
     {
         Exception error = null;
         var thread = new Thread(() =>
         {
             var closer = new System.Windows.Forms.Timer { Interval = 500 };
+            var seen = new System.Collections.Generic.HashSet<Form>();
             closer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Modal && !(x is FormMain)).ToList()) form.Close();
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Modal && !(x is FormMain) && !seen.Add(x)).ToList()) form.Close();
             };
             closer.Start();
             try { body(); }
