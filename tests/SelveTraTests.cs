@@ -109,6 +109,22 @@ public class SelveTraTests
         Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Cmd.Done);
     }
 
+    class Handler : BaseCmdHandler { public Thread Worker => _workThread; }
+
+    [Fact]
+    public void CmdHandler_StartedAgainAfterStop_WaitsForCommands()
+    {
+        Cmd.Done.Clear();
+        var handler = new Handler();
+        handler.Start();
+        handler.Stop();
+        handler.Start();
+        Assert.True(TestUtil.WaitFor(() => handler.Worker.ThreadState == (ThreadState.Background | ThreadState.WaitSleepJoin)));
+        handler.OnCmd(new Cmd { N = 8 });
+        Assert.True(TestUtil.WaitFor(() => { lock (Cmd.Done) return Cmd.Done.Contains(8); }));
+        handler.Stop();
+    }
+
     class Job : BaseWorkThreadProcessor
     {
         protected override void Run()

@@ -56,6 +56,7 @@ namespace SelveTra.Other
             OnCmd(null);
             _workThread.Join();
             _eventWait.Close();
+            _eventWait = new AutoResetEvent(false);//再次Start时工作线程要等待新的信号
             if (_workThread?.ThreadState == (ThreadState.Background | ThreadState.WaitSleepJoin))
             {
                 _workThread?.Interrupt();
