@@ -149,6 +149,26 @@ public class SelveTraTests
         job.Stop();
     }
 
+    class Loop : BaseWorkThreadProcessor
+    {
+        public ManualResetEvent Began = new ManualResetEvent(false), Ended = new ManualResetEvent(false);
+        protected override void Run()
+        {
+            try { Began.Set(); while (true) Thread.Sleep(10); }
+            finally { Ended.Set(); }
+        }
+    }
+
+    [Fact]
+    public void WorkThreadProcessor_StopEndsARunningWorker()
+    {
+        var job = new Loop();
+        job.Start();
+        Assert.True(job.Began.WaitOne(5000));
+        job.Stop();
+        Assert.True(job.Ended.WaitOne(5000));
+    }
+
     static Func<object[], ResultData> Step(List<string> log, string name, ReplyPackageResult r) =>
         args => { lock (log) log.Add(name + args[0]); return new ResultData { ReplyPackageResult = r, ResultMsg = name }; };
 

@@ -101,9 +101,9 @@ namespace SelveTra.Other
         /// </summary>
         public virtual void Stop()
         {
-            // Aborts only a thread whose state is exactly Running; the reference is cleared either
-            // way.
-            if (_workThread != null && _workThread.ThreadState == ThreadState.Running)
+            // Aborts a thread that is still alive (the worker is a background thread, so its state
+            // is never exactly Running); the reference is cleared either way.
+            if (_workThread != null && _workThread.IsAlive)
             {
                 _workThread.Abort();
             }
