@@ -197,6 +197,19 @@ public class SelveTraTests
         Assert.Equal("y", result.ResultMsg);
     }
 
+    [Fact]
+    public void AsyncCommands_ActionThrows_CallBackWithFailure()
+    {
+        var log = new List<string>();
+        ResultData result = null;
+        var done = new ManualResetEvent(false);
+        Func<object[], ResultData> boom = args => throw new InvalidOperationException("boom");
+        new CommonAsyncCommand(new List<Func<object[], ResultData>> { Step(log, "a", ReplyPackageResult.Succeed), boom },
+            r => { result = r; done.Set(); }, new object[] { 1 }).Execute();
+        Assert.True(done.WaitOne(5000));
+        Assert.Equal((ReplyPackageResult.Fail, "boom"), (result.ReplyPackageResult, result.ResultMsg));
+    }
+
     class Ticker : BaseTimer
     {
         public int Count;

@@ -1,4 +1,5 @@
 using Lx.CSharp.Common.Other;
+using Nova.LCT.GigabitSystem.LCTWebService;
 using System;
 using NSCollections = System.Collections.Generic;
 using System.ComponentModel;
@@ -99,6 +100,10 @@ namespace SelveTra.Other.AsyncCommand
             // once.
             _asyncWork.Stop();
             _asyncWork = null;
+            if (e.Error != null)//业务逻辑抛出异常，按失败回调
+            {
+                _result = new ResultData() { ReplyPackageResult = ReplyPackageResult.Fail, ResultMsg = e.Error.Message };
+            }
             _resultAction.Invoke(_result);
             _result = null;
         }
