@@ -208,6 +208,12 @@ public class SelveTraTests
             r => { result = r; done.Set(); }, new object[] { 1 }).Execute();
         Assert.True(done.WaitOne(5000));
         Assert.Equal((ReplyPackageResult.Fail, "boom"), (result.ReplyPackageResult, result.ResultMsg));
+
+        done.Reset();
+        new UIAsyncCommand(new List<Func<object[], ResultData>> { Step(log, "x", ReplyPackageResult.Succeed), boom },
+            new List<string> { "tip" }, r => { result = r; done.Set(); }, null, null, new object[] { 2 }).Execute();
+        Assert.True(done.WaitOne(5000));
+        Assert.Equal((ReplyPackageResult.Fail, "boom"), (result.ReplyPackageResult, result.ResultMsg));
     }
 
     class Ticker : BaseTimer

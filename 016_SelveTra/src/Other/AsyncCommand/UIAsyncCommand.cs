@@ -3,6 +3,7 @@ using NSCollections = System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Lx.CSharp.Common.Other;
+using Nova.LCT.GigabitSystem.LCTWebService;
 namespace SelveTra.Other.AsyncCommand
 {
     /// <summary>
@@ -107,6 +108,10 @@ namespace SelveTra.Other.AsyncCommand
             });
             _asyncWork.Stop();
             _asyncWork = null;
+            if (e.Error != null)//业务逻辑抛出异常，按失败回调
+            {
+                _result = new ResultData() { ReplyPackageResult = ReplyPackageResult.Fail, ResultMsg = e.Error.Message };
+            }
             _resultAction.Invoke(_result);
             _result = null;
         }
