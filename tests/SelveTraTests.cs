@@ -125,6 +125,18 @@ public class SelveTraTests
         handler.Stop();
     }
 
+    [Fact]
+    public void CmdHandler_StopBeforeStart_LaterStartStillRunsCommands()
+    {
+        Cmd.Done.Clear();
+        var handler = new BaseCmdHandler();
+        handler.Stop();
+        handler.Start();
+        handler.OnCmd(new Cmd { N = 9 });
+        Assert.True(TestUtil.WaitFor(() => { lock (Cmd.Done) return Cmd.Done.Contains(9); }));
+        handler.Stop();
+    }
+
     class Job : BaseWorkThreadProcessor
     {
         protected override void Run()

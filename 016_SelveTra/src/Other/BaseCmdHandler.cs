@@ -53,6 +53,8 @@ namespace SelveTra.Other
         /// </summary>
         public override void Stop()
         {
+            if (_workThread == null)//未启动，不留停止标记
+                return;
             OnCmd(null);
             _workThread.Join();
             _eventWait.Close();
