@@ -196,9 +196,9 @@ namespace SelveTra.Log
                                 time = time.AddDays(-maxRemainDay);
                                 if (nowTime <= Convert.ToInt32(time.ToString("yyyyMMdd")))
                                 {
-                                    // Deletes under the base directory while listing used the
-                                    // current directory; the two must be the same folder.
-                                    Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "log\\" + item.Name, true);
+                                    // Deletes the folder that was listed (under the current
+                                    // directory).
+                                    Directory.Delete(item.FullName, true);
                                 }
                             }
                             catch (Exception ex)
