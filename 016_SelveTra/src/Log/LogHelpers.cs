@@ -218,7 +218,7 @@ namespace SelveTra.Log
                                 // 5 MB = 5 * 1024 * 1024 = 5242880 bytes.
                                 if (item.Length >= (1024 * 1024 * 5))
                                 {
-                                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "log\\" + item.Name);
+                                    File.Delete(item.FullName);
                                     // Stops after the first deleted file.
                                     break;
                                 }
