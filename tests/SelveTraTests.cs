@@ -109,6 +109,34 @@ public class SelveTraTests
         Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Cmd.Done);
     }
 
+    class Handler : BaseCmdHandler { public Thread Worker => _workThread; }
+
+    [Fact]
+    public void CmdHandler_StartedAgainAfterStop_WaitsForCommands()
+    {
+        Cmd.Done.Clear();
+        var handler = new Handler();
+        handler.Start();
+        handler.Stop();
+        handler.Start();
+        Assert.True(TestUtil.WaitFor(() => handler.Worker.ThreadState == (ThreadState.Background | ThreadState.WaitSleepJoin)));
+        handler.OnCmd(new Cmd { N = 8 });
+        Assert.True(TestUtil.WaitFor(() => { lock (Cmd.Done) return Cmd.Done.Contains(8); }));
+        handler.Stop();
+    }
+
+    [Fact]
+    public void CmdHandler_StopBeforeStart_LaterStartStillRunsCommands()
+    {
+        Cmd.Done.Clear();
+        var handler = new BaseCmdHandler();
+        handler.Stop();
+        handler.Start();
+        handler.OnCmd(new Cmd { N = 9 });
+        Assert.True(TestUtil.WaitFor(() => { lock (Cmd.Done) return Cmd.Done.Contains(9); }));
+        handler.Stop();
+    }
+
     class Job : BaseWorkThreadProcessor
     {
         protected override void Run()
@@ -131,6 +159,26 @@ public class SelveTraTests
         Assert.Equal("half", info);
         Assert.Equal("done", result.ResultMsg);
         job.Stop();
+    }
+
+    class Loop : BaseWorkThreadProcessor
+    {
+        public ManualResetEvent Began = new ManualResetEvent(false), Ended = new ManualResetEvent(false);
+        protected override void Run()
+        {
+            try { Began.Set(); while (true) Thread.Sleep(10); }
+            finally { Ended.Set(); }
+        }
+    }
+
+    [Fact]
+    public void WorkThreadProcessor_StopEndsARunningWorker()
+    {
+        var job = new Loop();
+        job.Start();
+        Assert.True(job.Began.WaitOne(5000));
+        job.Stop();
+        Assert.True(job.Ended.WaitOne(5000));
     }
 
     static Func<object[], ResultData> Step(List<string> log, string name, ReplyPackageResult r) =>
@@ -159,6 +207,25 @@ public class SelveTraTests
         Assert.Equal(new[] { "x2", "y2" }, log);
         Assert.Equal(new[] { "tip-x", "tip-y" }, texts);
         Assert.Equal("y", result.ResultMsg);
+    }
+
+    [Fact]
+    public void AsyncCommands_ActionThrows_CallBackWithFailure()
+    {
+        var log = new List<string>();
+        ResultData result = null;
+        var done = new ManualResetEvent(false);
+        Func<object[], ResultData> boom = args => throw new InvalidOperationException("boom");
+        new CommonAsyncCommand(new List<Func<object[], ResultData>> { Step(log, "a", ReplyPackageResult.Succeed), boom },
+            r => { result = r; done.Set(); }, new object[] { 1 }).Execute();
+        Assert.True(done.WaitOne(5000));
+        Assert.Equal((ReplyPackageResult.Fail, "boom"), (result.ReplyPackageResult, result.ResultMsg));
+
+        done.Reset();
+        new UIAsyncCommand(new List<Func<object[], ResultData>> { Step(log, "x", ReplyPackageResult.Succeed), boom },
+            new List<string> { "tip" }, r => { result = r; done.Set(); }, null, null, new object[] { 2 }).Execute();
+        Assert.True(done.WaitOne(5000));
+        Assert.Equal((ReplyPackageResult.Fail, "boom"), (result.ReplyPackageResult, result.ResultMsg));
     }
 
     class Ticker : BaseTimer

@@ -196,9 +196,9 @@ namespace SelveTra.Log
                                 time = time.AddDays(-maxRemainDay);
                                 if (nowTime <= Convert.ToInt32(time.ToString("yyyyMMdd")))
                                 {
-                                    // Deletes under the base directory while listing used the
-                                    // current directory; the two must be the same folder.
-                                    Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "log\\" + item.Name, true);
+                                    // Deletes the folder that was listed (under the current
+                                    // directory).
+                                    Directory.Delete(item.FullName, true);
                                 }
                             }
                             catch (Exception ex)
@@ -218,7 +218,7 @@ namespace SelveTra.Log
                                 // 5 MB = 5 * 1024 * 1024 = 5242880 bytes.
                                 if (item.Length >= (1024 * 1024 * 5))
                                 {
-                                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "log\\" + item.Name);
+                                    File.Delete(item.FullName);
                                     // Stops after the first deleted file.
                                     break;
                                 }

@@ -53,9 +53,12 @@ namespace SelveTra.Other
         /// </summary>
         public override void Stop()
         {
+            if (_workThread == null)//未启动，不留停止标记
+                return;
             OnCmd(null);
             _workThread.Join();
             _eventWait.Close();
+            _eventWait = new AutoResetEvent(false);//再次Start时工作线程要等待新的信号
             if (_workThread?.ThreadState == (ThreadState.Background | ThreadState.WaitSleepJoin))
             {
                 _workThread?.Interrupt();
