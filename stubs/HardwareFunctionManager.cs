@@ -74,12 +74,12 @@ namespace HardwareFunctionManager.Scanborad
             return FunctionFlags.Decode<ScanFunction>(null);
         }
 
-        /// <summary>Reads the function flags of one receiving card; readSuccess is false (all flags false) when it does not answer.</summary>
+        /// <summary>Reads the function flags of one receiving card; readSuccess is false and no dictionary (null) comes back when it does not answer.</summary>
         public Dictionary<ScanFunction, bool> GetRvCardFunction(ILCTServerBaseProxy proxy, ScanBoardPositionNew pos, out bool readSuccess)
         {
             byte[] data = MarsDataSend.ReceiveCommandByScanner(proxy, pos, FunctionFlags.FunctionAddr, "GetRvCardFunction", FunctionFlags.Length<ScanFunction>());
             readSuccess = data != null && data.Length == FunctionFlags.Length<ScanFunction>();
-            return FunctionFlags.Decode<ScanFunction>(readSuccess ? data : null);
+            return readSuccess ? FunctionFlags.Decode<ScanFunction>(data) : null;
         }
     }
 }

@@ -117,6 +117,13 @@ public class BaseDataManagerTests
         Assert.Equal(6, flags.Count(f => !f.Value));
     }
 
+    [Fact]
+    public void ReadScandBoardFunction_CardNotAnswering_Fails()
+    {
+        Assert.False(Manager(Sim.Connect()).ReadScandBoardFunction(Sim.Pos(0, 2, 0), false));
+        Assert.False(ComPortData.Instance.ScanBoardInfo.ScanFuncSuccess);
+    }
+
     [Fact] // 001-G
     public void RestDeviceState_ClearsTheCardFlags()
     {

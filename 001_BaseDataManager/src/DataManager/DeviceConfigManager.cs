@@ -223,7 +223,8 @@ namespace BaseDataManager.DataManager
             }
             if (ComPortData.Instance.ScanBoardInfo == null) ComPortData.Instance.ScanBoardInfo = new ScanBoardData();
             if (ComPortData.Instance.ScanBoardInfo.ScanFunctionDic == null) ComPortData.Instance.ScanBoardInfo.ScanFunctionDic = new Dictionary<ScanFunction, bool>();
-            // The ?. does not guard the loop: a null dictionary still throws when foreach begins.
+            // A failed read gives no dictionary: the stored flags stay and false is returned.
+            if (scanFunction != null)
             foreach (var funcKey in scanFunction?.Keys)
             {
                 if (ComPortData.Instance.ScanBoardInfo.ScanFunctionDic.ContainsKey(funcKey))
