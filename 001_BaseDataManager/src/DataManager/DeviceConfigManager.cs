@@ -167,10 +167,11 @@ namespace BaseDataManager.DataManager
             // is read.
             for (int i = 1; i < senderNum; i++)
             {
-                var senderFunctioni = senderFuncList.GetSenderFunction(this._serverProxy, portName, (byte)i, out readInfoSuccess);
+                var senderFunctioni = senderFuncList.GetSenderFunction(this._serverProxy, portName, (byte)i, out var readInfoSuccessi);
+                readInfoSuccess &= readInfoSuccessi;
                 ComPortData.Instance.ScanBoardInfo.SenderInfo.SendersFunctionDic[i] = senderFunctioni;
             }
-            // Reflects only the last sender read; earlier failures are overwritten.
+            // True only when every sender's read succeeded; SenderFunctionSuccess is sender 0's.
             return readInfoSuccess;
         }
 
