@@ -47,6 +47,15 @@ public class LCTTests
         Assert.Empty(list);
     }
 
+    [Fact] // 004-G
+    public void SenderLinkStatus_CopyTo_ReplacesTheTargetsLinks()
+    {
+        new SenderPortLinkAccessor(Sim.Connect(TwoSenders)).GetSenderPortLinkBySender(Sim.Port, 1, out var links);
+        var target = new LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus();
+        Assert.True(links[0].CopyTo(target) && links[0].CopyTo(target));
+        Assert.Equal(new[] { false, false, false, true }, target.LinkList);
+    }
+
     [Fact] // 004-B
     public void HardWareFirstLink_FindsTheFirstSenderAndPortWithALink()
     {

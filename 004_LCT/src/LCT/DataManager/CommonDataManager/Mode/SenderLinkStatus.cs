@@ -26,12 +26,8 @@ namespace LCT.DataManager.CommonDataManager.Mode
             SenderLinkStatus target = obj as SenderLinkStatus;
             target.Com = Com;
             target.SenderIndex = SenderIndex;
-            // Adds to any existing target list instead of replacing it, so repeated copies make it
-            // grow.
-            if (target.LinkList == null)
-            {
-                target.LinkList = new List<bool>();
-            }
+            // Replaces the target's list, so links it held before are not kept ahead of the copy.
+            target.LinkList = new List<bool>();
             for (int i = 0; i < LinkList?.Count; i++)
             {
                 target.LinkList.Add(LinkList[i]);
