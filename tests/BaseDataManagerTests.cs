@@ -161,4 +161,13 @@ public class BaseDataManagerTests
         Assert.False(new ScanBoardVersionManager().GetScanBoardCardVer(proxy, Sim.Pos(0, 0, 0)).ReadResultInfo);
         Assert.False(new ScanBoardVersionManager().GetScanBoardCardVer(proxy, Sim.Pos(0, 0, 5)).ReadResultInfo);
     }
+
+    [Fact] // 001-I
+    public void SenderData_CopyTo_ReplacesTheTargetsLinks()
+    {
+        Manager(Sim.Connect()).ReadSenderLink();
+        var target = new SenderData();
+        Assert.True(Sender.CopyTo(target) && Sender.CopyTo(target));
+        Assert.Equal(new[] { true, true, false, false }, target.SenderLinks.Single().LinkList);
+    }
 }

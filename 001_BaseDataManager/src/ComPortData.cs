@@ -107,8 +107,8 @@ namespace BaseDataManager
 
             comPortData.SenderRegistSuccess = SenderRegistSuccess;
             comPortData.SenderLinksSuccess = SenderLinksSuccess;
-            // Links are appended to the target's existing list, not replacing it, so copying into
-            // a non-empty target accumulates entries.
+            // Replaces the target's links, so links it held before are not kept ahead of the copy.
+            comPortData.SenderLinks = new List<LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus>();
             for (int i = 0; i < SenderLinks?.Count; i++)
             {
                 LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus senderLink = new LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus();
