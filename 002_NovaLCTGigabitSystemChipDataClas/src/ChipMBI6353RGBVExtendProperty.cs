@@ -598,9 +598,8 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
         {
             get
             {
-                // Each get builds a fresh default table; a table assigned through the setter is
-                // kept in the field but never returned here.
-                return CreateDefineCurrentGainStepInfo();
+                // The same table the gain methods read: the default one, or one set here.
+                return _currentGainStepInfo;
             }
             set
             {
