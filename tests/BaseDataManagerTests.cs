@@ -117,6 +117,13 @@ public class BaseDataManagerTests
         Assert.Equal(6, flags.Count(f => !f.Value));
     }
 
+    [Fact]
+    public void ReadScandBoardFunction_CardNotAnswering_Fails()
+    {
+        Assert.False(Manager(Sim.Connect()).ReadScandBoardFunction(Sim.Pos(0, 2, 0), false));
+        Assert.False(ComPortData.Instance.ScanBoardInfo.ScanFuncSuccess);
+    }
+
     [Fact] // 001-G
     public void RestDeviceState_ClearsTheCardFlags()
     {
@@ -153,5 +160,14 @@ public class BaseDataManagerTests
         Sim.Scanner(0, 0).MaxReply = 1;
         Assert.False(new ScanBoardVersionManager().GetScanBoardCardVer(proxy, Sim.Pos(0, 0, 0)).ReadResultInfo);
         Assert.False(new ScanBoardVersionManager().GetScanBoardCardVer(proxy, Sim.Pos(0, 0, 5)).ReadResultInfo);
+    }
+
+    [Fact] // 001-I
+    public void SenderData_CopyTo_ReplacesTheTargetsLinks()
+    {
+        Manager(Sim.Connect()).ReadSenderLink();
+        var target = new SenderData();
+        Assert.True(Sender.CopyTo(target) && Sender.CopyTo(target));
+        Assert.Equal(new[] { true, true, false, false }, target.SenderLinks.Single().LinkList);
     }
 }

@@ -167,10 +167,11 @@ namespace BaseDataManager.DataManager
             // is read.
             for (int i = 1; i < senderNum; i++)
             {
-                var senderFunctioni = senderFuncList.GetSenderFunction(this._serverProxy, portName, (byte)i, out readInfoSuccess);
+                var senderFunctioni = senderFuncList.GetSenderFunction(this._serverProxy, portName, (byte)i, out var readInfoSuccessi);
+                readInfoSuccess &= readInfoSuccessi;
                 ComPortData.Instance.ScanBoardInfo.SenderInfo.SendersFunctionDic[i] = senderFunctioni;
             }
-            // Reflects only the last sender read; earlier failures are overwritten.
+            // True only when every sender's read succeeded; SenderFunctionSuccess is sender 0's.
             return readInfoSuccess;
         }
 
@@ -223,7 +224,8 @@ namespace BaseDataManager.DataManager
             }
             if (ComPortData.Instance.ScanBoardInfo == null) ComPortData.Instance.ScanBoardInfo = new ScanBoardData();
             if (ComPortData.Instance.ScanBoardInfo.ScanFunctionDic == null) ComPortData.Instance.ScanBoardInfo.ScanFunctionDic = new Dictionary<ScanFunction, bool>();
-            // The ?. does not guard the loop: a null dictionary still throws when foreach begins.
+            // A failed read gives no dictionary: the stored flags stay and false is returned.
+            if (scanFunction != null)
             foreach (var funcKey in scanFunction?.Keys)
             {
                 if (ComPortData.Instance.ScanBoardInfo.ScanFunctionDic.ContainsKey(funcKey))
