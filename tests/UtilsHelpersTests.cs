@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -226,6 +227,23 @@ public class UtilsHelpersTests
             Assert.Null(client.Post(url + "created", "{}"));
         }
         finally { listener.Stop(); }
+    }
+
+    /// <summary>自签的客户端证书（仅公钥）</summary>
+    const string ClientCert = "MIIBejCCAR+gAwIBAgIUEbxzywHfGzRwetfTyGS73ybPTCYwCgYIKoZIzj0EAwIwETEPMA0GA1UEAwwGY2xpZW50MCAXDTI2MTIxNDAxMjUzM1oYDzIxMjYxMTIwMDEyNTMzWjARMQ8wDQYDVQQDDAZjbGllbnQwWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAAQfmfJYNzA7bqm4z58YDH+uEmcPu0Q4We1zzHMkK5OM+oUgJdPUpJK8zBcM0BVIvnFDPLMEE1dTTJv4C2SGDavUo1MwUTAdBgNVHQ4EFgQUxc2eBd3LFmHPQ76sfS+wrXTrogswHwYDVR0jBBgwFoAUxc2eBd3LFmHPQ76sfS+wrXTrogswDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNJADBGAiEAk2FFImVLH5Zdb/9gQIY/oDyPpjIpwZ5nWTZu2VuohmICIQC1PSzRd1yHC3gZsE2BuQpUkR1+NEWfJTBUxFlqdZVGlw==";
+
+    [Fact]
+    public void HttpClientHelper_SetCert509_StillChecksServerCertificates()
+    {
+        var old = ServicePointManager.ServerCertificateValidationCallback;
+        try
+        {
+            new HttpClientHelper().SetCert509(Convert.FromBase64String(ClientCert));
+            var check = ServicePointManager.ServerCertificateValidationCallback;
+            Assert.True(check(null, null, null, SslPolicyErrors.None));
+            Assert.False(check(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+        }
+        finally { ServicePointManager.ServerCertificateValidationCallback = old; }
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Text;
 using Newtonsoft.Json;
 using Nova.LCT.GigabitSystem.Log;
@@ -248,7 +249,7 @@ namespace LCT.Utils.Helpers.HTTP
             _cert509 = new X509Certificate2(buffer);
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
             {
-                return true;
+                return sslPolicyErrors == SslPolicyErrors.None;
             };
         }
 
