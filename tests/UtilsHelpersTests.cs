@@ -333,4 +333,32 @@ public class UtilsHelpersTests
             finally { manager.Stop(); }
         }
     }
+
+    [Fact]
+    public void DhcpServer_NeverLeasesItsOwnAddress()
+    {
+        var manager = new DhcpServerManagerT
+        {
+            MIp = IPAddress.Parse("127.0.0.3"),
+            MnetworkInterface = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback),
+        };
+        using (var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 68)))
+        {
+            client.Client.ReceiveTimeout = 5000;
+            Assert.True(manager.Start(IPAddress.Loopback));
+            try
+            {
+                var offered = new List<byte>();
+                for (byte m = 1; m <= 3; m++)
+                {
+                    var packet = DhcpPacket(1, new byte[] { m, m, m, m, m, m }, null);
+                    client.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, 67));
+                    IPEndPoint from = null;
+                    offered.Add(client.Receive(ref from)[19]);
+                }
+                Assert.Equal(new byte[] { 4, 2, 5 }, offered);   // MIp + 1, the lowest free, then past the server's own .3
+            }
+            finally { manager.Stop(); }
+        }
+    }
 }

@@ -110,8 +110,8 @@ namespace LCT.Utils.Helpers
                 }
             }
             // If no lease exists in this range, the default octet is used. Otherwise the lowest
-            // free octet in 2..254 is taken, so leases .2 and .4 give .3. When all are used, Min
-            // throws and Request logs it without replying.
+            // free octet in 2..254 other than the server's own is taken, so leases .2 and .4 give
+            // .3. When all are used, Min throws and Request logs it without replying.
             if (macT?.Count > 0)
             {
                 var values = new List<byte>();
@@ -120,7 +120,7 @@ namespace LCT.Utils.Helpers
                     values.Add(i);
                 }
 
-                newIpLastPlace = values.Except(macT).Min();
+                newIpLastPlace = values.Except(macT).Except(new[] { MIp.GetAddressBytes()[3] }).Min();
             }
             return new IPAddress(new byte[] { newIpFirstPlace, newIpSecondPlace, newIpThirdPlace, newIpLastPlace });
         }
