@@ -135,6 +135,15 @@ public class UtilsHelpersTests
     }
 
     [Fact]
+    public void ZipFolder_KeepsTheSubfolderFiles()
+    {
+        string zip = Path.Combine(TestUtil.NewDir(), "tree.zip");
+        Assert.True(new ZipInfoHelper().ZipFolder(MakeTree(), zip));
+        using (var z = new ZipFile(zip))
+            Assert.Equal(new[] { "AAA", "BBB" }, z.Cast<ZipEntry>().Select(e => new StreamReader(z.GetInputStream(e)).ReadToEnd()).OrderBy(t => t));
+    }
+
+    [Fact]
     public void Unzip_BadInputFails()
     {
         var helper = new ZipInfoHelper();

@@ -441,7 +441,7 @@ namespace LCT.Utils.Helpers
         private void ZipFolderFunc(string strFile, string zipFilePath)
         {
             Crc32 crc = new Crc32();
-            string[] filenames = Directory.GetFileSystemEntries(strFile);
+            string[] filenames = Directory.GetFiles(strFile, "*", SearchOption.AllDirectories);
             using (ZipOutputStream s = new ZipOutputStream(File.Create(zipFilePath)))
             {
                 s.SetLevel(6);
