@@ -144,6 +144,21 @@ public class UtilsHelpersTests
     }
 
     [Fact]
+    public void UnZipBytes_PassesOverDirectoryEntries()
+    {
+        var bytes = new MemoryStream();
+        using (var s = new ZipOutputStream(bytes))
+        {
+            s.PutNextEntry(new ZipEntry("sub/"));
+            s.PutNextEntry(new ZipEntry("sub/b.txt"));
+            s.Write(new byte[] { 0x42 }, 0, 1);
+        }
+        string dir = TestUtil.NewDir();
+        Assert.True(new ZipInfoHelper().UnZipBytes(bytes.ToArray(), dir, true));
+        Assert.Equal("B", File.ReadAllText(Path.Combine(dir, "sub", "b.txt")));
+    }
+
+    [Fact]
     public void Unzip_BadInputFails()
     {
         var helper = new ZipInfoHelper();

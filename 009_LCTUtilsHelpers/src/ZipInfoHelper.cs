@@ -329,7 +329,7 @@ namespace LCT.Utils.Helpers
                     string direct = Path.GetDirectoryName(entry.Name);
                     String fileName = Path.GetFileName(entry.Name);
 
-                    if (string.IsNullOrEmpty(fileName)) { return false; }
+                    if (string.IsNullOrEmpty(fileName)) { continue; }
 
                     EnsureInsideFolder(entryPath + _pathStr, entryPath + _pathStr + entry.Name);
                     var entryfilepath = GetUnZipPath(entry.Name, entryPath, fileName);
