@@ -288,6 +288,20 @@ public class UtilsHelpersTests
     }
 
     [Fact]
+    public void DoBat_StopScriptRunsToItsEnd()
+    {
+        string scripts = TestUtil.Under(Application.StartupPath, "Xcenter\\scripts");
+        Directory.CreateDirectory(scripts);
+        string stop = Path.Combine(scripts, "stop_xcenter.bat"), mark = Path.Combine(scripts, "stopped.txt");
+        File.Delete(mark);
+        File.WriteAllText(stop, "#!/bin/sh\nsleep 1\ntouch " + mark + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + stop).WaitForExit();
+
+        BatHelper.DoBat(BatHelper.XcenterBATStop_Path);
+        Assert.True(File.Exists(mark));
+    }
+
+    [Fact]
     public void NetworkTracker_SkipsInterfacesWithGateway()
     {
         var tracker = new NetworkInterfaceChangeTracker();

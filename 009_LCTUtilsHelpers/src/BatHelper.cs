@@ -46,9 +46,10 @@ namespace LCT.Utils.Helpers
                 }
                 else
                 {
-                    // The stop script is launched first; then the start script's process tree and
-                    // the stop script's own tree are killed.
+                    // The stop script is launched and runs to its end first; then the start script's
+                    // process tree and the stop script's own tree are killed.
                     _endProcess = Process.Start(processStartInfo);
+                    _endProcess?.WaitForExit();
                     if (_startProcess != null)
                     {
                         KillProcess(_startProcess);
