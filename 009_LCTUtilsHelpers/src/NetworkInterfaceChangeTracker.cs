@@ -46,6 +46,7 @@ namespace LCT.Utils.Helpers
                 item.Stop();
             }
             dhcpServerManagerTs.Clear();
+            dhcpServerManagerT = null;
         }
 
         /// <summary>
