@@ -253,6 +253,19 @@ public class UtilsHelpersTests
         finally { listener.Stop(); }
     }
 
+    [Fact]
+    public void HttpClientHelper_GetAndPutSendOneBearerToken()
+    {
+        var (listener, url) = StartEcho();
+        try
+        {
+            var client = new HttpClientHelper();
+            Assert.Equal("GET||Bearer tk||", client.Get(url + "g", "tk"));
+            Assert.Equal("PUT||Bearer tk||{}", client.PUT(url + "p", "{}", "tk"));
+        }
+        finally { listener.Stop(); }
+    }
+
     /// <summary>自签的客户端证书（仅公钥）</summary>
     const string ClientCert = "MIIBejCCAR+gAwIBAgIUEbxzywHfGzRwetfTyGS73ybPTCYwCgYIKoZIzj0EAwIwETEPMA0GA1UEAwwGY2xpZW50MCAXDTI2MTIxNDAxMjUzM1oYDzIxMjYxMTIwMDEyNTMzWjARMQ8wDQYDVQQDDAZjbGllbnQwWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAAQfmfJYNzA7bqm4z58YDH+uEmcPu0Q4We1zzHMkK5OM+oUgJdPUpJK8zBcM0BVIvnFDPLMEE1dTTJv4C2SGDavUo1MwUTAdBgNVHQ4EFgQUxc2eBd3LFmHPQ76sfS+wrXTrogswHwYDVR0jBBgwFoAUxc2eBd3LFmHPQ76sfS+wrXTrogswDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNJADBGAiEAk2FFImVLH5Zdb/9gQIY/oDyPpjIpwZ5nWTZu2VuohmICIQC1PSzRd1yHC3gZsE2BuQpUkR1+NEWfJTBUxFlqdZVGlw==";
 

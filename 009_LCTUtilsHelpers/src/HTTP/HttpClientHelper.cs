@@ -27,7 +27,6 @@ namespace LCT.Utils.Helpers.HTTP
             if (!String.IsNullOrEmpty(token))
             {
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
-                request.Headers.Add("Authorization", token);
             }
 
             string content = HttpResponseResult(request);
@@ -183,7 +182,6 @@ namespace LCT.Utils.Helpers.HTTP
             if (!String.IsNullOrEmpty(token))
             {
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
-                request.Headers.Add("Authorization", token);
             }
 
             //设置编写input的内容
