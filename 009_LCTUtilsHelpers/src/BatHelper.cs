@@ -53,6 +53,7 @@ namespace LCT.Utils.Helpers
                     if (_startProcess != null)
                     {
                         KillProcess(_startProcess);
+                        _startProcess = null;
                     }
                     if (_endProcess != null)
                     {
