@@ -102,8 +102,10 @@ namespace LCT.Utils.Helpers
             // caller's loop carries on.
             try
             {
-                Process process = Process.GetProcessById(pid);
-                process?.Kill();
+                using (Process process = Process.GetProcessById(pid))
+                {
+                    process?.Kill();
+                }
             }
             catch (Exception ex)
             {
