@@ -209,7 +209,10 @@ namespace LCT.Utils.Helpers
                 while ((zipEntry = zipInputStream.GetNextEntry()) != null)
                 {
                     //解压缩指定的路径
-                    unZipDestination += "/";
+                    if (!unZipDestination.EndsWith("/"))
+                    {
+                        unZipDestination += "/";
+                    }
                     //壓縮的文件名
                     string fileName = Path.GetFileName(zipEntry.Name);
                     EnsureInsideFolder(unZipDestination, unZipDestination + zipEntry.Name);
