@@ -122,6 +122,10 @@ namespace LCT.Utils.Helpers
                     }
 
                     GetDhcpManager(ni, address);
+                    if (dhcpServerManagerT != null)
+                    {
+                        break;
+                    }
                 }
             }
         }
