@@ -203,7 +203,7 @@ public class UtilsHelpersTests
                 byte[] bytes = Encoding.UTF8.GetBytes(text);
                 try
                 {
-                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/created" ? 201 : 200;
+                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/missing" ? 404 : 200;
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     ctx.Response.Close();
                 }
@@ -248,7 +248,7 @@ public class UtilsHelpersTests
             Assert.StartsWith("POST||tk|", client.Post(url + "p", "{}", "tk"));
             Assert.StartsWith("PUT||Bearer tk", client.PUT(url + "p", "{}", "tk"));
             Assert.Contains("|{}", client.PostAddHeaders(url + "p", "{}"));
-            Assert.Null(client.Post(url + "created", "{}"));
+            Assert.Null(client.Post(url + "missing", "{}"));
         }
         finally { listener.Stop(); }
     }

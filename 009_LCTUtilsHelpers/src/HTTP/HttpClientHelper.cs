@@ -210,7 +210,7 @@ namespace LCT.Utils.Helpers.HTTP
             {
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    if ((int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
                     {
                         using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                         {
