@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -134,6 +135,30 @@ public class UtilsHelpersTests
     }
 
     [Fact]
+    public void ZipFolder_KeepsTheSubfolderFiles()
+    {
+        string zip = Path.Combine(TestUtil.NewDir(), "tree.zip");
+        Assert.True(new ZipInfoHelper().ZipFolder(MakeTree(), zip));
+        using (var z = new ZipFile(zip))
+            Assert.Equal(new[] { "AAA", "BBB" }, z.Cast<ZipEntry>().Select(e => new StreamReader(z.GetInputStream(e)).ReadToEnd()).OrderBy(t => t));
+    }
+
+    [Fact]
+    public void UnZipBytes_PassesOverDirectoryEntries()
+    {
+        var bytes = new MemoryStream();
+        using (var s = new ZipOutputStream(bytes))
+        {
+            s.PutNextEntry(new ZipEntry("sub/"));
+            s.PutNextEntry(new ZipEntry("sub/b.txt"));
+            s.Write(new byte[] { 0x42 }, 0, 1);
+        }
+        string dir = TestUtil.NewDir();
+        Assert.True(new ZipInfoHelper().UnZipBytes(bytes.ToArray(), dir, true));
+        Assert.Equal("B", File.ReadAllText(Path.Combine(dir, "sub", "b.txt")));
+    }
+
+    [Fact]
     public void Unzip_BadInputFails()
     {
         var helper = new ZipInfoHelper();
@@ -178,7 +203,7 @@ public class UtilsHelpersTests
                 byte[] bytes = Encoding.UTF8.GetBytes(text);
                 try
                 {
-                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/created" ? 201 : 200;
+                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/missing" ? 404 : 200;
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     ctx.Response.Close();
                 }
@@ -223,9 +248,39 @@ public class UtilsHelpersTests
             Assert.StartsWith("POST||tk|", client.Post(url + "p", "{}", "tk"));
             Assert.StartsWith("PUT||Bearer tk", client.PUT(url + "p", "{}", "tk"));
             Assert.Contains("|{}", client.PostAddHeaders(url + "p", "{}"));
-            Assert.Null(client.Post(url + "created", "{}"));
+            Assert.Null(client.Post(url + "missing", "{}"));
         }
         finally { listener.Stop(); }
+    }
+
+    [Fact]
+    public void HttpClientHelper_GetAndPutSendOneBearerToken()
+    {
+        var (listener, url) = StartEcho();
+        try
+        {
+            var client = new HttpClientHelper();
+            Assert.Equal("GET||Bearer tk||", client.Get(url + "g", "tk"));
+            Assert.Equal("PUT||Bearer tk||{}", client.PUT(url + "p", "{}", "tk"));
+        }
+        finally { listener.Stop(); }
+    }
+
+    /// <summary>自签的客户端证书（仅公钥）</summary>
+    const string ClientCert = "MIIBejCCAR+gAwIBAgIUEbxzywHfGzRwetfTyGS73ybPTCYwCgYIKoZIzj0EAwIwETEPMA0GA1UEAwwGY2xpZW50MCAXDTI2MTIxNDAxMjUzM1oYDzIxMjYxMTIwMDEyNTMzWjARMQ8wDQYDVQQDDAZjbGllbnQwWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAAQfmfJYNzA7bqm4z58YDH+uEmcPu0Q4We1zzHMkK5OM+oUgJdPUpJK8zBcM0BVIvnFDPLMEE1dTTJv4C2SGDavUo1MwUTAdBgNVHQ4EFgQUxc2eBd3LFmHPQ76sfS+wrXTrogswHwYDVR0jBBgwFoAUxc2eBd3LFmHPQ76sfS+wrXTrogswDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNJADBGAiEAk2FFImVLH5Zdb/9gQIY/oDyPpjIpwZ5nWTZu2VuohmICIQC1PSzRd1yHC3gZsE2BuQpUkR1+NEWfJTBUxFlqdZVGlw==";
+
+    [Fact]
+    public void HttpClientHelper_SetCert509_StillChecksServerCertificates()
+    {
+        var old = ServicePointManager.ServerCertificateValidationCallback;
+        try
+        {
+            new HttpClientHelper().SetCert509(Convert.FromBase64String(ClientCert));
+            var check = ServicePointManager.ServerCertificateValidationCallback;
+            Assert.True(check(null, null, null, SslPolicyErrors.None));
+            Assert.False(check(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+        }
+        finally { ServicePointManager.ServerCertificateValidationCallback = old; }
     }
 
     [Fact]
@@ -243,6 +298,20 @@ public class UtilsHelpersTests
         Assert.True(TestUtil.WaitFor(() => File.Exists(mark) && File.ReadAllText(mark).Trim().Length > 0));
         Assert.Equal(System.Diagnostics.Process.GetCurrentProcess().Id.ToString(), File.ReadAllText(mark).Trim());
         BatHelper.DoBat(BatHelper.XcenterBATStop_Path);
+    }
+
+    [Fact]
+    public void DoBat_StopScriptRunsToItsEnd()
+    {
+        string scripts = TestUtil.Under(Application.StartupPath, "Xcenter\\scripts");
+        Directory.CreateDirectory(scripts);
+        string stop = Path.Combine(scripts, "stop_xcenter.bat"), mark = Path.Combine(scripts, "stopped.txt");
+        File.Delete(mark);
+        File.WriteAllText(stop, "#!/bin/sh\nsleep 1\ntouch " + mark + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + stop).WaitForExit();
+
+        BatHelper.DoBat(BatHelper.XcenterBATStop_Path);
+        Assert.True(File.Exists(mark));
     }
 
     [Fact]
@@ -311,6 +380,34 @@ public class UtilsHelpersTests
                 byte[] self = Ask(1, new byte[] { 7, 7, 7, 7, 7, 7 }, Dns.GetHostName());
                 Assert.Equal(new byte[] { 127, 0, 0, 1 }, self.Skip(16).Take(4).ToArray());    // own host gets the server address
                 Assert.Equal(2, manager.Mleases.Count);
+            }
+            finally { manager.Stop(); }
+        }
+    }
+
+    [Fact]
+    public void DhcpServer_NeverLeasesItsOwnAddress()
+    {
+        var manager = new DhcpServerManagerT
+        {
+            MIp = IPAddress.Parse("127.0.0.3"),
+            MnetworkInterface = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback),
+        };
+        using (var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 68)))
+        {
+            client.Client.ReceiveTimeout = 5000;
+            Assert.True(manager.Start(IPAddress.Loopback));
+            try
+            {
+                var offered = new List<byte>();
+                for (byte m = 1; m <= 3; m++)
+                {
+                    var packet = DhcpPacket(1, new byte[] { m, m, m, m, m, m }, null);
+                    client.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, 67));
+                    IPEndPoint from = null;
+                    offered.Add(client.Receive(ref from)[19]);
+                }
+                Assert.Equal(new byte[] { 4, 2, 5 }, offered);   // MIp + 1, the lowest free, then past the server's own .3
             }
             finally { manager.Stop(); }
         }

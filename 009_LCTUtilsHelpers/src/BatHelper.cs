@@ -46,12 +46,14 @@ namespace LCT.Utils.Helpers
                 }
                 else
                 {
-                    // The stop script is launched first; then the start script's process tree and
-                    // the stop script's own tree are killed.
+                    // The stop script is launched and runs to its end first; then the start script's
+                    // process tree and the stop script's own tree are killed.
                     _endProcess = Process.Start(processStartInfo);
+                    _endProcess?.WaitForExit();
                     if (_startProcess != null)
                     {
                         KillProcess(_startProcess);
+                        _startProcess = null;
                     }
                     if (_endProcess != null)
                     {
@@ -100,8 +102,10 @@ namespace LCT.Utils.Helpers
             // caller's loop carries on.
             try
             {
-                Process process = Process.GetProcessById(pid);
-                process?.Kill();
+                using (Process process = Process.GetProcessById(pid))
+                {
+                    process?.Kill();
+                }
             }
             catch (Exception ex)
             {

@@ -46,6 +46,7 @@ namespace LCT.Utils.Helpers
                 item.Stop();
             }
             dhcpServerManagerTs.Clear();
+            dhcpServerManagerT = null;
         }
 
         /// <summary>
@@ -121,6 +122,10 @@ namespace LCT.Utils.Helpers
                     }
 
                     GetDhcpManager(ni, address);
+                    if (dhcpServerManagerT != null)
+                    {
+                        break;
+                    }
                 }
             }
         }

@@ -209,7 +209,10 @@ namespace LCT.Utils.Helpers
                 while ((zipEntry = zipInputStream.GetNextEntry()) != null)
                 {
                     //解压缩指定的路径
-                    unZipDestination += "/";
+                    if (!unZipDestination.EndsWith("/"))
+                    {
+                        unZipDestination += "/";
+                    }
                     //壓縮的文件名
                     string fileName = Path.GetFileName(zipEntry.Name);
                     EnsureInsideFolder(unZipDestination, unZipDestination + zipEntry.Name);
@@ -329,7 +332,7 @@ namespace LCT.Utils.Helpers
                     string direct = Path.GetDirectoryName(entry.Name);
                     String fileName = Path.GetFileName(entry.Name);
 
-                    if (string.IsNullOrEmpty(fileName)) { return false; }
+                    if (string.IsNullOrEmpty(fileName)) { continue; }
 
                     EnsureInsideFolder(entryPath + _pathStr, entryPath + _pathStr + entry.Name);
                     var entryfilepath = GetUnZipPath(entry.Name, entryPath, fileName);
@@ -441,7 +444,7 @@ namespace LCT.Utils.Helpers
         private void ZipFolderFunc(string strFile, string zipFilePath)
         {
             Crc32 crc = new Crc32();
-            string[] filenames = Directory.GetFileSystemEntries(strFile);
+            string[] filenames = Directory.GetFiles(strFile, "*", SearchOption.AllDirectories);
             using (ZipOutputStream s = new ZipOutputStream(File.Create(zipFilePath)))
             {
                 s.SetLevel(6);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Text;
 using Newtonsoft.Json;
 using Nova.LCT.GigabitSystem.Log;
@@ -26,7 +27,6 @@ namespace LCT.Utils.Helpers.HTTP
             if (!String.IsNullOrEmpty(token))
             {
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
-                request.Headers.Add("Authorization", token);
             }
 
             string content = HttpResponseResult(request);
@@ -182,7 +182,6 @@ namespace LCT.Utils.Helpers.HTTP
             if (!String.IsNullOrEmpty(token))
             {
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
-                request.Headers.Add("Authorization", token);
             }
 
             //设置编写input的内容
@@ -211,7 +210,7 @@ namespace LCT.Utils.Helpers.HTTP
             {
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    if ((int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
                     {
                         using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                         {
@@ -248,7 +247,7 @@ namespace LCT.Utils.Helpers.HTTP
             _cert509 = new X509Certificate2(buffer);
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
             {
-                return true;
+                return sslPolicyErrors == SslPolicyErrors.None;
             };
         }
 
