@@ -172,6 +172,17 @@ public class MultiProgramUpdatingTests
         Assert.Equal(new[] { "B4A1B_V1.0.0.1.rbf" }, files);
     }
 
+    [Fact]
+    public void MatchProgram_Mrv532ReadForTheCloud_NoRemark_MatchFails()
+    {
+        var proxy = Sim.Connect();
+        Sim.Scanner(0, 0).Set(0, 0x17, 0x48);
+        new Matching(proxy, Sim.Port).GetScanBdId(true, out _, out _);
+        var package = new MultiPackage { ScannerConfig = new List<ScannerConfigItem> { Config("4817", @"pkg\C4817\C4817_V1.0.0.1.rbf", (1, "10"), (0, "20")) } };
+        Assert.Equal(AutoMatchResult.MatchFail, new Matching().MatchProgram("", 0x4817, true, 0x20, 0x10, package, out var files));
+        Assert.Empty(files);
+    }
+
     [Fact] // 014-G
     public void LocalFiles_SelectBestAndDataSource_OwnModelFirstNewestFirst()
     {

@@ -278,9 +278,9 @@ namespace MultiProgramUpdating.BLL
                 {
                     if (modelId == _idDh7508 || modelId == _idDh7512 || modelId == _idMrv532)
                     {
-                        // Requires ScanBdVersion to have been read for this card. It is null if
-                        // the remark read never succeeded.
-                        string remark = ScanBdVersion.Remark;
+                        // ScanBdVersion is null if the remark read never succeeded; an unread
+                        // remark then matches no folder.
+                        string remark = ScanBdVersion?.Remark ?? string.Empty;
                         MatchIcDependName(remark, decode, _decodeIcType, scannerConfig, icItem, ref decodeFile);
                         MatchIcDependName(remark, driver, _driverIcType, scannerConfig, icItem, ref driverFile);
                     }
