@@ -183,6 +183,17 @@ public class MultiProgramUpdatingTests
         Assert.Empty(files);
     }
 
+    [Fact]
+    public void MatchProgram_Dh7508WhoseRemarkReadFails_DoesNotUseTheRemarkReadBefore()
+    {
+        var proxy = Sim.Connect();
+        new Matching(proxy, Sim.Port).GetScanBdId(false, out _, out _);
+        Sim.Scanner(0, 0).MaxReply = 100;
+        new Matching(proxy, Sim.Port).GetScanBdId(false, out _, out _);
+        Assert.Equal(AutoMatchResult.MatchFail, new Matching().MatchProgram("", Dh7508, true, 0x20, 0x10, Package(), out var files));
+        Assert.Empty(files);
+    }
+
     [Fact] // 014-G
     public void LocalFiles_SelectBestAndDataSource_OwnModelFirstNewestFirst()
     {

@@ -45,8 +45,8 @@ namespace MultiProgramUpdating.BLL
         private const int _driverIcType = 0;
 
         /// <summary>
-        /// Set only when the remark read succeeds for one of the three listed models. It keeps its
-        /// previous value otherwise, so a later match can see another card's remark.
+        /// Cleared by each GetScanBdId and set only when the remark read succeeds for one of the
+        /// three listed models, so a match never sees another card's remark.
         /// </summary>
         public static VersionItem ScanBdVersion { get; private set; }
 
@@ -84,6 +84,7 @@ namespace MultiProgramUpdating.BLL
             // -1 unless this is a cloud upgrade of an MRV532.
             modelId = -1;
             hardwarID = -1;
+            ScanBdVersion = null;
             if (_serverProxy == null || _serverProxy.EquipmentTable == null
                 || !_serverProxy.EquipmentTable.ContainsKey(this._selectedPortName))
                 return false;
@@ -108,7 +109,7 @@ namespace MultiProgramUpdating.BLL
                 modelId = (data[0]) + (data[1] << 8);
                 ModelId = modelId;
                 // In this branch the hardware ID is read instead of the remark, so ScanBdVersion
-                // is not refreshed for that case.
+                // stays null for that case.
                 if (isCloudUpgrade && ModelId == _idMrv532)
                 {
                     hardwarID = GetHardwarID(firstLinkScanBdPos);
