@@ -382,7 +382,8 @@ namespace Nova.LCT.Ncp.Manager
                 _frmSendToHW.Invoke(new MethodInvoker(() => Step_StartUpdate(ResultBase)));
                 return;
             }
-            ProcessFrmShow(ShowType.Open, StartUpdate);
+            // ProgramUpdate has already opened the progress dialog; only its text is set here.
+            ProcessFrmShow(ShowType.Reset, StartUpdate);
         }
         private void Step_TurnToStartUpdate(StepResultBase ResultBase)
         {
