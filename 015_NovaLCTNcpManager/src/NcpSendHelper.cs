@@ -267,6 +267,9 @@ namespace Nova.LCT.Ncp.Manager
             }
             CloseProcessForm();
             CustomMessageBox.ShowCustomMessageBox(_frmSendToHW, _strSupportNCP, "", MessageBoxButtons.OK, MessageBoxIconType.Error);
+            OnEndUpdateProgram();
+            HardwareFileHandle.DeleteHardwareTampDirectory();
+            lockerUpdate.Set();
         }
 
         private void Step_Going(StepResultBase ResultBase)
