@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.Message.Client;
 using Nova.LCT.Ncp.Manager;
 using Xunit;
 
@@ -62,7 +63,7 @@ public class NcpManagerTests
     }
 
     /// <summary>Runs a send on the UI thread of a shown owner form, as the NCP window does.</summary>
-    private static bool OnForm(System.Func<NcpSendHelper, bool> send)
+    private static bool OnForm(System.Func<NcpSendHelper, bool> send, ILCTServerBaseProxy proxy = null)
     {
         bool result = false;
         TestUtil.RunSta(() =>
@@ -70,7 +71,7 @@ public class NcpManagerTests
             using (var owner = new Form())
             {
                 owner.Show();
-                result = send(new NcpSendHelper(Sim.Connect(), Sim.Port, owner, new Hashtable()));
+                result = send(new NcpSendHelper(proxy ?? Sim.Connect(), Sim.Port, owner, new Hashtable()));
             }
         });
         return result;
@@ -150,6 +151,19 @@ public class NcpManagerTests
         Assert.True(OnForm(h => h.SendIntelligentNCPBinFileToScanner(new List<ScanBoardPosition> { Pos(0, 1), Pos(1, 0) }, cabinet.cabinetBinFilePath)));
         Assert.Equal(new byte[] { 0xCA, 0xB1 }, Sim.Scanner(1, 0).Get(ParamAddr, 2));
         Assert.False(OnForm(h => h.SendIntelligentNCPBinFileToScanner(new List<ScanBoardPosition> { Pos(2, 0) }, cabinet.cabinetBinFilePath)));
+    }
+
+    /// <summary>A proxy whose writes fail with a communication error, as when the server link drops.</summary>
+    private class LinkLostProxy : LCTServerMessageProxy, ILCTServerBaseProxy
+    {
+        public new bool SendRequestWriteData(Nova.Message.Common.PackageRequestWriteData request) => throw new IOException("link lost");
+    }
+
+    [Fact]
+    public void SendIntelligentNCPBinFileToScanner_SendThrows_FailsAndClosesTheDialog()
+    {
+        var cabinet = Cabinet();
+        Assert.False(OnForm(h => h.SendIntelligentNCPBinFileToScanner(new List<ScanBoardPosition> { Pos(0, 1) }, cabinet.cabinetBinFilePath), new LinkLostProxy()));
     }
 
     [Fact] // 015-I

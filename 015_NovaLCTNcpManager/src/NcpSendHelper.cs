@@ -729,9 +729,9 @@ namespace Nova.LCT.Ncp.Manager
             })
                 .ContinueWith(res =>
                 {
-                    // If ScannerBinFileSend throws, res.Result rethrows here inside the
-                    // continuation. lockerUpdate is then never set, and the caller keeps waiting.
-                    sendResult = res.Result;
+                    // A send that throws counts as failed, so the dialog still closes and
+                    // lockerUpdate is still set.
+                    sendResult = !res.IsFaulted && res.Result;
                     CloseProcessForm();
 
                     // Setting the event here releases the WaitOne below. The same event also ends
@@ -781,7 +781,7 @@ namespace Nova.LCT.Ncp.Manager
             })
    .ContinueWith(res =>
    {
-       sendResult = res.Result;
+       sendResult = !res.IsFaulted && res.Result;
        CloseProcessForm();
 
        this.lockerUpdate.Set();
@@ -871,7 +871,7 @@ namespace Nova.LCT.Ncp.Manager
             })
                     .ContinueWith(res =>
                     {
-                        sendResult = res.Result;
+                        sendResult = !res.IsFaulted && res.Result;
                         CloseProcessForm();
                     });
 
