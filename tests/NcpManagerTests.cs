@@ -242,6 +242,14 @@ public class NcpManagerTests
         Assert.True(helper.CompareVerScBd(new List<ScanBoardPosition> { Pos(0, 0) }, fpga));
     }
 
+    [Fact]
+    public void CompareVerScBd_SenderEntryWithAMismatch_IsNotOverwrittenByALaterMatch()
+    {
+        var fpga = new List<VersionItem> { new VersionItem { VersionType = EVersionType.FPGA, VersionName = "4.0.1.0", Remark = "RC A4654_V4.0.1" } };
+        var wholeSender = Pos(SystemAddress.PORT_BROADCAST_ADDRESS, SystemAddress.SCANBOARD_BROADCAST_ADDRESS);
+        Assert.False(new NcpSendHelper(Sim.Connect(), Sim.Port).CompareVerScBd(new List<ScanBoardPosition> { wholeSender, Pos(0, 0) }, fpga));
+    }
+
     [Fact] // 015-N
     public void SenderAllSendNew_WalksEveryLinkedPort_OrStopsAtTheFirstCard()
     {

@@ -1402,9 +1402,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 else if (item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex == SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS)
                 {
-                    // This branch breaks on success rather than on failure, unlike its neighbours.
-                    // Only the CompareRes of the last processed entry decides the result.
-                    if (SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
+                    if (!SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
                     {
                         break;
                     }
