@@ -1211,6 +1211,8 @@ namespace Nova.LCT.Ncp.Manager
             {
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
+                    // SelectDeviceAddrEvent reads this field, so it must be the item being sent.
+                    curScanBdPosListForNCP = item;
                     SystemLogCtrl.Info("【参数调整下发】SendArgsAdjustToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     if (!SendArgsAdjustPara(scanBdPosListForNCP.IndexOf(item), argsAdjustInfoList, item))
                     {
@@ -1234,6 +1236,8 @@ namespace Nova.LCT.Ncp.Manager
             {
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
+                    // SelectDeviceAddrEvent reads this field, so it must be the item being sent.
+                    curScanBdPosListForNCP = item;
                     SystemLogCtrl.Info("【模式下发】SendArgsAdjustToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     if (!SendModeFile(curModeFilePath,scanBdPosListForNCP.IndexOf(item), item))
                     {
