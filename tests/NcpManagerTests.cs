@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.Message.Client;
 using Nova.LCT.Ncp.Manager;
 using Xunit;
 
@@ -62,7 +63,7 @@ public class NcpManagerTests
     }
 
     /// <summary>Runs a send on the UI thread of a shown owner form, as the NCP window does.</summary>
-    private static bool OnForm(System.Func<NcpSendHelper, bool> send)
+    private static bool OnForm(System.Func<NcpSendHelper, bool> send, ILCTServerBaseProxy proxy = null)
     {
         bool result = false;
         TestUtil.RunSta(() =>
@@ -70,7 +71,7 @@ public class NcpManagerTests
             using (var owner = new Form())
             {
                 owner.Show();
-                result = send(new NcpSendHelper(Sim.Connect(), Sim.Port, owner, new Hashtable()));
+                result = send(new NcpSendHelper(proxy ?? Sim.Connect(), Sim.Port, owner, new Hashtable()));
             }
         });
         return result;
@@ -152,6 +153,19 @@ public class NcpManagerTests
         Assert.False(OnForm(h => h.SendIntelligentNCPBinFileToScanner(new List<ScanBoardPosition> { Pos(2, 0) }, cabinet.cabinetBinFilePath)));
     }
 
+    /// <summary>A proxy whose writes fail with a communication error, as when the server link drops.</summary>
+    private class LinkLostProxy : LCTServerMessageProxy, ILCTServerBaseProxy
+    {
+        public new bool SendRequestWriteData(Nova.Message.Common.PackageRequestWriteData request) => throw new IOException("link lost");
+    }
+
+    [Fact]
+    public void SendIntelligentNCPBinFileToScanner_SendThrows_FailsAndClosesTheDialog()
+    {
+        var cabinet = Cabinet();
+        Assert.False(OnForm(h => h.SendIntelligentNCPBinFileToScanner(new List<ScanBoardPosition> { Pos(0, 1) }, cabinet.cabinetBinFilePath), new LinkLostProxy()));
+    }
+
     [Fact] // 015-I
     public void SendNCPModeFile_SendsTheModeFile()
     {
@@ -226,6 +240,14 @@ public class NcpManagerTests
         Assert.False(helper.CompareVerScBd(new List<ScanBoardPosition> { Pos(2, 0) }, fpga));
         fpga.Add(new VersionItem { VersionType = EVersionType.MCU, VersionName = "0.0.0.0", Remark = "" });
         Assert.True(helper.CompareVerScBd(new List<ScanBoardPosition> { Pos(0, 0) }, fpga));
+    }
+
+    [Fact]
+    public void CompareVerScBd_SenderEntryWithAMismatch_IsNotOverwrittenByALaterMatch()
+    {
+        var fpga = new List<VersionItem> { new VersionItem { VersionType = EVersionType.FPGA, VersionName = "4.0.1.0", Remark = "RC A4654_V4.0.1" } };
+        var wholeSender = Pos(SystemAddress.PORT_BROADCAST_ADDRESS, SystemAddress.SCANBOARD_BROADCAST_ADDRESS);
+        Assert.False(new NcpSendHelper(Sim.Connect(), Sim.Port).CompareVerScBd(new List<ScanBoardPosition> { wholeSender, Pos(0, 0) }, fpga));
     }
 
     [Fact] // 015-N

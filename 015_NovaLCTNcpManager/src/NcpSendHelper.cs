@@ -267,6 +267,9 @@ namespace Nova.LCT.Ncp.Manager
             }
             CloseProcessForm();
             CustomMessageBox.ShowCustomMessageBox(_frmSendToHW, _strSupportNCP, "", MessageBoxButtons.OK, MessageBoxIconType.Error);
+            OnEndUpdateProgram();
+            HardwareFileHandle.DeleteHardwareTampDirectory();
+            lockerUpdate.Set();
         }
 
         private void Step_Going(StepResultBase ResultBase)
@@ -382,7 +385,8 @@ namespace Nova.LCT.Ncp.Manager
                 _frmSendToHW.Invoke(new MethodInvoker(() => Step_StartUpdate(ResultBase)));
                 return;
             }
-            ProcessFrmShow(ShowType.Open, StartUpdate);
+            // ProgramUpdate has already opened the progress dialog; only its text is set here.
+            ProcessFrmShow(ShowType.Reset, StartUpdate);
         }
         private void Step_TurnToStartUpdate(StepResultBase ResultBase)
         {
@@ -725,9 +729,9 @@ namespace Nova.LCT.Ncp.Manager
             })
                 .ContinueWith(res =>
                 {
-                    // If ScannerBinFileSend throws, res.Result rethrows here inside the
-                    // continuation. lockerUpdate is then never set, and the caller keeps waiting.
-                    sendResult = res.Result;
+                    // A send that throws counts as failed, so the dialog still closes and
+                    // lockerUpdate is still set.
+                    sendResult = !res.IsFaulted && res.Result;
                     CloseProcessForm();
 
                     // Setting the event here releases the WaitOne below. The same event also ends
@@ -777,7 +781,7 @@ namespace Nova.LCT.Ncp.Manager
             })
    .ContinueWith(res =>
    {
-       sendResult = res.Result;
+       sendResult = !res.IsFaulted && res.Result;
        CloseProcessForm();
 
        this.lockerUpdate.Set();
@@ -867,7 +871,7 @@ namespace Nova.LCT.Ncp.Manager
             })
                     .ContinueWith(res =>
                     {
-                        sendResult = res.Result;
+                        sendResult = !res.IsFaulted && res.Result;
                         CloseProcessForm();
                     });
 
@@ -1207,6 +1211,8 @@ namespace Nova.LCT.Ncp.Manager
             {
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
+                    // SelectDeviceAddrEvent reads this field, so it must be the item being sent.
+                    curScanBdPosListForNCP = item;
                     SystemLogCtrl.Info("【参数调整下发】SendArgsAdjustToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     if (!SendArgsAdjustPara(scanBdPosListForNCP.IndexOf(item), argsAdjustInfoList, item))
                     {
@@ -1230,6 +1236,8 @@ namespace Nova.LCT.Ncp.Manager
             {
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
+                    // SelectDeviceAddrEvent reads this field, so it must be the item being sent.
+                    curScanBdPosListForNCP = item;
                     SystemLogCtrl.Info("【模式下发】SendArgsAdjustToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     if (!SendModeFile(curModeFilePath,scanBdPosListForNCP.IndexOf(item), item))
                     {
@@ -1398,9 +1406,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 else if (item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex == SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS)
                 {
-                    // This branch breaks on success rather than on failure, unlike its neighbours.
-                    // Only the CompareRes of the last processed entry decides the result.
-                    if (SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
+                    if (!SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
                     {
                         break;
                     }
