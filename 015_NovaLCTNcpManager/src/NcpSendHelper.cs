@@ -820,7 +820,7 @@ namespace Nova.LCT.Ncp.Manager
             })
                     .ContinueWith(res =>
                     {
-                        sendResult = res.Result;
+                        sendResult = !res.IsFaulted && res.Result;
                         CloseProcessForm();
 
                         this.lockerUpdate.Set();
