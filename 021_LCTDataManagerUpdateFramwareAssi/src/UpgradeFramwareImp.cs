@@ -524,7 +524,9 @@ namespace LCT.DataManager.UpdateFramwareAssist
             }
             else
             {
-                ProcessFrmShow(ShowType.IsShow, GetLanguageStringTip("StartUpdate", "开始更新程序..."));
+                // The progress dialog opened at the start is still up and the worker waits in Invoke,
+                // so only its text changes; a new modal dialog here would hold the worker until closed.
+                ProcessFrmShow(ShowType.IsChangeInfo, GetLanguageStringTip("StartUpdate", "开始更新程序..."));
             }
         }
 
