@@ -35,6 +35,11 @@ public class GammaCoreProcessTests
         Assert.Equal(4000, t.G_GammaTable[0]); // TBS module board, 24-bit aligned
         Assert.Equal(1024, t.G_GammaTable.Length);
 
+        card.Set(AddressMappingScanner.Scanner_GammaBase_G_Addr, 0x34, 0x12);
+        Assert.True(Read(proxy, HDEnableMode.HD8Bit, false, true, GammaSource.GetBoxGamma, out t));
+        Assert.Equal(0x1234, t.G_GammaTable[0]); // multimode box gamma: the plain 8-bit layout, read as 8-bit
+        Assert.Equal(256, t.G_GammaTable.Length);
+
         Sim.Sender().Set(0x0E102000, 0x78, 0x56, 0x34, 0x12);
         Assert.True(Read(proxy, HDEnableMode.ReadScanGamma90, false, false, GammaSource.GetBoxGamma, out t));
         Assert.Equal(0x12345678, t.G_GammaTable[0]); // the sending card at its fixed 90 Hz addresses

@@ -114,10 +114,9 @@ namespace GammaCoreProcess
             Array.Copy(gammaData, gammaAddr.GammaTableAddrLen, _greenGammaTable, 0, gammaAddr.GammaTableAddrLen);
             Array.Copy(gammaData, gammaAddr.GammaTableAddrLen*2, _blueGammaTable, 0, gammaAddr.GammaTableAddrLen);
 
-            // Multimode high depth only reaches this method when the source is not GetBoxGamma, or
-            // through the HD mode branch, and then uses the TBS conversion instead of the 8/10-bit
-            // one.
-            if (_isMultimodeHighDepth)
+            // As in GetGammaAddr, multimode high depth reads the TBS layout, and takes the TBS
+            // conversion, only when the source is not GetBoxGamma; box gamma is the plain 8/10-bit one.
+            if (_isMultimodeHighDepth && _gammaSource != GammaSource.GetBoxGamma)
             {
                 gammaTable = GetTBSGammaTable();
             }
