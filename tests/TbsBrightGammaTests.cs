@@ -86,6 +86,12 @@ public class TbsBrightGammaTests
         Sim.Sender().Set(AddressMapping.ScannerVideoSourceFormatAddr, 0x10);
         Assert.True(p.GetVideoSourceFormat());
         Assert.Equal(GammaSource.Bit8, p.gammaType);
+        Sim.Sender().Set(AddressMapping.ScannerVideoSourceFormatAddr, 0x01);
+        Assert.True(p.GetVideoSourceFormat());
+        Assert.Equal(GammaSource.Bit10, p.gammaType);
+        Sim.Sender().Set(AddressMapping.ScannerVideoSourceFormatAddr, 0x11);
+        Assert.True(p.GetVideoSourceFormat());
+        Assert.Equal(GammaSource.Bit10HDR, p.gammaType);
         Sim.Sender().Set(AddressMapping.ScannerVideoSourceFormatAddr, 0x02);
         Assert.False(p.GetVideoSourceFormat());
         adapter.SetServerProxyDic(SoftwareSystemType.Server, null);

@@ -710,9 +710,10 @@ namespace TbsBrightGamma
                     if (null != bT && bT.Length > 0)
                     {
                         // Only the low nibble of the first byte selects the source: 0 means 8-bit
-                        // and 1 means 10-bit. Any other value gives Max and a false result.
+                        // and 1 means 10-bit, HDR when bit 4 of the byte is set as well. Any other
+                        // value gives Max and a false result.
                         byte highByte = (byte)(((int)bT[0]) & 0x0f);
-                        byte lowByte = (byte)(((int)bT[0]) << 4);
+                        byte lowByte = (byte)(((int)bT[0]) & 0xf0);
 
                         switch ((int)highByte)
                         {
