@@ -61,9 +61,10 @@ namespace ScanBoardFormatPainter
             byte[] headInfo = System.Text.Encoding.ASCII.GetBytes("RCCB");//"RCCB"
             streem.Write(headInfo, 0, headInfo.Length);
             // Leaves bytes 4..63 for the header fields patched in after the records are written;
-            // the first record always starts at offset 64, and the gap reads back as zeros once
-            // data follows.
+            // the first record always starts at offset 64, and the gap reads back as zeros, also
+            // when no record follows.
             streem.Seek(64, SeekOrigin.Begin);
+            streem.SetLength(64);
 
             foreach (var item in items)//遍历需要发送下去的内容
             {
