@@ -119,7 +119,7 @@ public class GammaCoreProcessTests
     [Fact] // 012-D
     public void SmallMaths_GreyLevelsDepthAndXbitPick()
     {
-        Assert.Equal(new byte[] { 11, 13, 16, 12 }, new[] { 1000, 5000, 65536, 70000 }.Select(GammaDealCore.GetGrayScaleByGclkNumPerRef));
+        Assert.Equal(new byte[] { 11, 13, 16, 16 }, new[] { 1000, 5000, 65536, 70000 }.Select(GammaDealCore.GetGrayScaleByGclkNumPerRef));
         var board = Board();
         Assert.Equal(14, GammaDealCore.TransforGrayDepth18Bit(board, 14));
         board.IsSupport18BitGammaV2 = board.Enable18BitModel = true;

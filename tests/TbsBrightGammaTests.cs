@@ -105,7 +105,7 @@ public class TbsBrightGammaTests
         Assert.Equal(new byte[] { 0x00, 0x40, 0xD1, 0x48 }, p.GammaT(new[] { 0x12345 }, 4, 0, 18));
         Assert.Equal(new byte[] { 0x01, 0x00 }, p.GammaT(new[] { 0x12345 }, 2, 1));
         Assert.Equal(13, p.GetGrayScaleByGclkNumPerRef(5000));
-        Assert.Equal(12, p.GetGrayScaleByGclkNumPerRef(100000));
+        Assert.Equal(16, p.GetGrayScaleByGclkNumPerRef(100000));
 
         bool ok;
         var low = p.GetGammaArr(out ok, new GammaParameter { gamma = 2.2, lumratio = 1, gamma_max = 4000, low_effect = 1 }, 8, 0, 16, 14);

@@ -220,8 +220,8 @@ namespace GammaCoreProcess
             byte grayScale = 12;
 
             // Each range covers one power of two. For example, 5000 falls in [4096, 8192) and
-            // gives 13. Anything below 2048, including negatives, gives 11. Values above 65536
-            // match no range and keep the initial 12.
+            // gives 13. Anything below 2048, including negatives, gives 11, and anything from
+            // 32768 up gives 16.
             if (maxGammaValueInt < 2048)
             {
                 grayScale = 11;
@@ -242,7 +242,7 @@ namespace GammaCoreProcess
             {
                 grayScale = 15;
             }
-            else if (maxGammaValueInt >= 32768 && maxGammaValueInt <= 65536)
+            else if (maxGammaValueInt >= 32768)
             {
                 grayScale = 16;
             }

@@ -587,9 +587,8 @@ namespace TbsBrightGamma
         }
 
         /// <summary>
-        /// Returns the number of bits needed to hold maxGammaValue, with a floor of 11. For
-        /// example, 3000 gives 12 and 5000 gives 13. Values above 65536 and negative values fall
-        /// back to 12 and 11.
+        /// Returns the number of bits needed to hold maxGammaValue, with a floor of 11 and a cap of
+        /// 16. For example, 3000 gives 12 and 5000 gives 13. Negative values give 11.
         /// </summary>
         public byte GetGrayScaleByGclkNumPerRef(int maxGammaValue)
         {
@@ -605,7 +604,7 @@ namespace TbsBrightGamma
                 grayValue = 14;
             else if (currentMaxGammaValue >= 16384 && currentMaxGammaValue < 32768)
                 grayValue = 15;
-            else if (currentMaxGammaValue >= 32768 && currentMaxGammaValue <= 65536)
+            else if (currentMaxGammaValue >= 32768)
                 grayValue = 16;
 
             return grayValue;
