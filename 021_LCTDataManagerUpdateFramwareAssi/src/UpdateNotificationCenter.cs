@@ -55,9 +55,10 @@ namespace LCT.DataManager.UpdateFramwareAssist
         {
 
             //执行回调
-            if (_updateCallBack == null) { return; }
+            UpdateCallBack callBack = _updateCallBack;
+            if (callBack == null) { return; }
             // If no callback is registered, messages are dropped without error.
-            _updateCallBack(sender, Message);
+            callBack(sender, Message);
         }
     }
 }
