@@ -26,7 +26,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
                 if (_messageCenter != null) return _messageCenter;
                 lock (_objLock)
                 {
-                    _messageCenter = new UpdateNotificationCenter();
+                    if (_messageCenter == null) _messageCenter = new UpdateNotificationCenter();
                 }
                 return _messageCenter;
             }
