@@ -62,6 +62,8 @@ namespace LCT.DataManager.UpdateFramwareAssist
                 //3.匹配ChipID
                 string matchItem = String.Empty;
                 num = 0;
+                // An empty list matches nothing, as when every entry has been checked.
+                if (results.Count == 0) return false;
                 // Entries are scanned from last to first, so a later entry in the config wins over
                 // an earlier one for the same chip.
                 for (int i = results.Count - 1; i >= 0; i--)
