@@ -51,39 +51,47 @@ namespace LCT.DataManager.UpdateFramwareAssist
             //有整包版本配置文件
             if (File.Exists(json_file_name))
             {
-                // GroupPackConfig.ini is read as JSON, and its ScannerConfig array lists the
-                // packages.
-                var objectInfo = (Newtonsoft.Json.JsonConvert.DeserializeObject(File.ReadAllText(json_file_name, Encoding.UTF8)) as Newtonsoft.Json.Linq.JToken).ToObject<dynamic>();
-                Newtonsoft.Json.Linq.JObject[] targets = (objectInfo?.ScannerConfig as Newtonsoft.Json.Linq.JToken).ToObject<Newtonsoft.Json.Linq.JObject[]>();
-
-                //2.获取第一级节点的字段
-                ParseProgramFile(results, targets);
-
-                //3.匹配ChipID
-                string matchItem = String.Empty;
-                num = 0;
-                // An empty list matches nothing, as when every entry has been checked.
-                if (results.Count == 0) return false;
-                // Entries are scanned from last to first, so a later entry in the config wins over
-                // an earlier one for the same chip.
-                for (int i = results.Count - 1; i >= 0; i--)
+                try
                 {
-                    // A package matches when it supports a ChipType of 0 with a ChipCode equal to
-                    // the value read from ChipID.cfg. ChipID.cfg is read again for every entry.
-                    var result = results[i].ChipTuples.Where(item => item.Item2 == 0&& item.Item1 == LoadMatchingChip(MatchingFileNamePath));
-                    matchItem = result.Count() > 0 ? results[i].PackagePath : string.Empty;
-                    if (!string.IsNullOrEmpty(matchItem))
-                    {
-                        break; ;
-                    }
-                    num++;
-                    // False once every entry has been checked with no match.
-                    if (num >= results.Count) return false;
-                }
+                    // GroupPackConfig.ini is read as JSON, and its ScannerConfig array lists the
+                    // packages.
+                    var objectInfo = (Newtonsoft.Json.JsonConvert.DeserializeObject(File.ReadAllText(json_file_name, Encoding.UTF8)) as Newtonsoft.Json.Linq.JToken).ToObject<dynamic>();
+                    Newtonsoft.Json.Linq.JObject[] targets = (objectInfo?.ScannerConfig as Newtonsoft.Json.Linq.JToken).ToObject<Newtonsoft.Json.Linq.JObject[]>();
 
-                MatchingChipPath = matchItem;
-                IsMatchingChipProgram = true;
-                return true;
+                    //2.获取第一级节点的字段
+                    ParseProgramFile(results, targets);
+
+                    //3.匹配ChipID
+                    string matchItem = String.Empty;
+                    num = 0;
+                    // An empty list matches nothing, as when every entry has been checked.
+                    if (results.Count == 0) return false;
+                    // Entries are scanned from last to first, so a later entry in the config wins over
+                    // an earlier one for the same chip.
+                    for (int i = results.Count - 1; i >= 0; i--)
+                    {
+                        // A package matches when it supports a ChipType of 0 with a ChipCode equal to
+                        // the value read from ChipID.cfg. ChipID.cfg is read again for every entry.
+                        var result = results[i].ChipTuples.Where(item => item.Item2 == 0&& item.Item1 == LoadMatchingChip(MatchingFileNamePath));
+                        matchItem = result.Count() > 0 ? results[i].PackagePath : string.Empty;
+                        if (!string.IsNullOrEmpty(matchItem))
+                        {
+                            break; ;
+                        }
+                        num++;
+                        // False once every entry has been checked with no match.
+                        if (num >= results.Count) return false;
+                    }
+
+                    MatchingChipPath = matchItem;
+                    IsMatchingChipProgram = true;
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    SystemLogCtrl.Error(ex.ToString());
+                    return false;
+                }
             }
             else
             {
