@@ -35,6 +35,11 @@ public class GammaCoreProcessTests
         Assert.Equal(4000, t.G_GammaTable[0]); // TBS module board, 24-bit aligned
         Assert.Equal(1024, t.G_GammaTable.Length);
 
+        card.Set(AddressMappingScanner.Scanner_GammaBase_G_Addr, 0x34, 0x12);
+        Assert.True(Read(proxy, HDEnableMode.HD8Bit, false, true, GammaSource.GetBoxGamma, out t));
+        Assert.Equal(0x1234, t.G_GammaTable[0]); // multimode box gamma: the plain 8-bit layout, read as 8-bit
+        Assert.Equal(256, t.G_GammaTable.Length);
+
         Sim.Sender().Set(0x0E102000, 0x78, 0x56, 0x34, 0x12);
         Assert.True(Read(proxy, HDEnableMode.ReadScanGamma90, false, false, GammaSource.GetBoxGamma, out t));
         Assert.Equal(0x12345678, t.G_GammaTable[0]); // the sending card at its fixed 90 Hz addresses
@@ -114,7 +119,7 @@ public class GammaCoreProcessTests
     [Fact] // 012-D
     public void SmallMaths_GreyLevelsDepthAndXbitPick()
     {
-        Assert.Equal(new byte[] { 11, 13, 16, 12 }, new[] { 1000, 5000, 65536, 70000 }.Select(GammaDealCore.GetGrayScaleByGclkNumPerRef));
+        Assert.Equal(new byte[] { 11, 13, 16, 16 }, new[] { 1000, 5000, 65536, 70000 }.Select(GammaDealCore.GetGrayScaleByGclkNumPerRef));
         var board = Board();
         Assert.Equal(14, GammaDealCore.TransforGrayDepth18Bit(board, 14));
         board.IsSupport18BitGammaV2 = board.Enable18BitModel = true;

@@ -587,9 +587,8 @@ namespace TbsBrightGamma
         }
 
         /// <summary>
-        /// Returns the number of bits needed to hold maxGammaValue, with a floor of 11. For
-        /// example, 3000 gives 12 and 5000 gives 13. Values above 65536 and negative values fall
-        /// back to 12 and 11.
+        /// Returns the number of bits needed to hold maxGammaValue, with a floor of 11 and a cap of
+        /// 16. For example, 3000 gives 12 and 5000 gives 13. Negative values give 11.
         /// </summary>
         public byte GetGrayScaleByGclkNumPerRef(int maxGammaValue)
         {
@@ -605,7 +604,7 @@ namespace TbsBrightGamma
                 grayValue = 14;
             else if (currentMaxGammaValue >= 16384 && currentMaxGammaValue < 32768)
                 grayValue = 15;
-            else if (currentMaxGammaValue >= 32768 && currentMaxGammaValue <= 65536)
+            else if (currentMaxGammaValue >= 32768)
                 grayValue = 16;
 
             return grayValue;
@@ -710,9 +709,10 @@ namespace TbsBrightGamma
                     if (null != bT && bT.Length > 0)
                     {
                         // Only the low nibble of the first byte selects the source: 0 means 8-bit
-                        // and 1 means 10-bit. Any other value gives Max and a false result.
+                        // and 1 means 10-bit, HDR when bit 4 of the byte is set as well. Any other
+                        // value gives Max and a false result.
                         byte highByte = (byte)(((int)bT[0]) & 0x0f);
-                        byte lowByte = (byte)(((int)bT[0]) << 4);
+                        byte lowByte = (byte)(((int)bT[0]) & 0xf0);
 
                         switch ((int)highByte)
                         {

@@ -26,7 +26,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
                 if (_messageCenter != null) return _messageCenter;
                 lock (_objLock)
                 {
-                    _messageCenter = new UpdateNotificationCenter();
+                    if (_messageCenter == null) _messageCenter = new UpdateNotificationCenter();
                 }
                 return _messageCenter;
             }
@@ -55,9 +55,10 @@ namespace LCT.DataManager.UpdateFramwareAssist
         {
 
             //执行回调
-            if (_updateCallBack == null) { return; }
+            UpdateCallBack callBack = _updateCallBack;
+            if (callBack == null) { return; }
             // If no callback is registered, messages are dropped without error.
-            _updateCallBack(sender, Message);
+            callBack(sender, Message);
         }
     }
 }
