@@ -234,6 +234,17 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
+    public void bE_AsynchronousSystem_InitializesANetProxy()
+    {
+        WithMainWindow(f =>
+        {
+            Call(f, "InitalizeServerProxy", SelveTra.SystemType.Asynchronouss);
+            Assert.IsType<LCTServerNetProxy>(f.Proxy);
+            Assert.Equal(SelveTra.SystemType.Asynchronouss, QuateRel.Global.G_SystemType);
+        });
+    }
+
+    [Fact]
     public void bG_DeviceCounters_FollowTheLayoutTheServerLoadsAgain()
     {
         WithMainWindow(f =>

@@ -579,6 +579,8 @@ namespace Nova.GigabitController
             }
             else if (sysType == SystemType.Asynchronouss)
             {
+                Proxy = new LCTServerNetProxy();
+                _curSystemType = SystemType.Asynchronouss;
             }
             // The global system type mirrors _curSystemType after every proxy creation.
             Global.G_SystemType = _curSystemType;
