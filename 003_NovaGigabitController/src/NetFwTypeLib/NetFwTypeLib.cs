@@ -106,9 +106,30 @@ namespace NetFwTypeLib
 	[TypeIdentifier]
 	public interface INetFwAuthorizedApplications : IEnumerable
 	{
+		/// <summary>
+		/// The interface is dual, so calls go by vtable slot: every member up to the last one used
+		/// is declared in the order of the COM interface.
+		/// </summary>
+		[DispId(1)]
+		int Count
+		{
+			[DispId(1)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+		}
+
 		[DispId(2)]
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		void Add([In][MarshalAs(UnmanagedType.Interface)] INetFwAuthorizedApplication app);
+
+		[DispId(3)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Remove([In][MarshalAs(UnmanagedType.BStr)] string imageFileName);
+
+		[DispId(4)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[return: MarshalAs(UnmanagedType.Interface)]
+		INetFwAuthorizedApplication Item([In][MarshalAs(UnmanagedType.BStr)] string imageFileName);
 
 		/// <summary>
 		/// DispId -4 is the standard COM enumerator; the marshaler exposes the enum variant as
