@@ -14,6 +14,15 @@ namespace NetFwTypeLib
 		NET_FW_IP_VERSION_MAX
 	}
 
+	[TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_PROFILE_TYPE_")]
+	public enum NET_FW_PROFILE_TYPE_
+	{
+		NET_FW_PROFILE_DOMAIN,
+		NET_FW_PROFILE_STANDARD,
+		NET_FW_PROFILE_CURRENT,
+		NET_FW_PROFILE_TYPE_MAX
+	}
+
 	[TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_SCOPE_")]
 	public enum NET_FW_SCOPE_
 	{
@@ -176,6 +185,102 @@ namespace NetFwTypeLib
 	[ComImport]
 	public interface INetFwProfile
 	{
+		/// <summary>
+		/// The interface is dual, so calls go by vtable slot: the members before
+		/// AuthorizedApplications are declared in the order of the COM interface.
+		/// </summary>
+		[DispId(1)]
+		NET_FW_PROFILE_TYPE_ Type
+		{
+			[DispId(1)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+		}
+
+		[DispId(2)]
+		bool FirewallEnabled
+		{
+			[DispId(2)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+			[DispId(2)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: In]
+			set;
+		}
+
+		[DispId(3)]
+		bool ExceptionsNotAllowed
+		{
+			[DispId(3)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+			[DispId(3)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: In]
+			set;
+		}
+
+		[DispId(4)]
+		bool NotificationsDisabled
+		{
+			[DispId(4)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+			[DispId(4)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: In]
+			set;
+		}
+
+		[DispId(5)]
+		bool UnicastResponsesToMulticastBroadcastDisabled
+		{
+			[DispId(5)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+			[DispId(5)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: In]
+			set;
+		}
+
+		[DispId(6)]
+		object RemoteAdminSettings
+		{
+			[DispId(6)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+
+		[DispId(7)]
+		object IcmpSettings
+		{
+			[DispId(7)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+
+		[DispId(8)]
+		object GloballyOpenPorts
+		{
+			[DispId(8)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+
+		[DispId(9)]
+		object Services
+		{
+			[DispId(9)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+
 		[DispId(10)]
 		INetFwAuthorizedApplications AuthorizedApplications
 		{
