@@ -94,9 +94,23 @@ namespace NetFwTypeLib
 		}
 
 		/// <summary>
-		/// DispId 5 is skipped here; the numbers follow the COM interface, not the order of
-		/// declaration.
+		/// The interface is dual, so calls go by vtable slot: RemoteAddresses is declared before
+		/// Enabled, in the order of the COM interface.
 		/// </summary>
+		[DispId(5)]
+		string RemoteAddresses
+		{
+			[DispId(5)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+			[DispId(5)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			[param: In]
+			set;
+		}
+
 		[DispId(6)]
 		bool Enabled
 		{
