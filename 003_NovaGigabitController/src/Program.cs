@@ -241,12 +241,19 @@ namespace Nova.GigabitController
                 if (instance == null)
                 {
                     // The "runas" verb asks the shell to start this same executable elevated,
-                    // which shows the UAC prompt. This unelevated process opens no window and only
-                    // ends after the launch.
+                    // which shows the UAC prompt. This unelevated process opens no window and ends
+                    // after the launch, also when the user declines the prompt.
                     ProcessStartInfo startInfo = new ProcessStartInfo();
                     startInfo.FileName = Application.ExecutablePath;
                     startInfo.Verb = "runas";
-                    Process.Start(startInfo);
+                    try
+                    {
+                        Process.Start(startInfo);
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                        // 用户拒绝了提升权限的提示，不启动，直接退出
+                    }
                     Application.Exit();
                 }
                 else
