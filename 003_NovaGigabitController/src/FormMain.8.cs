@@ -476,6 +476,7 @@ namespace Nova.GigabitController
                             _chipInherentPropertyDict, _senderRedundancyDic, _sysCOMSenderDict);
                 frmDisplayAdjustment.IsDemoMode = _isDemoMode;
                 frmDisplayAdjustment.ShowDialog();
+                frmDisplayAdjustment.Dispose();
             }
         }
 
