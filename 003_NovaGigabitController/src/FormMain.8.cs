@@ -530,7 +530,7 @@ namespace Nova.GigabitController
             if (_currentCount == TOTAL_COUNTDOWN)
             {
                 _countdownForm.Opacity = 0;
-                _countdownForm.StartPosition = FormStartPosition.CenterScreen;
+                _countdownForm.StartPosition = FormStartPosition.Manual;
                 _countdownForm.Left = this.Left + (this.Width - _countdownForm.Width) / 2;
                 _countdownForm.Top = this.Top + (this.Height - _countdownForm.Height) / 2;
                 if (!_countdownForm.Visible)
