@@ -881,11 +881,11 @@ namespace Nova.GigabitController
                 xd.Load(ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml");
 
                 var xn = (XmlElement)xd.SelectSingleNode("/AppConfig");
-                // CreateElement does not attach a node on its own, and xn is still null here, so a
-                // missing AppConfig root is not created by this branch.
+                // The created AppConfig root is kept in xn, so StartPosition goes under it. A file
+                // whose root is another element refuses a second root; that is only logged below.
                 if (xn == null)
                 {
-                    xd.CreateElement("AppConfig");
+                    xn = xd.CreateElement("AppConfig");
                     xd.AppendChild(xn);
                 }
 
@@ -893,8 +893,7 @@ namespace Nova.GigabitController
                 if (node == null)
                 {
                     node = xd.CreateElement("StartPosition");
-                    // With no AppConfig element the new StartPosition node is left detached. Its
-                    // attributes are set but never saved to the file.
+                    // The new StartPosition node goes under AppConfig, so it is saved with it.
                     xn?.AppendChild(node);
                 }
 
