@@ -295,11 +295,13 @@ namespace Nova.GigabitController
                 fCM.UpdateFont(_softwareFont);
                 fCM.UpdateLanguage(_frmCabinetsMaintenanceFile);
                 fCM.ShowDialog(this);
+                fCM.Dispose();
 
                 // After the maintenance dialog closes, the other display modules are hidden except
                 // black-screen sleep.
                 HideOtherModules(CurDisplayModule.BlackScreenSleep);
             }
+            fCOM.Dispose();
         }
 
         /// <summary>
