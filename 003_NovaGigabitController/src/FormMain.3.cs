@@ -978,12 +978,15 @@ namespace Nova.GigabitController
 						}
 
 						// DropDownItems was cleared just above, so this check compares 0 against
-						// maxSize. With maxSize of 1 or more, every file gets a menu item with no
-						// cap on the count.
+						// maxSize. The loop stops once maxSize files have a menu item.
 						if (this.ToolStripMenuItem_Information.DropDownItems.Count < maxSize)
 						{
 							foreach (string path in lstPath)
 							{
+								if (this.ToolStripMenuItem_Information.DropDownItems.Count >= maxSize)
+								{
+									break;
+								}
 								string name = Path.GetFileNameWithoutExtension(path);
 								ToolStripMenuItem item = new ToolStripMenuItem();
 								// The file name without its extension is used as both the Name and
