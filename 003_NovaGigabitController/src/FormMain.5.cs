@@ -419,7 +419,7 @@ namespace Nova.GigabitController
                     }
                     // Repeats the caption logic from ChangeSoftwareMode. Zero controllers marks
                     // the title as having no sending card, but the software mode itself is left as
-                    // it was.
+                    // it was. With controllers, the demo caption ChangeSoftwareMode set stays.
                     if (!(_controlSystemCount > 0))
                     {
                         string strNoHardware = "";
@@ -430,7 +430,7 @@ namespace Nova.GigabitController
                         }
                         this.Text = _windowsName + "(" + strNoHardware + ")";
                     }
-                    else
+                    else if (!_isDemoMode)
                     {
                         this.Text = _windowsName;
                     }
