@@ -175,8 +175,12 @@ namespace Nova.GigabitController
                     _userLoginInfo.UserLoginType = UserLoginType.Advanced;
 
                     // Advanced login also switches the system type to Serial before the toolbar is
-                    // refreshed. ChangeToolStripStatus therefore sees the new type.
-                    _curSystemType = SystemType.Serial;
+                    // refreshed. ChangeToolStripStatus therefore sees the new type. Demo and
+                    // network systems keep the type their proxy was created for.
+                    if (_curSystemType != SystemType.Demo && _curSystemType != SystemType.Asynchronouss)
+                    {
+                        _curSystemType = SystemType.Serial;
+                    }
                     ChangeToolStripStatus(_userLoginInfo.UserLoginType);
 
                     if (_displayAdjustment != null)
