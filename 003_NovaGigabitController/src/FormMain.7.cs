@@ -126,9 +126,9 @@ namespace Nova.GigabitController
             {
                 if (_frmFuncCard != null && !_frmFuncCard.IsDisposed)
                 {
-                    // isAllowClose is overwritten, not combined. When several of these forms are
-                    // open, the value from the last one checked decides the result.
-                    isAllowClose = _frmFuncCard.IsAllowCloseFrm;
+                    // isAllowClose is combined, not overwritten. When several of these forms are
+                    // open, a refusal from any one of them decides the result.
+                    isAllowClose &= _frmFuncCard.IsAllowCloseFrm;
                     _frmFuncCard.Close();
                 }
             }
@@ -178,7 +178,7 @@ namespace Nova.GigabitController
                     _frmPointDetect.Close();
                     // The flag is read after Close, so it reflects the form's state once it has
                     // handled the close.
-                    isAllowClose = _frmPointDetect.IsAllowCloseWin;
+                    isAllowClose &= _frmPointDetect.IsAllowCloseWin;
                 }
             }
 
@@ -188,7 +188,7 @@ namespace Nova.GigabitController
                 if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
                 {
                     _frmStroeSetting.Close();
-                    isAllowClose = _frmStroeSetting.IsAllowCloseWin;
+                    isAllowClose &= _frmStroeSetting.IsAllowCloseWin;
                 }
             }
 
@@ -207,7 +207,7 @@ namespace Nova.GigabitController
                 if (_multiBatchControl != null && !_multiBatchControl.IsDisposed)
                 {
                     _multiBatchControl.Close();
-                    // Unlike the other checks, this one can only clear isAllowClose and never sets
+                    // Like the other checks, this one can only clear isAllowClose and never sets
                     // it back to true.
                     if (!_multiBatchControl.IsMainFormOkClose)
                     {
@@ -225,8 +225,8 @@ namespace Nova.GigabitController
             }
 
             // Switching to any module in this list also closes the external image quality editor.
-            // Its result replaces isAllowClose. ScreenConfig and the PingBoss config modules are
-            // not in the list.
+            // Its result is combined with isAllowClose. ScreenConfig and the PingBoss config modules
+            // are not in the list.
             if (curDisplayModule == CurDisplayModule.PingBossReload ||
                curDisplayModule == CurDisplayModule.LibraryManager || curDisplayModule == CurDisplayModule.DisplayCtrl ||
                curDisplayModule == CurDisplayModule.Brightness || curDisplayModule == CurDisplayModule.Correction ||
@@ -240,7 +240,7 @@ namespace Nova.GigabitController
                 // A nonzero PID means an image quality editor process is being tracked.
                 if (Global.ImagequalityEditPID != 0)
                 {
-                    isAllowClose = CloseImageQuilty();
+                    isAllowClose &= CloseImageQuilty();
                 }
             }
 
