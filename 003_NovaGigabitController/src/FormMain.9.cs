@@ -701,7 +701,7 @@ namespace Nova.GigabitController
 
         private void EToolStripMenuItem_externalProgram_Click(object sender, EventArgs e)
         {
-            // This form is not disposed after ShowDialog.
+            // This form is disposed once its dialog has closed and its programs are saved.
             Form_ExternalContaner form = new Form_ExternalContaner();
             string defaultStr = "";
             if (!CustomTransform.GetLanguageString("ExternalProgramDefPageName", _hsLangTable, out defaultStr))
@@ -735,6 +735,7 @@ namespace Nova.GigabitController
                     CustomMessageBox.ShowCustomMessageBox(this, defaultStr, "", MessageBoxButtons.OK, MessageBoxIconType.Error);
                 }
             }
+            form.Dispose();
         }
 
         /// <summary>
