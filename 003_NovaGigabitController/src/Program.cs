@@ -148,6 +148,8 @@ namespace Nova.GigabitController
                     }
 
                 }
+                // 不是已运行的副本，释放其句柄
+                process.Dispose();
             }
             SystemLogCtrl.Info("LW---找不到同进程名且同一文件启动的ID");
             return null;
