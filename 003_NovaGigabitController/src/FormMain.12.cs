@@ -101,19 +101,19 @@ namespace Nova.GigabitController
         {
             Task.Factory.StartNew(() =>
             {
-                try
+                while (true)
                 {
-                    while (true)
+                    try
                     {
                         // Runs once right away, then again after each 6-hour sleep, keeping logs
-                        // up to maxRemainDay days old.
+                        // up to maxRemainDay days old. A failed clearing is logged and tried again.
                         SelveTra.Log.LogHelpers.ClearHistoryLog(maxRemainDay);
-                        Thread.Sleep(6 * 60 * 60 * 1000); //每6小时 
                     }
-                }
-                catch (Exception ex)
-                {
-                    SystemLogCtrl.Error("Error:" + ex.Message);
+                    catch (Exception ex)
+                    {
+                        SystemLogCtrl.Error("Error:" + ex.Message);
+                    }
+                    Thread.Sleep(6 * 60 * 60 * 1000); //每6小时 
                 }
             });
         }
