@@ -175,8 +175,12 @@ namespace Nova.GigabitController
                     _userLoginInfo.UserLoginType = UserLoginType.Advanced;
 
                     // Advanced login also switches the system type to Serial before the toolbar is
-                    // refreshed. ChangeToolStripStatus therefore sees the new type.
-                    _curSystemType = SystemType.Serial;
+                    // refreshed. ChangeToolStripStatus therefore sees the new type. Demo and
+                    // network systems keep the type their proxy was created for.
+                    if (_curSystemType != SystemType.Demo && _curSystemType != SystemType.Asynchronouss)
+                    {
+                        _curSystemType = SystemType.Serial;
+                    }
                     ChangeToolStripStatus(_userLoginInfo.UserLoginType);
 
                     if (_displayAdjustment != null)
@@ -697,7 +701,7 @@ namespace Nova.GigabitController
 
         private void EToolStripMenuItem_externalProgram_Click(object sender, EventArgs e)
         {
-            // This form is not disposed after ShowDialog.
+            // This form is disposed once its dialog has closed and its programs are saved.
             Form_ExternalContaner form = new Form_ExternalContaner();
             string defaultStr = "";
             if (!CustomTransform.GetLanguageString("ExternalProgramDefPageName", _hsLangTable, out defaultStr))
@@ -731,6 +735,7 @@ namespace Nova.GigabitController
                     CustomMessageBox.ShowCustomMessageBox(this, defaultStr, "", MessageBoxButtons.OK, MessageBoxIconType.Error);
                 }
             }
+            form.Dispose();
         }
 
         /// <summary>
@@ -881,11 +886,11 @@ namespace Nova.GigabitController
                 xd.Load(ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml");
 
                 var xn = (XmlElement)xd.SelectSingleNode("/AppConfig");
-                // CreateElement does not attach a node on its own, and xn is still null here, so a
-                // missing AppConfig root is not created by this branch.
+                // The created AppConfig root is kept in xn, so StartPosition goes under it. A file
+                // whose root is another element refuses a second root; that is only logged below.
                 if (xn == null)
                 {
-                    xd.CreateElement("AppConfig");
+                    xn = xd.CreateElement("AppConfig");
                     xd.AppendChild(xn);
                 }
 
@@ -893,8 +898,7 @@ namespace Nova.GigabitController
                 if (node == null)
                 {
                     node = xd.CreateElement("StartPosition");
-                    // With no AppConfig element the new StartPosition node is left detached. Its
-                    // attributes are set but never saved to the file.
+                    // The new StartPosition node goes under AppConfig, so it is saved with it.
                     xn?.AppendChild(node);
                 }
 
