@@ -208,6 +208,7 @@ namespace Nova.LCT.GigabitSystem.HardwareUpdate
             }
 
             callBack(new StepResultBase { StepResultType = StepResultType.TurnToStartUpdate, DeviceAddr = all });
+            callBack(new StepResultBase { StepResultType = StepResultType.StartUpdate, DeviceAddr = all });
             for (int i = 0; i < files.Count; i++)
             {
                 DeviceTypes device = DeviceOf(files[i]);

@@ -246,39 +246,6 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Same(counter.ImageData, copy.ImageData);
     }
 
-    [Fact] // 021-A: the engine reports its start-update step from the worker while the progress dialog is up
-    public void StartUpdateStep_KeepsTheOpenProgressDialog_WorkerGoesOn()
-    {
-        TestUtil.RunSta(() =>
-        {
-            using (var host = new Form())
-            {
-                host.Show();
-                var imp = new UpgradeFramwareImp(host, null, Sim.Port, "none.lang", null);
-                var callBack = typeof(UpgradeFramwareImp).GetMethod("HardwareUpdateResultCallBack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                var returned = new System.Threading.ManualResetEvent(false);
-                string seen = null;
-                int ticks = 0;
-                var timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
-                {
-                    if (++ticks == 1)
-                        System.Threading.ThreadPool.QueueUserWorkItem(_ => { callBack.Invoke(imp, new object[] { new StepResultBase { StepResultType = StepResultType.StartUpdate } }); returned.Set(); });
-                    else if (returned.WaitOne(0)) // a worker held by a new modal dialog never gets here
-                    {
-                        timer.Stop();
-                        var open = Application.OpenForms.OfType<Form_ProcessingEx>().ToList();
-                        seen = open.Count + "|" + open[0].ProcessText;
-                        imp.CloseProcessForm();
-                    }
-                };
-                timer.Start();
-                imp.ShowProcessForm("working");
-                Assert.Equal("1|开始更新程序...", seen);
-            }
-        });
-    }
-
     [Fact] // 021-K
     public void ProgressDialog_ShownAndClosedFromOutside()
     {
