@@ -181,6 +181,26 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
+    public void A03_HardwareInfoMissing_ReportedOnTheWindowsThreadOnceTheLoadHasWaited()
+    {
+        string hw = Path.Combine(Application.StartupPath, "config", "HardwareInfo.xml");
+        int shownOn = 0;
+        // the box is answered where it opens, as the user would
+        var spy = new FormSpy<Nova.Windows.Forms.CustomMessageBox> { WhileOpen = box => { shownOn = Thread.CurrentThread.ManagedThreadId; box.BeginInvoke((Action)box.Close); } };
+        File.Move(hw, hw + ".off");
+        Application.AddMessageFilter(spy);
+        try
+        {
+            WithMainWindow(f => Assert.True(Pump(() => shownOn == Thread.CurrentThread.ManagedThreadId, 5000)));
+        }
+        finally
+        {
+            Application.RemoveMessageFilter(spy);
+            File.Move(hw + ".off", hw);
+        }
+    }
+
+    [Fact]
     public void A15_Password_ConfigTextFileComesBeforeTheDefaultFile()
     {
         string txt = ConstValue.CONFIG_FOLDER + "PassWord.txt";

@@ -554,10 +554,9 @@ namespace Nova.GigabitController
                     //读HardwareInfo.xml，解析硬件功能配置项
                     if (!Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(Application.StartupPath + @"\config\HardwareInfo.xml"))
                     {
-                        // Invoke blocks this task until the message box is closed. Meanwhile the
-                        // UI thread can be parked in Task.WaitAll, so the box may not be able to
-                        // appear until that wait ends.
-                        this.Invoke(new Action(() =>
+                        // BeginInvoke does not wait: the UI thread may be parked in Task.WaitAll
+                        // on this task, so the box appears once that wait ends.
+                        this.BeginInvoke(new Action(() =>
                         {
                             Nova.Windows.Forms.CustomMessageBox.ShowCustomMessageBox(this, "硬件配置文件加载失败", "", MessageBoxButtons.OK, Nova.Windows.Forms.MessageBoxIconType.Error);
                         }));
