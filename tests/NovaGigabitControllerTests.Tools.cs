@@ -83,6 +83,27 @@ public partial class NovaGigabitControllerTests
         });
     }
 
+    /// <summary>The brightness window reports it stayed open; the first click after that only takes the report, the next one opens its dialog.</summary>
+    static void AfterDisplayAdjustmentStayedOpen(string handler)
+    {
+        WithMainWindow(f =>
+        {
+            f.HWCardType = NSCardType.Gigabit;
+            ClickHandler(f, "toolStripButton_Brightness_Click");
+            Raise(Get<FrmMain_DisplayAdjustment>(f, "_displayAdjustment"), "ColseDisplayAdjustFormEvent", false, EventArgs.Empty);
+            ClickHandler(f, handler);
+            bool asked = false;
+            using (OnModal<FrmSysConfigMode>(m => { asked = true; m.DialogResult = DialogResult.Cancel; }))
+                ClickHandler(f, handler);
+            Assert.True(asked);
+            Assert.Equal(0, Get<int>(f, "_stripBtLockState"));
+        });
+    }
+
+    [Fact]
+    public void T31_LightspotCorrection_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+        AfterDisplayAdjustmentStayedOpen("ToolStripMenuItem_LightspotCorrection_Click");
+
     [Fact]
     public void T32_LightMenu_ShownWhenALightCardIsConnected()
     {

@@ -49,10 +49,11 @@ namespace Nova.GigabitController
                     {
                         bool isEnabled = HideOtherModules(CurDisplayModule.ScreenConfig);
                         // When display adjustment was not closed, the flag is flipped and the
-                        // method returns without releasing _stripBtLockState.
+                        // method releases _stripBtLockState and returns.
                         if (!_isColseDisplayAdjustment)
                         {
                             _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
+                            Interlocked.Exchange(ref _stripBtLockState, 0);
                             return;
                         }
                         if (!isEnabled)
