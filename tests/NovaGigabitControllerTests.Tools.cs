@@ -105,6 +105,10 @@ public partial class NovaGigabitControllerTests
         AfterDisplayAdjustmentStayedOpen("ToolStripMenuItem_LightspotCorrection_Click");
 
     [Fact]
+    public void T35_QuickScreenConfig_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+        AfterDisplayAdjustmentStayedOpen("toolStripButton_QuickScreenConfig_Click");
+
+    [Fact]
     public void T32_LightMenu_ShownWhenALightCardIsConnected()
     {
         string xml = "<Controller>" + Sender("COM3", "0x1301") + Sender("COM4", "0x000E") + "</Controller>";
