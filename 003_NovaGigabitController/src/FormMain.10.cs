@@ -119,7 +119,7 @@ namespace Nova.GigabitController
                             }
                         }
                         // This point is skipped if an exception escapes above. In that case the
-                        // outer catch logs the error, but the lock stays at 1.
+                        // outer catch logs the error and releases the lock.
                         Interlocked.Exchange(ref _stripBtLockState, 0);
                     }
                 }
@@ -127,6 +127,7 @@ namespace Nova.GigabitController
             catch (Exception err)
             {
                 Nova.LCT.GigabitSystem.Log.SystemLogCtrl.Error("Error:" + err.ToString());
+                Interlocked.Exchange(ref _stripBtLockState, 0);
             }
         }
         /// <summary>
