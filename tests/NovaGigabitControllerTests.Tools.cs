@@ -83,6 +83,20 @@ public partial class NovaGigabitControllerTests
         });
     }
 
+    [Fact]
+    public void T31_LightspotCorrection_AnotherPortChosen_TheToolIsMadeForThatPort()
+    {
+        WithMainWindow(f =>
+        {
+            f.HWCardType = NSCardType.Gigabit;
+            foreach (string port in new[] { Sim.Port, "COM4" })
+                using (OnModal<FrmSysConfigMode>(m => { m.SelectedPortName = port; m.DialogResult = DialogResult.OK; }))
+                    ClickHandler(f, "ToolStripMenuItem_LightspotCorrection_Click");
+            Assert.Equal("COM4", Get<Form_LightspotCorrection>(f, "_lightspotCorrectionFrm").PortName);
+            Assert.Single(Application.OpenForms.OfType<Form_LightspotCorrection>());
+        });
+    }
+
     /// <summary>The brightness window reports it stayed open; the first click after that only takes the report, the next one opens its dialog.</summary>
     static void AfterDisplayAdjustmentStayedOpen(string handler)
     {

@@ -89,6 +89,12 @@ namespace Nova.GigabitController
                             DialogResult ret = usermode.ShowDialog(this);
                             if (ret != DialogResult.Cancel)
                             {
+                                // A correction tool made for another port is closed while the
+                                // old port is still selected, so its close restores that port.
+                                if (_lightspotCorrectionFrm != null && !_lightspotCorrectionFrm.IsDisposed && _lightspotCorrectionPort != usermode.SelectedPortName)
+                                {
+                                    _lightspotCorrectionFrm.Close();
+                                }
                                 SelectedPortName = usermode.SelectedPortName;
                             }
                             if (ret != DialogResult.Cancel)
@@ -99,11 +105,12 @@ namespace Nova.GigabitController
                                 // 初始化窗体
                                 Nova.LCT.GigabitSystem.UI.Frm_CorrectionConfig.SenderProp = _senderProp;
                                 // The correction tool is a modeless form that is reused while
-                                // alive. It is recreated only after it has been disposed, and it
-                                // keeps the port chosen when it was first created.
+                                // alive. It is recreated after it has been disposed, which is also
+                                // the case when another port was chosen (closed above).
                                 if (_lightspotCorrectionFrm == null || _lightspotCorrectionFrm.IsDisposed)
                                 {
                                     _lightspotCorrectionFrm = new LightspotCorrectionTool.Form_LightspotCorrection(_proxy, _allCommPortLedDisplayDic, _phyDisplayInfoList, usermode.SelectedPortName);
+                                    _lightspotCorrectionPort = usermode.SelectedPortName;
 
                                     _lightspotCorrectionFrm.setScreenLum = new LightspotCorrectionTool.Form_LightspotCorrection.SetScreenLum(SetScreenLum);
                                 }

@@ -626,6 +626,7 @@ namespace Nova.GigabitController
         #region 亮点校正功能
 
         private Form_LightspotCorrection _lightspotCorrectionFrm = null;//新亮点校正
+        private string _lightspotCorrectionPort = null;//亮点校正工具所属端口
 
         #endregion
 
