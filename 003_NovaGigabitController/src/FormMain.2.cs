@@ -265,11 +265,9 @@ namespace Nova.GigabitController
                 {
                     StartPowerThread();
                 });
-                // exceptionWhenLoad is set only by the awaited tasks. If a task that is not
-                // awaited sets loadExistError while exceptionWhenLoad is still null, reading
-                // exceptionWhenLoad.Message here throws. That exception is then reported by the
-                // outer catch.
-                if (loadExistError)
+                // exceptionWhenLoad is set only by the awaited tasks. A task that is not awaited
+                // sets loadExistError alone; its error is only logged, not reported here.
+                if (loadExistError && exceptionWhenLoad != null)
                 {
                     string strBuf = "Exception:" + exceptionWhenLoad.Message
                                                  + "\r\n" + exceptionWhenLoad.GetType().ToString()
