@@ -150,9 +150,9 @@ namespace Nova.GigabitController
                     {
                         _kokrFont = new Font("Batang", 8.5f);
                     }
-                    if (item.Name == "Miscosoft YaHei")
+                    if (item.Name == "Microsoft YaHei")
                     {
-                        _zhchFont = new Font("Miscosoft YaHei", 9f);
+                        _zhchFont = new Font("Microsoft YaHei", 9f);
                     }
                     if (item.Name == "宋体")
                     {
