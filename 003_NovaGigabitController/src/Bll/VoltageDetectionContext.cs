@@ -61,12 +61,11 @@ namespace Nova.GigabitController.Bll
                 return portNames;
             }
 
-            // The array is sized before the lock, so the table should not change size between here
-            // and the copy.
-            string[] equipments = new string[ServerProxy.EquipmentTable.Keys.Count];
-            // Keys are copied under the proxy's lock so the table is not walked while it changes.
+            // Keys are sized and copied under the proxy's lock so the table is not walked while it
+            // changes.
             lock (ServerProxy.EquimentObject)
             {
+                string[] equipments = new string[ServerProxy.EquipmentTable.Keys.Count];
                 ServerProxy.EquipmentTable.Keys.CopyTo(equipments, 0);
                 for (int i = 0; i < equipments.Length; i++)
                 {
