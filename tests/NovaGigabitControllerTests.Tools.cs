@@ -84,6 +84,45 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
+    public void T31_LightspotCorrection_AnotherPortChosen_TheToolIsMadeForThatPort()
+    {
+        WithMainWindow(f =>
+        {
+            f.HWCardType = NSCardType.Gigabit;
+            foreach (string port in new[] { Sim.Port, "COM4" })
+                using (OnModal<FrmSysConfigMode>(m => { m.SelectedPortName = port; m.DialogResult = DialogResult.OK; }))
+                    ClickHandler(f, "ToolStripMenuItem_LightspotCorrection_Click");
+            Assert.Equal("COM4", Get<Form_LightspotCorrection>(f, "_lightspotCorrectionFrm").PortName);
+            Assert.Single(Application.OpenForms.OfType<Form_LightspotCorrection>());
+        });
+    }
+
+    /// <summary>The brightness window reports it stayed open; the first click after that only takes the report, the next one opens its dialog.</summary>
+    static void AfterDisplayAdjustmentStayedOpen(string handler)
+    {
+        WithMainWindow(f =>
+        {
+            f.HWCardType = NSCardType.Gigabit;
+            ClickHandler(f, "toolStripButton_Brightness_Click");
+            Raise(Get<FrmMain_DisplayAdjustment>(f, "_displayAdjustment"), "ColseDisplayAdjustFormEvent", false, EventArgs.Empty);
+            ClickHandler(f, handler);
+            bool asked = false;
+            using (OnModal<FrmSysConfigMode>(m => { asked = true; m.DialogResult = DialogResult.Cancel; }))
+                ClickHandler(f, handler);
+            Assert.True(asked);
+            Assert.Equal(0, Get<int>(f, "_stripBtLockState"));
+        });
+    }
+
+    [Fact]
+    public void T31_LightspotCorrection_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+        AfterDisplayAdjustmentStayedOpen("ToolStripMenuItem_LightspotCorrection_Click");
+
+    [Fact]
+    public void T35_QuickScreenConfig_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+        AfterDisplayAdjustmentStayedOpen("toolStripButton_QuickScreenConfig_Click");
+
+    [Fact]
     public void T32_LightMenu_ShownWhenALightCardIsConnected()
     {
         string xml = "<Controller>" + Sender("COM3", "0x1301") + Sender("COM4", "0x000E") + "</Controller>";

@@ -49,10 +49,11 @@ namespace Nova.GigabitController
                     {
                         bool isEnabled = HideOtherModules(CurDisplayModule.ScreenConfig);
                         // When display adjustment was not closed, the flag is flipped and the
-                        // method returns without releasing _stripBtLockState.
+                        // method releases _stripBtLockState and returns.
                         if (!_isColseDisplayAdjustment)
                         {
                             _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
+                            Interlocked.Exchange(ref _stripBtLockState, 0);
                             return;
                         }
                         if (!isEnabled)
@@ -88,6 +89,12 @@ namespace Nova.GigabitController
                             DialogResult ret = usermode.ShowDialog(this);
                             if (ret != DialogResult.Cancel)
                             {
+                                // A correction tool made for another port is closed while the
+                                // old port is still selected, so its close restores that port.
+                                if (_lightspotCorrectionFrm != null && !_lightspotCorrectionFrm.IsDisposed && _lightspotCorrectionPort != usermode.SelectedPortName)
+                                {
+                                    _lightspotCorrectionFrm.Close();
+                                }
                                 SelectedPortName = usermode.SelectedPortName;
                             }
                             if (ret != DialogResult.Cancel)
@@ -98,11 +105,12 @@ namespace Nova.GigabitController
                                 // 初始化窗体
                                 Nova.LCT.GigabitSystem.UI.Frm_CorrectionConfig.SenderProp = _senderProp;
                                 // The correction tool is a modeless form that is reused while
-                                // alive. It is recreated only after it has been disposed, and it
-                                // keeps the port chosen when it was first created.
+                                // alive. It is recreated after it has been disposed, which is also
+                                // the case when another port was chosen (closed above).
                                 if (_lightspotCorrectionFrm == null || _lightspotCorrectionFrm.IsDisposed)
                                 {
                                     _lightspotCorrectionFrm = new LightspotCorrectionTool.Form_LightspotCorrection(_proxy, _allCommPortLedDisplayDic, _phyDisplayInfoList, usermode.SelectedPortName);
+                                    _lightspotCorrectionPort = usermode.SelectedPortName;
 
                                     _lightspotCorrectionFrm.setScreenLum = new LightspotCorrectionTool.Form_LightspotCorrection.SetScreenLum(SetScreenLum);
                                 }
@@ -118,7 +126,7 @@ namespace Nova.GigabitController
                             }
                         }
                         // This point is skipped if an exception escapes above. In that case the
-                        // outer catch logs the error, but the lock stays at 1.
+                        // outer catch logs the error and releases the lock.
                         Interlocked.Exchange(ref _stripBtLockState, 0);
                     }
                 }
@@ -126,6 +134,7 @@ namespace Nova.GigabitController
             catch (Exception err)
             {
                 Nova.LCT.GigabitSystem.Log.SystemLogCtrl.Error("Error:" + err.ToString());
+                Interlocked.Exchange(ref _stripBtLockState, 0);
             }
         }
         /// <summary>
@@ -355,6 +364,7 @@ namespace Nova.GigabitController
                     if (!_isColseDisplayAdjustment)
                     {
                         _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
+                        Interlocked.Exchange(ref _stripBtLockState, 0);
                         return;
                     }
 

@@ -150,9 +150,9 @@ namespace Nova.GigabitController
                     {
                         _kokrFont = new Font("Batang", 8.5f);
                     }
-                    if (item.Name == "Miscosoft YaHei")
+                    if (item.Name == "Microsoft YaHei")
                     {
-                        _zhchFont = new Font("Miscosoft YaHei", 9f);
+                        _zhchFont = new Font("Microsoft YaHei", 9f);
                     }
                     if (item.Name == "宋体")
                     {
@@ -265,11 +265,9 @@ namespace Nova.GigabitController
                 {
                     StartPowerThread();
                 });
-                // exceptionWhenLoad is set only by the awaited tasks. If a task that is not
-                // awaited sets loadExistError while exceptionWhenLoad is still null, reading
-                // exceptionWhenLoad.Message here throws. That exception is then reported by the
-                // outer catch.
-                if (loadExistError)
+                // exceptionWhenLoad is set only by the awaited tasks. A task that is not awaited
+                // sets loadExistError alone; its error is only logged, not reported here.
+                if (loadExistError && exceptionWhenLoad != null)
                 {
                     string strBuf = "Exception:" + exceptionWhenLoad.Message
                                                  + "\r\n" + exceptionWhenLoad.GetType().ToString()
@@ -554,10 +552,9 @@ namespace Nova.GigabitController
                     //读HardwareInfo.xml，解析硬件功能配置项
                     if (!Nova.LCT.GigabitSystem.Common.HardwareInfo.HardwareInfoList.ReadFromFile(Application.StartupPath + @"\config\HardwareInfo.xml"))
                     {
-                        // Invoke blocks this task until the message box is closed. Meanwhile the
-                        // UI thread can be parked in Task.WaitAll, so the box may not be able to
-                        // appear until that wait ends.
-                        this.Invoke(new Action(() =>
+                        // BeginInvoke does not wait: the UI thread may be parked in Task.WaitAll
+                        // on this task, so the box appears once that wait ends.
+                        this.BeginInvoke(new Action(() =>
                         {
                             Nova.Windows.Forms.CustomMessageBox.ShowCustomMessageBox(this, "硬件配置文件加载失败", "", MessageBoxButtons.OK, Nova.Windows.Forms.MessageBoxIconType.Error);
                         }));
