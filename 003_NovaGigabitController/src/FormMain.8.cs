@@ -405,10 +405,11 @@ namespace Nova.GigabitController
                 }
                 bool isSuc = HideOtherModules(CurDisplayModule.LibraryManager);
                 // When the display-adjust window turned down the switch, the flag is reset and the
-                // lock is left set; the closing event from that window later releases it.
+                // lock is released without showing the window.
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -619,6 +620,7 @@ namespace Nova.GigabitController
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -653,8 +655,7 @@ namespace Nova.GigabitController
                     if (!_isColseDisplayAdjustment)
                     {
                         _isColseDisplayAdjustment = !_isColseDisplayAdjustment;
-                        // Returning here leaves the lock set, as in the other modules; the
-                        // display-adjust close event releases it.
+                        Interlocked.Exchange(ref _stripBtLockState, 0);
                         return;
                     }
                     if (isSuc)

@@ -64,12 +64,11 @@ namespace Nova.GigabitController
                 bool b = HideOtherModules(CurDisplayModule.GlobalSetting);
 
                 // When _isColseDisplayAdjustment is false, this click only flips it to true and
-                // returns without showing the form and without releasing the lock.
-                // _stripBtLockState stays 1, so later clicks on every handler sharing this guard
-                // are ignored until something else resets it.
+                // releases the lock without showing the form.
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -120,7 +119,7 @@ namespace Nova.GigabitController
         private void ToolStripMenuItem_combineManager_Click(object sender, EventArgs e)
         {
             // Same single-entry guard and _isColseDisplayAdjustment handshake as the global
-            // control button; see that handler for when the lock is left held.
+            // control button; see that handler for the flag.
             if (Interlocked.Exchange(ref _stripBtLockState, 1) == 0)
             {
                 ShenceDataTransfer.TransferData("多屏管理", new Hashtable());
@@ -145,6 +144,7 @@ namespace Nova.GigabitController
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -523,6 +523,7 @@ namespace Nova.GigabitController
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -638,6 +639,7 @@ namespace Nova.GigabitController
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
+                    Interlocked.Exchange(ref _stripBtLockState, 0);
                 }
                 else
                 {
@@ -677,8 +679,7 @@ namespace Nova.GigabitController
                     if (!_isColseDisplayAdjustment)
                     {
                         _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
-                        // Returning here leaves _stripBtLockState at 1 and skips Dispose only for
-                        // the form's display, not for the using block.
+                        Interlocked.Exchange(ref _stripBtLockState, 0);
                         return;
                     }
 
