@@ -411,11 +411,7 @@ namespace LightspotCorrectionTool
         public Form_LightspotCorrection(ILCTServerBaseProxy proxy, LedDisplayDic ledDisplayDic, List<PhysicalDisplayInfo> phyDisplayInfo, string portName)
         {
             ServerProxy = proxy;
-            PortName = portName;
         }
-
-        /// <summary>修正针对的端口（构造时给定）</summary>
-        public string PortName { get; private set; }
 
         public SetScreenLum setScreenLum;
         public event StartLightspotCorrection StartCorrectionhandle;

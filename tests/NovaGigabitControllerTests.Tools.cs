@@ -92,7 +92,7 @@ public partial class NovaGigabitControllerTests
             foreach (string port in new[] { Sim.Port, "COM4" })
                 using (OnModal<FrmSysConfigMode>(m => { m.SelectedPortName = port; m.DialogResult = DialogResult.OK; }))
                     ClickHandler(f, "ToolStripMenuItem_LightspotCorrection_Click");
-            Assert.Equal("COM4", Get<Form_LightspotCorrection>(f, "_lightspotCorrectionFrm").PortName);
+            Assert.Equal("COM4", Get<string>(f, "_lightspotCorrectionPort"));
             Assert.Single(Application.OpenForms.OfType<Form_LightspotCorrection>());
         });
     }
