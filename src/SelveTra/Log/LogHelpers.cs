@@ -137,11 +137,11 @@ namespace SelveTra.Log
                 if (Directory.Exists(Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\") == false)
                     Directory.CreateDirectory(Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\");
                 LogAddress = Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\" + LogAddress + ".log";
-                System.IO.StreamWriter wirter = new StreamWriter(LogAddress, true);
+                System.IO.StreamWriter writer = new StreamWriter(LogAddress, true);
                 // Line format is timestamp, "@", then the text.
-                wirter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd\u00A0HH:mm:ss:fff") + "@" + ex);
-                wirter.WriteLine();
-                wirter.Close();
+                writer.WriteLine(DateTime.Now.ToString("yyyy-MM-dd\u00A0HH:mm:ss:fff") + "@" + ex);
+                writer.WriteLine();
+                writer.Close();
             }
             catch (System.Exception exp)
             {
@@ -161,10 +161,10 @@ namespace SelveTra.Log
                 if (Directory.Exists(Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\") == false)
                     Directory.CreateDirectory(Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\");
                 LogAddress = Environment.CurrentDirectory + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\" + LogAddress + ".log";
-                System.IO.StreamWriter wirter = new StreamWriter(LogAddress, false);
-                wirter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd\u00A0HH:mm:ss:fff") + "@" + ex);
-                wirter.WriteLine();
-                wirter.Close();
+                System.IO.StreamWriter writer = new StreamWriter(LogAddress, false);
+                writer.WriteLine(DateTime.Now.ToString("yyyy-MM-dd\u00A0HH:mm:ss:fff") + "@" + ex);
+                writer.WriteLine();
+                writer.Close();
             }
             catch (System.Exception exp)
             {
