@@ -191,10 +191,10 @@ namespace SelveTra.Log
                                 // Folder name with dashes removed, e.g. 2024-01-05 gives 20240105,
                                 // compared as an integer with the cutoff date; a name that does
                                 // not parse is logged and skipped.
-                                int nowTime = Convert.ToInt32(item.Name.Replace("-", ""));
+                                int folderDate = Convert.ToInt32(item.Name.Replace("-", ""));
                                 DateTime time = DateTime.Now;
                                 time = time.AddDays(-maxRemainDay);
-                                if (nowTime <= Convert.ToInt32(time.ToString("yyyyMMdd")))
+                                if (folderDate <= Convert.ToInt32(time.ToString("yyyyMMdd")))
                                 {
                                     // Deletes the folder that was listed (under the current
                                     // directory).
