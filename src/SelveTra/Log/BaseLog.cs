@@ -14,7 +14,7 @@ namespace SelveTra.Log
         /// <summary>
         /// Retention in days: files dated this many days ago or more are removed.
         /// </summary>
-        private readonly int C_MaxLogFileCount = 30;
+        private readonly int C_MaxLogFileDays = 30;
         private string m_logFileDir = string.Empty;
         #region 构造函数
         /// <summary>
@@ -66,7 +66,7 @@ namespace SelveTra.Log
 
                 if (isNewFile)
                 {
-                    ClearLogFiles(m_logFileDir, C_MaxLogFileCount);
+                    ClearLogFiles(m_logFileDir, C_MaxLogFileDays);
                 }
             }
             catch (Exception )
@@ -96,7 +96,7 @@ namespace SelveTra.Log
                 }
                 if (isNewFile)
                 {
-                    ClearLogFiles(m_logFileDir, C_MaxLogFileCount);
+                    ClearLogFiles(m_logFileDir, C_MaxLogFileDays);
                 }
             }
             catch { }
@@ -116,8 +116,8 @@ namespace SelveTra.Log
         /// 清理文件
         /// </summary>
         /// <param name="logRootPath"></param>
-        /// <param name="saveCount"></param>
-        private void ClearLogFiles(string logRootPath, int saveCount)
+        /// <param name="saveDays"></param>
+        private void ClearLogFiles(string logRootPath, int saveDays)
         {
             string[] files = Directory.GetFiles(logRootPath, "*", SearchOption.AllDirectories);
             foreach (string filePath in files)
@@ -137,7 +137,7 @@ namespace SelveTra.Log
                         // Whole days since midnight of that date; e.g. with 30 days saved, a file
                         // 30 days old is deleted.
                         intervalDays = DateTime.Now.Subtract(DateTime.Parse(fileDate)).Days;
-                        if (intervalDays >= saveCount)
+                        if (intervalDays >= saveDays)
                             DeleteFile(filePath);
                     }
                 }
