@@ -21,15 +21,15 @@ namespace SelveTra.Other
         /// Interval is in seconds; e.g. 5 gives a 5000 ms due time and period. Calling again
         /// reschedules the existing timer.
         /// </summary>
-        public void Start(int TIMER_TINTERVAL)
+        public void Start(int intervalSeconds)
         {
             if (_timer != null)
             {
-                _timer.Change(TIMER_TINTERVAL * 1000, TIMER_TINTERVAL * 1000);
+                _timer.Change(intervalSeconds * 1000, intervalSeconds * 1000);
             }
             else
             {
-                _timer = new Timer(Run, null, TIMER_TINTERVAL * 1000, TIMER_TINTERVAL * 1000);
+                _timer = new Timer(Run, null, intervalSeconds * 1000, intervalSeconds * 1000);
             }
             _isStopped = false;
         }
