@@ -13,15 +13,15 @@ namespace SelveTra.Helper
         /// 		- 根据传进来的画布中所有的窗体个数来调用不同的函数来实现窗体的布局。
         /// 		- 当窗体个数大于6个，窗体会根据他的打开顺序来进行层叠操作。
         /// </summary>
-        /// <param name="panel1"></param>
-        public static void PlacedtheForms(this Panel panel1)
+        /// <param name="panel"></param>
+        public static void PlacedtheForms(this Panel panel)
         {
             // Maximized or minimized forms are restored first, since Location and Size only take
             // visible effect on a form in Normal state.
-            for (int i = 0; i < panel1.Controls.Count; i++)
+            for (int i = 0; i < panel.Controls.Count; i++)
             {
                 // The cast skips non-form children here, but the layout below still moves them.
-                Form frm = panel1.Controls[i] as Form;
+                Form frm = panel.Controls[i] as Form;
                 if (frm != null)
                 {
                     frm.WindowState = FormWindowState.Normal;
@@ -29,23 +29,23 @@ namespace SelveTra.Helper
             }
             // The count includes non-form controls. Above six the children are cascaded; zero
             // children reaches HorizontalPlace, which then changes nothing.
-            if (panel1.Controls.Count > 6)
+            if (panel.Controls.Count > 6)
             {
-                panel1.CascadePlace();
+                panel.CascadePlace();
             }
             else
             {
-                panel1.HorizontalPlace();
+                panel.HorizontalPlace();
             }
         }
 
         /// <summary>
         /// 		- 进行窗体的层叠操作，按照顺序。
         /// </summary>
-        /// <param name="panel1"></param>
-        public static void CascadePlace(this Panel panel1)
+        /// <param name="panel"></param>
+        public static void CascadePlace(this Panel panel)
         {
-            Rectangle r = panel1.DisplayRectangle;
+            Rectangle r = panel.DisplayRectangle;
             Point location = r.Location;
             Size size = r.Size;
 
@@ -57,7 +57,7 @@ namespace SelveTra.Helper
             size.Width = 800;
 
 
-            foreach (Control form in panel1.Controls)
+            foreach (Control form in panel.Controls)
             {
                 // Hidden children are made visible as well.
                 form.Visible = true;
@@ -76,17 +76,17 @@ namespace SelveTra.Helper
         /// <summary>
         /// 		- 横向的去布局。	20100308	
         /// </summary>
-        /// <param name="panel1"></param>
-        public static void HorizontalPlace(this Panel panel1)
+        /// <param name="panel"></param>
+        public static void HorizontalPlace(this Panel panel)
         {
             // Rows of full width for one to three children, grids for four to six. Sizes come from
             // the panel's Width and Height, and any other count, including 0, leaves children
             // untouched.
-            Rectangle r = panel1.DisplayRectangle;
+            Rectangle r = panel.DisplayRectangle;
             Point location = r.Location;
 
             // 假设总共有n个窗体
-            int nCount = panel1.Controls.Count;
+            int nCount = panel.Controls.Count;
 
             switch (nCount)
             {
@@ -95,9 +95,9 @@ namespace SelveTra.Helper
                     // 一个窗体，充满整个窗体
                     location.X = 0;
                     location.Y = 0;
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width;
-                    panel1.Controls[0].Height = panel1.Height;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width;
+                    panel.Controls[0].Height = panel.Height;
 
                     break;
                 case 2:
@@ -105,19 +105,19 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width;
                     // Splitting as Height/2 and Height - Height/2 uses the full height: at Height
                     // 300 both rows are 150 high and the second starts at Y 150.
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     // Later positions are derived from the height the first child actually took,
                     // so a size limit on that control shifts the others with it.
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width;
-                    panel1.Controls[1].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width;
+                    panel.Controls[1].Height = panel.Height - panel.Height / 2;
 
                     break;
 
@@ -126,23 +126,23 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width;
-                    panel1.Controls[0].Height = panel1.Height / 3;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width;
+                    panel.Controls[0].Height = panel.Height / 3;
 
                     // Index 1 goes to the bottom row and index 2 to the middle: at Height 300 rows
                     // are 100 high, at Y 0, 200 and 100.
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width;
-                    panel1.Controls[1].Height = panel1.Controls[0].Height;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width;
+                    panel.Controls[1].Height = panel.Controls[0].Height;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height * 2;
+                    location.Y = panel.Height - panel.Controls[0].Height * 2;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Width;
-                    panel1.Controls[2].Height = panel1.Controls[0].Height;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Width;
+                    panel.Controls[2].Height = panel.Controls[0].Height;
                     break;
 
                 case 4:
@@ -152,31 +152,31 @@ namespace SelveTra.Helper
 
                     // Order is top-left, bottom-left, top-right, bottom-right: at 800x600 each
                     // cell is 400x300, at (0,0), (0,300), (400,0) and (400,300).
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 2;
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 2;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     location.X = 0;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[1].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[1].Height = panel.Height - panel.Height / 2;
 
-                    location.X = panel1.Width - panel1.Controls[0].Width;
+                    location.X = panel.Width - panel.Controls[0].Width;
                     location.Y = 0;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Width - panel1.Controls[0].Width;
-                    panel1.Controls[2].Height = panel1.Height / 2;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Width - panel.Controls[0].Width;
+                    panel.Controls[2].Height = panel.Height / 2;
 
-                    location.X = panel1.Width - panel1.Controls[0].Width;
-                    location.Y = panel1.Height / 2;
+                    location.X = panel.Width - panel.Controls[0].Width;
+                    location.Y = panel.Height / 2;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[3].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[3].Height = panel.Height - panel.Height / 2;
 
                     break;
                 case 5:
@@ -187,38 +187,38 @@ namespace SelveTra.Helper
                     // The left column holds indices 0 and 1 in halves; the right holds 2 at the
                     // top, 3 at the bottom and 4 in the middle. At 800x600 the right cells are
                     // 400x200 at Y 0, 400 and 200.
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 2;
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 2;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     location.X = 0;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[1].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[1].Height = panel.Height - panel.Height / 2;
 
-                    location.X = panel1.Width / 2;
+                    location.X = panel.Width / 2;
                     location.Y = 0;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Width / 2;
-                    panel1.Controls[2].Height = panel1.Height / 3;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Width / 2;
+                    panel.Controls[2].Height = panel.Height / 3;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[2].Height;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[2].Height;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Width / 2;
-                    panel1.Controls[3].Height = panel1.Height / 3;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Width / 2;
+                    panel.Controls[3].Height = panel.Height / 3;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[2].Height * 2;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[2].Height * 2;
 
-                    panel1.Controls[4].Location = location;
-                    panel1.Controls[4].Width = panel1.Width / 2;
-                    panel1.Controls[4].Height = panel1.Height / 3;
+                    panel.Controls[4].Location = location;
+                    panel.Controls[4].Width = panel.Width / 2;
+                    panel.Controls[4].Height = panel.Height / 3;
 
                     break;
 
@@ -229,44 +229,44 @@ namespace SelveTra.Helper
 
                     // Two columns of three rows, each column filled top, bottom, middle; cells 1,
                     // 2, 4 and 5 copy cell 0's size. At 800x600 each cell is 400x200.
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 2;
-                    panel1.Controls[0].Height = panel1.Height / 3;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 2;
+                    panel.Controls[0].Height = panel.Height / 3;
 
                     location.X = 0;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Controls[0].Width;
-                    panel1.Controls[1].Height = panel1.Controls[0].Height;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Controls[0].Width;
+                    panel.Controls[1].Height = panel.Controls[0].Height;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height * 2;
+                    location.Y = panel.Height - panel.Controls[0].Height * 2;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Controls[0].Width;
-                    panel1.Controls[2].Height = panel1.Controls[0].Height;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Controls[0].Width;
+                    panel.Controls[2].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Width / 2;
+                    location.X = panel.Width / 2;
                     location.Y = 0;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Width / 2;
-                    panel1.Controls[3].Height = panel1.Height / 3;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Width / 2;
+                    panel.Controls[3].Height = panel.Height / 3;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[4].Location = location;
-                    panel1.Controls[4].Width = panel1.Controls[0].Width;
-                    panel1.Controls[4].Height = panel1.Controls[0].Height;
+                    panel.Controls[4].Location = location;
+                    panel.Controls[4].Width = panel.Controls[0].Width;
+                    panel.Controls[4].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[0].Height * 2;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[0].Height * 2;
 
-                    panel1.Controls[5].Location = location;
-                    panel1.Controls[5].Width = panel1.Controls[0].Width;
-                    panel1.Controls[5].Height = panel1.Controls[0].Height;
+                    panel.Controls[5].Location = location;
+                    panel.Controls[5].Width = panel.Controls[0].Width;
+                    panel.Controls[5].Height = panel.Controls[0].Height;
                     break;
                 default:
                     break;
@@ -276,16 +276,16 @@ namespace SelveTra.Helper
         /// <summary>
         /// 		- 纵向的去布局。	20100308	
         /// </summary>
-        /// <param name="panel1"></param>
-        public static void VerticalPlace(this Panel panel1)
+        /// <param name="panel"></param>
+        public static void VerticalPlace(this Panel panel)
         {
             // Children side by side for two or three, grids for four to six; cases 4 and 5 match
             // HorizontalPlace. Other counts, including 0, change nothing.
-            Rectangle r = panel1.DisplayRectangle;
+            Rectangle r = panel.DisplayRectangle;
             Point location = r.Location;
 
             // 假设总共有n个窗体
-            int nCount = panel1.Controls.Count;
+            int nCount = panel.Controls.Count;
 
             switch (nCount)
             {
@@ -294,9 +294,9 @@ namespace SelveTra.Helper
                     // 一个窗体，充满整个窗体
                     location.X = 0;
                     location.Y = 0;
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width;
-                    panel1.Controls[0].Height = panel1.Height;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width;
+                    panel.Controls[0].Height = panel.Height;
 
                     break;
                 case 2:
@@ -304,16 +304,16 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
+                    panel.Controls[0].Location = location;
                     // Both columns are Width/2 wide: at Width 800 they sit at X 0 and 400.
-                    panel1.Controls[0].Width = panel1.Width/2;
-                    panel1.Controls[0].Height = panel1.Height;
+                    panel.Controls[0].Width = panel.Width/2;
+                    panel.Controls[0].Height = panel.Height;
 
-                    location.X = panel1.Controls[0].Width;
+                    location.X = panel.Controls[0].Width;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Controls[0].Width;
-                    panel1.Controls[1].Height = panel1.Height;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Controls[0].Width;
+                    panel.Controls[1].Height = panel.Height;
 
                     break;
 
@@ -322,22 +322,22 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
+                    panel.Controls[0].Location = location;
                     // At Width 900 the three columns are 300 wide, at X 0, 300 and 600.
-                    panel1.Controls[0].Width = panel1.Width/3;
-                    panel1.Controls[0].Height = panel1.Height;
+                    panel.Controls[0].Width = panel.Width/3;
+                    panel.Controls[0].Height = panel.Height;
 
-                    location.X = panel1.Controls[0].Width;
+                    location.X = panel.Controls[0].Width;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Controls[0].Width;
-                    panel1.Controls[1].Height = panel1.Height;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Controls[0].Width;
+                    panel.Controls[1].Height = panel.Height;
 
-                    location.X = panel1.Controls[0].Width*2;
+                    location.X = panel.Controls[0].Width*2;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Controls[0].Width;
-                    panel1.Controls[2].Height = panel1.Height;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Controls[0].Width;
+                    panel.Controls[2].Height = panel.Height;
                     break;
 
                 case 4:
@@ -345,31 +345,31 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 2;
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 2;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     location.X = 0;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[1].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[1].Height = panel.Height - panel.Height / 2;
 
-                    location.X = panel1.Width - panel1.Controls[0].Width;
+                    location.X = panel.Width - panel.Controls[0].Width;
                     location.Y = 0;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Width - panel1.Controls[0].Width;
-                    panel1.Controls[2].Height = panel1.Height / 2;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Width - panel.Controls[0].Width;
+                    panel.Controls[2].Height = panel.Height / 2;
 
-                    location.X = panel1.Width - panel1.Controls[0].Width;
-                    location.Y = panel1.Height / 2;
+                    location.X = panel.Width - panel.Controls[0].Width;
+                    location.Y = panel.Height / 2;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[3].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[3].Height = panel.Height - panel.Height / 2;
 
                     break;
                 case 5:
@@ -377,38 +377,38 @@ namespace SelveTra.Helper
                     location.X = 0;
                     location.Y = 0;
 
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 2;
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 2;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     location.X = 0;
 
-                    location.Y = panel1.Height - panel1.Controls[0].Height;
+                    location.Y = panel.Height - panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Width - panel1.Width / 2;
-                    panel1.Controls[1].Height = panel1.Height - panel1.Height / 2;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Width - panel.Width / 2;
+                    panel.Controls[1].Height = panel.Height - panel.Height / 2;
 
-                    location.X = panel1.Width / 2;
+                    location.X = panel.Width / 2;
                     location.Y = 0;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Width / 2;
-                    panel1.Controls[2].Height = panel1.Height / 3;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Width / 2;
+                    panel.Controls[2].Height = panel.Height / 3;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[2].Height;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[2].Height;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Width / 2;
-                    panel1.Controls[3].Height = panel1.Height / 3;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Width / 2;
+                    panel.Controls[3].Height = panel.Height / 3;
 
-                    location.X = panel1.Width / 2;
-                    location.Y = panel1.Height - panel1.Controls[2].Height * 2;
+                    location.X = panel.Width / 2;
+                    location.Y = panel.Height - panel.Controls[2].Height * 2;
 
-                    panel1.Controls[4].Location = location;
-                    panel1.Controls[4].Width = panel1.Width / 2;
-                    panel1.Controls[4].Height = panel1.Height / 3;
+                    panel.Controls[4].Location = location;
+                    panel.Controls[4].Width = panel.Width / 2;
+                    panel.Controls[4].Height = panel.Height / 3;
 
                     break;
 
@@ -420,45 +420,45 @@ namespace SelveTra.Helper
                     // Three columns of two rows, filled column by column, top then bottom: at
                     // 900x600 each cell is 300x300, with index 4 at (600, 0) and index 5 at (600,
                     // 300).
-                    panel1.Controls[0].Location = location;
-                    panel1.Controls[0].Width = panel1.Width / 3;
-                    panel1.Controls[0].Height = panel1.Height / 2;
+                    panel.Controls[0].Location = location;
+                    panel.Controls[0].Width = panel.Width / 3;
+                    panel.Controls[0].Height = panel.Height / 2;
 
                     location.X = 0;
 
-                    location.Y = panel1.Controls[0].Height;
+                    location.Y = panel.Controls[0].Height;
 
-                    panel1.Controls[1].Location = location;
-                    panel1.Controls[1].Width = panel1.Controls[0].Width;
-                    panel1.Controls[1].Height = panel1.Controls[0].Height;
+                    panel.Controls[1].Location = location;
+                    panel.Controls[1].Width = panel.Controls[0].Width;
+                    panel.Controls[1].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Controls[0].Width;
+                    location.X = panel.Controls[0].Width;
                     location.Y = 0;
 
-                    panel1.Controls[2].Location = location;
-                    panel1.Controls[2].Width = panel1.Controls[0].Width;
-                    panel1.Controls[2].Height = panel1.Controls[0].Height;
+                    panel.Controls[2].Location = location;
+                    panel.Controls[2].Width = panel.Controls[0].Width;
+                    panel.Controls[2].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Controls[0].Width;
-                    location.Y = panel1.Controls[0].Height;
+                    location.X = panel.Controls[0].Width;
+                    location.Y = panel.Controls[0].Height;
 
-                    panel1.Controls[3].Location = location;
-                    panel1.Controls[3].Width = panel1.Controls[0].Width;
-                    panel1.Controls[3].Height = panel1.Controls[0].Height;
+                    panel.Controls[3].Location = location;
+                    panel.Controls[3].Width = panel.Controls[0].Width;
+                    panel.Controls[3].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Controls[0].Width*2;
+                    location.X = panel.Controls[0].Width*2;
                     location.Y = 0;
 
-                    panel1.Controls[4].Location = location;
-                    panel1.Controls[4].Width = panel1.Controls[0].Width;
-                    panel1.Controls[4].Height = panel1.Controls[0].Height;
+                    panel.Controls[4].Location = location;
+                    panel.Controls[4].Width = panel.Controls[0].Width;
+                    panel.Controls[4].Height = panel.Controls[0].Height;
 
-                    location.X = panel1.Controls[0].Width * 2;
-                    location.Y = panel1.Controls[0].Height;
+                    location.X = panel.Controls[0].Width * 2;
+                    location.Y = panel.Controls[0].Height;
 
-                    panel1.Controls[5].Location = location;
-                    panel1.Controls[5].Width = panel1.Controls[0].Width;
-                    panel1.Controls[5].Height = panel1.Controls[0].Height;
+                    panel.Controls[5].Location = location;
+                    panel.Controls[5].Width = panel.Controls[0].Width;
+                    panel.Controls[5].Height = panel.Controls[0].Height;
                     break;
                 default:
                     break;
