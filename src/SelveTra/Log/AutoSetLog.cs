@@ -34,9 +34,7 @@ namespace SelveTra.Log
             {
                 try
                 {
-                    string logPath = s_instance.GetLogPath();
-
-                    s_instance.WriteLine(logPath, "Info ", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Info ", content);
 
                 }
                 catch
@@ -60,9 +58,7 @@ namespace SelveTra.Log
                     // other level always writes.
                     if (Config.Config.GetSetting("IsShowAutoSetDebugLog") != "0")
                     {
-                        string logPath = s_instance.GetLogPath();
-
-                        s_instance.WriteLine(logPath, "Debug", content);
+                        s_instance.WriteLine(s_instance.GetLogPath(), "Debug", content);
                     }
                     
                 }
@@ -83,9 +79,7 @@ namespace SelveTra.Log
             {
                 try
                 {
-                    string logPath = s_instance.GetLogPath();
-
-                    s_instance.WriteLine(logPath, "Warn ", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Warn ", content);
                 }
                 catch
                 {
@@ -105,9 +99,7 @@ namespace SelveTra.Log
             {
                 try
                 {
-                    string logPath = s_instance.GetLogPath();
-
-                    s_instance.WriteLine(logPath, "Error", content);
+                    s_instance.WriteLine(s_instance.GetLogPath(), "Error", content);
                 }
                 catch
                 {
@@ -152,9 +144,7 @@ namespace SelveTra.Log
             {
                 try
                 {
-                    string logPath = s_instance.GetLogPath();
-
-                    s_instance.WriteText(logPath, content);
+                    s_instance.WriteText(s_instance.GetLogPath(), content);
                 }
                 catch
                 {
