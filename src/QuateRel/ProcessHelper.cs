@@ -40,7 +40,7 @@ namespace QuateRel
             }
         }
 
-        public static void ShowProcessForm1(Form owner, string msg, bool isShowCancelButton)
+        public static void ShowTopMostProcessForm(Form owner, string msg, bool isShowCancelButton)
         {
             try
             {
