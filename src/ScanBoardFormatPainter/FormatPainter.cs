@@ -27,9 +27,9 @@ namespace ScanBoardFormatPainter
         /// </summary>
         private List<RegisterFormatInfo> _registerAddrs = new List<RegisterFormatInfo>();
 
-        public FormatPainter(bool isSupoortTBS)
+        public FormatPainter(bool isSupportTBS)
         {
-            _isSupportTBSGamma = isSupoortTBS;
+            _isSupportTBSGamma = isSupportTBS;
             InitRegisterAddr();
         }
 

@@ -11,11 +11,11 @@ namespace ScanBoardFormatPainter
         private readonly FormatPainter _formatPainter = null; //扫描板格式化数据
         private readonly Nova.LCT.Message.Client.ILCTServerBaseProxy _serverProxy = null;//服务器管理类
 
-        public ScannerReaderOperate(Nova.LCT.Message.Client.ILCTServerBaseProxy serverProxy, LCT.Utils.Models.ScanBoardPositionNew scanPos, bool isSupoortTBS)
+        public ScannerReaderOperate(Nova.LCT.Message.Client.ILCTServerBaseProxy serverProxy, LCT.Utils.Models.ScanBoardPositionNew scanPos, bool isSupportTBS)
         {
             _serverProxy = serverProxy;
             _scanPos = scanPos;
-            _formatPainter = new FormatPainter(isSupoortTBS);
+            _formatPainter = new FormatPainter(isSupportTBS);
         }
 
         public void ReadScanBorad(out Nova.LCT.GigabitSystem.Common.ScanBoardProperty scanProp, out ScanBoardFormatPainter.Mode.ReadResult res)
