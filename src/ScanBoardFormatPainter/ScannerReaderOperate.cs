@@ -57,14 +57,14 @@ namespace ScanBoardFormatPainter
         {
             ushort defaultIcType = 1001;
 
-            MemoryStream streem = new System.IO.MemoryStream();//内存流
+            MemoryStream stream = new System.IO.MemoryStream();//内存流
             byte[] headInfo = System.Text.Encoding.ASCII.GetBytes("RCCB");//"RCCB"
-            streem.Write(headInfo, 0, headInfo.Length);
+            stream.Write(headInfo, 0, headInfo.Length);
             // Leaves bytes 4..63 for the header fields patched in after the records are written;
             // the first record always starts at offset 64, and the gap reads back as zeros, also
             // when no record follows.
-            streem.Seek(64, SeekOrigin.Begin);
-            streem.SetLength(64);
+            stream.Seek(64, SeekOrigin.Begin);
+            stream.SetLength(64);
 
             foreach (var item in items)//遍历需要发送下去的内容
             {
@@ -75,9 +75,9 @@ namespace ScanBoardFormatPainter
                 {
                     continue;
                 }
-                streem.Write(data, 0, data.Length);
+                stream.Write(data, 0, data.Length);
             }
-            byte[] buffer = streem.ToArray();
+            byte[] buffer = stream.ToArray();
             int length = buffer.Length;
             // Total file length includes the 64-byte header, little-endian; e.g. one record with 8
             // data bytes gives 64 + 40 = 104.
