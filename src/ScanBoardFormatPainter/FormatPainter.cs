@@ -996,15 +996,15 @@ namespace ScanBoardFormatPainter
                 // falls back to length 0, timeout 1000 and multiple 90.
                 if (readResult != ReadResult.Success)
                 {
-                    RegisterFormatInfo ffff = _registerAddrs.Find(p => p.ScanboardAddr == 0x04000000u);
+                    RegisterFormatInfo pointTableInfo = _registerAddrs.Find(p => p.ScanboardAddr == 0x04000000u);
                     var length = 0;
                     var timeout = 1000;
                     var timeoutMultiple = 90;
-                    if (ffff != null)
+                    if (pointTableInfo != null)
                     {
-                        length = ffff.Length;
-                        timeout = ffff.Timeout;
-                        timeoutMultiple = ffff.TimeoutMultiple;
+                        length = pointTableInfo.Length;
+                        timeout = pointTableInfo.Timeout;
+                        timeoutMultiple = pointTableInfo.TimeoutMultiple;
                     }
 
                     byte[] data = MarsDataSend.ReceiveCommandByScanner(serverProxy, scanPos,
