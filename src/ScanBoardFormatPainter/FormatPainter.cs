@@ -1174,10 +1174,10 @@ namespace ScanBoardFormatPainter
                     int temp = RFI_Temp.Data[363];
                     // Bits 4–6 hold a lock code, where the value 5 means double lock is on. Bits
                     // 2–3 hold the position and bits 0–1 the phase.
-                    int StartDoubeLock = (((temp) & 0b01110000) >> 4);
+                    int StartDoubleLock = (((temp) & 0b01110000) >> 4);
                     int CurrentPosition = (((temp) & 0b00001100) >> 2);
                     int CurrentPhase = ((temp) & 0b00000011);
-                    scanProp.IsStartDoubleLock = StartDoubeLock == 5;
+                    scanProp.IsStartDoubleLock = StartDoubleLock == 5;
                     scanProp.CurrentPosition = CurrentPosition;
                     scanProp.CurrentPhase = CurrentPhase;
                     temp = RFI_Temp.Data[362];
