@@ -906,7 +906,7 @@ namespace ScanBoardFormatPainter
                     }
                     else
                     {
-                        if ((scanProp.ChipPropey as ILSChipParamRegistor) is ILSChipParamRegistor lcc)
+                        if (scanProp.ChipPropey is ILSChipParamRegistor lcc)
                         {
                             // UpdataData stores the result only if this address is already an
                             // entry in _registerAddrs.

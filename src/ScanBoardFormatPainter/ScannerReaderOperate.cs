@@ -88,7 +88,7 @@ namespace ScanBoardFormatPainter
 
             // Checksum covers only the record area after the 64-byte header, seeded with 0x5555;
             // with no records the covered length is zero.
-            ushort codeValue = Nova.LCT.GigabitSystem.Common.CustomTransform.CaculateCRC(buffer, 64, length - 64, (ushort)0x5555);
+            ushort codeValue = Nova.LCT.GigabitSystem.Common.CustomTransform.CaculateCRC(buffer, 64, length - 64, 0x5555);
             buffer[8] = (byte)codeValue;
             buffer[9] = (byte)(codeValue >> 8);
 
