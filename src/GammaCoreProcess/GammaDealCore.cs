@@ -435,7 +435,7 @@ namespace GammaCoreProcess
             return false;
         }
 
-        private static bool GenerateGammaTable_Core(double gammaValue, int videoSoureBit, int gammaDepth, int grayDepth,
+        private static bool GenerateGammaTable_Core(double gammaValue, int videoSourceBit, int gammaDepth, int grayDepth,
                 double lumratio, double lowgray_set, int gammaMaxValue, bool xbit, bool low_effect, bool sendWay, int gammaComp, int mode_select, out int[] gammaArray)
         {
             // Only parallel send with xbit off and low-effective chips uses the panel grey depth
@@ -450,7 +450,7 @@ namespace GammaCoreProcess
 
             Nova.LCT.Common.Gamma.GammaParameter gammaParameter = default(Nova.LCT.Common.Gamma.GammaParameter);
             gammaParameter.gamma = gammaValue;
-            gammaParameter.input_source_bit = videoSoureBit;
+            gammaParameter.input_source_bit = videoSourceBit;
             gammaParameter.data_path_bit_depth = gammaDepth;
             gammaParameter.panel_bit_depth = grayDepth;
             gammaParameter.lumratio = lumratio;
