@@ -284,8 +284,8 @@ namespace GammaCoreProcess
                 return false;
             }
 
-            scanBoardPosition.SenderIndex = (int)_screenPortAddrInfo[0].SenderIndex;
-            scanBoardPosition.PortIndex = (int)_screenPortAddrInfo[0].PortIndex;
+            scanBoardPosition.SenderIndex = _screenPortAddrInfo[0].SenderIndex;
+            scanBoardPosition.PortIndex = _screenPortAddrInfo[0].PortIndex;
             scanBoardPosition.ScanBdIndex = 0;
 
             return true;
