@@ -40,7 +40,7 @@ namespace TbsBrightGamma
         private Dictionary<GammaSource, List<Dictionary<bool, int[]>>> gammaTable = new Dictionary<GammaSource, List<Dictionary<bool, int[]>>>();
         /// <summary>
         /// Maps a key of the form "model-source-precision-part" to a register address.
-        /// FormateVonversion builds the same keys to find where each table goes.
+        /// FormatConversion builds the same keys to find where each table goes.
         /// </summary>
         private Dictionary<string, int> dicAddr = new Dictionary<string, int>();
         /// <summary>
@@ -101,8 +101,8 @@ namespace TbsBrightGamma
                 GetAddress();
                 SystemLogCtrl.Info("GetAddress>>获取发送地址完成");
                 //转换格式
-                FormateVonversion();
-                SystemLogCtrl.Info("FormateVonversion>>Gamma表格式转换完成");
+                FormatConversion();
+                SystemLogCtrl.Info("FormatConversion>>Gamma表格式转换完成");
                 if (false == SendGammaToScann())
                 {
                     SystemLogCtrl.Info("SendGammaToScann>>发送Gamma表失败");
@@ -467,7 +467,7 @@ namespace TbsBrightGamma
         /// <summary>
         /// 转换gamma表的格式
         /// </summary>
-        public void FormateVonversion()
+        public void FormatConversion()
         {
             // GetAddress must run first. A key that is missing from dicAddr leaves parI at 0, and
             // the table is then stored under address 0.
