@@ -114,7 +114,7 @@ public class TbsBrightGammaTests
     }
 
     [Fact] // 020-D
-    public void CommonSendCommand_WritesOneRegister_GetSannerDataReadsIt()
+    public void CommonSendCommand_WritesOneRegister_GetScannerDataReadsIt()
     {
         var proxy = Sim.Connect();
         var p = new TBSGammaOperateProcessor(null, proxy, Param, null);
@@ -126,6 +126,6 @@ public class TbsBrightGammaTests
         adapter.SetServerProxyDic(SoftwareSystemType.Server, proxy);
         ApplicationService.Instance().SetMarsServiceCommunicationAdapter(adapter);
         Sim.Sender().Set(0x03000030, 9);
-        Assert.Equal(new byte[] { 9 }, p.GetSannerData(1, 0x03000030, Sim.Port, 0, 0, 0));
+        Assert.Equal(new byte[] { 9 }, p.GetScannerData(1, 0x03000030, Sim.Port, 0, 0, 0));
     }
 }

@@ -704,7 +704,7 @@ namespace TbsBrightGamma
             {
                 for (int i = 0; i < _curAllScreenPortAddrDic[portName].Count; i++)
                 {
-                    bT = GetSannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, (byte)_curAllScreenPortAddrDic[portName][i].SenderIndex,
+                    bT = GetScannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, (byte)_curAllScreenPortAddrDic[portName][i].SenderIndex,
                          (byte)_curAllScreenPortAddrDic[portName][i].PortIndex, 0);
                     if (null != bT && bT.Length > 0)
                     {
@@ -791,7 +791,7 @@ namespace TbsBrightGamma
         /// 获取扫描板的数据
         /// </summary>
         /// <returns></returns>
-        public byte[] GetSannerData(int len, int addr, string _portName, byte senderAddr, byte portAddr, ushort scanBoardAddr)
+        public byte[] GetScannerData(int len, int addr, string _portName, byte senderAddr, byte portAddr, ushort scanBoardAddr)
         {
             return ApplicationService.Instance().CommonReceiveCommand(SoftwareSystemType.Server, DataType.FloatValue, _portName, DeviceTypes.Sender, senderAddr,
             portAddr, scanBoardAddr, addr, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "GetSannerFunctionList", len, "", 0);
