@@ -711,16 +711,16 @@ namespace TbsBrightGamma
                         // Only the low nibble of the first byte selects the source: 0 means 8-bit
                         // and 1 means 10-bit, HDR when bit 4 of the byte is set as well. Any other
                         // value gives Max and a false result.
-                        byte highByte = (byte)(((int)bT[0]) & 0x0f);
-                        byte lowByte = (byte)(((int)bT[0]) & 0xf0);
+                        byte lowNibble = (byte)(((int)bT[0]) & 0x0f);
+                        byte highNibble = (byte)(((int)bT[0]) & 0xf0);
 
-                        switch ((int)highByte)
+                        switch ((int)lowNibble)
                         {
                             case 0:
                                 gammaType = GammaSource.Bit8;
                                 break;
                             case 1:
-                                if ((lowByte & 2 << 3) != 0)
+                                if ((highNibble & 2 << 3) != 0)
                                     gammaType = GammaSource.Bit10HDR;
                                 else
                                     gammaType = GammaSource.Bit10;
