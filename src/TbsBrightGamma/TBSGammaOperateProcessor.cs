@@ -630,7 +630,7 @@ namespace TbsBrightGamma
             // bits.
             if (is_gamma_bypass == 0 && Is22BitOpen == 0 && gammaParameters.low_effect == 1)
             {
-                grayDepth = (int)GetGrayScaleByGclkNumPerRef(gammaParameters.gamma_max);
+                grayDepth = GetGrayScaleByGclkNumPerRef(gammaParameters.gamma_max);
                 gammaDataDepth = grayDepth;
             }
             issucceed = true;
@@ -704,17 +704,17 @@ namespace TbsBrightGamma
             {
                 for (int i = 0; i < _curAllScreenPortAddrDic[portName].Count; i++)
                 {
-                    bT = GetScannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, (byte)_curAllScreenPortAddrDic[portName][i].SenderIndex,
-                         (byte)_curAllScreenPortAddrDic[portName][i].PortIndex, 0);
+                    bT = GetScannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, _curAllScreenPortAddrDic[portName][i].SenderIndex,
+                         _curAllScreenPortAddrDic[portName][i].PortIndex, 0);
                     if (null != bT && bT.Length > 0)
                     {
                         // Only the low nibble of the first byte selects the source: 0 means 8-bit
                         // and 1 means 10-bit, HDR when bit 4 of the byte is set as well. Any other
                         // value gives Max and a false result.
-                        byte lowNibble = (byte)(((int)bT[0]) & 0x0f);
-                        byte highNibble = (byte)(((int)bT[0]) & 0xf0);
+                        byte lowNibble = (byte)(bT[0] & 0x0f);
+                        byte highNibble = (byte)(bT[0] & 0xf0);
 
-                        switch ((int)lowNibble)
+                        switch (lowNibble)
                         {
                             case 0:
                                 gammaType = GammaSource.Bit8;
@@ -758,8 +758,8 @@ namespace TbsBrightGamma
             UInt16 nAddrHigh = (UInt16)((addr & 0xFFFF0000) >> 2 * 8);
             UInt16 nAddrLow = (UInt16)(addr & 0x0000FFFF);
             //channelAddress为0表示该命令属于通用通道
-            PackageRequestWriteData mParamsProperty = new PackageRequestWriteData(_portName, (byte)254, senderAddr, (byte)1, portAddr, scanBoardAddr, nAddrHigh, nAddrLow,
-                (byte)0, Nova.LCT.GigabitSystem.Common.CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, strTag, false, data, data.Length, null,
+            PackageRequestWriteData mParamsProperty = new PackageRequestWriteData(_portName, 254, senderAddr, 1, portAddr, scanBoardAddr, nAddrHigh, nAddrLow,
+                0, Nova.LCT.GigabitSystem.Common.CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, strTag, false, data, data.Length, null,
                 (sender, e) =>
                 {
                     PackageRequestWriteData req = ((RecvedPackageRequestEventArgs)e).Request as PackageRequestWriteData;
