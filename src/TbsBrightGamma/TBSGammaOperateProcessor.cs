@@ -762,8 +762,6 @@ namespace TbsBrightGamma
                 0, Nova.LCT.GigabitSystem.Common.CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, strTag, false, data, data.Length, null,
                 (sender, e) =>
                 {
-                    PackageRequestWriteData req = ((RecvedPackageRequestEventArgs)e).Request as PackageRequestWriteData;
-
                     // A write counts as successful only if packing succeeded, communication
                     // succeeded and the ack code is 0.
                     bRes = ((RecvedPackageRequestEventArgs)e).Request.PackResult == PackageResults.PackOK && ((RecvedPackageRequestEventArgs)e).Request.CommResult == CommResults.Succeed && ((RecvedPackageRequestEventArgs)e).Request.AckCode == 0;
