@@ -27,9 +27,9 @@ namespace ScanBoardFormatPainter
         /// </summary>
         private List<RegisterFormatInfo> _registerAddrs = new List<RegisterFormatInfo>();
 
-        public FormatPainter(bool isSupoortTBS)
+        public FormatPainter(bool isSupportTBS)
         {
-            _isSupportTBSGamma = isSupoortTBS;
+            _isSupportTBSGamma = isSupportTBS;
             InitRegisterAddr();
         }
 
@@ -906,7 +906,7 @@ namespace ScanBoardFormatPainter
                     }
                     else
                     {
-                        if ((scanProp.ChipPropey as ILSChipParamRegistor) is ILSChipParamRegistor lcc)
+                        if (scanProp.ChipPropey is ILSChipParamRegistor lcc)
                         {
                             // UpdataData stores the result only if this address is already an
                             // entry in _registerAddrs.
@@ -996,15 +996,15 @@ namespace ScanBoardFormatPainter
                 // falls back to length 0, timeout 1000 and multiple 90.
                 if (readResult != ReadResult.Success)
                 {
-                    RegisterFormatInfo ffff = _registerAddrs.Find(p => p.ScanboardAddr == 0x04000000u);
+                    RegisterFormatInfo pointTableInfo = _registerAddrs.Find(p => p.ScanboardAddr == 0x04000000u);
                     var length = 0;
                     var timeout = 1000;
                     var timeoutMultiple = 90;
-                    if (ffff != null)
+                    if (pointTableInfo != null)
                     {
-                        length = ffff.Length;
-                        timeout = ffff.Timeout;
-                        timeoutMultiple = ffff.TimeoutMultiple;
+                        length = pointTableInfo.Length;
+                        timeout = pointTableInfo.Timeout;
+                        timeoutMultiple = pointTableInfo.TimeoutMultiple;
                     }
 
                     byte[] data = MarsDataSend.ReceiveCommandByScanner(serverProxy, scanPos,
@@ -1174,10 +1174,10 @@ namespace ScanBoardFormatPainter
                     int temp = RFI_Temp.Data[363];
                     // Bits 4–6 hold a lock code, where the value 5 means double lock is on. Bits
                     // 2–3 hold the position and bits 0–1 the phase.
-                    int StartDoubeLock = (((temp) & 0b01110000) >> 4);
+                    int StartDoubleLock = (((temp) & 0b01110000) >> 4);
                     int CurrentPosition = (((temp) & 0b00001100) >> 2);
                     int CurrentPhase = ((temp) & 0b00000011);
-                    scanProp.IsStartDoubleLock = StartDoubeLock == 5;
+                    scanProp.IsStartDoubleLock = StartDoubleLock == 5;
                     scanProp.CurrentPosition = CurrentPosition;
                     scanProp.CurrentPhase = CurrentPhase;
                     temp = RFI_Temp.Data[362];

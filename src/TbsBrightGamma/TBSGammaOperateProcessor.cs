@@ -40,7 +40,7 @@ namespace TbsBrightGamma
         private Dictionary<GammaSource, List<Dictionary<bool, int[]>>> gammaTable = new Dictionary<GammaSource, List<Dictionary<bool, int[]>>>();
         /// <summary>
         /// Maps a key of the form "model-source-precision-part" to a register address.
-        /// FormateVonversion builds the same keys to find where each table goes.
+        /// FormatConversion builds the same keys to find where each table goes.
         /// </summary>
         private Dictionary<string, int> dicAddr = new Dictionary<string, int>();
         /// <summary>
@@ -101,8 +101,8 @@ namespace TbsBrightGamma
                 GetAddress();
                 SystemLogCtrl.Info("GetAddress>>获取发送地址完成");
                 //转换格式
-                FormateVonversion();
-                SystemLogCtrl.Info("FormateVonversion>>Gamma表格式转换完成");
+                FormatConversion();
+                SystemLogCtrl.Info("FormatConversion>>Gamma表格式转换完成");
                 if (false == SendGammaToScann())
                 {
                     SystemLogCtrl.Info("SendGammaToScann>>发送Gamma表失败");
@@ -467,7 +467,7 @@ namespace TbsBrightGamma
         /// <summary>
         /// 转换gamma表的格式
         /// </summary>
-        public void FormateVonversion()
+        public void FormatConversion()
         {
             // GetAddress must run first. A key that is missing from dicAddr leaves parI at 0, and
             // the table is then stored under address 0.
@@ -630,7 +630,7 @@ namespace TbsBrightGamma
             // bits.
             if (is_gamma_bypass == 0 && Is22BitOpen == 0 && gammaParameters.low_effect == 1)
             {
-                grayDepth = (int)GetGrayScaleByGclkNumPerRef(gammaParameters.gamma_max);
+                grayDepth = GetGrayScaleByGclkNumPerRef(gammaParameters.gamma_max);
                 gammaDataDepth = grayDepth;
             }
             issucceed = true;
@@ -704,23 +704,23 @@ namespace TbsBrightGamma
             {
                 for (int i = 0; i < _curAllScreenPortAddrDic[portName].Count; i++)
                 {
-                    bT = GetSannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, (byte)_curAllScreenPortAddrDic[portName][i].SenderIndex,
-                         (byte)_curAllScreenPortAddrDic[portName][i].PortIndex, 0);
+                    bT = GetScannerData(1, (int)TGProtocol.AddressMapping.ScannerVideoSourceFormatAddr, portName, _curAllScreenPortAddrDic[portName][i].SenderIndex,
+                         _curAllScreenPortAddrDic[portName][i].PortIndex, 0);
                     if (null != bT && bT.Length > 0)
                     {
                         // Only the low nibble of the first byte selects the source: 0 means 8-bit
                         // and 1 means 10-bit, HDR when bit 4 of the byte is set as well. Any other
                         // value gives Max and a false result.
-                        byte highByte = (byte)(((int)bT[0]) & 0x0f);
-                        byte lowByte = (byte)(((int)bT[0]) & 0xf0);
+                        byte lowNibble = (byte)(bT[0] & 0x0f);
+                        byte highNibble = (byte)(bT[0] & 0xf0);
 
-                        switch ((int)highByte)
+                        switch (lowNibble)
                         {
                             case 0:
                                 gammaType = GammaSource.Bit8;
                                 break;
                             case 1:
-                                if ((lowByte & 2 << 3) != 0)
+                                if ((highNibble & 2 << 3) != 0)
                                     gammaType = GammaSource.Bit10HDR;
                                 else
                                     gammaType = GammaSource.Bit10;
@@ -758,12 +758,10 @@ namespace TbsBrightGamma
             UInt16 nAddrHigh = (UInt16)((addr & 0xFFFF0000) >> 2 * 8);
             UInt16 nAddrLow = (UInt16)(addr & 0x0000FFFF);
             //channelAddress为0表示该命令属于通用通道
-            PackageRequestWriteData mParamsProperty = new PackageRequestWriteData(_portName, (byte)254, senderAddr, (byte)1, portAddr, scanBoardAddr, nAddrHigh, nAddrLow,
-                (byte)0, Nova.LCT.GigabitSystem.Common.CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, strTag, false, data, data.Length, null,
+            PackageRequestWriteData mParamsProperty = new PackageRequestWriteData(_portName, 254, senderAddr, 1, portAddr, scanBoardAddr, nAddrHigh, nAddrLow,
+                0, Nova.LCT.GigabitSystem.Common.CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, strTag, false, data, data.Length, null,
                 (sender, e) =>
                 {
-                    PackageRequestWriteData req = ((RecvedPackageRequestEventArgs)e).Request as PackageRequestWriteData;
-
                     // A write counts as successful only if packing succeeded, communication
                     // succeeded and the ack code is 0.
                     bRes = ((RecvedPackageRequestEventArgs)e).Request.PackResult == PackageResults.PackOK && ((RecvedPackageRequestEventArgs)e).Request.CommResult == CommResults.Succeed && ((RecvedPackageRequestEventArgs)e).Request.AckCode == 0;
@@ -791,7 +789,7 @@ namespace TbsBrightGamma
         /// 获取扫描板的数据
         /// </summary>
         /// <returns></returns>
-        public byte[] GetSannerData(int len, int addr, string _portName, byte senderAddr, byte portAddr, ushort scanBoardAddr)
+        public byte[] GetScannerData(int len, int addr, string _portName, byte senderAddr, byte portAddr, ushort scanBoardAddr)
         {
             return ApplicationService.Instance().CommonReceiveCommand(SoftwareSystemType.Server, DataType.FloatValue, _portName, DeviceTypes.Sender, senderAddr,
             portAddr, scanBoardAddr, addr, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "GetSannerFunctionList", len, "", 0);
