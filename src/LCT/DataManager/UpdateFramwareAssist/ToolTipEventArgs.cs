@@ -5,7 +5,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
     /// <summary>
     /// 气泡信息
     /// </summary>
-    public class ToopTipEventArgs
+    public class ToolTipEventArgs
     {
         /// <summary>
         /// 气泡控件
