@@ -234,7 +234,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
     [Fact] // 021-I, 021-J
     public void PostFrameParameter_AndPackageCounter()
     {
-        var res = new CompletedLoadProgramResult { IsSuccssful = true };
+        var res = new CompletedLoadProgramResult { IsSuccessful = true };
         var p = PostFrameParameterProcess.GetPostFrameParameter("COM3", 1, 2, 300, res);
         Assert.Equal("COM3 1 2 300", $"{p.ComPort} {p.SenderIndex} {p.PortIndex} {p.ScannerIndex}");
         Assert.Same(res, p.CompletedLoadProgramResult);

@@ -8,7 +8,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
         /// <summary>
         /// 更新程序包是否成功
         /// </summary>
-        public bool IsSuccssful { get; set; }
+        public bool IsSuccessful { get; set; }
         /// <summary>
         /// 升级索引
         /// </summary>
