@@ -99,12 +99,12 @@ namespace LCT.DataManager.UpdateFramwareAssist
         /// <summary>
         /// 硬件更新入口 
         /// </summary>
-        /// <param name="frimwareDir"></param>
-        public void HardwareUpdateProcessor(string frimwareDir)
+        /// <param name="firmwareDir"></param>
+        public void HardwareUpdateProcessor(string firmwareDir)
         {
             haveSelectScanner = false;
             FolderBrowserDialog openDialog = new FolderBrowserDialog();
-            openDialog.SelectedPath = frimwareDir;
+            openDialog.SelectedPath = firmwareDir;
             List<HWFileInfo> hwFileInfos;
             var isCheck = MatchingChipModel.MatchingChipProgramPath(openDialog, out hwFileInfos);
             // The update is refused only when the package check fails and a folder is set. A
@@ -440,17 +440,17 @@ namespace LCT.DataManager.UpdateFramwareAssist
             CustomTransform.Delay(2000, 50);
             ProcessFrmShow(ShowType.IsClose, "");
             List<DevicePortInfo> listDevice = _devices.FindAll(c => c.IsSuccessed && c.IsEnd);
-            int successCout = 0;
+            int successCount = 0;
             // FindAll never returns null, so an empty result simply leaves the count at 0.
             if (listDevice?.Count > 0)
             {
-                successCout = listDevice.Count;
+                successCount = listDevice.Count;
             }
 
             // The format arguments are total, succeeded, failed. Example: 5 ports with 3 successes
             // gives 5, 3, 2.
             string msg = string.Format(GetLanguageStringTip("UpgradeportStr", "更新通讯口共{0}个，成功{1}个，失败{2}个"),
-                _devices.Count, successCout, _devices.Count - successCout);
+                _devices.Count, successCount, _devices.Count - successCount);
 
             CustomMessageBox.ShowCustomMessageBox(_formImpl,
                 msg, "", MessageBoxButtons.OK, MessageBoxIconType.Information);
