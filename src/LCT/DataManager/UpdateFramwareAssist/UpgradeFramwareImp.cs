@@ -796,9 +796,9 @@ namespace LCT.DataManager.UpdateFramwareAssist
                 int y_1 = _formImpl.Location.Y;
                 int w_1 = _formImpl.Size.Width;
                 int h_1 = _formImpl.Size.Height;
-                int x_2 = _processForm.Size.Width;
+                int w_2 = _processForm.Size.Width;
                 int h_2 = _processForm.Size.Height;
-                int x = x_1 + w_1 / 2 - x_2 / 2;
+                int x = x_1 + w_1 / 2 - w_2 / 2;
                 int y = y_1 + h_1 / 2 - h_2 / 2;
 
                 _processForm.Location = new Point(x, y);
