@@ -258,20 +258,20 @@ namespace LCT.DataManager.UpdateFramwareAssist
                     case DeviceTypes.Sender:
                         // 255 means all senders, and other addresses are shown 1-based. Example:
                         // SenderAddr 0 shows as "1".
-                        writePosition = ResultBase.DeviceAddr.SenderAddr == 255
+                        writePosition = ResultBase.DeviceAddr.SenderAddr == SystemAddress.SENDER_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.SenderAddr + 1).ToString();
                         break;
                     case DeviceTypes.ScanBoard:
-                        string sender = ResultBase.DeviceAddr.SenderAddr == 255
+                        string sender = ResultBase.DeviceAddr.SenderAddr == SystemAddress.SENDER_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.SenderAddr + 1).ToString();
-                        string port = ResultBase.DeviceAddr.PortAddr == 255
+                        string port = ResultBase.DeviceAddr.PortAddr == SystemAddress.PORT_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.PortAddr + 1).ToString();
                         // For receiving cards, 65535 stands for all cards in the same way as 255
                         // does for sender and port.
-                        string scan = ResultBase.DeviceAddr.ScanBoardAddr == 65535
+                        string scan = ResultBase.DeviceAddr.ScanBoardAddr == SystemAddress.SCANBOARD_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.ScanBoardAddr + 1).ToString();
                         writePosition = new StringBuilder()
