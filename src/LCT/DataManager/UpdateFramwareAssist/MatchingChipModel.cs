@@ -235,9 +235,8 @@ namespace LCT.DataManager.UpdateFramwareAssist
             if (items != null && items.Count() == 1)
             {
                 MatchingChip matchingChip = (MatchingChip)Newtonsoft.Json.JsonConvert.DeserializeObject(items.FirstOrDefault(item => item.Key == "MatchingChip").Value, new MatchingChip().GetType());
-                int chipType = matchingChip.ChipType;
                 MatchingChipName = matchingChip.ChipName;
-                return chipType;
+                return matchingChip.ChipType;
             }
 
             // On failure, MatchingChipName is set to a fixed text.

@@ -740,8 +740,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
         {
             // Callers pass already translated text. It is looked up once more and returned as is
             // when no key matches.
-            string infoTo = GetLanguageInfo(info);
-            CustomMessageBox.ShowCustomMessageBox(_formImpl, infoTo, "", MessageBoxButtons.OK, messageBoxIconType);
+            CustomMessageBox.ShowCustomMessageBox(_formImpl, GetLanguageInfo(info), "", MessageBoxButtons.OK, messageBoxIconType);
         }
 
         #region 进度面板相关操作
@@ -818,8 +817,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
             {
                 // Change-info text is looked up once more in the same way. The text shown by
                 // IsShow is used as given.
-                string info1 = GetLanguageInfo(info);
-                ResetProcessFormText(info1);
+                ResetProcessFormText(GetLanguageInfo(info));
             }
             else
             {
