@@ -99,12 +99,12 @@ namespace LCT.DataManager.UpdateFramwareAssist
         /// <summary>
         /// 硬件更新入口 
         /// </summary>
-        /// <param name="frimwareDir"></param>
-        public void HardwareUpdateProcessor(string frimwareDir)
+        /// <param name="firmwareDir"></param>
+        public void HardwareUpdateProcessor(string firmwareDir)
         {
             haveSelectScanner = false;
             FolderBrowserDialog openDialog = new FolderBrowserDialog();
-            openDialog.SelectedPath = frimwareDir;
+            openDialog.SelectedPath = firmwareDir;
             List<HWFileInfo> hwFileInfos;
             var isCheck = MatchingChipModel.MatchingChipProgramPath(openDialog, out hwFileInfos);
             // The update is refused only when the package check fails and a folder is set. A
@@ -258,20 +258,20 @@ namespace LCT.DataManager.UpdateFramwareAssist
                     case DeviceTypes.Sender:
                         // 255 means all senders, and other addresses are shown 1-based. Example:
                         // SenderAddr 0 shows as "1".
-                        writePosition = ResultBase.DeviceAddr.SenderAddr == 255
+                        writePosition = ResultBase.DeviceAddr.SenderAddr == SystemAddress.SENDER_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.SenderAddr + 1).ToString();
                         break;
                     case DeviceTypes.ScanBoard:
-                        string sender = ResultBase.DeviceAddr.SenderAddr == 255
+                        string sender = ResultBase.DeviceAddr.SenderAddr == SystemAddress.SENDER_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.SenderAddr + 1).ToString();
-                        string port = ResultBase.DeviceAddr.PortAddr == 255
+                        string port = ResultBase.DeviceAddr.PortAddr == SystemAddress.PORT_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.PortAddr + 1).ToString();
                         // For receiving cards, 65535 stands for all cards in the same way as 255
                         // does for sender and port.
-                        string scan = ResultBase.DeviceAddr.ScanBoardAddr == 65535
+                        string scan = ResultBase.DeviceAddr.ScanBoardAddr == SystemAddress.SCANBOARD_BROADCAST_ADDRESS
                             ? this._ALLDEVICE_STR
                             : (ResultBase.DeviceAddr.ScanBoardAddr + 1).ToString();
                         writePosition = new StringBuilder()
@@ -440,17 +440,17 @@ namespace LCT.DataManager.UpdateFramwareAssist
             CustomTransform.Delay(2000, 50);
             ProcessFrmShow(ShowType.IsClose, "");
             List<DevicePortInfo> listDevice = _devices.FindAll(c => c.IsSuccessed && c.IsEnd);
-            int successCout = 0;
+            int successCount = 0;
             // FindAll never returns null, so an empty result simply leaves the count at 0.
             if (listDevice?.Count > 0)
             {
-                successCout = listDevice.Count;
+                successCount = listDevice.Count;
             }
 
             // The format arguments are total, succeeded, failed. Example: 5 ports with 3 successes
             // gives 5, 3, 2.
             string msg = string.Format(GetLanguageStringTip("UpgradeportStr", "更新通讯口共{0}个，成功{1}个，失败{2}个"),
-                _devices.Count, successCout, _devices.Count - successCout);
+                _devices.Count, successCount, _devices.Count - successCount);
 
             CustomMessageBox.ShowCustomMessageBox(_formImpl,
                 msg, "", MessageBoxButtons.OK, MessageBoxIconType.Information);
@@ -740,8 +740,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
         {
             // Callers pass already translated text. It is looked up once more and returned as is
             // when no key matches.
-            string infoTo = GetLanguageInfo(info);
-            CustomMessageBox.ShowCustomMessageBox(_formImpl, infoTo, "", MessageBoxButtons.OK, messageBoxIconType);
+            CustomMessageBox.ShowCustomMessageBox(_formImpl, GetLanguageInfo(info), "", MessageBoxButtons.OK, messageBoxIconType);
         }
 
         #region 进度面板相关操作
@@ -796,9 +795,9 @@ namespace LCT.DataManager.UpdateFramwareAssist
                 int y_1 = _formImpl.Location.Y;
                 int w_1 = _formImpl.Size.Width;
                 int h_1 = _formImpl.Size.Height;
-                int x_2 = _processForm.Size.Width;
+                int w_2 = _processForm.Size.Width;
                 int h_2 = _processForm.Size.Height;
-                int x = x_1 + w_1 / 2 - x_2 / 2;
+                int x = x_1 + w_1 / 2 - w_2 / 2;
                 int y = y_1 + h_1 / 2 - h_2 / 2;
 
                 _processForm.Location = new Point(x, y);
@@ -818,8 +817,7 @@ namespace LCT.DataManager.UpdateFramwareAssist
             {
                 // Change-info text is looked up once more in the same way. The text shown by
                 // IsShow is used as given.
-                string info1 = GetLanguageInfo(info);
-                ResetProcessFormText(info1);
+                ResetProcessFormText(GetLanguageInfo(info));
             }
             else
             {
