@@ -177,11 +177,11 @@ public class UtilsHelpersTests
     [Fact]
     public void CloudJson_LeavesOutNulls()
     {
-        string json = ColudJsonHelper.SerializeObject(new CloudItem { Name = "n" }, 0);
+        string json = CloudJsonHelper.SerializeObject(new CloudItem { Name = "n" }, 0);
         Assert.Equal("{\"Name\":\"n\"}", json);
-        Assert.Equal("n", ColudJsonHelper.DeserializeObject<CloudItem>(json).Name);
-        Assert.Null(ColudJsonHelper.DeserializeObject<CloudItem>(null));
-        Assert.Equal("n", ((CloudItem)ColudJsonHelper.DeserializeObject(json, typeof(CloudItem))).Name);
+        Assert.Equal("n", CloudJsonHelper.DeserializeObject<CloudItem>(json).Name);
+        Assert.Null(CloudJsonHelper.DeserializeObject<CloudItem>(null));
+        Assert.Equal("n", ((CloudItem)CloudJsonHelper.DeserializeObject(json, typeof(CloudItem))).Name);
     }
 
     /// <summary>本机 HTTP 服务：回显方法、查询串、Authorization 与请求体</summary>

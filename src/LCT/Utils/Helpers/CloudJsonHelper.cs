@@ -6,7 +6,7 @@ namespace LCT.Utils.Helpers
     /// <summary>
     /// 云用JSON序列化与反序列化
     /// </summary>
-    public static class ColudJsonHelper
+    public static class CloudJsonHelper
     {
         /// <summary>
         /// json 序列化
