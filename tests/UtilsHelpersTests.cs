@@ -323,9 +323,9 @@ public class UtilsHelpersTests
         // 本机的以太网卡都有网关：不开 DHCP 服务
         bool anyWithoutGateway = NetworkInterface.GetAllNetworkInterfaces().Any(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet
             && n.OperationalStatus == OperationalStatus.Up && n.GetIPProperties().GatewayAddresses.All(g => g.Address.ToString() == "0.0.0.0"));
-        if (!anyWithoutGateway) Assert.Empty(tracker.dhcpServerManagerTs);
+        if (!anyWithoutGateway) Assert.Empty(tracker.dhcpServerManagers);
         tracker.StopTracking();
-        Assert.Empty(tracker.dhcpServerManagerTs);
+        Assert.Empty(tracker.dhcpServerManagers);
     }
 
     static byte[] DhcpPacket(byte msgType, byte[] mac, string hostName)
@@ -344,7 +344,7 @@ public class UtilsHelpersTests
     [Fact]
     public void DhcpServer_OffersAndAcksLeases_RaisesSearchAction()
     {
-        var manager = new DhcpServerManagerT
+        var manager = new DhcpServerManager
         {
             MIp = IPAddress.Parse("127.0.0.1"),
             MnetworkInterface = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback),
@@ -388,7 +388,7 @@ public class UtilsHelpersTests
     [Fact]
     public void DhcpServer_NeverLeasesItsOwnAddress()
     {
-        var manager = new DhcpServerManagerT
+        var manager = new DhcpServerManager
         {
             MIp = IPAddress.Parse("127.0.0.3"),
             MnetworkInterface = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback),

@@ -17,7 +17,7 @@ namespace LCT.Utils.Helpers
         /// <summary>
         /// DHCP服务管理集合
         /// </summary>
-        public List<DhcpServerManagerT> dhcpServerManagerTs { get; set; } = new List<DhcpServerManagerT>();
+        public List<DhcpServerManager> dhcpServerManagers { get; set; } = new List<DhcpServerManager>();
 
         /// <summary>
         /// 计时器
@@ -27,7 +27,7 @@ namespace LCT.Utils.Helpers
         /// <summary>
         /// While this is set, interfaces are not examined for a new server.
         /// </summary>
-        DhcpServerManagerT dhcpServerManagerT;
+        DhcpServerManager dhcpServerManager;
 
         /// <summary>
         /// 开始跟踪网络变化
@@ -41,12 +41,12 @@ namespace LCT.Utils.Helpers
         public void StopTracking()
         {
             Timer.Dispose();
-            foreach (var item in dhcpServerManagerTs)
+            foreach (var item in dhcpServerManagers)
             {
                 item.Stop();
             }
-            dhcpServerManagerTs.Clear();
-            dhcpServerManagerT = null;
+            dhcpServerManagers.Clear();
+            dhcpServerManager = null;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace LCT.Utils.Helpers
                 // alive.
                 if (ni.NetworkInterfaceType == NetworkInterfaceType.Ethernet && ni.OperationalStatus == OperationalStatus.Up)
                 {
-                    if (dhcpServerManagerT == null)
+                    if (dhcpServerManager == null)
                     {
                         GetFirstIPv4Address(ni);
                     }
@@ -81,14 +81,14 @@ namespace LCT.Utils.Helpers
             // drops.
             if (!achieveKey)
             {
-                if (dhcpServerManagerT != null)
+                if (dhcpServerManager != null)
                 {
-                    var v2 = dhcpServerManagerTs.FirstOrDefault(t => t.MIp.ToString() == dhcpServerManagerT.MIp.ToString());
-                    dhcpServerManagerT.Stop();
-                    dhcpServerManagerT = null;
+                    var v2 = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == dhcpServerManager.MIp.ToString());
+                    dhcpServerManager.Stop();
+                    dhcpServerManager = null;
                     if (v2 != null)
                     {
-                        dhcpServerManagerTs.Remove(v2);
+                        dhcpServerManagers.Remove(v2);
                     }
                 }
             }
@@ -122,7 +122,7 @@ namespace LCT.Utils.Helpers
                     }
 
                     GetDhcpManager(ni, address);
-                    if (dhcpServerManagerT != null)
+                    if (dhcpServerManager != null)
                     {
                         break;
                     }
@@ -151,26 +151,26 @@ namespace LCT.Utils.Helpers
         /// <param name="address"></param>
         private void GetDhcpManager(NetworkInterface ni, UnicastIPAddressInformation address)
         {
-            var v = dhcpServerManagerTs.FirstOrDefault(t => t.MIp.ToString() == address.Address.ToString());
-            // A server already running for this address is not started twice. dhcpServerManagerT
+            var v = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == address.Address.ToString());
+            // A server already running for this address is not started twice. dhcpServerManager
             // then stays null, so the next poll checks again.
             if (v == null)
             {
-                dhcpServerManagerT = new DhcpServerManagerT();
-                dhcpServerManagerT.MIp = address.Address;
+                dhcpServerManager = new DhcpServerManager();
+                dhcpServerManager.MIp = address.Address;
 
-                dhcpServerManagerT.MnetworkInterface = ni;
+                dhcpServerManager.MnetworkInterface = ni;
                 try
                 {
-                    dhcpServerManagerT.Start();
+                    dhcpServerManager.Start();
                     // Added only after a successful start. On failure the manager is dropped and
                     // retried on the next poll.
-                    dhcpServerManagerTs.Add(dhcpServerManagerT);
+                    dhcpServerManagers.Add(dhcpServerManager);
                 }
                 catch (Exception)
                 {
-                    SystemLogCtrl.Error($"dhcpServerManagerT.Start:{dhcpServerManagerT.MIp}");
-                    dhcpServerManagerT = null;
+                    SystemLogCtrl.Error($"dhcpServerManager.Start:{dhcpServerManager.MIp}");
+                    dhcpServerManager = null;
                 }
             }
         }

@@ -13,7 +13,7 @@ namespace LCT.Utils.Helpers
     /// Leases addresses within MIp's first three octets to clients on one interface. Leases live
     /// only in memory, keyed by the MAC text.
     /// </summary>
-    public class DhcpServerManagerT
+    public class DhcpServerManager
     {
         private DHCPServer m_dhcpServer;
         public Dictionary<string, IPAddress> Mleases { get; set; } = new Dictionary<string, IPAddress>();
