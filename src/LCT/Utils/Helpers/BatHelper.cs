@@ -92,8 +92,8 @@ namespace LCT.Utils.Helpers
                 {
                     foreach (ManagementObject mo in moc)
                     {
-                        int childProcessIdT = Convert.ToInt32(mo["ProcessID"]);
-                        KillProcessAndChildren(childProcessIdT);
+                        int childProcessId = Convert.ToInt32(mo["ProcessID"]);
+                        KillProcessAndChildren(childProcessId);
                     }
                 }
             }

@@ -100,19 +100,19 @@ namespace LCT.Utils.Helpers
         }
         private IPAddress getNewIP(byte newIpFirstPlace, byte newIpSecondPlace, byte newIpThirdPlace, byte newIpLastPlace)
         {
-            var macT = new List<byte>();
+            var leasedLastPlaces = new List<byte>();
             foreach (var item in Mleases)
             {
                 var split = item.Value.ToString().Split('.');
                 if (Convert.ToByte(split[0]) == newIpFirstPlace && Convert.ToByte(split[1]) == newIpSecondPlace && Convert.ToByte(split[2]) == newIpThirdPlace)
                 {
-                    macT.Add(Convert.ToByte(split[3]));
+                    leasedLastPlaces.Add(Convert.ToByte(split[3]));
                 }
             }
             // If no lease exists in this range, the default octet is used. Otherwise the lowest
             // free octet in 2..254 other than the server's own is taken, so leases .2 and .4 give
             // .3. When all are used, Min throws and Request logs it without replying.
-            if (macT?.Count > 0)
+            if (leasedLastPlaces?.Count > 0)
             {
                 var values = new List<byte>();
                 for (byte i = 2; i < 255; i++)
@@ -120,7 +120,7 @@ namespace LCT.Utils.Helpers
                     values.Add(i);
                 }
 
-                newIpLastPlace = values.Except(macT).Except(new[] { MIp.GetAddressBytes()[3] }).Min();
+                newIpLastPlace = values.Except(leasedLastPlaces).Except(new[] { MIp.GetAddressBytes()[3] }).Min();
             }
             return new IPAddress(new byte[] { newIpFirstPlace, newIpSecondPlace, newIpThirdPlace, newIpLastPlace });
         }
@@ -191,7 +191,7 @@ namespace LCT.Utils.Helpers
             }
         }
 
-        private string GetDhcpStr(Dictionary<DHCPOption, byte[]> options, string hnn)
+        private string GetDhcpStr(Dictionary<DHCPOption, byte[]> options, string hostName)
         {
             // 遍历DHCP选项
             foreach (var item in options.Keys)
@@ -202,12 +202,12 @@ namespace LCT.Utils.Helpers
                     // The name is taken from between the parentheses of ByteArrayToString, so
                     // "504331 (PC1)" gives PC1. A ')' inside the name cuts it short.
                     if (value.Contains("("))
-                        hnn = value.Substring(value.IndexOf('(') + 1, value.IndexOf(')') - value.IndexOf('(') - 1);
+                        hostName = value.Substring(value.IndexOf('(') + 1, value.IndexOf(')') - value.IndexOf('(') - 1);
                 }
                 System.Diagnostics.Debug.WriteLine(item + ": " + ByteArrayToString(options[item]));
             }
 
-            return hnn;
+            return hostName;
         }
 
         /// <summary>

@@ -83,12 +83,12 @@ namespace LCT.Utils.Helpers
             {
                 if (dhcpServerManager != null)
                 {
-                    var v2 = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == dhcpServerManager.MIp.ToString());
+                    var listed = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == dhcpServerManager.MIp.ToString());
                     dhcpServerManager.Stop();
                     dhcpServerManager = null;
-                    if (v2 != null)
+                    if (listed != null)
                     {
-                        dhcpServerManagers.Remove(v2);
+                        dhcpServerManagers.Remove(listed);
                     }
                 }
             }
@@ -151,10 +151,10 @@ namespace LCT.Utils.Helpers
         /// <param name="address"></param>
         private void GetDhcpManager(NetworkInterface ni, UnicastIPAddressInformation address)
         {
-            var v = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == address.Address.ToString());
+            var existing = dhcpServerManagers.FirstOrDefault(t => t.MIp.ToString() == address.Address.ToString());
             // A server already running for this address is not started twice. dhcpServerManager
             // then stays null, so the next poll checks again.
-            if (v == null)
+            if (existing == null)
             {
                 dhcpServerManager = new DhcpServerManager();
                 dhcpServerManager.MIp = address.Address;
