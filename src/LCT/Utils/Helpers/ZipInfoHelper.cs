@@ -293,7 +293,7 @@ namespace LCT.Utils.Helpers
                         //这个一版存在的文件了，升级的时候覆盖时行删除掉
                         DeleteFile(entryfilepath + _pathStr + fileName, isconvert);
 
-                        FileStreamWirte(inputStream, entryfilepath + _pathStr + fileName);
+                        FileStreamWrite(inputStream, entryfilepath + _pathStr + fileName);
                     }
 
                 }
@@ -344,7 +344,7 @@ namespace LCT.Utils.Helpers
 
                     EnsureInsideFolder(entryPath + _pathStr, entryfilepath + _pathStr + fileName);
                     DeleteFile(entryfilepath + _pathStr + fileName, isconvert);
-                    FileStreamWirte(inputStream, entryfilepath + _pathStr + fileName);
+                    FileStreamWrite(inputStream, entryfilepath + _pathStr + fileName);
                 }
                 inputStream.Close();
                 SystemLogCtrl.Debug("解压文件完成！");
@@ -549,7 +549,7 @@ namespace LCT.Utils.Helpers
             }
         }
 
-        private void FileStreamWirte(ZipInputStream zipStream, string filePath)
+        private void FileStreamWrite(ZipInputStream zipStream, string filePath)
         {
             using (FileStream streamWriter = File.Create(filePath))
             {
