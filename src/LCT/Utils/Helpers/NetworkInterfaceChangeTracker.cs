@@ -115,7 +115,7 @@ namespace LCT.Utils.Helpers
                     var achieveKey = false;
 
                     //判断网关地址
-                    achieveKey = ChangeAddress(iPInterface, achieveKey);
+                    achieveKey = HasGateway(iPInterface, achieveKey);
                     if (achieveKey)
                     {
                         continue;
@@ -130,7 +130,7 @@ namespace LCT.Utils.Helpers
             }
         }
 
-        private static bool ChangeAddress(IPInterfaceProperties properties, bool key)
+        private static bool HasGateway(IPInterfaceProperties properties, bool key)
         {
             foreach (var item in properties.GatewayAddresses)
             {
