@@ -133,7 +133,7 @@ namespace LCT.Utils.Helpers
             int hardwareID = -1;
             // The top two bits must be binary 10, and the low six bits are then the ID (0..63):
             // 0x85 gives 5, 0xC5 gives -1.
-            bool bitPattern = (int)((data & 0xC0) >> 6) == 0b10;
+            bool bitPattern = ((data & 0xC0) >> 6) == 0b10;
             if (bitPattern)
             {
                 hardwareID = data & 0x3F;
