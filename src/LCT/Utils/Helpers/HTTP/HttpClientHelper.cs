@@ -29,9 +29,7 @@ namespace LCT.Utils.Helpers.HTTP
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token);
             }
 
-            string content = HttpResponseResult(request);
-
-            return content;
+            return HttpResponseResult(request);
         }
 
 
@@ -55,9 +53,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Write(bs, 0, bs.Length);
                 reqStream.Close();
             }
-            string content = HttpResponseResult(request);
-
-            return content;
+            return HttpResponseResult(request);
         }
 
 
@@ -82,9 +78,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Write(bs, 0, bs.Length);
                 reqStream.Close();
             }
-            string content = HttpResponseResult(request);
-
-            return content;
+            return HttpResponseResult(request);
         }
 
         public string Post(string url, string content)
@@ -102,9 +96,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Close();
             }
 
-            string result = HttpResponseResult(request);
-
-            return result;
+            return HttpResponseResult(request);
         }
 
 
@@ -124,9 +116,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Close();
             }
 
-            string result = HttpResponseResult(request);
-
-            return result;
+            return HttpResponseResult(request);
         }
         public string PostLoad(string url, string token)
         {
@@ -134,9 +124,7 @@ namespace LCT.Utils.Helpers.HTTP
             HttpCer(request);
             request.Method = "POST";
             request.Headers.Add("Authorization", token);
-            string result = HttpResponseResult(request);
-
-            return result;
+            return HttpResponseResult(request);
         }
 
         /// <summary>
@@ -161,9 +149,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Close();
             }
 
-            string result = HttpResponseResult(request);
-
-            return result;
+            return HttpResponseResult(request);
         }
 
         /// <summary>
@@ -193,9 +179,7 @@ namespace LCT.Utils.Helpers.HTTP
                 reqStream.Close();
             }
 
-            string result = HttpResponseResult(request);
-
-            return result;
+            return HttpResponseResult(request);
         }
 
         /// <summary>
