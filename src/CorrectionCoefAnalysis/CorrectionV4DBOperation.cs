@@ -181,12 +181,12 @@ namespace CorrectionCoefAnalysis
         /// <param name="grayScaleList"></param>
         /// <param name="grayIntervalList"></param>
         /// <param name="graySelfScaleList"></param>
-        /// <param name="graySelfIntervalListout"></param>
+        /// <param name="graySelfIntervalList"></param>
         /// <param name="colorMode"></param>
         /// <returns></returns>
-        public static bool GetLayerInterval(string screenID, out int[] grayScaleList, out byte[] grayIntervalList, out int[] graySelfScaleList, out byte[] graySelfIntervalListout, out int colorMode)
+        public static bool GetLayerInterval(string screenID, out int[] grayScaleList, out byte[] grayIntervalList, out int[] graySelfScaleList, out byte[] graySelfIntervalList, out int colorMode)
         {
-            return _coefAnalysis.GetLayerInterval(screenID, out grayScaleList, out grayIntervalList, out graySelfScaleList, out graySelfIntervalListout, out colorMode);
+            return _coefAnalysis.GetLayerInterval(screenID, out grayScaleList, out grayIntervalList, out graySelfScaleList, out graySelfIntervalList, out colorMode);
         }
 
         /// <summary>
