@@ -63,7 +63,7 @@ namespace LCT.Utils.Helpers
         /// </summary>
         private void PrintCurrentNetworkInfo()
         {
-            var achieveKey = false;
+            var ethernetUp = false;
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
             {
                 // Only Ethernet counts; other interface types never start a server or keep one
@@ -74,12 +74,12 @@ namespace LCT.Utils.Helpers
                     {
                         GetFirstIPv4Address(ni);
                     }
-                    achieveKey = true;
+                    ethernetUp = true;
                 }
             }
             // Teardown happens only when no Ethernet interface is up, not when just the served one
             // drops.
-            if (!achieveKey)
+            if (!ethernetUp)
             {
                 if (dhcpServerManager != null)
                 {
@@ -112,11 +112,11 @@ namespace LCT.Utils.Helpers
                         continue;
                     }
 
-                    var achieveKey = false;
+                    var hasGateway = false;
 
                     //判断网关地址
-                    achieveKey = HasGateway(iPInterface, achieveKey);
-                    if (achieveKey)
+                    hasGateway = HasGateway(iPInterface, hasGateway);
+                    if (hasGateway)
                     {
                         continue;
                     }
@@ -130,18 +130,18 @@ namespace LCT.Utils.Helpers
             }
         }
 
-        private static bool HasGateway(IPInterfaceProperties properties, bool key)
+        private static bool HasGateway(IPInterfaceProperties properties, bool hasGateway)
         {
             foreach (var item in properties.GatewayAddresses)
             {
                 if ("0.0.0.0" != item.Address.ToString())
                 {
-                    key = true;
+                    hasGateway = true;
                     break;
                 }
             }
 
-            return key;
+            return hasGateway;
         }
 
         /// <summary>
