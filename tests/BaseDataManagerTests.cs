@@ -107,30 +107,30 @@ public class BaseDataManagerTests
     }
 
     [Fact] // 001-F
-    public void ReadScandBoardFunction_ReadsTheCardFlagsOrTheDefaults()
+    public void ReadScanBoardFunction_ReadsTheCardFlagsOrTheDefaults()
     {
         var m = Manager(Sim.Connect());
-        Assert.True(m.ReadScandBoardFunction(Sim.Pos(0, 0, 0), false));
+        Assert.True(m.ReadScanBoardFunction(Sim.Pos(0, 0, 0), false));
         var flags = ComPortData.Instance.ScanBoardInfo.ScanFunctionDic;
         Assert.Equal(new[] { ScanFunction.TwoencodeOneDecode_Scan, ScanFunction.F0060_UnifiedScaningCBB }, flags.Where(f => f.Value).Select(f => f.Key).ToArray());
-        Assert.False(m.ReadScandBoardFunction(Sim.Pos(0, 0, 0), true));
+        Assert.False(m.ReadScanBoardFunction(Sim.Pos(0, 0, 0), true));
         Assert.Equal(6, flags.Count(f => !f.Value));
     }
 
     [Fact]
-    public void ReadScandBoardFunction_CardNotAnswering_Fails()
+    public void ReadScanBoardFunction_CardNotAnswering_Fails()
     {
-        Assert.False(Manager(Sim.Connect()).ReadScandBoardFunction(Sim.Pos(0, 2, 0), false));
+        Assert.False(Manager(Sim.Connect()).ReadScanBoardFunction(Sim.Pos(0, 2, 0), false));
         Assert.False(ComPortData.Instance.ScanBoardInfo.ScanFuncSuccess);
     }
 
     [Fact] // 001-G
-    public void RestDeviceState_ClearsTheCardFlags()
+    public void ResetDeviceState_ClearsTheCardFlags()
     {
         var m = Manager(Sim.Connect());
-        m.ReadScandBoardFunction(Sim.Pos(0, 0, 0), false);
+        m.ReadScanBoardFunction(Sim.Pos(0, 0, 0), false);
         m.ReadScanBoardConfig02(Sim.Pos(0, 0, 0));
-        m.RestDeviceState();
+        m.ResetDeviceState();
         Assert.False(ComPortData.Instance.ScanBoardInfo.ScanFuncSuccess || ComPortData.Instance.ScanBoardInfo.SBRegistSuccess);
     }
 

@@ -206,7 +206,7 @@ namespace BaseDataManager.DataManager
             return readInfoSuccess;
         }
 
-        public bool ReadScandBoardFunction(ScanBoardPositionNew scanBoardPosition,bool isDefault)
+        public bool ReadScanBoardFunction(ScanBoardPositionNew scanBoardPosition,bool isDefault)
         {
             ScanFunctionList scanFuncList = new ScanFunctionList();
             Dictionary<ScanFunction, bool> scanFunction;
@@ -245,7 +245,7 @@ namespace BaseDataManager.DataManager
         /// <summary>
         /// 重置设备状态
         /// </summary>
-        public void RestDeviceState()
+        public void ResetDeviceState()
         {
             if (ComPortData.Instance.ScanBoardInfo == null) ComPortData.Instance.ScanBoardInfo = new ScanBoardData();
             ComPortData.Instance.ScanBoardInfo.ScanFuncSuccess = false;

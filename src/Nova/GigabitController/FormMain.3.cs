@@ -799,7 +799,7 @@ namespace Nova.GigabitController
 				}
 				// The device state is reset after the link and position reads, whether or not they
 				// succeeded.
-				deviceConfig.RestDeviceState();
+				deviceConfig.ResetDeviceState();
 
 				if (getScanBoardInfoFlag)
 				{
@@ -807,7 +807,7 @@ namespace Nova.GigabitController
 
 					scanBoardCardVer = get.GetScanBoardCardVer(_proxy, scanBoardPosition);
 
-					if (deviceConfig.ReadScandBoardFunction(scanBoardPosition, false))
+					if (deviceConfig.ReadScanBoardFunction(scanBoardPosition, false))
 					{
 						deviceConfig.ReadScanBoardConfig02(scanBoardPosition);
 					}
@@ -817,7 +817,7 @@ namespace Nova.GigabitController
 					// When the position read fails, scan-board functions are still read with the
 					// flag set to true, so the function dictionaries used below are filled on this
 					// path too.
-					deviceConfig.ReadScandBoardFunction(scanBoardPosition,true);
+					deviceConfig.ReadScanBoardFunction(scanBoardPosition,true);
 				}
 
                 // These index ScanFunctionDic directly, so a key that is missing throws and is

@@ -94,9 +94,9 @@ namespace Nova.GigabitController.Bll
             // Stores the linked receiving card position; later readbacks are sent to this card.
             devCfgManager.GetSBPosition(out _linkScanBoardPosition);
             SystemLogCtrl.Info($"{GetType().Name} >> IsSupport >> 有效接收卡序号[{JsonConvert.SerializeObject(_linkScanBoardPosition)}]");
-            devCfgManager.RestDeviceState();
-            devCfgManager.ReadScandBoardFunction(_linkScanBoardPosition, false);
-            // Result comes from the shared ScanBoardInfo that ReadScandBoardFunction has just
+            devCfgManager.ResetDeviceState();
+            devCfgManager.ReadScanBoardFunction(_linkScanBoardPosition, false);
+            // Result comes from the shared ScanBoardInfo that ReadScanBoardFunction has just
             // filled in.
             return BaseDataManager.ComPortData.Instance.ScanBoardInfo.ScanFunctionDic[HardwareFunctionManager.Mode.ScanFunction.VoltageDetection];
         }
