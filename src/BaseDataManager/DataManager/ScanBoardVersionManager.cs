@@ -19,10 +19,10 @@ namespace BaseDataManager.DataManager
         public ScanBoardCardVer GetScanBoardCardVer(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition)
         {
             ScanBoardCardVer scanBoardCardVer = new ScanBoardCardVer();
-            bool resultIDInfo = GetSanBoardID(serverProxy, scanBoardPosition, scanBoardCardVer);
+            bool resultIDInfo = GetScanBoardID(serverProxy, scanBoardPosition, scanBoardCardVer);
             if (!resultIDInfo) return scanBoardCardVer;
 
-            bool resultFPGAInfo = GetSanBoardFPGA(serverProxy, scanBoardPosition, scanBoardCardVer);
+            bool resultFPGAInfo = GetScanBoardFPGA(serverProxy, scanBoardPosition, scanBoardCardVer);
             if (!resultFPGAInfo) return scanBoardCardVer;
             return scanBoardCardVer;
         }
@@ -34,7 +34,7 @@ namespace BaseDataManager.DataManager
         /// <param name="scanBoardPosition"></param>
         /// <param name="boardCardVer"></param>
         /// <returns></returns>
-        private bool GetSanBoardID(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition, ScanBoardCardVer boardCardVer)
+        private bool GetScanBoardID(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition, ScanBoardCardVer boardCardVer)
         {
             byte[] currentResult = MarsDataSend.ReceiveCommandByScanner(serverProxy, scanBoardPosition,
                 0x00000000, "", 2);
@@ -55,7 +55,7 @@ namespace BaseDataManager.DataManager
         /// <param name="serverProxy"></param>
         /// <param name="scanBoardPosition"></param>
         /// <param name="boardCardVer"></param>
-        private bool GetSanBoardFPGA(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition, ScanBoardCardVer boardCardVer)
+        private bool GetScanBoardFPGA(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition, ScanBoardCardVer boardCardVer)
         {
             byte[] hardwareIDBytes = MarsDataSend.ReceiveCommandByScanner(serverProxy, scanBoardPosition,
                 0x02000509, "", 1);
@@ -102,11 +102,11 @@ namespace BaseDataManager.DataManager
             byte[] ProVerByte = new byte[4];
 
 
-            int divSumInatVer = 0;
+            int bitOffset = 0;
             for (int i = 0; i < 4; i++)
             {
-                ProVerByte[i] = (byte)(ver >> divSumInatVer);
-                divSumInatVer += 8;
+                ProVerByte[i] = (byte)(ver >> bitOffset);
+                bitOffset += 8;
                 if (ProVerByte[i] > 0x0F)
                 {
                     ProgramVersion += ProVerByte[i].ToString("X2") + ".";
@@ -128,7 +128,7 @@ namespace BaseDataManager.DataManager
             // ID 18000, or no table read from ScanBordInfo.xml, falls back to parsing the remark.
             if (SameScanBordMouleID(moduleID) || scanBordInfos == null || scanBordInfos.Count == 0)
             {
-                return GetScanBoardNameFromRemakInfo(strRemark);
+                return GetScanBoardNameFromRemarkInfo(strRemark);
             }
             foreach (var scanBordInfo in scanBordInfos)
             {
@@ -147,7 +147,7 @@ namespace BaseDataManager.DataManager
                     }
                 }
             }
-            return GetScanBoardNameFromRemakInfo(strRemark);
+            return GetScanBoardNameFromRemarkInfo(strRemark);
         }
 
         private bool SameScanBordMouleID(int moduleID)
@@ -161,7 +161,7 @@ namespace BaseDataManager.DataManager
         /// Takes the text between the first space and the first underscore, e.g. "X ABC_1" gives
         /// "ABC"; returns "" when either is absent or out of order.
         /// </summary>
-        private string GetScanBoardNameFromRemakInfo(string remark)
+        private string GetScanBoardNameFromRemarkInfo(string remark)
         {
             string scanBoardName = "";
             if (string.IsNullOrEmpty(remark)) return "";
