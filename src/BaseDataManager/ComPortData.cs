@@ -97,39 +97,39 @@ namespace BaseDataManager
         public bool CopyTo(object obj)
         {
             if (!(obj is SenderData)) return false;
-            SenderData comPortData = obj as SenderData;
+            SenderData target = obj as SenderData;
 
-            comPortData.CurPortName = CurPortName;
-            comPortData.SN = SN;
-            comPortData.SenderModalID = SenderModalID;
-            comPortData.PortCount = PortCount;
-            comPortData.SenderCount = SenderCount;
+            target.CurPortName = CurPortName;
+            target.SN = SN;
+            target.SenderModalID = SenderModalID;
+            target.PortCount = PortCount;
+            target.SenderCount = SenderCount;
 
-            comPortData.SenderRegistSuccess = SenderRegistSuccess;
-            comPortData.SenderLinksSuccess = SenderLinksSuccess;
+            target.SenderRegistSuccess = SenderRegistSuccess;
+            target.SenderLinksSuccess = SenderLinksSuccess;
             // Replaces the target's links, so links it held before are not kept ahead of the copy.
-            comPortData.SenderLinks = new List<LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus>();
+            target.SenderLinks = new List<LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus>();
             for (int i = 0; i < SenderLinks?.Count; i++)
             {
                 LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus senderLink = new LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus();
 
                 SenderLinks[i].CopyTo(senderLink);
 
-                comPortData.SenderLinks.Add(senderLink);
+                target.SenderLinks.Add(senderLink);
             }
 
             if (SenderTwoRegister != null)
             {
                 // Copies the whole source length into the target array, so the target must be at
                 // least as long (512 by default).
-                System.Array.Copy(SenderTwoRegister, comPortData.SenderTwoRegister, SenderTwoRegister.Length);
+                System.Array.Copy(SenderTwoRegister, target.SenderTwoRegister, SenderTwoRegister.Length);
             }
 
-            comPortData.SenderFunctionSuccess = SenderFunctionSuccess;
+            target.SenderFunctionSuccess = SenderFunctionSuccess;
             // The function dictionaries are assigned by reference, so source and target then share
             // and see each other's changes.
-            comPortData.SenderFunctionDic = SenderFunctionDic;
-            comPortData.SendersFunctionDic = SendersFunctionDic;
+            target.SenderFunctionDic = SenderFunctionDic;
+            target.SendersFunctionDic = SendersFunctionDic;
             return true;
         }
 
