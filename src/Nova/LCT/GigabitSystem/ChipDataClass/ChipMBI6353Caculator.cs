@@ -3,7 +3,6 @@ using Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData;
 using Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.Common.ChipCommon.Reflection;
-using System.Xml.Serialization;
 
 
 namespace Nova.LCT.GigabitSystem.ChipDataClass

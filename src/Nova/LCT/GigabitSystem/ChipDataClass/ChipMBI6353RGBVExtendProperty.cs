@@ -7,7 +7,6 @@ using Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData;
 using Nova.LCT.GigabitSystem.Common.ChipCommon.Reflection;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Nova.LCT.GigabitSystem.Common.ChipCommon.Reflection;
 
 
 
