@@ -184,7 +184,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface
 
     public interface ICommonCaculator
     {
-        byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanPop, int gclkNumPerRef);
+        byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanBdProp, int gclkNumPerRef);
         bool GetGclkInfoByPartNumPerRef(ScanBoardProperty scanBdProp, out int gclkNumPerScan, out int validGclkNumPerScan, out int brightGclkNumPerScan);
         int CaculateShiftUnitNum(int modWidth, int modHeight, int modTotalPointInTable, DataDirectionType directionType, int cabinetRealWidth, int cabinetRealHeight);
     }

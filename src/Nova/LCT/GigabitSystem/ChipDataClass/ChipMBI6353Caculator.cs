@@ -16,7 +16,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
         /// GCLKs falls in (8192, 16384] and gives 14. Anything over 32768 gives 16, and 1024 or
         /// fewer gives 10. The scan board argument is not read.
         /// </summary>
-        public byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanPop, int gclkNumPerRef)
+        public byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanBdProp, int gclkNumPerRef)
         {
             // The initial value is always overwritten, because the final else catches every
             // remaining count.
