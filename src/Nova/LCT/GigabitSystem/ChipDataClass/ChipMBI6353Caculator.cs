@@ -70,8 +70,6 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             gclkNumPerScan = 257;
             brightGclkNumPerScan = 256;
             validGclkNumPerScan = 256;
-            byte gray = scanBdProp.GrayDepth;
-            byte subFields = (byte)scanBdProp.SubFields;
 
             // Returns false when the chip property is missing or is not a
             // ChipMBI6353RGBVExtendProperty.
@@ -79,7 +77,6 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             {
                 return false;
             }
-            var chipProperty = scanBdProp.ChipPropey as ChipMBI6353RGBVExtendProperty;
 
             return true;
         }
