@@ -45,13 +45,12 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             get
             {
                 // Outputs are low-active, with gray bit 0 enabled.
-                var info = new ChipHighOrLowEffectiveInfo
+                return new ChipHighOrLowEffectiveInfo
                 {
                     EffectiveType = ChipEffectiveType.LowEffective,
                     IsGrayBitEnable = true,
                     GrayBit = 0
                 };
-                return info;
             }
         }
 
