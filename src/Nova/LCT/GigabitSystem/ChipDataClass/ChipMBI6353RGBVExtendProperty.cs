@@ -25,7 +25,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
         public ChipMBI6353RGBVExtendProperty()
         {
             ChipType = new ChipType(0x011f, false);
-            _currentGainStepInfo = CreateDefineCurrentGainStepInfo();
+            _currentGainStepInfo = CreateDefaultCurrentGainStepInfo();
         }
         /// <summary>
         /// Each color holds 16 16-bit registers; this length sizes the packed group buffer as 16 *
@@ -606,7 +606,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             }
         }
 
-        CurrentGainStepInfo CreateDefineCurrentGainStepInfo()
+        CurrentGainStepInfo CreateDefaultCurrentGainStepInfo()
         {
             var info = new CurrentGainStepInfo();
             info.TotalStep = 128;
@@ -634,28 +634,28 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
 
 
         //I = 0.6* G* 24 * 1000 / R 
-        public float GetCurrentFromGain(float resitanceValue, float currentGain)
+        public float GetCurrentFromGain(float resistanceValue, float currentGain)
         {
             float current = 0.0f;
             // For example, with gain 1 and 1000 ohms: 0.6*24*1000/1000 = 14.4. A zero resistance
             // gives infinity.
-            current = (0.6f * currentGain) * 24 * 1000 / resitanceValue;
+            current = (0.6f * currentGain) * 24 * 1000 / resistanceValue;
             return current;
         }
-        public float GetGainFromCurrent(float resitanceValue, float current)
+        public float GetGainFromCurrent(float resistanceValue, float current)
         {
             float currentGain = 0.0f;
             // The divisor 14400 is the inverse of 0.6*24*1000, so this reverses
             // GetCurrentFromGain.
-            currentGain = (float)(current * resitanceValue) / (1.2f * 6.0f * 2.0f * 1000);//14400
+            currentGain = (float)(current * resistanceValue) / (1.2f * 6.0f * 2.0f * 1000);//14400
             return currentGain;
         }
 
-        public void GetDefaultGain(out int defalutStep, out int registorValue, out float currentGain)
+        public void GetDefaultGain(out int defaultStep, out int registorValue, out float currentGain)
         {
             // Step 63 gives a default gain of 64*0.0156 = 0.9984.
-            defalutStep = 63;
-            RegistorGainMapping gain = _currentGainStepInfo.GainStepMapping[defalutStep];
+            defaultStep = 63;
+            RegistorGainMapping gain = _currentGainStepInfo.GainStepMapping[defaultStep];
             registorValue = gain.RegistorValue;
             currentGain = gain.CurrentGain;
         }
