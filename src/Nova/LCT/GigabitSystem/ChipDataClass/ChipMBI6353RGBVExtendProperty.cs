@@ -636,19 +636,15 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
         //I = 0.6* G* 24 * 1000 / R 
         public float GetCurrentFromGain(float resistanceValue, float currentGain)
         {
-            float current = 0.0f;
             // For example, with gain 1 and 1000 ohms: 0.6*24*1000/1000 = 14.4. A zero resistance
             // gives infinity.
-            current = (0.6f * currentGain) * 24 * 1000 / resistanceValue;
-            return current;
+            return (0.6f * currentGain) * 24 * 1000 / resistanceValue;
         }
         public float GetGainFromCurrent(float resistanceValue, float current)
         {
-            float currentGain = 0.0f;
             // The divisor 14400 is the inverse of 0.6*24*1000, so this reverses
             // GetCurrentFromGain.
-            currentGain = (float)(current * resistanceValue) / (1.2f * 6.0f * 2.0f * 1000);//14400
-            return currentGain;
+            return (float)(current * resistanceValue) / (1.2f * 6.0f * 2.0f * 1000);//14400
         }
 
         public void GetDefaultGain(out int defaultStep, out int registorValue, out float currentGain)
