@@ -26,7 +26,7 @@ namespace LCT.DataManager.CommonDataManager
             int physicalDisplayInfoIndex = 0;
             // Holds indexes into the input list, not screen identifiers; a screen whose port map
             // is empty gets no entry, but its index is still used up.
-            List<int> dismulist;
+            List<int> disjointKeys;
             foreach (var physicalDisplayInfo in physicalDisplayInfoList)
             {
                 // 获取当前物理显示信息的端口地址信息字典
@@ -47,16 +47,16 @@ namespace LCT.DataManager.CommonDataManager
             }
 
             // 查找两个集合的不相交元素
-            dismulist = new List<int>();
+            disjointKeys = new List<int>();
             // With no usable screens the result is an empty list, never null.
             if (copyAllSenderAddrDicToPhysicalinfo.Count > 0)
             {
                 // Example: sender sets {0:[0,1], 1:[1], 2:[2]} give [2], because screens 0 and 1
                 // both use sender 1.
-                dismulist = GetDisjointKeys(copyAllSenderAddrDicToPhysicalinfo);
+                disjointKeys = GetDisjointKeys(copyAllSenderAddrDicToPhysicalinfo);
             }
 
-            return dismulist;
+            return disjointKeys;
         }
 
         // 获取AllScreenPortAddrDic
@@ -187,9 +187,8 @@ namespace LCT.DataManager.CommonDataManager
             // 遍历字典中的所有键值对
             foreach (KeyValuePair<int, List<byte>> pair1 in dictionary)
             {
-                // Despite its name, this flag is true when an overlap is found; the key is kept
-                // only when it stays false.
-                bool isDisjoint = false;
+                // Set when an overlap is found; the key is kept only when it stays false.
+                bool overlaps = false;
 
                 // 遍历字典中的所有键值对
                 foreach (KeyValuePair<int, List<byte>> pair2 in dictionary)
@@ -200,14 +199,14 @@ namespace LCT.DataManager.CommonDataManager
                         // 检查两个列表是否有交集
                         if (pair1.Value.Intersect(pair2.Value).Any())
                         {
-                            isDisjoint = true;
+                            overlaps = true;
                             // One shared sender card is enough to reject the key, so the inner
                             // search stops.
                             break;
                         }
                     }
                 }
-                if(!isDisjoint)
+                if(!overlaps)
                 {
                     // A lone key has nothing to compare with, so it is always returned.
                     disjointKeys.Add(pair1.Key);
