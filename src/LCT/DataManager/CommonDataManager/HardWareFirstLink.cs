@@ -95,9 +95,9 @@ namespace LCT.DataManager.CommonDataManager
 
 
             pollScanRegAccr.GetFirstAliveScan(selectedPortName, ledDisplay)
-                .Then((ren) =>
+                .Then((packInfo) =>
                 {
-                    linkInfo = ren;
+                    linkInfo = packInfo;
 
                     locker.Set();
                 });
@@ -116,7 +116,7 @@ namespace LCT.DataManager.CommonDataManager
             SenderPortLinkStatusAccessor sendLinkAccessor = new SenderPortLinkStatusAccessor(serverProxy);
             // -1 means no link found, or no reply within 1 s.
             int portIndex = -1;
-            AutoResetEvent autorese = new AutoResetEvent(false);
+            AutoResetEvent linkRead = new AutoResetEvent(false);
             sendLinkAccessor.GetSenderPortLinkStateByComSenderIndex(selectedPortName, sendindex, linkStatuses =>
              {
                  foreach (var status in linkStatuses)
@@ -124,12 +124,12 @@ namespace LCT.DataManager.CommonDataManager
                      // IndexOf gives the first port whose link is true, so a later status entry
                      // overwrites an earlier one.
                      portIndex = status.LinkList.IndexOf(true, 0);
-                     autorese.Set();
+                     linkRead.Set();
                  }
              });
             // The return value of WaitOne is ignored; after a timeout, portIndex keeps whatever
             // value it had, by default -1.
-            autorese.WaitOne(1000);
+            linkRead.WaitOne(1000);
             return portIndex;
         }
 
@@ -141,11 +141,11 @@ namespace LCT.DataManager.CommonDataManager
         {
             try
             {
-                SenderPortLinkAccessor SenderPortLinkAccessor = new SenderPortLinkAccessor(serverProxy);
+                SenderPortLinkAccessor senderPortLinkAccessor = new SenderPortLinkAccessor(serverProxy);
                 // Only the first status entry is used; a read failure or any exception gives null.
-                if (SenderPortLinkAccessor.GetSenderPortLinkBySender(selectedPortName, sendindex, out List<Mode.SenderLinkStatus> mulist) && mulist?.Count > 0)
+                if (senderPortLinkAccessor.GetSenderPortLinkBySender(selectedPortName, sendindex, out List<Mode.SenderLinkStatus> statusList) && statusList?.Count > 0)
                 {
-                    return mulist[0].LinkList;
+                    return statusList[0].LinkList;
                 }
                 return null;
 
