@@ -18,10 +18,10 @@ namespace LCT.DataManager.CommonDataManager
         /// <param name="serverProxy">服务器代理接口</param>
         /// <param name="scanBoardPosition">扫描位置信息</param>
         /// <param name="timeout">超时时间（毫秒）</param>
-        /// <param name="Internal">轮询间隔时间（毫秒）</param>
+        /// <param name="interval">轮询间隔时间（毫秒）</param>
         /// <param name="excutCount">执行次数</param>
         /// <returns>如果扫描器空闲，则返回true；否则返回false</returns>
-        public static bool CheckScannerIsFree(ILCTServerBaseProxy serverProxy, Utils.Models.ScanBoardPositionNew scanBoardPosition, int timeout, int Internal, int excutCount)
+        public static bool CheckScannerIsFree(ILCTServerBaseProxy serverProxy, Utils.Models.ScanBoardPositionNew scanBoardPosition, int timeout, int interval, int excutCount)
         {
             // Turns the asynchronous poll into a blocking call that waits up to timeout
             // milliseconds.
@@ -35,14 +35,14 @@ namespace LCT.DataManager.CommonDataManager
             PollingScannerRegisterAccessor pollScanRegAccr = new PollingScannerRegisterAccessor(serverProxy);
             //调用扫描器轮询接口，进行扫描器轮询，并传入轮询间隔时间和执行次数
             //如果最后一次执行的OnResult事件返回0，则表示当前扫描器空闲
-            RSG.Promise<CheckResult> pomise = pollScanRegAccr.ExcuteCheck(serverProxy, new PollingScannerRegisterAccessor.PackInfo()
+            RSG.Promise<CheckResult> promise = pollScanRegAccr.ExcuteCheck(serverProxy, new PollingScannerRegisterAccessor.PackInfo()
             {
                 Com = scanBoardPosition.SelectedPortName,
                 Sender = (byte)scanBoardPosition.SenderIndex,
                 Port = (byte)scanBoardPosition.PortIndex,
                 Scanner = (ushort)scanBoardPosition.ScanBdIndex
-            }, Internal, excutCount);
-            pomise.Then((result) =>
+            }, interval, excutCount);
+            promise.Then((result) =>
             {
                 // 轮询成功
                 pollResult = result;
@@ -58,7 +58,7 @@ namespace LCT.DataManager.CommonDataManager
             // FPGA轮不到指明触发点位置的位置，则说明轮询不出来，此处进行报错。
             if (!pollAutoResetEvent.WaitOne(timeout, false) || pollResult != CheckResult.Success || !string.IsNullOrEmpty(exMessage))
             {
-                SystemLogCtrl.Error($"HardwarePoll >> CheckScannerIsFree >> 轮训详情：{scanBoardPosition.SelectedPortName}-{scanBoardPosition.SenderIndex}-{scanBoardPosition.PortIndex}-{scanBoardPosition.ScanBdIndex}-{timeout}-{Internal}-{excutCount}");
+                SystemLogCtrl.Error($"HardwarePoll >> CheckScannerIsFree >> 轮训详情：{scanBoardPosition.SelectedPortName}-{scanBoardPosition.SenderIndex}-{scanBoardPosition.PortIndex}-{scanBoardPosition.ScanBdIndex}-{timeout}-{interval}-{excutCount}");
                 // A rejection also lands in this branch, so it is logged as a timeout.
                 if (pollResult == CheckResult.Success)
                 {
