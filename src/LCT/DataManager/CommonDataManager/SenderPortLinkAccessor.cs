@@ -20,7 +20,7 @@ namespace LCT.DataManager.CommonDataManager
         private readonly uint SenderLinkAddress16 = 0x2010000;
 
         //特殊状态地址 
-        private readonly int FristGroupLinkIndex = 31;    //31
+        private readonly int FirstGroupLinkIndex = 31;    //31
         /// <summary>
         /// Offsets of the four status bytes inside the 512-byte block; each gives four ports.
         /// </summary>
@@ -168,7 +168,7 @@ namespace LCT.DataManager.CommonDataManager
             }
             foreach (var item in readSendList)
             {
-                var scanBoardPositionNew1 = new Utils.Models.ScanBoardPositionNew
+                var scanBoardPosition = new Utils.Models.ScanBoardPositionNew
                 {
                     SelectedPortName = item.Com,
                     SenderIndex = item.SenderIndex,
@@ -176,24 +176,24 @@ namespace LCT.DataManager.CommonDataManager
                     ScanBdIndex = 0
                 };
                 // The read is always made through port 0, scanner 0 of the sender.
-                var LinkStateData = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPositionNew1, SenderLinkAddress, "", LinkStateLength, SendTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, SendTimeOutMulyiple.TIMEOUT_MULTIPLE_TEN);
+                var LinkStateData = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPosition, SenderLinkAddress, "", LinkStateLength, SendTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, SendTimeOutMulyiple.TIMEOUT_MULTIPLE_TEN);
                 if (LinkStateData == null)
                 {
                     return false;
                 }
-                var alllink = PraceSenderLinkState(LinkStateData);
+                var alllink = ParseSenderLinkState(LinkStateData);
 
                 if (item.LinkList.Count > 16)
                 {
                     // Each extra byte holds 4 ports; e.g. 24 ports gives (24-16)/4+1 = 3 bytes.
-                    byte[] mLinkStateData = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPositionNew1, SenderLinkAddress16, "", (item.LinkList.Count - 16) / 4 + 1);
+                    byte[] mLinkStateData = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPosition, SenderLinkAddress16, "", (item.LinkList.Count - 16) / 4 + 1);
                     if (mLinkStateData == null)
                     {
                         return false;
                     }
                     for (int i = 0; i < mLinkStateData.Length; i++)
                     {
-                        alllink.AddRange(PraseOneGroupLinkState(mLinkStateData[i]));
+                        alllink.AddRange(ParseOneGroupLinkState(mLinkStateData[i]));
                     }
                 }
 
@@ -215,22 +215,22 @@ namespace LCT.DataManager.CommonDataManager
         /// </summary>
         /// <param name="redata"></param>
         /// <returns></returns>
-        private List<bool> PraceSenderLinkState(byte[] redata)
+        private List<bool> ParseSenderLinkState(byte[] redata)
         {
             List<bool> linklist = new List<bool>();
             // A reply of the wrong length gives an empty list, so all ports stay unlinked.
             if (redata != null && redata.Length == LinkStateLength)
             {
                 //FGIS3.0要解析的索引位置
-                byte senderlink1 = redata[FristGroupLinkIndex];
+                byte senderlink1 = redata[FirstGroupLinkIndex];
                 byte senderlink2 = redata[SecondGroupLinkIndex];
                 byte senderlink3 = redata[ThirdGroupLinkIndex];
                 byte senderlink4 = redata[FourthGroupLinkIndex];
 
-                linklist.AddRange(PraseOneGroupLinkState(senderlink1));
-                linklist.AddRange(PraseOneGroupLinkState(senderlink2));
-                linklist.AddRange(PraseOneGroupLinkState(senderlink3));
-                linklist.AddRange(PraseOneGroupLinkState(senderlink4));
+                linklist.AddRange(ParseOneGroupLinkState(senderlink1));
+                linklist.AddRange(ParseOneGroupLinkState(senderlink2));
+                linklist.AddRange(ParseOneGroupLinkState(senderlink3));
+                linklist.AddRange(ParseOneGroupLinkState(senderlink4));
             }
             return linklist;
         }
@@ -239,15 +239,15 @@ namespace LCT.DataManager.CommonDataManager
         /// </summary>
         /// <param name="onelink"></param>
         /// <returns></returns>
-        private List<bool> PraseOneGroupLinkState(byte onelink)
+        private List<bool> ParseOneGroupLinkState(byte onelink)
         {
             List<bool> linklist = new List<bool>();
             // Only the low nibble is used; bit i maps to port i of the group.
-            var mObj = onelink & 0x0F;
+            var linkBits = onelink & 0x0F;
 
             for (int i = 0; i < 4; i++)
             {
-                if (((mObj >> i) & 0x01) == 0x01)
+                if (((linkBits >> i) & 0x01) == 0x01)
                 {
                     linklist.Add(true);
                 }
