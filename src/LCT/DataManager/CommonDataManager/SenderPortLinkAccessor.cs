@@ -128,9 +128,9 @@ namespace LCT.DataManager.CommonDataManager
 
 
             // The template length sets how many decoded link bits are kept per sender.
-            int portindex = GetSenderPortCount(einfo);
+            int portCount = GetSenderPortCount(einfo);
             var templist = new List<bool>();
-            for (var i = 0; i < portindex; i++)
+            for (var i = 0; i < portCount; i++)
             {
                 templist.Add(false);
             }
