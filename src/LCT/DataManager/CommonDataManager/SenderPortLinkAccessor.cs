@@ -151,7 +151,7 @@ namespace LCT.DataManager.CommonDataManager
             {
                 return 2;
             }
-            return Nova.LCT.GigabitSystem.Common.CustomTransform.GetPortNumber((int)einfo.ModuleID);
+            return Nova.LCT.GigabitSystem.Common.CustomTransform.GetPortNumber(einfo.ModuleID);
         }
 
         /// <summary>
