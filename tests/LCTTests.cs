@@ -100,7 +100,7 @@ public class LCTTests
     public void SendMappingDataToScan_WritesPositionAndColourToEveryAddressedCard()
     {
         var proxy = Sim.Connect();
-        new DataMappingDotSrceen(proxy, Sim.Pos(0, 0, -1)).SendMappingDataToScan(3, false, MappingDotSrceen.Red);
+        new DataMappingDotScreen(proxy, Sim.Pos(0, 0, -1)).SendMappingDataToScan(3, false, MappingDotScreen.Red);
         Assert.Equal(new byte[] { 3, 0xC1 }, Sim.Scanner(0, 1).Get(AddressMappingScanner.Scanner_MappingDotScreenAddr, 2));
         Assert.Equal(new byte[] { 3, 0xC1 }, Sim.Scanner(0, 0).Get(AddressMappingScanner.Scanner_MappingDotScreenAddr, 2));
         Assert.Equal(new byte[2], Sim.Scanner(1, 0).Get(AddressMappingScanner.Scanner_MappingDotScreenAddr, 2));

@@ -7,19 +7,19 @@ namespace Nova.LCT.GigabitSystem.UI
     /// <summary>
     /// Values are enum indexes, not the hardware color bits sent.
     /// </summary>
-    public enum MappingDotSrceen
+    public enum MappingDotScreen
     {
         White = 0,
         Red = 1,
         Green = 2,
         Blue = 3,
     }
-    public class DataMappingDotSrceen
+    public class DataMappingDotScreen
     {
         private readonly ILCTServerBaseProxy _serverProxy;
         private readonly ScanBoardPositionNew _scanBoardPositionNew;
 
-        public DataMappingDotSrceen(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanPosNew)
+        public DataMappingDotScreen(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanPosNew)
         {
             _serverProxy = serverProxy;
             _scanBoardPositionNew = scanPosNew;
@@ -31,7 +31,7 @@ namespace Nova.LCT.GigabitSystem.UI
         /// <param name="mappingPos">点位置</param>
         /// <param name="isOpen">打开或关闭</param>
         /// <param name="mappingDot">点映射颜色</param>
-        public void SendMappingDataToScan(byte mappingPos, bool isOpen, MappingDotSrceen mappingDot = MappingDotSrceen.White)
+        public void SendMappingDataToScan(byte mappingPos, bool isOpen, MappingDotScreen mappingDot = MappingDotScreen.White)
         {
 
             byte[] send = GetSendData(mappingPos, isOpen, mappingDot);
@@ -40,7 +40,7 @@ namespace Nova.LCT.GigabitSystem.UI
 
         }
 
-        private byte[] GetSendData(byte mappingPos, bool isOpen, MappingDotSrceen mappingDot)
+        private byte[] GetSendData(byte mappingPos, bool isOpen, MappingDotScreen mappingDot)
         {
             //组织下发数组
             byte[] sendMapDot = new byte[2];
@@ -50,16 +50,16 @@ namespace Nova.LCT.GigabitSystem.UI
             byte whiteOrColor = 7;  //白色    红--1     绿--2    蓝--4   
             switch (mappingDot)
             {
-                case MappingDotSrceen.White:
+                case MappingDotScreen.White:
                     whiteOrColor = 7;
                     break;
-                case MappingDotSrceen.Red:
+                case MappingDotScreen.Red:
                     whiteOrColor = 1;
                     break;
-                case MappingDotSrceen.Green:
+                case MappingDotScreen.Green:
                     whiteOrColor = 2;
                     break;
-                case MappingDotSrceen.Blue:
+                case MappingDotScreen.Blue:
                     whiteOrColor = 4;
                     break;
                 default:
