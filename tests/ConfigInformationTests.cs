@@ -28,18 +28,18 @@ public class ConfigInformationTests
             Assert.Contains("<ResLogEnable>true</ResLogEnable>", File.ReadAllText(ConfigFile));
 
             File.WriteAllText(ConfigFile, "<settings><WaitTime220W>99</WaitTime220W></settings>");
-            Config.RefreshConifgs();
+            Config.RefreshConfigs();
             Assert.Equal(99, ConfigValue.GetValueByInt(ConfigKey.WaitTime220W, 0));
             Assert.Equal(5, ConfigValue.GetValueByInt(ConfigKey.EveryScanBdCount, 5));
 
             File.Delete(ConfigFile);
-            Config.RefreshConifgs();
+            Config.RefreshConfigs();
             Assert.Equal("", Config.GetSetting("WaitTime220W"));
         }
         finally
         {
             File.WriteAllText(ConfigFile, saved);
-            Config.RefreshConifgs();
+            Config.RefreshConfigs();
         }
     }
 }

@@ -22,7 +22,7 @@ namespace SelveTra.Config
         /// <summary>
         /// The file path is fixed when the type is first touched, and the file is read only then.
         /// If the file is absent at that moment, later SetSetting calls are ignored until
-        /// RefreshConifgs runs.
+        /// RefreshConfigs runs.
         /// </summary>
         private static Config s_configs = new Config(Application.StartupPath + "\\" + "ZalranexConfig\\Config.xml");
 
@@ -50,11 +50,11 @@ namespace SelveTra.Config
         /// <summary>
         /// 刷新配置参数
         /// </summary>
-        public static void RefreshConifgs()
+        public static void RefreshConfigs()
         {
             // Replaces every cached value with the file's current contents, discarding nothing
             // written through SetSetting since that was already saved.
-            s_configs._RefreshConifgs();
+            s_configs._RefreshConfigs();
             
         }
 

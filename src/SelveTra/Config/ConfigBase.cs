@@ -21,7 +21,7 @@ namespace SelveTra.Config
 
 
         ///刷新配置
-        protected void _RefreshConifgs()
+        protected void _RefreshConfigs()
         {
             // Unlike Init, this always leaves a dictionary, empty if the file is missing, so
             // SetValue will then create the file.
