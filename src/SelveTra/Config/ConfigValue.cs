@@ -15,12 +15,12 @@ namespace SelveTra.Config
             int result = defaultValue;
             // The enum member name, not its number, is the XML element name; renaming a member
             // orphans its stored value.
-            string tmp = Config.GetSetting(key.ToString());
-            if (!string.IsNullOrEmpty(tmp))
+            string setting = Config.GetSetting(key.ToString());
+            if (!string.IsNullOrEmpty(setting))
             {
                 // Only a missing or empty value falls back to the default; non-numeric text throws
                 // FormatException and out-of-range text throws OverflowException.
-                result = Int32.Parse(tmp);
+                result = Int32.Parse(setting);
             }
             return result;
         }
