@@ -29,7 +29,7 @@ namespace LCT.DataManager.EquipmentManager
         /// <summary>
         /// 第一组端口索引
         /// </summary>
-        readonly int _fristGroupLinkIndex = 0x1F;
+        readonly int _firstGroupLinkIndex = 0x1F;
         /// <summary>
         /// 第二组端口索引
         /// </summary>
@@ -46,7 +46,7 @@ namespace LCT.DataManager.EquipmentManager
         /// <summary>
         /// 第一组有效索引
         /// </summary>
-        readonly int _fristGroupValidIndex = 0x1E;
+        readonly int _firstGroupValidIndex = 0x1E;
         /// <summary>
         /// 第二组有效索引
         /// </summary>
@@ -172,7 +172,7 @@ namespace LCT.DataManager.EquipmentManager
                 portStatus.SelectedPortName = position.SelectedPortName;
                 portStatus.SenderIndex = position.SenderIndex;
                 // The role byte sits in the same 512-byte block, so no extra read is needed.
-                portStatus.StandbyState = GetMasterOrHave(redata);
+                portStatus.StandbyState = GetMasterOrSlave(redata);
                 portStatus.PortStatusList = GetPortStatusList(redata, isGreaterThan16, redataExtend, portCount, coaxialType, senderIndex);
                 //将封装的数据加入到列表中
                 equipmentPortStatusList.Add(portStatus);
@@ -236,7 +236,7 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        private MasterOrSlave GetMasterOrHave(byte[] data)
+        private MasterOrSlave GetMasterOrSlave(byte[] data)
         {
             MasterOrSlave masterOrSlave = MasterOrSlave.Other;
             // Only 0x5A and 0xA5 are recognised. Any other byte, including 0, yields Other, which
@@ -263,9 +263,9 @@ namespace LCT.DataManager.EquipmentManager
             var portStatus0x240 = new List<bool>();
             //当前设备可用的物理网口数量,16个，前512字节数据
             //解析数据
-            var redataPortLink = PraceSenderLinkState(data);
+            var redataPortLink = ParseSenderLinkState(data);
             //解析数据
-            var redataVaildLink = PraceSenderValidState(data);
+            var redataValidLink = ParseSenderValidState(data);
 
             List<PortStatus> portStatusList;
 
@@ -275,22 +275,22 @@ namespace LCT.DataManager.EquipmentManager
                 // Coaxial cards report every port as linked and usable; the register bits are
                 // decoded but ignored.
                 var redataPortLinkTmp = new List<bool>();
-                var redataVaildLinkTmp = new List<bool>();
+                var redataValidLinkTmp = new List<bool>();
                 //连接状态和可用状态默认为true
                 for (int i = 0; i < portCount; i++)
                 {
                     redataPortLinkTmp.Add(true);
-                    redataVaildLinkTmp.Add(true);
+                    redataValidLinkTmp.Add(true);
                 }
                 portStatus0x200.AddRange(redataPortLinkTmp);
-                portStatus0x240.AddRange(redataVaildLinkTmp);
+                portStatus0x240.AddRange(redataValidLinkTmp);
             }
             else
             {
                 // The base block yields 16 flags. Take caps them at portCount, so a 2-port card
                 // keeps only ports 0 and 1.
                 portStatus0x200.AddRange(redataPortLink.Take(portCount));
-                portStatus0x240.AddRange(redataVaildLink.Take(portCount));
+                portStatus0x240.AddRange(redataValidLink.Take(portCount));
             }
 
             if (isGreaterThan16)
@@ -302,23 +302,23 @@ namespace LCT.DataManager.EquipmentManager
                 //物理网口连接状态，剩余的物理网口前576个字节数据
                 var redataPortLinkExtend = new byte[byteLength];
                 //物理网口连接状态，剩余的物理网口后576个字节数据
-                var redataVaildLinkExtend = new byte[byteLength];
+                var redataValidLinkExtend = new byte[byteLength];
                 //截取数据
                 Array.Copy(dataExtend, redataPortLinkExtend, byteLength);
                 // Link bytes start at offset 0 of the extension; validity bytes start at offset
                 // 512.
-                Array.Copy(dataExtend, 512, redataVaildLinkExtend, 0, byteLength);
+                Array.Copy(dataExtend, 512, redataValidLinkExtend, 0, byteLength);
 
                 var redataPortLinkTmp = new List<bool>();
-                var redataVaildLinkTmp = new List<bool>();
+                var redataValidLinkTmp = new List<bool>();
                 //解析数据
                 for (int i = 0; i < byteLength; i++)
                 {
-                    redataPortLinkTmp.AddRange(PraseOneGroupLinkState(redataPortLinkExtend[i]));
-                    redataVaildLinkTmp.AddRange(PraseOneGroupValidState(redataVaildLinkExtend[i]));
+                    redataPortLinkTmp.AddRange(ParseOneGroupLinkState(redataPortLinkExtend[i]));
+                    redataValidLinkTmp.AddRange(ParseOneGroupValidState(redataValidLinkExtend[i]));
                 }
                 portStatus0x200.AddRange(redataPortLinkTmp.Take(leftPortCount));
-                portStatus0x240.AddRange(redataVaildLinkTmp.Take(leftPortCount));
+                portStatus0x240.AddRange(redataValidLinkTmp.Take(leftPortCount));
             }
 
             //封装数据
@@ -344,22 +344,22 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="redata"></param>
         /// <returns></returns>
-        private List<bool> PraceSenderLinkState(byte[] redata)
+        private List<bool> ParseSenderLinkState(byte[] redata)
         {
             //存储链路状态、可用状态
             var portStatus = new List<bool>();
             //读取每组链路状态的数据,
-            var GetOneLink = redata[_fristGroupLinkIndex];
+            var GetOneLink = redata[_firstGroupLinkIndex];
             // Group order sets port order: group one covers ports 0–3, group two ports 4–7, and so
             // on. The offsets are not contiguous.
             var GetTwoLink = redata[_secondGroupLinkIndex];
             var GetThreeLink = redata[_thirdGroupLinkIndex];
             var GetFourLink = redata[_fourthGroupLinkIndex];
             //解析数据，获取物理网口的连接状态
-            portStatus.AddRange(PraseOneGroupLinkState(GetOneLink));
-            portStatus.AddRange(PraseOneGroupLinkState(GetTwoLink));
-            portStatus.AddRange(PraseOneGroupLinkState(GetThreeLink));
-            portStatus.AddRange(PraseOneGroupLinkState(GetFourLink));
+            portStatus.AddRange(ParseOneGroupLinkState(GetOneLink));
+            portStatus.AddRange(ParseOneGroupLinkState(GetTwoLink));
+            portStatus.AddRange(ParseOneGroupLinkState(GetThreeLink));
+            portStatus.AddRange(ParseOneGroupLinkState(GetFourLink));
             return portStatus;
         }
 
@@ -368,22 +368,22 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="redata"></param>
         /// <returns></returns>
-        private List<bool> PraceSenderValidState(byte[] redata)
+        private List<bool> ParseSenderValidState(byte[] redata)
         {
             //存储链路状态、可用状态
             var portStatus = new List<bool>();
             //读取每组链路状态的数据,
-            var GetOneLink = redata[_fristGroupValidIndex];
+            var GetOneLink = redata[_firstGroupValidIndex];
             // The validity offsets differ from the link offsets. Swapping them would silently mix
             // the two states.
             var GetTwoLink = redata[_secondGroupValidIndex];
             var GetThreeLink = redata[_thirdGroupValidIndex];
             var GetFourLink = redata[_fourthGroupValidIndex];
             //解析数据，获取物理网口的可用状态
-            portStatus.AddRange(PraseOneGroupValidState(GetOneLink));
-            portStatus.AddRange(PraseOneGroupValidState(GetTwoLink));
-            portStatus.AddRange(PraseOneGroupValidState(GetThreeLink));
-            portStatus.AddRange(PraseOneGroupValidState(GetFourLink));
+            portStatus.AddRange(ParseOneGroupValidState(GetOneLink));
+            portStatus.AddRange(ParseOneGroupValidState(GetTwoLink));
+            portStatus.AddRange(ParseOneGroupValidState(GetThreeLink));
+            portStatus.AddRange(ParseOneGroupValidState(GetFourLink));
             return portStatus;
         }
 
@@ -392,7 +392,7 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="onelink"></param>
         /// <returns></returns>
-        private List<bool> PraseOneGroupLinkState(byte onelink)
+        private List<bool> ParseOneGroupLinkState(byte onelink)
         {
             //存储链路状态
             var portStatus = new List<bool>();
@@ -419,7 +419,7 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="oneValid"></param>
         /// <returns></returns>
-        private List<bool> PraseOneGroupValidState(byte oneValid)
+        private List<bool> ParseOneGroupValidState(byte oneValid)
         {
             //存储可用状态
             var portStatus = new List<bool>();
