@@ -327,13 +327,13 @@ namespace LCT.DataManager.EquipmentManager
             for (int i = 0; i < portCount; i++)
             {
                 //封装数据
-                var module = new PortStatus();
-                module.SenderIndex = senderIndex;
-                module.PortIndex = i;
-                module.PortLink = portStatus0x200[i];
-                module.PortValid = portStatus0x240[i];
+                var portStatus = new PortStatus();
+                portStatus.SenderIndex = senderIndex;
+                portStatus.PortIndex = i;
+                portStatus.PortLink = portStatus0x200[i];
+                portStatus.PortValid = portStatus0x240[i];
 
-                portStatusList.Add(module);
+                portStatusList.Add(portStatus);
             }
 
             return portStatusList;
@@ -349,17 +349,17 @@ namespace LCT.DataManager.EquipmentManager
             //存储链路状态、可用状态
             var portStatus = new List<bool>();
             //读取每组链路状态的数据,
-            var GetOneLink = redata[_firstGroupLinkIndex];
+            var firstGroup = redata[_firstGroupLinkIndex];
             // Group order sets port order: group one covers ports 0–3, group two ports 4–7, and so
             // on. The offsets are not contiguous.
-            var GetTwoLink = redata[_secondGroupLinkIndex];
-            var GetThreeLink = redata[_thirdGroupLinkIndex];
-            var GetFourLink = redata[_fourthGroupLinkIndex];
+            var secondGroup = redata[_secondGroupLinkIndex];
+            var thirdGroup = redata[_thirdGroupLinkIndex];
+            var fourthGroup = redata[_fourthGroupLinkIndex];
             //解析数据，获取物理网口的连接状态
-            portStatus.AddRange(ParseOneGroupLinkState(GetOneLink));
-            portStatus.AddRange(ParseOneGroupLinkState(GetTwoLink));
-            portStatus.AddRange(ParseOneGroupLinkState(GetThreeLink));
-            portStatus.AddRange(ParseOneGroupLinkState(GetFourLink));
+            portStatus.AddRange(ParseOneGroupLinkState(firstGroup));
+            portStatus.AddRange(ParseOneGroupLinkState(secondGroup));
+            portStatus.AddRange(ParseOneGroupLinkState(thirdGroup));
+            portStatus.AddRange(ParseOneGroupLinkState(fourthGroup));
             return portStatus;
         }
 
@@ -373,17 +373,17 @@ namespace LCT.DataManager.EquipmentManager
             //存储链路状态、可用状态
             var portStatus = new List<bool>();
             //读取每组链路状态的数据,
-            var GetOneLink = redata[_firstGroupValidIndex];
+            var firstGroup = redata[_firstGroupValidIndex];
             // The validity offsets differ from the link offsets. Swapping them would silently mix
             // the two states.
-            var GetTwoLink = redata[_secondGroupValidIndex];
-            var GetThreeLink = redata[_thirdGroupValidIndex];
-            var GetFourLink = redata[_fourthGroupValidIndex];
+            var secondGroup = redata[_secondGroupValidIndex];
+            var thirdGroup = redata[_thirdGroupValidIndex];
+            var fourthGroup = redata[_fourthGroupValidIndex];
             //解析数据，获取物理网口的可用状态
-            portStatus.AddRange(ParseOneGroupValidState(GetOneLink));
-            portStatus.AddRange(ParseOneGroupValidState(GetTwoLink));
-            portStatus.AddRange(ParseOneGroupValidState(GetThreeLink));
-            portStatus.AddRange(ParseOneGroupValidState(GetFourLink));
+            portStatus.AddRange(ParseOneGroupValidState(firstGroup));
+            portStatus.AddRange(ParseOneGroupValidState(secondGroup));
+            portStatus.AddRange(ParseOneGroupValidState(thirdGroup));
+            portStatus.AddRange(ParseOneGroupValidState(fourthGroup));
             return portStatus;
         }
 
@@ -427,8 +427,8 @@ namespace LCT.DataManager.EquipmentManager
             for (int i = 0; i < 4; i++)
             {
                 //每个网口取对应两位判断
-                var On = i * 2;
-                if (2 == ((oneValid >> On) & 0x03))
+                var shift = i * 2;
+                if (2 == ((oneValid >> shift) & 0x03))
                 {
                     portStatus.Add(true);
                 }
