@@ -241,11 +241,11 @@ namespace LCT.DataManager.EquipmentManager
             MasterOrSlave masterOrSlave = MasterOrSlave.Other;
             // Only 0x5A and 0xA5 are recognised. Any other byte, including 0, yields Other, which
             // GetValidPort treats like Master.
-            if ((byte)0x5A == data[157])
+            if (0x5A == data[157])
             {
                 masterOrSlave = MasterOrSlave.Master;
             }
-            else if ((byte)0xA5 == data[157])
+            else if (0xA5 == data[157])
             {
                 masterOrSlave = MasterOrSlave.Slave;
             }
