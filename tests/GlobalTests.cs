@@ -10,14 +10,14 @@ public class GlobalTests
         var data = new byte[512];
         data[458] = 0x05; data[465] = 0x07; data[464] = 0x0f; data[466] = 0x10;
         var p = new GammaLowParams();
-        p.ToArray(data);
+        p.FromArray(data);
         Assert.Equal(0x05, p.LowGrayXbitClose);
         Assert.Equal(0x02, p.LowGrayXbitOpen);   // 0x07 > 6: default kept
         Assert.Equal(0x0f, p.LowPayXbitClose);
         Assert.Equal(0x00, p.LowPayXbitOpen);    // 0x10 > 0x0f: default kept
 
         var q = new GammaLowParams();
-        q.ToArray(new byte[511] );
+        q.FromArray(new byte[511] );
         Assert.Equal(0x02, q.LowGrayXbitClose);
     }
 

@@ -785,7 +785,7 @@ namespace ScanBoardFormatPainter
                 else
                 {
                     var lowGrayParams = new LCT.Global.Global.GammaLowParams();
-                    lowGrayParams.ToArray(RFI_Temp.Data);
+                    lowGrayParams.FromArray(RFI_Temp.Data);
                     scanProp.LowGrayXbitClose = lowGrayParams.LowGrayXbitClose;
                     scanProp.LowGrayXbitOpen = lowGrayParams.LowGrayXbitOpen;
                     scanProp.LowPayXbitClose = lowGrayParams.LowPayXbitClose;

@@ -8,13 +8,13 @@ namespace LCT.Global.Global
         public byte LowGrayXbitOpen { get; set; } = 0x02;
         public byte LowPayXbitClose { get; set; } = 0x00;
         public byte LowPayXbitOpen { get; set; } = 0x00;
-        public void ToArray(byte[] data)
+        public void FromArray(byte[] data)
         {
             // Only a 512-byte block is read; any other length logs an error and leaves every value
             // untouched.
             if (data.Length != 512)
             {
-                SystemLogCtrl.Error("GammaLowParams -> ToArray Error");
+                SystemLogCtrl.Error("GammaLowParams -> FromArray Error");
             }
             else
             {
