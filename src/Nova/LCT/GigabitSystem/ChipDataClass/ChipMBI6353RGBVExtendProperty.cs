@@ -105,11 +105,11 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
 
         public override object Clone()
         {
-            var newIp = new ChipMBI6353RGBVExtendProperty();
+            var clone = new ChipMBI6353RGBVExtendProperty();
 
-            if (CopyTo(newIp))
+            if (CopyTo(clone))
             {
-                return newIp;
+                return clone;
             }
             // Returns null when the copy fails.
             return null;
