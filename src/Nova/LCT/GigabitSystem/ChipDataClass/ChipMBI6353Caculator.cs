@@ -3,7 +3,6 @@ using Nova.LCT.GigabitSystem.ChipDataClass.ChipCommonData;
 using Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.Common.ChipCommon.Reflection;
-using System.Xml.Serialization;
 
 
 namespace Nova.LCT.GigabitSystem.ChipDataClass
@@ -17,7 +16,7 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
         /// GCLKs falls in (8192, 16384] and gives 14. Anything over 32768 gives 16, and 1024 or
         /// fewer gives 10. The scan board argument is not read.
         /// </summary>
-        public byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanPop, int gclkNumPerRef)
+        public byte GetGrayScaleByGclkNumPerRef(ScanBoardProperty scanBdProp, int gclkNumPerRef)
         {
             // The initial value is always overwritten, because the final else catches every
             // remaining count.
@@ -71,8 +70,6 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             gclkNumPerScan = 257;
             brightGclkNumPerScan = 256;
             validGclkNumPerScan = 256;
-            byte gray = scanBdProp.GrayDepth;
-            byte subFields = (byte)scanBdProp.SubFields;
 
             // Returns false when the chip property is missing or is not a
             // ChipMBI6353RGBVExtendProperty.
@@ -80,7 +77,6 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
             {
                 return false;
             }
-            var chipProperty = scanBdProp.ChipPropey as ChipMBI6353RGBVExtendProperty;
 
             return true;
         }
