@@ -11,6 +11,7 @@ using Nova.Windows.Forms;
 using QuateRel.UI;
 using Xunit;
 
+// 021
 public class LCTDataManagerUpdateFramwareAssiTests
 {
     const string TwoPorts = "<Controller><Port Name='COM3'><Sender ModuleID='0x1301'><Output Index='0'><Scanner ModuleID='1'/><Scanner ModuleID='1'/></Output></Sender></Port>"
@@ -67,7 +68,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         ? SimulatedController.Instance.Scanner(port, 0, 0, index).Get(addr, length)
         : SimulatedController.Instance.Sender(port, 0).Get(addr, length);
 
-    [Fact] // one card
+    [Fact] // 021-C (one card)
     public void Upgrade_WritesSenderFileAndChosenScannerFile()
     {
         var proxy = Sim.Connect(TwoPorts);
@@ -79,7 +80,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(new byte[3], Reg("COM4", false, 0, 0x08100000, 3));
     }
 
-    [Fact] // from the main window: program-update window, firmware button, FormMain's start/end handlers
+    [Fact] // 021-A from the main window: program-update window, firmware button, FormMain's start/end handlers
     public void Upgrade_FromMainWindowProgramUpdate()
     {
         SimulatedController.Instance.LoadXml(TwoPorts);
@@ -111,7 +112,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(ScannerBin, Reg("COM3", true, 0, 0x08200000, 3));
     }
 
-    [Fact] // broadcast; cancel fails the upgrade
+    [Fact] // 021-C (broadcast; cancel fails the upgrade)
     public void Upgrade_BroadcastWritesEveryScanner_CancelWritesNothing()
     {
         var proxy = Sim.Connect(TwoPorts);
@@ -123,7 +124,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(ScannerBin, Reg("COM3", true, 1, 0x08200000, 3));
     }
 
-    [Fact]
+    [Fact] // 021-B
     public void BatchUpgrade_RunsEveryPortInTurn()
     {
         var proxy = Sim.Connect(TwoPorts);
@@ -160,7 +161,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(new[] { "没有连接设备，请连接设备！", "End COM3 False" }, Upgrade(Package(), null, proxy));
     }
 
-    [Fact] // a package in the only subfolder
+    [Fact] // 021-D (a package in the only subfolder), 021-F
     public void MatchingChipProgramPath_FindsPackageInSubfolder()
     {
         string dir = TestUtil.NewDir();
@@ -179,7 +180,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.False(CommonMethod.GetFileInfoListFromDataPack(new DataPackage(), out files));
     }
 
-    [Fact] // GroupPackConfig.ini lists packages per chip; the upgrade takes the match
+    [Fact] // 021-D (GroupPackConfig.ini lists packages per chip; the upgrade takes the match), 021-E
     public void MatchingChipProgramPath_PicksPackageOfChipInChipIdCfg()
     {
         string cfg = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ChipID.cfg");
@@ -205,7 +206,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         finally { File.Delete(cfg); }
     }
 
-    [Fact]
+    [Fact] // 021-G
     public void ParseVideoControlConfig_ReadsNameHexLines()
     {
         string file = Path.Combine(TestUtil.NewDir(), "video.cfg");
@@ -217,7 +218,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Null(CommonMethod.ParseVideoControlConfig(file));
     }
 
-    [Fact]
+    [Fact] // 021-H
     public void NotificationCenter_ForwardsToLastRegisteredCallback()
     {
         var got = new List<object>();
@@ -230,7 +231,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Equal(new object[] { "me:COM3" }, got);
     }
 
-    [Fact]
+    [Fact] // 021-I, 021-J
     public void PostFrameParameter_AndPackageCounter()
     {
         var res = new CompletedLoadProgramResult { IsSuccessful = true };
@@ -245,7 +246,7 @@ public class LCTDataManagerUpdateFramwareAssiTests
         Assert.Same(counter.ImageData, copy.ImageData);
     }
 
-    [Fact]
+    [Fact] // 021-K
     public void ProgressDialog_ShownAndClosedFromOutside()
     {
         TestUtil.RunSta(() =>
