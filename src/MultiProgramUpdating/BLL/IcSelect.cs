@@ -16,11 +16,11 @@ namespace MultiProgramUpdating.BLL
         /// <param name="chipList"></param>
         public void RemoveChipWithoutDll(List<ChipSource> chipList)
         {
-            List<ChipType> cipSourceType = new List<ChipType>();
+            List<ChipType> chipSourceType = new List<ChipType>();
             List<ChipType> allChipInfoBase = new List<ChipType>();
             foreach (ChipSource chipTemp in chipList)
             {
-                cipSourceType.Add(chipTemp.ChipType);
+                chipSourceType.Add(chipTemp.ChipType);
             }
             foreach (ChipInfoBase chipBaseTemp in ChipDataMaker.GetChipInfoBaseList())
             {
@@ -31,15 +31,15 @@ namespace MultiProgramUpdating.BLL
                 }
             }
             List<ChipType> oneByteChip = ChipDataMaker.GetOneByteChips();
-            List<ChipType> diffString = new List<ChipType>();
+            List<ChipType> diffType = new List<ChipType>();
             foreach (ChipType item in oneByteChip)
             {
                 if (!allChipInfoBase.Contains(item))
                 {
-                    diffString.Add(item);
+                    diffType.Add(item);
                 }
             }
-            foreach (ChipType item in diffString)
+            foreach (ChipType item in diffType)
             {
                 // Find returns null when the chip is absent. Remove(null) then simply returns
                 // false.
@@ -56,24 +56,24 @@ namespace MultiProgramUpdating.BLL
         {
             // 配置文件中有的才可以选择
             Dictionary<int, string> chipAllowed = ChipConfigHelper.GetChipsUsed(false);
-            List<ChipType> cipSourceType = new List<ChipType>();
+            List<ChipType> chipSourceType = new List<ChipType>();
             foreach(ChipSource chipTemp in list)
             {
-                cipSourceType.Add(chipTemp.ChipType);
+                chipSourceType.Add(chipTemp.ChipType);
             }
             // A missing or empty config allows everything, so the list is left unchanged.
             if (chipAllowed != null && chipAllowed.Count > 0)
             {
-                List<ChipType> diffString = new List<ChipType>();
-                foreach (ChipType item in cipSourceType)
+                List<ChipType> diffType = new List<ChipType>();
+                foreach (ChipType item in chipSourceType)
                 {
                     if (!chipAllowed.ContainsKey((int)item))
                     {
-                        diffString.Add(item);
+                        diffType.Add(item);
                     }
                 }
                 // Only the first entry of each disallowed type is removed.
-                diffString.ForEach(a => list.Remove(list.Find(b => b.ChipType == a)));
+                diffType.ForEach(a => list.Remove(list.Find(b => b.ChipType == a)));
             }
         }
     }
