@@ -264,14 +264,14 @@ namespace MultiProgramUpdating.BLL
         {
             // Lower-case hex with no padding, e.g. 0x4654 -> "4654". ModuleID must be written the
             // same way to match.
-            string modeeId = Convert.ToString(modelId, 16);
+            string moduleId = Convert.ToString(modelId, 16);
             matchFile = new List<string>();
             List<string> decodeFile = new List<string>();
             List<string> driverFile = new List<string>();
             foreach (ScannerConfigItem scannerConfig in loadFile.ScannerConfig)
             {
                 // -1 means any model, so all scanner configs are searched.
-                if (modelId != -1 && !modeeId.Equals(scannerConfig.ModuleID))
+                if (modelId != -1 && !moduleId.Equals(scannerConfig.ModuleID))
                 {
                     continue;
                 }
@@ -434,13 +434,13 @@ namespace MultiProgramUpdating.BLL
         /// <returns></returns>
         private int MatchModelId(int modelId, MultiPackage loadFile, out List<string> matchFile)
         {
-            string modeeId = Convert.ToString(modelId, 16);
+            string moduleId = Convert.ToString(modelId, 16);
             matchFile = new List<string>();
             foreach (ScannerConfigItem scannerConfig in loadFile.ScannerConfig)
             {
                 // Unlike MatchIdAndIc, this has no -1 wildcard: modelId -1 becomes "ffffffff" and
                 // matches nothing.
-                if (modeeId.Equals(scannerConfig.ModuleID))
+                if (moduleId.Equals(scannerConfig.ModuleID))
                 {
                     string[] packagePath = scannerConfig.PackagePath.Split('\\');
                     matchFile.Add(packagePath[packagePath.Length - 1]);
