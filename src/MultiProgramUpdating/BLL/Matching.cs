@@ -489,23 +489,23 @@ namespace MultiProgramUpdating.BLL
             // e.g. "..._V1.2.3" -> " 1.2.3".
             string[] path = scannerConfig.PackagePath.Split('_');
             string best = path[path.Length - 1].Replace('V', ' ');
-            int flag = 0;
+            int bestIndex = 0;
             for (int i = 1; i < matchFile.Count; i++)
             {
                 scannerConfig =
                     loadFile.ScannerConfig.Find(a => a.PackagePath.Contains(matchFile[i]));
                 path = scannerConfig.PackagePath.Split('_');
-                string tmp = path[path.Length - 1].Replace('V', ' ');
-                string tmp2 = _commonFunction.CompareVersion(best, tmp);
+                string version = path[path.Length - 1].Replace('V', ' ');
+                string larger = _commonFunction.CompareVersion(best, version);
                 // best is replaced only when CompareVersion returns the other argument. On a tie
                 // the earlier file stays.
-                if (tmp2 != best)
+                if (larger != best)
                 {
-                    best = tmp2;
-                    flag = i;
+                    best = larger;
+                    bestIndex = i;
                 }
             }
-            return matchFile[flag];
+            return matchFile[bestIndex];
         }
 
         /// <summary>
@@ -521,22 +521,22 @@ namespace MultiProgramUpdating.BLL
                          group scannerConfigItem by scannerConfigItem.Name into scannerConfigs
                          select scannerConfigs;
             List<string> result = new List<string>();
-            List<string> temp1 = new List<string>();
+            List<string> otherFiles = new List<string>();
             // 每个模块名相同的扫描板升级文件分到一组
             foreach (var group in groups)
             {
-                List<string> temp = new List<string>();
+                List<string> groupFiles = new List<string>();
                 // 对每个模块扫描板升级文件按照ic名称匹配
                 for (int i = 0; i < group.Count(); i++)
                 {
                     // 选出名称匹配的（扫描板的模块名称是由内部驱动IC名字和内部解码IC名字拼接而成）
-                    SortByScanBdName(group, i, matchFile, ref temp, ref result);
+                    SortByScanBdName(group, i, matchFile, ref groupFiles, ref result);
                 }
-                if (temp.Count > 0)
+                if (groupFiles.Count > 0)
                 {
-                    _commonFunction.SortVersion(temp);
-                    temp.Reverse();
-                    temp1.AddRange(temp);
+                    _commonFunction.SortVersion(groupFiles);
+                    groupFiles.Reverse();
+                    otherFiles.AddRange(groupFiles);
                 }
             }
             // Files matching the card's own model come first, newest first. The other groups
@@ -546,7 +546,7 @@ namespace MultiProgramUpdating.BLL
                 _commonFunction.SortVersion(result);
                 result.Reverse();
             }
-            result.AddRange(temp1);
+            result.AddRange(otherFiles);
             return result;
         }
 
