@@ -63,8 +63,7 @@ namespace MultiProgramUpdating.BLL
             }
 
             // The raw byte is converted by the helper. The value is not the raw byte itself.
-            int ids = CommonHelper.GetNVScanHardwareID(retBytes[0]);
-            return ids;
+            return CommonHelper.GetNVScanHardwareID(retBytes[0]);
         }
 
         /// <summary>
@@ -73,12 +72,10 @@ namespace MultiProgramUpdating.BLL
         /// </summary>
         private VersionItem ParseScanderFPGAInfo(byte[] data)
         {
-            VersionItem scanderFpgaInfo = new VersionItem()
+            return new VersionItem()
             {
                 Remark = System.Text.Encoding.UTF8.GetString(data, 8, 122).Trim('\0')
             };
-
-            return scanderFpgaInfo;
         }
 
         /// <summary>
