@@ -72,7 +72,7 @@ namespace MultiProgramUpdating.BLL
                         diffType.Add(item);
                     }
                 }
-                // Only the first entry of each disallowed type is removed.
+                // diffType holds a type per disallowed entry, so every such entry is removed.
                 diffType.ForEach(a => list.Remove(list.Find(b => b.ChipType == a)));
             }
         }

@@ -75,7 +75,7 @@ namespace MultiProgramUpdating.Common
                 for (int j = 0; j < matchFile.Count - 1 - i; j++)
                 {
                     // The version is taken from the last '_' segment, e.g. "64_NV_V1.6.24.0.upk"
-                    // gives " 1.6.24.0.upk", and its fourth part "0.upk" makes int.Parse throw.
+                    // gives " 1.6.24.0.upk"; ".upk" is a fifth part, which is never read.
                     var file1 = matchFile[j].Split('_');
                     var file2 = matchFile[j + 1].Split('_');
                     //去掉文件名里的V
