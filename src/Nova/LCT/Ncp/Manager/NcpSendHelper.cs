@@ -46,11 +46,11 @@ namespace Nova.LCT.Ncp.Manager
         }
 
         //Ncp下发或者参数调整时候获取第一块接收卡的地址
-        private ScanBoardPosition _fisrstAliveAddr = new ScanBoardPosition() { SenderIndex = -1, PortIndex = -1, ScanBdIndex = -1 };
+        private ScanBoardPosition _firstAliveAddr = new ScanBoardPosition() { SenderIndex = -1, PortIndex = -1, ScanBdIndex = -1 };
         /// <summary>
         /// 查询到在线的接收卡
         /// </summary>
-        public ScanBoardPosition FisrstAliveAddr => _fisrstAliveAddr;
+        public ScanBoardPosition FisrstAliveAddr => _firstAliveAddr;
 
         private int _curIndex = 0;
 
@@ -119,28 +119,28 @@ namespace Nova.LCT.Ncp.Manager
         /// Succeeds only when the firmware package config and its file list both parse and the
         /// cabinet bin file is non-empty. On any failure the out values may be null.
         /// </summary>
-        public bool ParseFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out List<HWFileInfo> fileInfoList, out byte[] binArray)
+        public bool ParseFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out List<HWFileInfo> fileInfoList, out byte[] binArray)
         {
             DataPackage curDataPackage = new DataPackage();
             fileInfoList = null;
             binArray = null;
-            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetIfno.firmwareFilePath);
+            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetInfo.firmwareFilePath);
             if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(filePath, ref curDataPackage))
                 return false;
             if (!CommonMethod.GetFileInfoListFromDataPack(curDataPackage, out fileInfoList))
                 return false;
 
-            binArray = CommonHelper.ReadBinFormFile(curCabinetIfno.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
         }
 
-        public bool ParseUpdateFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out List<HWFileInfo> fileInfoList)
+        public bool ParseUpdateFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out List<HWFileInfo> fileInfoList)
         {
             DataPackage curDataPackage = new DataPackage();
             fileInfoList = null;
-            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetIfno.firmwareFilePath);
+            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetInfo.firmwareFilePath);
             if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(filePath, ref curDataPackage))
                 return false;
             if (!CommonMethod.GetFileInfoListFromDataPack(curDataPackage, out fileInfoList))
@@ -149,17 +149,17 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        public bool ParseBinFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out byte[] binArray)
+        public bool ParseBinFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out byte[] binArray)
         {
-            binArray = CommonHelper.ReadBinFormFile(curCabinetIfno.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
         }
 
-        public bool ParseModeFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, string modeName, out byte[] modeArray)
+        public bool ParseModeFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, string modeName, out byte[] modeArray)
         {
-            var fileModel = curCabinetIfno.modelFileInfoList.FirstOrDefault(m => m.modeName.Equals(modeName));
+            var fileModel = curCabinetInfo.modelFileInfoList.FirstOrDefault(m => m.modeName.Equals(modeName));
 
             modeArray = null;
             if (fileModel != null)
@@ -641,7 +641,7 @@ namespace Nova.LCT.Ncp.Manager
             if (EndUpdateProgramEvent != null)
                 EndUpdateProgramEvent(_frmSendToHW, new UpdateProgramArgs() { Comport = this._portName });
         }
-        public bool ProgramUpdate(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, int index)
+        public bool ProgramUpdate(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, int index)
         {
             bool isSuccess = false;
             _curIndex = index;
@@ -652,7 +652,7 @@ namespace Nova.LCT.Ncp.Manager
             List<string> curstrLst = null;
             HWUpdateProcessorParam curParam = new HWUpdateProcessorParam()
             {
-                PackPath = curCabinetIfno.firmwareFilePath,
+                PackPath = curCabinetInfo.firmwareFilePath,
                 PortName = _portName,
                 ServerProxy = this._serverProxy,
                 UnSendFileList = curstrLst
@@ -752,13 +752,13 @@ namespace Nova.LCT.Ncp.Manager
         /// <summary>
         /// 模式文件下发
         /// </summary>
-        /// <param name="modeBinFilePaht"></param>
+        /// <param name="modeBinFilePath"></param>
         /// <param name="index"></param>
         /// <param name="curScanBdPosListForNCP"></param>
         /// <returns></returns>
-        private bool SendModeFile(string modeBinFilePaht,int index, ScanBoardPosition curScanBdPosListForNCP)
+        private bool SendModeFile(string modeBinFilePath,int index, ScanBoardPosition curScanBdPosListForNCP)
         {
-            byte[] array = CommonHelper.ReadBinFormFile(modeBinFilePaht);
+            byte[] array = CommonHelper.ReadBinFormFile(modeBinFilePath);
             SystemLogCtrl.Info(string.Format("【多模式】ChangeModelForeach：【{0}】 多模式发送 ", index));
             bool sendResult = false;
             Task.Factory.StartNew(() =>
@@ -921,19 +921,19 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        public bool SendAllNCPBinFileToScanner(List<ScanBoardPosition> scanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetIfno)
+        public bool SendAllNCPBinFileToScanner(List<ScanBoardPosition> scanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetInfo)
         {
             try
             {
                 List<HWFileInfo> fileInfoList;
                 byte[] array;
-                if (!ParseFile(curCabinetIfno, out fileInfoList, out array))
+                if (!ParseFile(curCabinetInfo, out fileInfoList, out array))
                 {
                     SystemLogCtrl.Info("程序升级或bin数据解析失败");
                     return false;
                 }
 
-                var sucess = true;
+                var success = true;
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
                     // SelectDeviceAddrEvent reads this field during ProgramUpdate, so it must be
@@ -942,14 +942,14 @@ namespace Nova.LCT.Ncp.Manager
                     SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     // IndexOf returns the first match. If the list holds the same position twice,
                     // both entries get the same index in logs and in the progress prefix.
-                    if (!SendNCPBinFileToScannerForeach(scanBdPosListForNCP.IndexOf(item), array, item, curCabinetIfno))
+                    if (!SendNCPBinFileToScannerForeach(scanBdPosListForNCP.IndexOf(item), array, item, curCabinetInfo))
                     {
                         SystemLogCtrl.Info(string.Format("{0}-{1}-{2}下发失败 ", item.SenderIndex, item.PortIndex, item.ScanBdIndex
                                             ));
                         return false;
                     }
                 }
-                return sucess;
+                return success;
             }
             catch (Exception ex)
             {
@@ -958,9 +958,9 @@ namespace Nova.LCT.Ncp.Manager
             }
         }
 
-        private bool SendNCPBinFileToScannerForeach(int index, byte[] array, ScanBoardPosition curScanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetIfno)
+        private bool SendNCPBinFileToScannerForeach(int index, byte[] array, ScanBoardPosition curScanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetInfo)
         {
-            if (!ProgramUpdate(curCabinetIfno, index))
+            if (!ProgramUpdate(curCabinetInfo, index))
             {
                 SystemLogCtrl.Info("发送NCP失败 原因是程序升级失败了");
                 return false;
@@ -1703,11 +1703,11 @@ namespace Nova.LCT.Ncp.Manager
 
             // Only the first card read successfully is recorded. The -1 markers mean the position
             // has not been set yet.
-            if (_fisrstAliveAddr.SenderIndex == -1 || _fisrstAliveAddr.PortIndex == -1 || _fisrstAliveAddr.ScanBdIndex == -1)
+            if (_firstAliveAddr.SenderIndex == -1 || _firstAliveAddr.PortIndex == -1 || _firstAliveAddr.ScanBdIndex == -1)
             {
-                _fisrstAliveAddr.SenderIndex = senderIndex;
-                _fisrstAliveAddr.PortIndex = portIndex;
-                _fisrstAliveAddr.ScanBdIndex = scandIndex;
+                _firstAliveAddr.SenderIndex = senderIndex;
+                _firstAliveAddr.PortIndex = portIndex;
+                _firstAliveAddr.ScanBdIndex = scandIndex;
             }
 
             // For a program update, reading stops after the first card found.
