@@ -1262,7 +1262,7 @@ namespace Nova.LCT.Ncp.Manager
             CompareRes = false;
             for (int i = 0; i < sendIndex; i++)
             {
-                if (!SenderBoardcast(ncpVersion, i, out CompareRes))
+                if (!SenderBroadcast(ncpVersion, i, out CompareRes))
                 {
                     return false;
                 }
@@ -1270,7 +1270,7 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool SenderBoardcast(List<VersionItem> ncpVersion, int senderIndex, out bool CompareRes)
+        private bool SenderBroadcast(List<VersionItem> ncpVersion, int senderIndex, out bool CompareRes)
         {
             List<bool> senderLink = GetSenderLink(senderIndex);
             CompareRes = false;
@@ -1278,7 +1278,7 @@ namespace Nova.LCT.Ncp.Manager
             {
                 if (senderLink[i])
                 {
-                    if (!PortBoardcast(ncpVersion, senderIndex, i, 0, out CompareRes))
+                    if (!PortBroadcast(ncpVersion, senderIndex, i, 0, out CompareRes))
                     {
                         if (!CompareRes)
                         {
@@ -1294,7 +1294,7 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool PortBoardcast(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scandIndex, out bool CompareRes)
+        private bool PortBroadcast(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scanBdIndex, out bool CompareRes)
         {
             int count = 0;
             CompareRes = false;
@@ -1312,7 +1312,7 @@ namespace Nova.LCT.Ncp.Manager
             // Scanning stops at the second failed read on the port, which need not be consecutive
             // with the first. It then reports CompareRes true, which overwrites the comparison of
             // the last card read.
-            for (int j = scandIndex; j < 65535; j++)
+            for (int j = scanBdIndex; j < 65535; j++)
             {
                 if (!SingleScanboard(ncpVersion, senderIndex, portIndex, j, out CompareRes))
                 {
@@ -1335,19 +1335,19 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool SingleScanboard(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scandIndex, out bool CompareRes)
+        private bool SingleScanboard(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scanBdIndex, out bool CompareRes)
         {
             //查询接收卡版本信息
             CompareRes = false;
             bool isRead = false;
-            if (!GetScandboardVersion(senderIndex, portIndex, scandIndex, out List<VersionItem> scandboardVersion))
+            if (!GetScanboardVersion(senderIndex, portIndex, scanBdIndex, out List<VersionItem> scanboardVersion))
             {
-                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-回读false");
+                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-回读false");
                 return false;
             }
             isRead = true;
-            CompareRes = CompareVersion(ncpVersion, scandboardVersion);
-            SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-compare({CompareRes})");
+            CompareRes = CompareVersion(ncpVersion, scanboardVersion);
+            SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-compare({CompareRes})");
             return isRead;
         }
 
@@ -1406,14 +1406,14 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 else if (item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex == SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS)
                 {
-                    if (!SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
+                    if (!SenderBroadcast(ncpVersion, item.SenderIndex, out CompareRes))
                     {
                         break;
                     }
                 }
                 else if ((item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex != SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS))
                 {
-                    if (!PortBoardcast(ncpVersion, item.SenderIndex, item.PortIndex, 0, out CompareRes))
+                    if (!PortBroadcast(ncpVersion, item.SenderIndex, item.PortIndex, 0, out CompareRes))
                     {
                         break;
                     }
@@ -1432,12 +1432,12 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool GetScandboardVersion(int senderIndex, int portIndex, int scandIndex, out List<VersionItem> versionList)
+        private bool GetScanboardVersion(int senderIndex, int portIndex, int scanBdIndex, out List<VersionItem> versionList)
         {
             versionList = new List<VersionItem>();
-            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoAddr, "ScanBoardFPGA", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoOccupancy);
+            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoAddr, "ScanBoardFPGA", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoOccupancy);
 
-            if (!ParseScanderInfo(senderIndex, portIndex, scandIndex, by, EVersionType.FPGA, out VersionItem fpgaItem))
+            if (!ParseScanderInfo(senderIndex, portIndex, scanBdIndex, by, EVersionType.FPGA, out VersionItem fpgaItem))
             {
                 return false;
             }
@@ -1446,8 +1446,8 @@ namespace Nova.LCT.Ncp.Manager
                 versionList.Add(fpgaItem);
             }
 
-            byte[] bt = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoAddr, "ScanBoardMCU", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoOccupancy);
-            if (!ParseScanderInfo(senderIndex, portIndex, scandIndex, bt, EVersionType.MCU, out VersionItem MCUItem))
+            byte[] bt = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoAddr, "ScanBoardMCU", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoOccupancy);
+            if (!ParseScanderInfo(senderIndex, portIndex, scanBdIndex, bt, EVersionType.MCU, out VersionItem MCUItem))
             {
                 return false;
             }
@@ -1457,12 +1457,12 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private byte[] SendReadScander_FPGAProgramInfo(int senderIndex, int portIndex, int scandIndex, int addr, string tag, int dataLength)
+        private byte[] SendReadScander_FPGAProgramInfo(int senderIndex, int portIndex, int scanBdIndex, int addr, string tag, int dataLength)
         {
-            ScanBoardPosition boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scandIndex };
+            ScanBoardPosition boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex };
             return CommonMarsTransportOperate.CommonReceiveCommand(_serverProxy, _portName, DeviceTypes.Scanner, boardPosition, addr, tag, dataLength);
         }
-        private bool ParseScanderInfo(int senderIndex, int portIndex, int scandIndex, byte[] data, EVersionType eVersionType, out VersionItem versionItem)
+        private bool ParseScanderInfo(int senderIndex, int portIndex, int scanBdIndex, byte[] data, EVersionType eVersionType, out VersionItem versionItem)
         {
             byte[] by = new byte[4];
             versionItem = new VersionItem();
@@ -1473,7 +1473,7 @@ namespace Nova.LCT.Ncp.Manager
                 Array.Copy(data, 4, by, 0, by.Length);
                 versionItem.SendName = (senderIndex + 1).ToString();
                 versionItem.NetName = (portIndex + 1).ToString();
-                versionItem.ScannerName = (scandIndex + 1).ToString();
+                versionItem.ScannerName = (scanBdIndex + 1).ToString();
                 versionItem.VersionType = eVersionType;
                 versionItem.Remark = Encoding.UTF8.GetString(data, 8, 122).Trim('\0');
                 versionItem.VersionName = GetVerInfo(BytesToInt(by));
@@ -1528,14 +1528,14 @@ namespace Nova.LCT.Ncp.Manager
             if (ncpFile.Count == 1)
             {
                 VersionItem versionItem = ncpFile[0];
-                VersionItem scandboardItem = scanboard.Find(x => x.VersionType == versionItem.VersionType);
-                if (scandboardItem == null)
+                VersionItem scanboardItem = scanboard.Find(x => x.VersionType == versionItem.VersionType);
+                if (scanboardItem == null)
                 {
                     return false;
                 }
                 else
                 {
-                    return versionItem.VersionName == scandboardItem.VersionName && versionItem.Remark == scandboardItem.Remark;
+                    return versionItem.VersionName == scanboardItem.VersionName && versionItem.Remark == scanboardItem.Remark;
                 }
             }
             else if (ncpFile.Count == 2)
@@ -1584,7 +1584,7 @@ namespace Nova.LCT.Ncp.Manager
             {
                 if (_isReadNext)
                 {
-                    if (!SenderBoardcastNew(i))
+                    if (!SenderBroadcastNew(i))
                     {
                         continue;
                     }
@@ -1598,7 +1598,7 @@ namespace Nova.LCT.Ncp.Manager
             return _isReadNext;
         }
 
-        private bool SenderBoardcastNew(int senderIndex)
+        private bool SenderBroadcastNew(int senderIndex)
         {
             List<bool> senderLink = GetSenderLink(senderIndex);
             for (int i = 0; i < senderLink.Count; i++)
@@ -1609,7 +1609,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 if (senderLink[i])
                 {
-                    if (!PortBoardcastNew(senderIndex, i, 0))
+                    if (!PortBroadcastNew(senderIndex, i, 0))
                     {
                         return false;
                     }
@@ -1618,12 +1618,12 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool PortBoardcastNew(int senderIndex, int portIndex, int scandIndex)
+        private bool PortBroadcastNew(int senderIndex, int portIndex, int scanBdIndex)
         {
             int count = 0;
-            // As in PortBoardcast, the port scan ends at the second failed read. A card whose ID
+            // As in PortBroadcast, the port scan ends at the second failed read. A card whose ID
             // differs also counts as a failed read, and it stops every later sender and port too.
-            for (int j = scandIndex; j < 65535; j++)
+            for (int j = scanBdIndex; j < 65535; j++)
             {
                 if (!_isReadNext)
                 {
@@ -1640,13 +1640,13 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool SingleScanboardNew(int senderIndex, int portIndex, int scandIndex)
+        private bool SingleScanboardNew(int senderIndex, int portIndex, int scanBdIndex)
         {
 
             //旧版查询一次
-            if (!GetScandboardVersionNew(senderIndex, portIndex, scandIndex))
+            if (!GetScanboardVersionNew(senderIndex, portIndex, scanBdIndex))
             {
-                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-回读false");
+                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-回读false");
                 return false;
             }
             return true;
@@ -1657,12 +1657,12 @@ namespace Nova.LCT.Ncp.Manager
         /// </summary>
         /// <param name="senderIndex"></param>
         /// <param name="portIndex"></param>
-        /// <param name="scandIndex"></param>
+        /// <param name="scanBdIndex"></param>
         /// <returns></returns>
-        private bool GetScandboardVersionNew(int senderIndex, int portIndex, int scandIndex)
+        private bool GetScanboardVersionNew(int senderIndex, int portIndex, int scanBdIndex)
         {
-            ScanBoardPosition _boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scandIndex };
-            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, 0, "ReadScannerIDInfo", _scannIdInfoLen);
+            ScanBoardPosition _boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex };
+            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, 0, "ReadScannerIDInfo", _scannIdInfoLen);
 
             if (by == null || by.Length < _scannIdInfoLen)
             {
@@ -1707,7 +1707,7 @@ namespace Nova.LCT.Ncp.Manager
             {
                 _firstAliveAddr.SenderIndex = senderIndex;
                 _firstAliveAddr.PortIndex = portIndex;
-                _firstAliveAddr.ScanBdIndex = scandIndex;
+                _firstAliveAddr.ScanBdIndex = scanBdIndex;
             }
 
             // For a program update, reading stops after the first card found.
