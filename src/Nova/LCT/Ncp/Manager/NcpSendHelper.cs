@@ -103,8 +103,7 @@ namespace Nova.LCT.Ncp.Manager
             _serverProxy = serverProxy;
             _portName = portName;
             _frmSendToHW = frmSendToHW;
-            Hashtable _hsLangTable = hsLangTable;
-            InitUpdateSource(_hsLangTable);
+            InitUpdateSource(hsLangTable);
 
             // The mapping starts empty in each instance, so this check always passes. The
             // two-argument constructor never fills it and leaves _frmSendToHW null, so only this
@@ -649,13 +648,12 @@ namespace Nova.LCT.Ncp.Manager
 
             var updateStep = new HardwareUpdateProcessorStep();
             updateStep.SelectDeviceAddrEvent += (SelectDeviceAddrEvent);
-            List<string> curstrLst = null;
             HWUpdateProcessorParam curParam = new HWUpdateProcessorParam()
             {
                 PackPath = curCabinetInfo.firmwareFilePath,
                 PortName = _portName,
                 ServerProxy = this._serverProxy,
-                UnSendFileList = curstrLst
+                UnSendFileList = null
             };
 
             OnBeginUpdateProgram();
@@ -775,9 +773,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NCPFileHelper.ScannerBinFileSend(true,_serverProxy, _portName, curScanBdPosListForNCP, array);
-
-                return temp;
+                return NCPFileHelper.ScannerBinFileSend(true,_serverProxy, _portName, curScanBdPosListForNCP, array);
             })
    .ContinueWith(res =>
    {
@@ -814,9 +810,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NcpArgsAdjustHelper.ScannerFactSolidSend(_serverProxy, _portName, curScanBdPosListForNCP);
-
-                return temp;
+                return NcpArgsAdjustHelper.ScannerFactSolidSend(_serverProxy, _portName, curScanBdPosListForNCP);
             })
                     .ContinueWith(res =>
                     {
@@ -865,9 +859,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NcpArgsAdjustHelper.ScannerArgsAdjustSend(_serverProxy, _portName, curScanBdPosListForNCP, argsAdjustInfoList);
-
-                return temp;
+                return NcpArgsAdjustHelper.ScannerArgsAdjustSend(_serverProxy, _portName, curScanBdPosListForNCP, argsAdjustInfoList);
             })
                     .ContinueWith(res =>
                     {
@@ -892,9 +884,8 @@ namespace Nova.LCT.Ncp.Manager
                 SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 START ");
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
-                    var tmp = item;
                     SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
-                    if (!SendNCPFileToHWForeach(scanBdPosListForNCP.IndexOf(item), array, tmp))
+                    if (!SendNCPFileToHWForeach(scanBdPosListForNCP.IndexOf(item), array, item))
                     {
                         SystemLogCtrl.Info(string.Format("{0}-{1}-{2}下发失败 ", item.SenderIndex, item.PortIndex, item.ScanBdIndex
                                             ));
