@@ -45,12 +45,12 @@ namespace Nova.LCT.Ncp.Manager
         public List<bool> GetSenderLink(string comport, int sendindex)
         {
             List<bool> portState = new List<bool>();
-            SenderPortLinkStatusAccessor _senderPortLinkStatus
+            SenderPortLinkStatusAccessor senderPortLinkStatus
 =  new SenderPortLinkStatusAccessor(_proxy);
 
-            System.Threading.AutoResetEvent AE =
+            System.Threading.AutoResetEvent locker =
               new System.Threading.AutoResetEvent(false);
-            _senderPortLinkStatus.GetSenderPortLinkStateByComSenderIndex(comport,
+            senderPortLinkStatus.GetSenderPortLinkStateByComSenderIndex(comport,
                                                                          sendindex,
                                                                          (b) =>
                                                                          {
@@ -59,13 +59,13 @@ namespace Nova.LCT.Ncp.Manager
                                                                              // already have returned after the first Set.
                                                                              foreach (var item in b)
                                                                              {
-                                                                                 portState = item.LinkList; AE.Set();
+                                                                                 portState = item.LinkList; locker.Set();
                                                                              }
                                                                          }
                                                                          );
             // The wait is capped at 2000 ms; on timeout an empty list is returned,
             // indistinguishable from a sender with no ports.
-            AE.WaitOne(2000);
+            locker.WaitOne(2000);
             return portState;
         }
         public bool ScanBdFileCurType(ScanBoardPosition ScanBdPos, out bool isNcpFile)
