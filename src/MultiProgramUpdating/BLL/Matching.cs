@@ -264,14 +264,14 @@ namespace MultiProgramUpdating.BLL
         {
             // Lower-case hex with no padding, e.g. 0x4654 -> "4654". ModuleID must be written the
             // same way to match.
-            string modeeId = Convert.ToString(modelId, 16);
+            string moduleId = Convert.ToString(modelId, 16);
             matchFile = new List<string>();
             List<string> decodeFile = new List<string>();
             List<string> driverFile = new List<string>();
             foreach (ScannerConfigItem scannerConfig in loadFile.ScannerConfig)
             {
                 // -1 means any model, so all scanner configs are searched.
-                if (modelId != -1 && !modeeId.Equals(scannerConfig.ModuleID))
+                if (modelId != -1 && !moduleId.Equals(scannerConfig.ModuleID))
                 {
                     continue;
                 }
@@ -434,13 +434,13 @@ namespace MultiProgramUpdating.BLL
         /// <returns></returns>
         private int MatchModelId(int modelId, MultiPackage loadFile, out List<string> matchFile)
         {
-            string modeeId = Convert.ToString(modelId, 16);
+            string moduleId = Convert.ToString(modelId, 16);
             matchFile = new List<string>();
             foreach (ScannerConfigItem scannerConfig in loadFile.ScannerConfig)
             {
                 // Unlike MatchIdAndIc, this has no -1 wildcard: modelId -1 becomes "ffffffff" and
                 // matches nothing.
-                if (modeeId.Equals(scannerConfig.ModuleID))
+                if (moduleId.Equals(scannerConfig.ModuleID))
                 {
                     string[] packagePath = scannerConfig.PackagePath.Split('\\');
                     matchFile.Add(packagePath[packagePath.Length - 1]);
@@ -489,23 +489,23 @@ namespace MultiProgramUpdating.BLL
             // e.g. "..._V1.2.3" -> " 1.2.3".
             string[] path = scannerConfig.PackagePath.Split('_');
             string best = path[path.Length - 1].Replace('V', ' ');
-            int flag = 0;
+            int bestIndex = 0;
             for (int i = 1; i < matchFile.Count; i++)
             {
                 scannerConfig =
                     loadFile.ScannerConfig.Find(a => a.PackagePath.Contains(matchFile[i]));
                 path = scannerConfig.PackagePath.Split('_');
-                string tmp = path[path.Length - 1].Replace('V', ' ');
-                string tmp2 = _commonFunction.CompareVersion(best, tmp);
+                string version = path[path.Length - 1].Replace('V', ' ');
+                string larger = _commonFunction.CompareVersion(best, version);
                 // best is replaced only when CompareVersion returns the other argument. On a tie
                 // the earlier file stays.
-                if (tmp2 != best)
+                if (larger != best)
                 {
-                    best = tmp2;
-                    flag = i;
+                    best = larger;
+                    bestIndex = i;
                 }
             }
-            return matchFile[flag];
+            return matchFile[bestIndex];
         }
 
         /// <summary>
@@ -521,22 +521,22 @@ namespace MultiProgramUpdating.BLL
                          group scannerConfigItem by scannerConfigItem.Name into scannerConfigs
                          select scannerConfigs;
             List<string> result = new List<string>();
-            List<string> temp1 = new List<string>();
+            List<string> otherFiles = new List<string>();
             // 每个模块名相同的扫描板升级文件分到一组
             foreach (var group in groups)
             {
-                List<string> temp = new List<string>();
+                List<string> groupFiles = new List<string>();
                 // 对每个模块扫描板升级文件按照ic名称匹配
                 for (int i = 0; i < group.Count(); i++)
                 {
                     // 选出名称匹配的（扫描板的模块名称是由内部驱动IC名字和内部解码IC名字拼接而成）
-                    SortByScanBdName(group, i, matchFile, ref temp, ref result);
+                    SortByScanBdName(group, i, matchFile, ref groupFiles, ref result);
                 }
-                if (temp.Count > 0)
+                if (groupFiles.Count > 0)
                 {
-                    _commonFunction.SortVersion(temp);
-                    temp.Reverse();
-                    temp1.AddRange(temp);
+                    _commonFunction.SortVersion(groupFiles);
+                    groupFiles.Reverse();
+                    otherFiles.AddRange(groupFiles);
                 }
             }
             // Files matching the card's own model come first, newest first. The other groups
@@ -546,7 +546,7 @@ namespace MultiProgramUpdating.BLL
                 _commonFunction.SortVersion(result);
                 result.Reverse();
             }
-            result.AddRange(temp1);
+            result.AddRange(otherFiles);
             return result;
         }
 

@@ -46,11 +46,11 @@ namespace Nova.LCT.Ncp.Manager
         }
 
         //Ncp下发或者参数调整时候获取第一块接收卡的地址
-        private ScanBoardPosition _fisrstAliveAddr = new ScanBoardPosition() { SenderIndex = -1, PortIndex = -1, ScanBdIndex = -1 };
+        private ScanBoardPosition _firstAliveAddr = new ScanBoardPosition() { SenderIndex = -1, PortIndex = -1, ScanBdIndex = -1 };
         /// <summary>
         /// 查询到在线的接收卡
         /// </summary>
-        public ScanBoardPosition FisrstAliveAddr => _fisrstAliveAddr;
+        public ScanBoardPosition FisrstAliveAddr => _firstAliveAddr;
 
         private int _curIndex = 0;
 
@@ -103,8 +103,7 @@ namespace Nova.LCT.Ncp.Manager
             _serverProxy = serverProxy;
             _portName = portName;
             _frmSendToHW = frmSendToHW;
-            Hashtable _hsLangTable = hsLangTable;
-            InitUpdateSource(_hsLangTable);
+            InitUpdateSource(hsLangTable);
 
             // The mapping starts empty in each instance, so this check always passes. The
             // two-argument constructor never fills it and leaves _frmSendToHW null, so only this
@@ -119,28 +118,28 @@ namespace Nova.LCT.Ncp.Manager
         /// Succeeds only when the firmware package config and its file list both parse and the
         /// cabinet bin file is non-empty. On any failure the out values may be null.
         /// </summary>
-        public bool ParseFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out List<HWFileInfo> fileInfoList, out byte[] binArray)
+        public bool ParseFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out List<HWFileInfo> fileInfoList, out byte[] binArray)
         {
             DataPackage curDataPackage = new DataPackage();
             fileInfoList = null;
             binArray = null;
-            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetIfno.firmwareFilePath);
+            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetInfo.firmwareFilePath);
             if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(filePath, ref curDataPackage))
                 return false;
             if (!CommonMethod.GetFileInfoListFromDataPack(curDataPackage, out fileInfoList))
                 return false;
 
-            binArray = CommonHelper.ReadBinFormFile(curCabinetIfno.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
         }
 
-        public bool ParseUpdateFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out List<HWFileInfo> fileInfoList)
+        public bool ParseUpdateFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out List<HWFileInfo> fileInfoList)
         {
             DataPackage curDataPackage = new DataPackage();
             fileInfoList = null;
-            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetIfno.firmwareFilePath);
+            string filePath = HardwareFileHandle.GetHardwareConfigFilePath(curCabinetInfo.firmwareFilePath);
             if (!HardwareFileHandle.ParamDeSerializedXmlFromFile(filePath, ref curDataPackage))
                 return false;
             if (!CommonMethod.GetFileInfoListFromDataPack(curDataPackage, out fileInfoList))
@@ -149,17 +148,17 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        public bool ParseBinFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, out byte[] binArray)
+        public bool ParseBinFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out byte[] binArray)
         {
-            binArray = CommonHelper.ReadBinFormFile(curCabinetIfno.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
         }
 
-        public bool ParseModeFile(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, string modeName, out byte[] modeArray)
+        public bool ParseModeFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, string modeName, out byte[] modeArray)
         {
-            var fileModel = curCabinetIfno.modelFileInfoList.FirstOrDefault(m => m.modeName.Equals(modeName));
+            var fileModel = curCabinetInfo.modelFileInfoList.FirstOrDefault(m => m.modeName.Equals(modeName));
 
             modeArray = null;
             if (fileModel != null)
@@ -641,7 +640,7 @@ namespace Nova.LCT.Ncp.Manager
             if (EndUpdateProgramEvent != null)
                 EndUpdateProgramEvent(_frmSendToHW, new UpdateProgramArgs() { Comport = this._portName });
         }
-        public bool ProgramUpdate(NcpFileModel.NCPFileModel_Cabinet curCabinetIfno, int index)
+        public bool ProgramUpdate(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, int index)
         {
             bool isSuccess = false;
             _curIndex = index;
@@ -649,13 +648,12 @@ namespace Nova.LCT.Ncp.Manager
 
             var updateStep = new HardwareUpdateProcessorStep();
             updateStep.SelectDeviceAddrEvent += (SelectDeviceAddrEvent);
-            List<string> curstrLst = null;
             HWUpdateProcessorParam curParam = new HWUpdateProcessorParam()
             {
-                PackPath = curCabinetIfno.firmwareFilePath,
+                PackPath = curCabinetInfo.firmwareFilePath,
                 PortName = _portName,
                 ServerProxy = this._serverProxy,
-                UnSendFileList = curstrLst
+                UnSendFileList = null
             };
 
             OnBeginUpdateProgram();
@@ -752,13 +750,13 @@ namespace Nova.LCT.Ncp.Manager
         /// <summary>
         /// 模式文件下发
         /// </summary>
-        /// <param name="modeBinFilePaht"></param>
+        /// <param name="modeBinFilePath"></param>
         /// <param name="index"></param>
         /// <param name="curScanBdPosListForNCP"></param>
         /// <returns></returns>
-        private bool SendModeFile(string modeBinFilePaht,int index, ScanBoardPosition curScanBdPosListForNCP)
+        private bool SendModeFile(string modeBinFilePath,int index, ScanBoardPosition curScanBdPosListForNCP)
         {
-            byte[] array = CommonHelper.ReadBinFormFile(modeBinFilePaht);
+            byte[] array = CommonHelper.ReadBinFormFile(modeBinFilePath);
             SystemLogCtrl.Info(string.Format("【多模式】ChangeModelForeach：【{0}】 多模式发送 ", index));
             bool sendResult = false;
             Task.Factory.StartNew(() =>
@@ -775,9 +773,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NCPFileHelper.ScannerBinFileSend(true,_serverProxy, _portName, curScanBdPosListForNCP, array);
-
-                return temp;
+                return NCPFileHelper.ScannerBinFileSend(true,_serverProxy, _portName, curScanBdPosListForNCP, array);
             })
    .ContinueWith(res =>
    {
@@ -814,9 +810,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NcpArgsAdjustHelper.ScannerFactSolidSend(_serverProxy, _portName, curScanBdPosListForNCP);
-
-                return temp;
+                return NcpArgsAdjustHelper.ScannerFactSolidSend(_serverProxy, _portName, curScanBdPosListForNCP);
             })
                     .ContinueWith(res =>
                     {
@@ -865,9 +859,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
 
                 Thread.Sleep(1000);
-                bool temp = NcpArgsAdjustHelper.ScannerArgsAdjustSend(_serverProxy, _portName, curScanBdPosListForNCP, argsAdjustInfoList);
-
-                return temp;
+                return NcpArgsAdjustHelper.ScannerArgsAdjustSend(_serverProxy, _portName, curScanBdPosListForNCP, argsAdjustInfoList);
             })
                     .ContinueWith(res =>
                     {
@@ -892,9 +884,8 @@ namespace Nova.LCT.Ncp.Manager
                 SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 START ");
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
-                    var tmp = item;
                     SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
-                    if (!SendNCPFileToHWForeach(scanBdPosListForNCP.IndexOf(item), array, tmp))
+                    if (!SendNCPFileToHWForeach(scanBdPosListForNCP.IndexOf(item), array, item))
                     {
                         SystemLogCtrl.Info(string.Format("{0}-{1}-{2}下发失败 ", item.SenderIndex, item.PortIndex, item.ScanBdIndex
                                             ));
@@ -921,19 +912,19 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        public bool SendAllNCPBinFileToScanner(List<ScanBoardPosition> scanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetIfno)
+        public bool SendAllNCPBinFileToScanner(List<ScanBoardPosition> scanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetInfo)
         {
             try
             {
                 List<HWFileInfo> fileInfoList;
                 byte[] array;
-                if (!ParseFile(curCabinetIfno, out fileInfoList, out array))
+                if (!ParseFile(curCabinetInfo, out fileInfoList, out array))
                 {
                     SystemLogCtrl.Info("程序升级或bin数据解析失败");
                     return false;
                 }
 
-                var sucess = true;
+                var success = true;
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {
                     // SelectDeviceAddrEvent reads this field during ProgramUpdate, so it must be
@@ -942,14 +933,14 @@ namespace Nova.LCT.Ncp.Manager
                     SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 : " + Nova.LCT.GigabitSystem.SystemConfig.JSONHelper.ToJson(item) + " ");
                     // IndexOf returns the first match. If the list holds the same position twice,
                     // both entries get the same index in logs and in the progress prefix.
-                    if (!SendNCPBinFileToScannerForeach(scanBdPosListForNCP.IndexOf(item), array, item, curCabinetIfno))
+                    if (!SendNCPBinFileToScannerForeach(scanBdPosListForNCP.IndexOf(item), array, item, curCabinetInfo))
                     {
                         SystemLogCtrl.Info(string.Format("{0}-{1}-{2}下发失败 ", item.SenderIndex, item.PortIndex, item.ScanBdIndex
                                             ));
                         return false;
                     }
                 }
-                return sucess;
+                return success;
             }
             catch (Exception ex)
             {
@@ -958,9 +949,9 @@ namespace Nova.LCT.Ncp.Manager
             }
         }
 
-        private bool SendNCPBinFileToScannerForeach(int index, byte[] array, ScanBoardPosition curScanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetIfno)
+        private bool SendNCPBinFileToScannerForeach(int index, byte[] array, ScanBoardPosition curScanBdPosListForNCP, NcpFileModel.NCPFileModel_Cabinet curCabinetInfo)
         {
-            if (!ProgramUpdate(curCabinetIfno, index))
+            if (!ProgramUpdate(curCabinetInfo, index))
             {
                 SystemLogCtrl.Info("发送NCP失败 原因是程序升级失败了");
                 return false;
@@ -1262,7 +1253,7 @@ namespace Nova.LCT.Ncp.Manager
             CompareRes = false;
             for (int i = 0; i < sendIndex; i++)
             {
-                if (!SenderBoardcast(ncpVersion, i, out CompareRes))
+                if (!SenderBroadcast(ncpVersion, i, out CompareRes))
                 {
                     return false;
                 }
@@ -1270,7 +1261,7 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool SenderBoardcast(List<VersionItem> ncpVersion, int senderIndex, out bool CompareRes)
+        private bool SenderBroadcast(List<VersionItem> ncpVersion, int senderIndex, out bool CompareRes)
         {
             List<bool> senderLink = GetSenderLink(senderIndex);
             CompareRes = false;
@@ -1278,7 +1269,7 @@ namespace Nova.LCT.Ncp.Manager
             {
                 if (senderLink[i])
                 {
-                    if (!PortBoardcast(ncpVersion, senderIndex, i, 0, out CompareRes))
+                    if (!PortBroadcast(ncpVersion, senderIndex, i, 0, out CompareRes))
                     {
                         if (!CompareRes)
                         {
@@ -1294,7 +1285,7 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool PortBoardcast(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scandIndex, out bool CompareRes)
+        private bool PortBroadcast(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scanBdIndex, out bool CompareRes)
         {
             int count = 0;
             CompareRes = false;
@@ -1312,7 +1303,7 @@ namespace Nova.LCT.Ncp.Manager
             // Scanning stops at the second failed read on the port, which need not be consecutive
             // with the first. It then reports CompareRes true, which overwrites the comparison of
             // the last card read.
-            for (int j = scandIndex; j < 65535; j++)
+            for (int j = scanBdIndex; j < 65535; j++)
             {
                 if (!SingleScanboard(ncpVersion, senderIndex, portIndex, j, out CompareRes))
                 {
@@ -1335,19 +1326,19 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool SingleScanboard(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scandIndex, out bool CompareRes)
+        private bool SingleScanboard(List<VersionItem> ncpVersion, int senderIndex, int portIndex, int scanBdIndex, out bool CompareRes)
         {
             //查询接收卡版本信息
             CompareRes = false;
             bool isRead = false;
-            if (!GetScandboardVersion(senderIndex, portIndex, scandIndex, out List<VersionItem> scandboardVersion))
+            if (!GetScanboardVersion(senderIndex, portIndex, scanBdIndex, out List<VersionItem> scanboardVersion))
             {
-                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-回读false");
+                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-回读false");
                 return false;
             }
             isRead = true;
-            CompareRes = CompareVersion(ncpVersion, scandboardVersion);
-            SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-compare({CompareRes})");
+            CompareRes = CompareVersion(ncpVersion, scanboardVersion);
+            SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-compare({CompareRes})");
             return isRead;
         }
 
@@ -1406,14 +1397,14 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 else if (item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex == SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS)
                 {
-                    if (!SenderBoardcast(ncpVersion, item.SenderIndex, out CompareRes))
+                    if (!SenderBroadcast(ncpVersion, item.SenderIndex, out CompareRes))
                     {
                         break;
                     }
                 }
                 else if ((item.SenderIndex != SystemAddress.SENDER_BROADCAST_ADDRESS && item.PortIndex != SystemAddress.PORT_BROADCAST_ADDRESS && item.ScanBdIndex == SystemAddress.SCANBOARD_BROADCAST_ADDRESS))
                 {
-                    if (!PortBoardcast(ncpVersion, item.SenderIndex, item.PortIndex, 0, out CompareRes))
+                    if (!PortBroadcast(ncpVersion, item.SenderIndex, item.PortIndex, 0, out CompareRes))
                     {
                         break;
                     }
@@ -1432,12 +1423,12 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool GetScandboardVersion(int senderIndex, int portIndex, int scandIndex, out List<VersionItem> versionList)
+        private bool GetScanboardVersion(int senderIndex, int portIndex, int scanBdIndex, out List<VersionItem> versionList)
         {
             versionList = new List<VersionItem>();
-            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoAddr, "ScanBoardFPGA", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoOccupancy);
+            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoAddr, "ScanBoardFPGA", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_FPGAProgramInfoOccupancy);
 
-            if (!ParseScanderInfo(senderIndex, portIndex, scandIndex, by, EVersionType.FPGA, out VersionItem fpgaItem))
+            if (!ParseScanderInfo(senderIndex, portIndex, scanBdIndex, by, EVersionType.FPGA, out VersionItem fpgaItem))
             {
                 return false;
             }
@@ -1446,8 +1437,8 @@ namespace Nova.LCT.Ncp.Manager
                 versionList.Add(fpgaItem);
             }
 
-            byte[] bt = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoAddr, "ScanBoardMCU", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoOccupancy);
-            if (!ParseScanderInfo(senderIndex, portIndex, scandIndex, bt, EVersionType.MCU, out VersionItem MCUItem))
+            byte[] bt = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, (int)Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoAddr, "ScanBoardMCU", Nova.Equipment.Protocol.TGProtocol.AddressMapping.Scanner_McuProgramInfoOccupancy);
+            if (!ParseScanderInfo(senderIndex, portIndex, scanBdIndex, bt, EVersionType.MCU, out VersionItem MCUItem))
             {
                 return false;
             }
@@ -1457,12 +1448,12 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private byte[] SendReadScander_FPGAProgramInfo(int senderIndex, int portIndex, int scandIndex, int addr, string tag, int dataLength)
+        private byte[] SendReadScander_FPGAProgramInfo(int senderIndex, int portIndex, int scanBdIndex, int addr, string tag, int dataLength)
         {
-            ScanBoardPosition boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scandIndex };
+            ScanBoardPosition boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex };
             return CommonMarsTransportOperate.CommonReceiveCommand(_serverProxy, _portName, DeviceTypes.Scanner, boardPosition, addr, tag, dataLength);
         }
-        private bool ParseScanderInfo(int senderIndex, int portIndex, int scandIndex, byte[] data, EVersionType eVersionType, out VersionItem versionItem)
+        private bool ParseScanderInfo(int senderIndex, int portIndex, int scanBdIndex, byte[] data, EVersionType eVersionType, out VersionItem versionItem)
         {
             byte[] by = new byte[4];
             versionItem = new VersionItem();
@@ -1473,7 +1464,7 @@ namespace Nova.LCT.Ncp.Manager
                 Array.Copy(data, 4, by, 0, by.Length);
                 versionItem.SendName = (senderIndex + 1).ToString();
                 versionItem.NetName = (portIndex + 1).ToString();
-                versionItem.ScannerName = (scandIndex + 1).ToString();
+                versionItem.ScannerName = (scanBdIndex + 1).ToString();
                 versionItem.VersionType = eVersionType;
                 versionItem.Remark = Encoding.UTF8.GetString(data, 8, 122).Trim('\0');
                 versionItem.VersionName = GetVerInfo(BytesToInt(by));
@@ -1528,14 +1519,14 @@ namespace Nova.LCT.Ncp.Manager
             if (ncpFile.Count == 1)
             {
                 VersionItem versionItem = ncpFile[0];
-                VersionItem scandboardItem = scanboard.Find(x => x.VersionType == versionItem.VersionType);
-                if (scandboardItem == null)
+                VersionItem scanboardItem = scanboard.Find(x => x.VersionType == versionItem.VersionType);
+                if (scanboardItem == null)
                 {
                     return false;
                 }
                 else
                 {
-                    return versionItem.VersionName == scandboardItem.VersionName && versionItem.Remark == scandboardItem.Remark;
+                    return versionItem.VersionName == scanboardItem.VersionName && versionItem.Remark == scanboardItem.Remark;
                 }
             }
             else if (ncpFile.Count == 2)
@@ -1584,7 +1575,7 @@ namespace Nova.LCT.Ncp.Manager
             {
                 if (_isReadNext)
                 {
-                    if (!SenderBoardcastNew(i))
+                    if (!SenderBroadcastNew(i))
                     {
                         continue;
                     }
@@ -1598,7 +1589,7 @@ namespace Nova.LCT.Ncp.Manager
             return _isReadNext;
         }
 
-        private bool SenderBoardcastNew(int senderIndex)
+        private bool SenderBroadcastNew(int senderIndex)
         {
             List<bool> senderLink = GetSenderLink(senderIndex);
             for (int i = 0; i < senderLink.Count; i++)
@@ -1609,7 +1600,7 @@ namespace Nova.LCT.Ncp.Manager
                 }
                 if (senderLink[i])
                 {
-                    if (!PortBoardcastNew(senderIndex, i, 0))
+                    if (!PortBroadcastNew(senderIndex, i, 0))
                     {
                         return false;
                     }
@@ -1618,12 +1609,12 @@ namespace Nova.LCT.Ncp.Manager
             return true;
         }
 
-        private bool PortBoardcastNew(int senderIndex, int portIndex, int scandIndex)
+        private bool PortBroadcastNew(int senderIndex, int portIndex, int scanBdIndex)
         {
             int count = 0;
-            // As in PortBoardcast, the port scan ends at the second failed read. A card whose ID
+            // As in PortBroadcast, the port scan ends at the second failed read. A card whose ID
             // differs also counts as a failed read, and it stops every later sender and port too.
-            for (int j = scandIndex; j < 65535; j++)
+            for (int j = scanBdIndex; j < 65535; j++)
             {
                 if (!_isReadNext)
                 {
@@ -1640,13 +1631,13 @@ namespace Nova.LCT.Ncp.Manager
             }
             return true;
         }
-        private bool SingleScanboardNew(int senderIndex, int portIndex, int scandIndex)
+        private bool SingleScanboardNew(int senderIndex, int portIndex, int scanBdIndex)
         {
 
             //旧版查询一次
-            if (!GetScandboardVersionNew(senderIndex, portIndex, scandIndex))
+            if (!GetScanboardVersionNew(senderIndex, portIndex, scanBdIndex))
             {
-                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scandIndex}-回读false");
+                SystemLogCtrl.Info($"接收卡位置 {senderIndex}-{portIndex}-{scanBdIndex}-回读false");
                 return false;
             }
             return true;
@@ -1657,12 +1648,12 @@ namespace Nova.LCT.Ncp.Manager
         /// </summary>
         /// <param name="senderIndex"></param>
         /// <param name="portIndex"></param>
-        /// <param name="scandIndex"></param>
+        /// <param name="scanBdIndex"></param>
         /// <returns></returns>
-        private bool GetScandboardVersionNew(int senderIndex, int portIndex, int scandIndex)
+        private bool GetScanboardVersionNew(int senderIndex, int portIndex, int scanBdIndex)
         {
-            ScanBoardPosition _boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scandIndex };
-            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scandIndex, 0, "ReadScannerIDInfo", _scannIdInfoLen);
+            ScanBoardPosition _boardPosition = new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex };
+            byte[] by = SendReadScander_FPGAProgramInfo(senderIndex, portIndex, scanBdIndex, 0, "ReadScannerIDInfo", _scannIdInfoLen);
 
             if (by == null || by.Length < _scannIdInfoLen)
             {
@@ -1703,11 +1694,11 @@ namespace Nova.LCT.Ncp.Manager
 
             // Only the first card read successfully is recorded. The -1 markers mean the position
             // has not been set yet.
-            if (_fisrstAliveAddr.SenderIndex == -1 || _fisrstAliveAddr.PortIndex == -1 || _fisrstAliveAddr.ScanBdIndex == -1)
+            if (_firstAliveAddr.SenderIndex == -1 || _firstAliveAddr.PortIndex == -1 || _firstAliveAddr.ScanBdIndex == -1)
             {
-                _fisrstAliveAddr.SenderIndex = senderIndex;
-                _fisrstAliveAddr.PortIndex = portIndex;
-                _fisrstAliveAddr.ScanBdIndex = scandIndex;
+                _firstAliveAddr.SenderIndex = senderIndex;
+                _firstAliveAddr.PortIndex = portIndex;
+                _firstAliveAddr.ScanBdIndex = scanBdIndex;
             }
 
             // For a program update, reading stops after the first card found.
