@@ -129,7 +129,7 @@ namespace Nova.LCT.Ncp.Manager
             if (!CommonMethod.GetFileInfoListFromDataPack(curDataPackage, out fileInfoList))
                 return false;
 
-            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFromFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
@@ -150,7 +150,7 @@ namespace Nova.LCT.Ncp.Manager
 
         public bool ParseBinFile(NcpFileModel.NCPFileModel_Cabinet curCabinetInfo, out byte[] binArray)
         {
-            binArray = CommonHelper.ReadBinFormFile(curCabinetInfo.cabinetBinFilePath);
+            binArray = CommonHelper.ReadBinFromFile(curCabinetInfo.cabinetBinFilePath);
             if (binArray == null || binArray.Length == 0)
                 return false;
             return true;
@@ -163,7 +163,7 @@ namespace Nova.LCT.Ncp.Manager
             modeArray = null;
             if (fileModel != null)
             {
-                modeArray = CommonHelper.ReadBinFormFile(fileModel.modeBinFilePath);
+                modeArray = CommonHelper.ReadBinFromFile(fileModel.modeBinFilePath);
             }
             else {
                 // A missing mode entry counts as success, with modeArray left null.
@@ -756,7 +756,7 @@ namespace Nova.LCT.Ncp.Manager
         /// <returns></returns>
         private bool SendModeFile(string modeBinFilePath,int index, ScanBoardPosition curScanBdPosListForNCP)
         {
-            byte[] array = CommonHelper.ReadBinFormFile(modeBinFilePath);
+            byte[] array = CommonHelper.ReadBinFromFile(modeBinFilePath);
             SystemLogCtrl.Info(string.Format("【多模式】ChangeModelForeach：【{0}】 多模式发送 ", index));
             bool sendResult = false;
             Task.Factory.StartNew(() =>
@@ -880,7 +880,7 @@ namespace Nova.LCT.Ncp.Manager
         {
             try
             {
-                byte[] array = CommonHelper.ReadBinFormFile(binFilePath);
+                byte[] array = CommonHelper.ReadBinFromFile(binFilePath);
                 SystemLogCtrl.Info("【箱体】SendNCPBinFileToScanner：按选择地址，循环下发 START ");
                 foreach (ScanBoardPosition item in scanBdPosListForNCP)
                 {

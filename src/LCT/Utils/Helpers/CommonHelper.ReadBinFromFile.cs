@@ -7,7 +7,7 @@ namespace LCT.Utils.Helpers
         /// <summary>
         /// 读取二进制文件，文件不存在返回 null
         /// </summary>
-        public static byte[] ReadBinFormFile(string path)
+        public static byte[] ReadBinFromFile(string path)
         {
             return File.Exists(path) ? File.ReadAllBytes(path) : null;
         }
