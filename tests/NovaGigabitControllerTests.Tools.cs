@@ -13,7 +13,7 @@ using Nova.LCT.GigabitSystem.UI;
 using Nova.LCT.Message.Client;
 using Xunit;
 
-/// <summary>Part 003, FormMain.10–12: the tool menus of the main window.</summary>
+/// <summary>Part 003, FormMain.ToolMenus, FormMain.Maintenance and FormMain.ScreenBrightness: the tool menus of the main window.</summary>
 public partial class NovaGigabitControllerTests
 {
     const uint Brightness = 0x02000001;

@@ -1,4 +1,4 @@
-// Stand-in for what FormMain's tool menus (FormMain.9) get back from other modules' windows: the advanced
+// Stand-in for what FormMain's tool menus (FormMain.Menus) get back from other modules' windows: the advanced
 // colour window reads the parameter block of a receiving card on the main window's selected port through its
 // proxy and reports when a card has answered (none answering: no report, FormMain's progress box waits for its
 // Cancel), the connection-info popup lists the equipment it is handed, and the external-program window keeps a

@@ -14,7 +14,7 @@ using Nova.LCT.Message.Client;
 using Nova.Windows.Forms;
 using Xunit;
 
-/// <summary>Part 003: the tool menus of FormMain.9 (and the tool openers of FormMain.10/11).</summary>
+/// <summary>Part 003: the menus of FormMain.Menus (and the tool openers of FormMain.ToolMenus and FormMain.Maintenance).</summary>
 public partial class NovaGigabitControllerTests
 {
     /// <summary>Like WithMainWindow, but no timer closes modal windows: the test answers or closes them itself.</summary>
