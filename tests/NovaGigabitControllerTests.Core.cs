@@ -125,9 +125,9 @@ public partial class NovaGigabitControllerTests
         WithMainWindow(f =>
         {
             Assert.True(Pump(() => f.SelectedPortName == "COM3"));
-            Call(f, "DeviceInfoOpreate");
+            Call(f, "DeviceInfoOperate");
             CurWorkMode mode = CommonGlobal.TwoMillionMode;
-            CommonGlobal.TwoMillionMode = CurWorkMode.Mode65W; // DeviceInfoOpreate's process-wide mode, back for the other tests
+            CommonGlobal.TwoMillionMode = CurWorkMode.Mode65W; // DeviceInfoOperate's process-wide mode, back for the other tests
             CommonGlobal.IsSupportTwoMillionSend = false;
             Assert.Equal(CurWorkMode.Mode220W, mode);
             Assert.Equal(Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType.CurNcpFile, Get<Nova.LCT.Ncp.Manager.NcpFileModel.ScanBdShowType>(f, "_curScanBdState"));

@@ -393,7 +393,7 @@ namespace Nova.GigabitController
         /// <summary>
         /// 添加语言选择菜单项
         /// </summary>
-        private void AddLaguaageItem()
+        private void AddLanguageItem()
         {
             // The menu is rebuilt from scratch on every call, so calling it again does not
             // duplicate entries.
@@ -488,7 +488,7 @@ namespace Nova.GigabitController
         /// <summary>
         /// 添加用户帮助文档菜单项
         /// </summary>
-        private void AddHelpDoctumentItem()
+        private void AddHelpDocumentItem()
         {
             // 隐藏用户使用手册菜单
             ToolStripMenuItem_userDocument.Visible = false;
@@ -499,7 +499,7 @@ namespace Nova.GigabitController
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnHelpDoctumentItemClick(object sender, EventArgs e)
+        private void OnHelpDocumentItemClick(object sender, EventArgs e)
         {
             var item = (ToolStripMenuItem)sender;
             // The Tag holds the full path of the help document to open.

@@ -167,7 +167,7 @@ namespace Nova.GigabitController
                     _commuMessageForm = new Form_CommunicationMessage(_proxy);
                 }
 
-                AddLaguaageItem();
+                AddLanguageItem();
                 string languageName = STR_LANG_ZHCN;
 
                 int zhCNItemIdx = -1;
@@ -403,7 +403,7 @@ namespace Nova.GigabitController
         /// 获取产品版本号
         /// </summary>
         /// <returns></returns>
-        private string getProduceVersion()
+        private string getProductVersion()
         {
             // 获取当前窗体的软件版本
             string nowpath = Application.StartupPath; //获取当前窗体的根目录
@@ -580,7 +580,7 @@ namespace Nova.GigabitController
                     _newAdjustLines.OnStopMonitorDataSend += StopMonitorDataSend;
 
                     CloudBuryPointManager.ShenceDataConfig.Instance().GetOSVersion(); //调用一次
-                    CloudBuryPointManager.ShenceDataConfig.Instance().SetLCTVersion("NovaLCT " + getProduceVersion());
+                    CloudBuryPointManager.ShenceDataConfig.Instance().SetLCTVersion("NovaLCT " + getProductVersion());
 
                     reportShenCeData("安装");
                     if (Directory.Exists(ConstValue.CONFIG_FOLDER + "CommonData\\Demonstrate"))
@@ -732,7 +732,7 @@ namespace Nova.GigabitController
                     //启动监视
                     StartCombineDisplayFileMonitor();
                     //启动串口监视
-                    StartSerilaPortMatch();
+                    StartSerialPortMatch();
                     //添加服务
                     DataEngine.StartService();
                 }

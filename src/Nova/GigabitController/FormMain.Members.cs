@@ -262,7 +262,7 @@ namespace Nova.GigabitController
             _combineFileMonitorWatcher = new CombineDisplayFileWatcher();
         }
 
-        private void StartSerilaPortMatch()
+        private void StartSerialPortMatch()
         {
             _serialPortMatch = new SerialPortMatch();
         }

@@ -240,7 +240,7 @@ namespace Nova.GigabitController
             {
                 toolStripButton_CareRegistration.Image = Properties.Resources.注册_eng;
             }
-            SenderRelayToolStripMenuItem.Visible = isVisbleSenderRelayToolStripMenuItem();
+            SenderRelayToolStripMenuItem.Visible = isVisibleSenderRelayToolStripMenuItem();
         }
 
         /// <summary>

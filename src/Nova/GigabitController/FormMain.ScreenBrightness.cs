@@ -394,7 +394,7 @@ namespace Nova.GigabitController
                 {
                     // The save flag is set only when every target reported success; a partial
                     // failure leaves it unset.
-                    if (VertifyResIsOk(res))
+                    if (VerifyResIsOk(res))
                     {
                         if (_saveDataToHWInfo != null)
                         {
@@ -421,7 +421,7 @@ namespace Nova.GigabitController
             }
             return false;
         }
-        private bool VertifyResIsOk(List<bool> res)
+        private bool VerifyResIsOk(List<bool> res)
         {
             // An empty result list counts as a failure, not as "nothing failed".
             if (res == null || res.Count == 0)

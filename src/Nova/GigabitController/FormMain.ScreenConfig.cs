@@ -599,7 +599,7 @@ namespace Nova.GigabitController
 				// port-based setup below.
 				if (res == DialogResult.OK)
 				{
-					DeviceInfoOpreate();
+					DeviceInfoOperate();
 
 					//成功下发系统参数时(进入PingBoss Reload模式),则使用FrmSysConfigMode中的信息为基础,读取一次屏参
 					if (frmConfig.SendSysCfgRes == FrmSysConfigMode.SendSysConfigRes.Success)
@@ -657,7 +657,7 @@ namespace Nova.GigabitController
 				_senderProp = frmConfig.SenderProp;
 
 				//返回的是当前端口的屏信息
-				DeviceInfoOpreate();
+				DeviceInfoOperate();
 				if (_curSystemType == SystemType.Movies)
 				{
 					_curScanBdState = ScanBdShowType.Hidden;
@@ -780,7 +780,7 @@ namespace Nova.GigabitController
 			}
 		}
 
-		private void DeviceInfoOpreate()
+		private void DeviceInfoOperate()
 		{
 			//获取扫描板及其他功能信息成功与否标志位
 			bool getScanBoardInfoFlag = false;
@@ -857,7 +857,7 @@ namespace Nova.GigabitController
 			}
 			catch (Exception ex)
 			{
-				SystemLogCtrl.Error("DeviceInfoOpreate:" + ex.ToString());
+				SystemLogCtrl.Error("DeviceInfoOperate:" + ex.ToString());
 			}
 		}
 

@@ -848,7 +848,7 @@ namespace Nova.GigabitController
                     _userLoginInfo?.UserLoginType == UserLoginType.LightOnly)
                 {
                     //设计工具只读
-                    VisbleLightTool();
+                    VisibleLightTool();
                 }
             }
         }

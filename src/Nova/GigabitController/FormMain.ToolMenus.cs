@@ -189,7 +189,7 @@ namespace Nova.GigabitController
         /// Returns true when at least one connected device has the KT8 module ID. It returns false
         /// when there is no proxy.
         /// </summary>
-        private bool isVisbleSenderRelayToolStripMenuItem()
+        private bool isVisibleSenderRelayToolStripMenuItem()
         {
             if (_proxy != null)
             {
@@ -220,7 +220,7 @@ namespace Nova.GigabitController
         /// <summary>
         /// Returns true when any connected device is one of the listed light-capable card types.
         /// </summary>
-        private bool isVisbleLightToolStripMenuItem()
+        private bool isVisibleLightToolStripMenuItem()
         {
             if (_proxy != null)
             {
@@ -666,7 +666,7 @@ namespace Nova.GigabitController
         }
 
         //更新高卡继电器菜单状态
-        private void VisbleLightTool()
+        private void VisibleLightTool()
         {
             // Visibility may be requested from a non-UI thread, so the call is marshalled to the
             // UI thread before the menu item is touched.
@@ -674,11 +674,11 @@ namespace Nova.GigabitController
             {
                 this.Invoke((MethodInvoker)(() =>
                 {
-                    VisbleLightTool();
+                    VisibleLightTool();
                 }));
             }
             else
-                LightToolStripMenuItem.Visible = isVisbleLightToolStripMenuItem();
+                LightToolStripMenuItem.Visible = isVisibleLightToolStripMenuItem();
         }
 
         //高卡阈值设置菜单
