@@ -105,7 +105,7 @@ namespace Nova.GigabitController
             _frmWriteEDIDLangFile = langDir + STR_EDID + "." + languageCultureName + ".resources";
             _frmScreenManagerLangFile = langDir + STR_SCREENMANAGER + "." + languageCultureName + ".resources";
             _frmPointDetectLangFile = langDir + STR_POINTDETECT + "." + languageCultureName + ".resources";
-            _frmStroeSettingFile = langDir + STR_STORESETTING + "." + languageCultureName + ".resources";
+            _frmStoreSettingFile = langDir + STR_STORESETTING + "." + languageCultureName + ".resources";
             _frmProfessorFile = langDir + STR_PROFESSOR + "." + languageCultureName + ".resources";
             _frmExternalProgramLangFile = langDir + STR_EXTERNALPROGRAM + "." + languageCultureName + ".resources";
             _frmLightPlankFlashLangFile = langDir + STR_LIGHTPLANKFLASH + "." + languageCultureName + ".resources";
@@ -206,9 +206,9 @@ namespace Nova.GigabitController
             {
                 _frmPointDetect.UpdateLanguage(_frmPointDetectLangFile, _protocalLangFile);
             }
-            if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+            if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
             {
-                _frmStroeSetting.UpdateLanguage(_frmStroeSettingFile, _protocalLangFile);
+                _frmStoreSetting.UpdateLanguage(_frmStoreSettingFile, _protocalLangFile);
             }
             if (_frmProfessor != null && !_frmProfessor.IsDisposed)
             {
@@ -359,9 +359,9 @@ namespace Nova.GigabitController
             {
                 _frmPointDetect.UpdateFont(font);
             }
-            if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+            if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
             {
-                _frmStroeSetting.UpdateFont(font);
+                _frmStoreSetting.UpdateFont(font);
             }
             if (_frmProfessor != null && !_frmProfessor.IsDisposed)
             {

@@ -496,27 +496,27 @@ namespace Nova.GigabitController
             {
                 ShenceDataTransfer.TransferData("预存画面", new Hashtable());
                 //初始化预存画面界面
-                if (_frmStroeSetting == null || _frmStroeSetting.IsDisposed)
+                if (_frmStoreSetting == null || _frmStoreSetting.IsDisposed)
                 {
-                    _frmStroeSetting = new FrmStoreSetting();
+                    _frmStoreSetting = new FrmStoreSetting();
                     // Monitoring is paused while this form is loaded and resumed when it closes.
                     // Both handlers are attached only once, when the form is created.
-                    _frmStroeSetting.Load += OnOpenUIStopMonitor;
-                    _frmStroeSetting.FormClosed += OnClosedUIResumeMonitor;
-                    _frmStroeSetting.ServerProxy = _proxy;
+                    _frmStoreSetting.Load += OnOpenUIStopMonitor;
+                    _frmStoreSetting.FormClosed += OnClosedUIResumeMonitor;
+                    _frmStoreSetting.ServerProxy = _proxy;
                     // Creates the prestore dictionary on first use. The form then gets the same
                     // instance that _programConfig holds, so its edits land in the program config.
                     if (_programConfig.PicturePrestoreConfigDict == null)
                     {
                         _programConfig.PicturePrestoreConfigDict = new SerializableDictionary<string, PicturePrestoreConfig>();
                     }
-                    _frmStroeSetting.PicturePrestoreConfigDict = _programConfig.PicturePrestoreConfigDict;
-                    _frmStroeSetting.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
+                    _frmStoreSetting.PicturePrestoreConfigDict = _programConfig.PicturePrestoreConfigDict;
+                    _frmStoreSetting.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
                 }
 
-                _frmStroeSetting.IsDemoMode = _isNoHardware;
-                _frmStroeSetting.UpdateLanguage(_frmStroeSettingFile, _protocalLangFile);
-                _frmStroeSetting.UpdateFont(_softwareFont);
+                _frmStoreSetting.IsDemoMode = _isNoHardware;
+                _frmStoreSetting.UpdateLanguage(_frmStoreSettingFile, _protocalLangFile);
+                _frmStoreSetting.UpdateFont(_softwareFont);
 
                 //当前显示模块
                 bool b = HideOtherModules(CurDisplayModule.PicturePrestore);
@@ -530,7 +530,7 @@ namespace Nova.GigabitController
                     //显示
                     if (b)
                     {
-                        SetChildFrmShowCenter(this, _frmStroeSetting);
+                        SetChildFrmShowCenter(this, _frmStoreSetting);
                     }
 
                     Interlocked.Exchange(ref _stripBtLockState, 0);

@@ -185,10 +185,10 @@ namespace Nova.GigabitController
             // Picture Prestore
             if (curDisplayModule != CurDisplayModule.PicturePrestore)
             {
-                if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+                if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
                 {
-                    _frmStroeSetting.Close();
-                    isAllowClose &= _frmStroeSetting.IsAllowCloseWin;
+                    _frmStoreSetting.Close();
+                    isAllowClose &= _frmStoreSetting.IsAllowCloseWin;
                 }
             }
 

@@ -134,9 +134,9 @@ namespace Nova.GigabitController
                     _frmPointDetect.IsNoHardWare = isNoHardware;
                 }
 
-                if (_frmStroeSetting != null)
+                if (_frmStoreSetting != null)
                 {
-                    _frmStroeSetting.IsDemoMode = isNoHardware;
+                    _frmStoreSetting.IsDemoMode = isNoHardware;
                 }
 
                 if (_frmProfessor != null)
@@ -240,9 +240,9 @@ namespace Nova.GigabitController
                 _frmPointDetect.Close();
             }
 
-            if (_frmStroeSetting != null)
+            if (_frmStoreSetting != null)
             {
-                _frmStroeSetting.Close();
+                _frmStoreSetting.Close();
             }
             ///线条调节
             if (_frm_AdjustLines != null)

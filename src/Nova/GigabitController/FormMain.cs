@@ -228,7 +228,7 @@ namespace Nova.GigabitController
         private string _frmCommunicationLangFile = "";
         private string _frmWriteEDIDLangFile = "";
         private string _frmPointDetectLangFile = "";
-        private string _frmStroeSettingFile = "";
+        private string _frmStoreSettingFile = "";
         private string _frmProfessorFile = "";
         private string _frmExternalProgramLangFile = "";
         private string _frmLightPlankFlashLangFile = "";
@@ -390,7 +390,7 @@ namespace Nova.GigabitController
         private UC_ErrInfo _uc_MonitorInfo = null;
         private Frm_GlobalSetting _frmGlobalSetting = null;
         private FrmPointDetect _frmPointDetect = null;
-        private FrmStoreSetting _frmStroeSetting = null;
+        private FrmStoreSetting _frmStoreSetting = null;
         private FrmDebuger _frmDebuger = null;
 
 
