@@ -192,7 +192,7 @@ namespace Nova.GigabitController
 
                 return;
             }
-            GetFilesAndDirs(folderPath, selectFolderDialog.SelectedPath);
+            CopyFilesAndDirs(folderPath, selectFolderDialog.SelectedPath);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Nova.GigabitController
         /// </summary>
         /// <param name="srcDir">被拷贝的父文件夹路径</param>
         /// <param name="destDir">要拷贝到的目标文件夹</param>
-        private void GetFilesAndDirs(string srcDir, string destDir)
+        private void CopyFilesAndDirs(string srcDir, string destDir)
         {
             //先判断目标文件夹是否存在，如果不存在，则创建目标文件夹
             if (!Directory.Exists(destDir))
@@ -228,7 +228,7 @@ namespace Nova.GigabitController
                 //实例化当前文件夹下的每一个自文件夹
                 string tempDestDir = Path.Combine(destDir, tempDir.Name);
                 //递归调用
-                GetFilesAndDirs(dir + @"\", tempDestDir + @"\");
+                CopyFilesAndDirs(dir + @"\", tempDestDir + @"\");
             }
         }
 
