@@ -290,13 +290,13 @@ namespace Nova.GigabitController
 
         private void DynamicHidingUI()
         {
-            int version;
+            int showSetting;
             // A key that is missing from the config defaults to 0, which hides the item. Only the
             // value 1 shows it.
-            version = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowSolutionFile, 0);
-            ToolStripMenuItem_VoltageDetection.Visible = (version == 1);
-            version = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowPanelTesting, 0);
-            ToolStripMenuItem_BlackField.Visible = (version == 1);
+            showSetting = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowSolutionFile, 0);
+            ToolStripMenuItem_VoltageDetection.Visible = (showSetting == 1);
+            showSetting = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowPanelTesting, 0);
+            ToolStripMenuItem_BlackField.Visible = (showSetting == 1);
         }
 
         private void SetAutoUpgradeEnable()

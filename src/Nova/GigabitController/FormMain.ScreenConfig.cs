@@ -803,9 +803,9 @@ namespace Nova.GigabitController
 
 				if (getScanBoardInfoFlag)
 				{
-					ScanBoardVersionManager get = new ScanBoardVersionManager();
+					ScanBoardVersionManager versionManager = new ScanBoardVersionManager();
 
-					scanBoardCardVer = get.GetScanBoardCardVer(_proxy, scanBoardPosition);
+					scanBoardCardVer = versionManager.GetScanBoardCardVer(_proxy, scanBoardPosition);
 
 					if (deviceConfig.ReadScandBoardFunction(scanBoardPosition, false))
 					{

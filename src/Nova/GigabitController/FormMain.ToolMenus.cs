@@ -61,41 +61,41 @@ namespace Nova.GigabitController
                             Interlocked.Exchange(ref _stripBtLockState, 0);
                             return;
                         }
-                        using (FrmSysConfigMode usermode = new FrmSysConfigMode(false, true))
+                        using (FrmSysConfigMode frmConfig = new FrmSysConfigMode(false, true))
                         {
                             try
                             {
-                                usermode.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
-                                _fontAdjust.Attach(usermode);
-                                usermode.ServerProxy = _proxy;
-                                usermode.SenderProp = _senderProp;
-                                usermode.SenderPropDict = _sysCOMSenderDict;
-                                usermode.ScanBoardProp = _scanBoardProp;
-                                usermode.LEDDisplayInfo = _ledDisplayInfoList;
-                                usermode.SenderReduInfoList = _senderReduInfoList;
+                                frmConfig.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
+                                _fontAdjust.Attach(frmConfig);
+                                frmConfig.ServerProxy = _proxy;
+                                frmConfig.SenderProp = _senderProp;
+                                frmConfig.SenderPropDict = _sysCOMSenderDict;
+                                frmConfig.ScanBoardProp = _scanBoardProp;
+                                frmConfig.LEDDisplayInfo = _ledDisplayInfoList;
+                                frmConfig.SenderReduInfoList = _senderReduInfoList;
                                 // The modulation list and dictionary are deep-cloned, so edits
                                 // made in the advanced dialog do not change the main form's
                                 // copies. The quick-config path passes them by reference instead.
-                                usermode.SenderModulationInfoList = Nova.LCT.GigabitSystem.SystemConfig.SerializeHelper.DeepClone<List<SenderModulationInfo>>(_senderModulationInfoList);
-                                usermode.ChipBuildInAttributeDict = _chipInherentPropertyDict;
-                                usermode.SenderReduInfoDic = _senderRedundancyDic;
-                                usermode.SenderModulationInfoDic = Nova.LCT.GigabitSystem.SystemConfig.SerializeHelper.DeepClone<Dictionary<string, List<SenderModulationInfo>>>(_senderModulationDict);
-                                usermode.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
-                                usermode.ScreenConfigType = ScreenConfigType.AdvancedScreenConfig;
-                                usermode.StartPosition = FormStartPosition.CenterParent;
+                                frmConfig.SenderModulationInfoList = Nova.LCT.GigabitSystem.SystemConfig.SerializeHelper.DeepClone<List<SenderModulationInfo>>(_senderModulationInfoList);
+                                frmConfig.ChipBuildInAttributeDict = _chipInherentPropertyDict;
+                                frmConfig.SenderReduInfoDic = _senderRedundancyDic;
+                                frmConfig.SenderModulationInfoDic = Nova.LCT.GigabitSystem.SystemConfig.SerializeHelper.DeepClone<Dictionary<string, List<SenderModulationInfo>>>(_senderModulationDict);
+                                frmConfig.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
+                                frmConfig.ScreenConfigType = ScreenConfigType.AdvancedScreenConfig;
+                                frmConfig.StartPosition = FormStartPosition.CenterParent;
                             }
                             catch (Exception)
                             { }
-                            DialogResult ret = usermode.ShowDialog(this);
+                            DialogResult ret = frmConfig.ShowDialog(this);
                             if (ret != DialogResult.Cancel)
                             {
                                 // A correction tool made for another port is closed while the
                                 // old port is still selected, so its close restores that port.
-                                if (_lightspotCorrectionFrm != null && !_lightspotCorrectionFrm.IsDisposed && _lightspotCorrectionPort != usermode.SelectedPortName)
+                                if (_lightspotCorrectionFrm != null && !_lightspotCorrectionFrm.IsDisposed && _lightspotCorrectionPort != frmConfig.SelectedPortName)
                                 {
                                     _lightspotCorrectionFrm.Close();
                                 }
-                                SelectedPortName = usermode.SelectedPortName;
+                                SelectedPortName = frmConfig.SelectedPortName;
                             }
                             if (ret != DialogResult.Cancel)
                             {
@@ -109,8 +109,8 @@ namespace Nova.GigabitController
                                 // the case when another port was chosen (closed above).
                                 if (_lightspotCorrectionFrm == null || _lightspotCorrectionFrm.IsDisposed)
                                 {
-                                    _lightspotCorrectionFrm = new LightspotCorrectionTool.Form_LightspotCorrection(_proxy, _allCommPortLedDisplayDic, _phyDisplayInfoList, usermode.SelectedPortName);
-                                    _lightspotCorrectionPort = usermode.SelectedPortName;
+                                    _lightspotCorrectionFrm = new LightspotCorrectionTool.Form_LightspotCorrection(_proxy, _allCommPortLedDisplayDic, _phyDisplayInfoList, frmConfig.SelectedPortName);
+                                    _lightspotCorrectionPort = frmConfig.SelectedPortName;
 
                                     _lightspotCorrectionFrm.setScreenLum = new LightspotCorrectionTool.Form_LightspotCorrection.SetScreenLum(SetScreenLum);
                                 }
@@ -373,24 +373,24 @@ namespace Nova.GigabitController
                         Interlocked.Exchange(ref _stripBtLockState, 0);
                         return;
                     }
-                    using (FrmSysConfigMode usermode = new FrmSysConfigMode(true, false))
+                    using (FrmSysConfigMode frmConfig = new FrmSysConfigMode(true, false))
                     {
-                        usermode.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
-                        _fontAdjust.Attach(usermode);
-                        usermode.ServerProxy = _proxy;
-                        usermode.SenderProp = _senderProp;
-                        usermode.SenderPropDict = _sysCOMSenderDict; // 发送卡属性字典
-                        usermode.ScanBoardProp = _scanBoardProp;
-                        usermode.LEDDisplayInfo = _ledDisplayInfoList;
-                        usermode.SenderReduInfoList = _senderReduInfoList;
-                        usermode.SenderModulationInfoList = _senderModulationInfoList;
-                        usermode.ChipBuildInAttributeDict = _chipInherentPropertyDict;
-                        usermode.SenderReduInfoDic = _senderRedundancyDic;
-                        usermode.SenderModulationInfoDic = _senderModulationDict;
-                        usermode.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
-                        usermode.StartPosition = FormStartPosition.CenterParent;
-                        usermode.ScreenConfigType = ScreenConfigType.QuickScreenConfig;
-                        DialogResult ret = usermode.ShowDialog(this);
+                        frmConfig.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
+                        _fontAdjust.Attach(frmConfig);
+                        frmConfig.ServerProxy = _proxy;
+                        frmConfig.SenderProp = _senderProp;
+                        frmConfig.SenderPropDict = _sysCOMSenderDict; // 发送卡属性字典
+                        frmConfig.ScanBoardProp = _scanBoardProp;
+                        frmConfig.LEDDisplayInfo = _ledDisplayInfoList;
+                        frmConfig.SenderReduInfoList = _senderReduInfoList;
+                        frmConfig.SenderModulationInfoList = _senderModulationInfoList;
+                        frmConfig.ChipBuildInAttributeDict = _chipInherentPropertyDict;
+                        frmConfig.SenderReduInfoDic = _senderRedundancyDic;
+                        frmConfig.SenderModulationInfoDic = _senderModulationDict;
+                        frmConfig.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
+                        frmConfig.StartPosition = FormStartPosition.CenterParent;
+                        frmConfig.ScreenConfigType = ScreenConfigType.QuickScreenConfig;
+                        DialogResult ret = frmConfig.ShowDialog(this);
                         // Cancel releases the lock and returns. OK applies the results only when
                         // the send succeeded, rebuilds the quick-config form, and returns. Any
                         // other result falls through and shows the quick-config window.
@@ -401,21 +401,21 @@ namespace Nova.GigabitController
                         }
                         else if (ret == DialogResult.OK)
                         {
-                            if (usermode.SendSysCfgRes == FrmSysConfigMode.SendSysConfigRes.Success)
+                            if (frmConfig.SendSysCfgRes == FrmSysConfigMode.SendSysConfigRes.Success)
                             {
-                                LEDDisplayInfoList = usermode.LEDDisplayInfo;
+                                LEDDisplayInfoList = frmConfig.LEDDisplayInfo;
 
-                                if (usermode.ScanBoardProp != null)
+                                if (frmConfig.ScanBoardProp != null)
                                 {
-                                    this.ScanBoardProp = usermode.ScanBoardProp;
+                                    this.ScanBoardProp = frmConfig.ScanBoardProp;
                                 }
 
                                 // The per-port display and redundancy dictionaries are replaced
                                 // only when the dialog reports that they changed.
-                                if (usermode.IsAllCommInfoChanged)
+                                if (frmConfig.IsAllCommInfoChanged)
                                 {
-                                    AllCommPortLedDisplayDic = usermode.AllCommPortLedDisplayDic;
-                                    SenderReduInfoDic = usermode.SenderReduInfoDic;
+                                    AllCommPortLedDisplayDic = frmConfig.AllCommPortLedDisplayDic;
+                                    SenderReduInfoDic = frmConfig.SenderReduInfoDic;
                                 }
 
                                 // The quick-config form is always rebuilt rather than reused, so
@@ -424,16 +424,16 @@ namespace Nova.GigabitController
                                 {
                                     _quickScreenConfig.Dispose();
                                 }
-                                CreateQuickScreenConfigDialog(usermode.LEDDisplayInfo, usermode.SenderReduInfoList, usermode.SelectedPortName, usermode.ScanBoardInfo, false);
+                                CreateQuickScreenConfigDialog(frmConfig.LEDDisplayInfo, frmConfig.SenderReduInfoList, frmConfig.SelectedPortName, frmConfig.ScanBoardInfo, false);
                             }
                             Interlocked.Exchange(ref _stripBtLockState, 0);
                             return;
                         }
-                        HWCardType = usermode.HWCardType;
-                        _selectedPortName = usermode.SelectedPortName;
-                        _senderReduInfoList = usermode.SenderReduInfoList;
+                        HWCardType = frmConfig.HWCardType;
+                        _selectedPortName = frmConfig.SelectedPortName;
+                        _senderReduInfoList = frmConfig.SenderReduInfoList;
                         //快速屏体配置修改后同步到LED全局配置界面
-                        _senderProp = usermode.SenderProp;
+                        _senderProp = frmConfig.SenderProp;
                         if (this._commuMessageForm.Visible)
                         {
                             _bShowMessageForm = true;
@@ -443,7 +443,7 @@ namespace Nova.GigabitController
                         {
                             _quickScreenConfig.Dispose();
                         }
-                        CreateQuickScreenConfigDialog(usermode.LEDDisplayInfo, usermode.SenderReduInfoList, usermode.SelectedPortName, usermode.ScanBoardInfo, false);
+                        CreateQuickScreenConfigDialog(frmConfig.LEDDisplayInfo, frmConfig.SenderReduInfoList, frmConfig.SelectedPortName, frmConfig.ScanBoardInfo, false);
 
                         if (_quickScreenConfig.WindowState == FormWindowState.Minimized)
                         {
@@ -684,12 +684,12 @@ namespace Nova.GigabitController
         //高卡阈值设置菜单
         private void ThresholdToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            KT8RelaySwitch.ThresholdtForm _historyForm = new KT8RelaySwitch.ThresholdtForm(_proxy);
-            _historyForm.UpdateFont(_softwareFont);
-            _historyForm.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
-            _historyForm.ShowInTaskbar = false;
-            _historyForm.StartPosition = FormStartPosition.CenterScreen;
-            _historyForm.ShowDialog(this);
+            KT8RelaySwitch.ThresholdtForm _thresholdForm = new KT8RelaySwitch.ThresholdtForm(_proxy);
+            _thresholdForm.UpdateFont(_softwareFont);
+            _thresholdForm.UpdateLanguage(_frmMainLangFile, _protocalLangFile);
+            _thresholdForm.ShowInTaskbar = false;
+            _thresholdForm.StartPosition = FormStartPosition.CenterScreen;
+            _thresholdForm.ShowDialog(this);
         }
         #endregion
         #region 自动刷新相关功能

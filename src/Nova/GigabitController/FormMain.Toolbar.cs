@@ -735,14 +735,14 @@ namespace Nova.GigabitController
             // are expected, since a missing key throws on ToString.
             if (null != _PingBossConfig.PiontHashtable)
             {
-                FixedConfig mode = new FixedConfig();
-                mode.MacVar = ShenceDataConfig.Instance().GetMac();
-                mode.OsVar = ShenceDataConfig.Instance().GetOSVersion();
-                mode.VersionVar = ShenceDataConfig.Instance().GetLCTVersion();
-                mode.IsDemoVar = (SystemType.Demo == _curSystemType ? "是" : "否");
-                mode.OperationVar = _PingBossConfig.PiontHashtable["operation_type_var"].ToString();
-                mode.ResultVar = _PingBossConfig.PiontHashtable["result_var"].ToString();
-                BuryPointLogic.CloseFixedConfig(mode);
+                FixedConfig fixedConfig = new FixedConfig();
+                fixedConfig.MacVar = ShenceDataConfig.Instance().GetMac();
+                fixedConfig.OsVar = ShenceDataConfig.Instance().GetOSVersion();
+                fixedConfig.VersionVar = ShenceDataConfig.Instance().GetLCTVersion();
+                fixedConfig.IsDemoVar = (SystemType.Demo == _curSystemType ? "是" : "否");
+                fixedConfig.OperationVar = _PingBossConfig.PiontHashtable["operation_type_var"].ToString();
+                fixedConfig.ResultVar = _PingBossConfig.PiontHashtable["result_var"].ToString();
+                BuryPointLogic.CloseFixedConfig(fixedConfig);
             }
            
         }
