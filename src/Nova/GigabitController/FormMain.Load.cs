@@ -607,8 +607,8 @@ namespace Nova.GigabitController
                     _graphicsDVIPortInfo.GraphicsWidth = (ushort)size.Width;
                     _graphicsDVIPortInfo.GraphicsHeight = (ushort)size.Height;
 
-                    ProgramConfig programConfig1 = new ProgramConfig();
-                    programConfig1.SetDefaultResolution();
+                    ProgramConfig defaultConfig = new ProgramConfig();
+                    defaultConfig.SetDefaultResolution();
 
                     if (!File.Exists(ConstValue.APPLICATION_CONFIG_FILE))
                     {
@@ -628,7 +628,7 @@ namespace Nova.GigabitController
                             // A saved config whose resolution list differs in length from the
                             // default list has its resolutions reset. This keeps old files in line
                             // with the current set.
-                            if (_programConfig.DviResolutionInfoList.Count != programConfig1.DviResolutionInfoList.Count)
+                            if (_programConfig.DviResolutionInfoList.Count != defaultConfig.DviResolutionInfoList.Count)
                             {
                                 _programConfig.SetDefaultResolution();
                             }

@@ -61,7 +61,7 @@ namespace Nova.GigabitController
                 _frmGlobalSetting.IsDemoMode = _isNoHardware;
 
                 ////隐藏其他显示模块
-                bool b = HideOtherModules(CurDisplayModule.GlobalSetting);
+                bool isSuc = HideOtherModules(CurDisplayModule.GlobalSetting);
 
                 // When _isColseDisplayAdjustment is false, this click only flips it to true and
                 // releases the lock without showing the form.
@@ -73,7 +73,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         SetChildFrmShowCenter(this, _frmGlobalSetting);
                     }
@@ -140,7 +140,7 @@ namespace Nova.GigabitController
                 _frmCombineManager.UpdateFont(_softwareFont);
 
                 //当前显示模块               
-                bool b = HideOtherModules(CurDisplayModule.CombineManager);
+                bool isSuc = HideOtherModules(CurDisplayModule.CombineManager);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -149,7 +149,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         SetChildFrmShowCenter(this, _frmCombineManager);
                     }
@@ -429,17 +429,17 @@ namespace Nova.GigabitController
                     // The vertical offset reuses DELAYCYCTIME as a pixel distance.
                     var y = pos.Y + DELAYCYCTIME;
                     var workingRectangle = Screen.GetWorkingArea(this);
-                    var p = new Point(workingRectangle.Width, workingRectangle.Height);
+                    var areaSize = new Point(workingRectangle.Width, workingRectangle.Height);
 
                     // Keeps the popup inside the working area, with a 5-pixel margin. For example,
                     // with a 1920 px wide working area, a 600 px form and x = 1500, x becomes 1920
                     // - 600 - 5 = 1315. The check compares against width and height only, not the
                     // area's origin.
-                    if (x + _frm_ComplexScanBoardList.Width > p.X)
-                    { x = p.X - _frm_ComplexScanBoardList.Width - 5; }
+                    if (x + _frm_ComplexScanBoardList.Width > areaSize.X)
+                    { x = areaSize.X - _frm_ComplexScanBoardList.Width - 5; }
 
-                    if (y + _frm_ComplexScanBoardList.Height > p.Y)
-                    { y = p.Y - _frm_ComplexScanBoardList.Height - 5; }
+                    if (y + _frm_ComplexScanBoardList.Height > areaSize.Y)
+                    { y = areaSize.Y - _frm_ComplexScanBoardList.Height - 5; }
 
                     _frm_ComplexScanBoardList.Location = new Point(x, y);
                     _frm_ComplexScanBoardList.Opacity = 0;
@@ -519,7 +519,7 @@ namespace Nova.GigabitController
                 _frmStoreSetting.UpdateFont(_softwareFont);
 
                 //当前显示模块
-                bool b = HideOtherModules(CurDisplayModule.PicturePrestore);
+                bool isSuc = HideOtherModules(CurDisplayModule.PicturePrestore);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -528,7 +528,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         SetChildFrmShowCenter(this, _frmStoreSetting);
                     }
@@ -635,7 +635,7 @@ namespace Nova.GigabitController
                     ShowProcessForm(notice, true);
                 }
 
-                bool b = HideOtherModules(CurDisplayModule.ProfessorSetting);
+                bool isSuc = HideOtherModules(CurDisplayModule.ProfessorSetting);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -644,7 +644,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         // Modal, so the guard stays held until the professor settings dialog
                         // closes.
@@ -675,7 +675,7 @@ namespace Nova.GigabitController
                     form_ScreenEffectAdjust.UpdateFont(_softwareFont);
                     form_ScreenEffectAdjust.Initialize(_proxy, _phyDisplayInfoList, _sysCOMSenderDict);
 
-                    bool b = HideOtherModules(CurDisplayModule.ScreenEffectAdjust);
+                    bool isSuc = HideOtherModules(CurDisplayModule.ScreenEffectAdjust);
                     if (!_isColseDisplayAdjustment)
                     {
                         _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -684,7 +684,7 @@ namespace Nova.GigabitController
                     }
 
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         form_ScreenEffectAdjust.ShowDialog(this);
                     }
@@ -832,9 +832,9 @@ namespace Nova.GigabitController
 
                 _multiBatchControl.UpdateFont(_softwareFont);
 
-                bool b = HideOtherModules(CurDisplayModule.MultiBatchControl);
+                bool isSuc = HideOtherModules(CurDisplayModule.MultiBatchControl);
                 //显示
-                if (b)
+                if (isSuc)
                 {
                     SetChildFrmShowCenter(this, _multiBatchControl);
                 }
@@ -907,9 +907,9 @@ namespace Nova.GigabitController
                 node.SetAttribute("Y", Location.Y.ToString());
                 xd.Save(ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml");
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                SystemLogCtrl.Error("Error:" + x.ToString());
+                SystemLogCtrl.Error("Error:" + ex.ToString());
             }
         }
 

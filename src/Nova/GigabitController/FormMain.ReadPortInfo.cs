@@ -68,7 +68,7 @@ namespace Nova.GigabitController
                         // The flag is written before the event is sent. The install event is
                         // therefore reported at most once, even if the send that follows fails.
                         ShenceDataHelper.SetConfigValue("FirstLaunch", "false");
-                        object obj = new
+                        object installInfo = new
                         {
                             mac = ShenceDataConfig.Instance().GetMac(),
                             system = ShenceDataConfig.Instance().GetOSVersion(),
@@ -81,7 +81,7 @@ namespace Nova.GigabitController
                             platform = "桌面软件"
                         };
 
-                        ShenceCommand.SendMessageBySC("operation_LCT", new List<object>() { obj });
+                        ShenceCommand.SendMessageBySC("operation_LCT", new List<object>() { installInfo });
                     }
                 }
                 else if (operation == "连屏")
@@ -287,13 +287,13 @@ namespace Nova.GigabitController
                 }
                 scanBDProp.StandardLedModuleProp.ScanABCDCode[i] = (byte)i;
             }
-            byte tempByte = 0x0E4;
+            byte rgbCodeBits = 0x0E4;
             for (int i = 0; i < scanBDProp.StandardLedModuleProp.RGBCode.Length; i++)
             {
-                // Each entry takes two bits of tempByte, with entry i using bits 2i and 2i+1.
+                // Each entry takes two bits of rgbCodeBits, with entry i using bits 2i and 2i+1.
                 // Entries from index 4 on get 0, because the shift moves every bit out of the
                 // byte.
-                scanBDProp.StandardLedModuleProp.RGBCode[i] = (byte)((tempByte >> (2 * i)) & 0x03);
+                scanBDProp.StandardLedModuleProp.RGBCode[i] = (byte)((rgbCodeBits >> (2 * i)) & 0x03);
             }
             for (int i = 0; i < scanBDProp.ColorMatrix.Length; i++)
             {
@@ -417,7 +417,7 @@ namespace Nova.GigabitController
                 else
                 {
                     _lastDeviceSN = _curDeviceSN;
-                    var temp = ((ScreenDviInfoObj)args.SoftwareSpaceObj).DisplayInfoList;
+                    var displayInfoList = ((ScreenDviInfoObj)args.SoftwareSpaceObj).DisplayInfoList;
                     if (sender is ScreenInfoAccessor accAccessor)
                     {
                         readedCom = accAccessor.SelectedPortName;
@@ -426,11 +426,11 @@ namespace Nova.GigabitController
                     // Reading a port again replaces its layout, so each port keeps one entry.
                     if (_tempCommPortLedDisplayDict.ContainsKey(readedCom))
                     {
-                        _tempCommPortLedDisplayDict[readedCom] = temp;
+                        _tempCommPortLedDisplayDict[readedCom] = displayInfoList;
                     }
                     else
                     {
-                        _tempCommPortLedDisplayDict.Add(readedCom, temp);
+                        _tempCommPortLedDisplayDict.Add(readedCom, displayInfoList);
                     }
                 }
                 // 读取屏体信息完成,则读取冗余信息
@@ -440,8 +440,8 @@ namespace Nova.GigabitController
             {
                 // Invoke is synchronous. The method runs again on the UI thread, where
                 // InvokeRequired is false.
-                ReadSoftwareInfoCompeleteDele tfy = new ReadSoftwareInfoCompeleteDele(OnReadScreenInfoCompelete);
-                Invoke(tfy, new object[] { sender, args });
+                ReadSoftwareInfoCompeleteDele dele = new ReadSoftwareInfoCompeleteDele(OnReadScreenInfoCompelete);
+                Invoke(dele, new object[] { sender, args });
             }
         }
 
@@ -569,8 +569,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                ReadSoftwareInfoCompeleteDele tfy = new ReadSoftwareInfoCompeleteDele(OnReadReduInfoComplete);
-                Invoke(tfy, new object[] { sender, args });
+                ReadSoftwareInfoCompeleteDele dele = new ReadSoftwareInfoCompeleteDele(OnReadReduInfoComplete);
+                Invoke(dele, new object[] { sender, args });
             }
         }
 
@@ -615,8 +615,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                ReadSoftwareInfoCompeleteDele tfy = new ReadSoftwareInfoCompeleteDele(OnReadSenderModulationInfoComplete);
-                Invoke(tfy, new object[] { sender, args });
+                ReadSoftwareInfoCompeleteDele dele = new ReadSoftwareInfoCompeleteDele(OnReadSenderModulationInfoComplete);
+                Invoke(dele, new object[] { sender, args });
             }
         }
         /// <summary>

@@ -209,12 +209,12 @@ namespace Nova.GigabitController
                 ScannerAddr scannerAddr = scanners.First(a => a.SenderIndex != 0xff);
                 // Only one card is read, on the assumption that all cards of a screen hold the
                 // same global brightness; writing uses the whole list.
-                List<ScannerAddr> aaa = new List<ScannerAddr>();
-                aaa.Add(scannerAddr);
+                List<ScannerAddr> readScanners = new List<ScannerAddr>();
+                readScanners.Add(scannerAddr);
                 ReadDataStruct readStruct = new ReadDataStruct(AddressMapping.GlobalBrightnessAddr, 1, "ReadGlobalBrightness", 1000);
                 // The read finishes asynchronously, so lastscreenLum may be updated only after
                 // ReadScreenLum has already returned.
-                ScannerReader.ReadAllScannerData(_proxy, aaa, readStruct)
+                ScannerReader.ReadAllScannerData(_proxy, readScanners, readStruct)
                     .Then(((List<PackageRequestReadData> res) => 
                     {
                     if (res != null && res.Count > 0)
@@ -518,12 +518,12 @@ namespace Nova.GigabitController
                 {
                     return false;
                 }
-                EmailPointDetectInfo temp = obj as EmailPointDetectInfo;
-                if (temp == null)
+                EmailPointDetectInfo other = obj as EmailPointDetectInfo;
+                if (other == null)
                 {
                     return false;
                 }
-                return this.Equals(temp);
+                return this.Equals(other);
             }
             public int CompareTo(object obj)
             {

@@ -342,28 +342,28 @@ namespace Nova.GigabitController
 
 					for (var i = 0; i < info.ConfigTable.Length; i++)
 					{
-						ParameterMonitoringConfig tmp = e.ConfigInfo.MonitoringCardConfig.ParameterConfigTable[i];
+						ParameterMonitoringConfig paramConfig = e.ConfigInfo.MonitoringCardConfig.ParameterConfigTable[i];
 
 						var config = new HWConfig.ParameterMonitoringConfig();
 
-						config.ConfigType = (byte)tmp.Type;
-						config.GeneralParam = tmp.GeneralExtendedConfig;
-						config.MonitoringEnable = tmp.MonitoringEnable;
-						config.ParamType = (byte)tmp.ConfigMode;
-						config.ExtendParam = tmp.ReservedConfig;
+						config.ConfigType = (byte)paramConfig.Type;
+						config.GeneralParam = paramConfig.GeneralExtendedConfig;
+						config.MonitoringEnable = paramConfig.MonitoringEnable;
+						config.ParamType = (byte)paramConfig.ConfigMode;
+						config.ExtendParam = paramConfig.ReservedConfig;
 
 						// An entry with no extended config leaves AdvParam unassigned. Each
 						// extended entry keeps its index j, so receive-card order is preserved.
-						if (tmp.ExtendedConfig != null && tmp.ExtendedConfig.Count > 0)
+						if (paramConfig.ExtendedConfig != null && paramConfig.ExtendedConfig.Count > 0)
 						{
-							config.AdvParam = new HWConfig.ParameterExtendedConfig[tmp.ExtendedConfig.Count];
+							config.AdvParam = new HWConfig.ParameterExtendedConfig[paramConfig.ExtendedConfig.Count];
 
 							for (var j = 0; j < config.AdvParam.Length; j++)
 							{
 								config.AdvParam[j] = new HWConfig.ParameterExtendedConfig()
 								{
-									ReceiveCardId = tmp.ExtendedConfig[j].ReceiveCardId,
-									ParamContent = tmp.ExtendedConfig[j].ParameterCount
+									ReceiveCardId = paramConfig.ExtendedConfig[j].ReceiveCardId,
+									ParamContent = paramConfig.ExtendedConfig[j].ParameterCount
 								};
 							}
 						}
@@ -925,15 +925,15 @@ namespace Nova.GigabitController
             bool isContains = this._proxy.EquipmentTable.ContainsKey(this._selectedPortName);
             if (nSCardType != NSCardType.MCTRL300 || !isContains){ return;}
             Dictionary<int, int> senderModeDic = new Dictionary<int, int>();
-            global::LCT.Utils.Models.ScanBoardPositionNew boardPostion = new global::LCT.Utils.Models.ScanBoardPositionNew();
-            boardPostion.SelectedPortName = _selectedPortName;
+            global::LCT.Utils.Models.ScanBoardPositionNew boardPosition = new global::LCT.Utils.Models.ScanBoardPositionNew();
+            boardPosition.SelectedPortName = _selectedPortName;
             for (int i = 0; i < this._proxy.EquipmentTable[this._selectedPortName].EquipmentInfoList.Count; i++)
             {
-                boardPostion.SenderIndex = i;
+                boardPosition.SenderIndex = i;
                 // One byte is read from each sender on the port. A value of 0xaa maps to mode 32,
                 // and any other value maps to 16. For example, three senders that return 0xaa,
                 // 0x00 and 0xaa give {0:32, 1:16, 2:32}.
-                byte[] bMode = MarsDataSend.ReceiveCommandBySender(this._proxy, boardPostion, 0x020001DA, "SenderMasterMode", 1);
+                byte[] bMode = MarsDataSend.ReceiveCommandBySender(this._proxy, boardPosition, 0x020001DA, "SenderMasterMode", 1);
                 // 保证一直有值
                 int mode = 16;
                 if (bMode[0] == 0xaa) { mode = 32;}

@@ -305,18 +305,18 @@ namespace Nova.GigabitController
                 {
                     label_AsynTypeCountInfo.Text = @"0";
 
-                    string tmp = "";
-                    if (!CustomTransform.GetLanguageString(@"UnconnectedToServer", _hsLangTable, out tmp))
+                    string strMsg = "";
+                    if (!CustomTransform.GetLanguageString(@"UnconnectedToServer", _hsLangTable, out strMsg))
                     {
-                        tmp = @"未连接到底层服务，请打开服务！";
+                        strMsg = @"未连接到底层服务，请打开服务！";
                     }
-                    ChangeProcessStatus(tmp);
+                    ChangeProcessStatus(strMsg);
                 }
             }
             else
             {
-                UpdateAsynControlDele m = UpdateAsynControl;
-                Invoke(m, enable);
+                UpdateAsynControlDele dele = UpdateAsynControl;
+                Invoke(dele, enable);
             }
         }
 
@@ -343,22 +343,22 @@ namespace Nova.GigabitController
                     }
                     panel_Syn.Visible = true;
                     panel_Asyn.Visible = false;
-                    string tmp = "";
+                    string strMsg = "";
                     if (_curSystemType == SystemType.Demo)
                     {
-                        if (!CustomTransform.GetLanguageString(@"ExitDemoMode", _hsLangTable, out tmp))
+                        if (!CustomTransform.GetLanguageString(@"ExitDemoMode", _hsLangTable, out strMsg))
                         {
-                            tmp = @"退出演示模式";
+                            strMsg = @"退出演示模式";
                         }
-                        ToolStripMenuItem_enterDemo.Text = tmp;
+                        ToolStripMenuItem_enterDemo.Text = strMsg;
                     }
                     else
                     {
-                        if (!CustomTransform.GetLanguageString(@"EnterDemoMode", _hsLangTable, out tmp))
+                        if (!CustomTransform.GetLanguageString(@"EnterDemoMode", _hsLangTable, out strMsg))
                         {
-                            tmp = @"进入演示模式";
+                            strMsg = @"进入演示模式";
                         }
-                        ToolStripMenuItem_enterDemo.Text = tmp;
+                        ToolStripMenuItem_enterDemo.Text = strMsg;
                     }
                 }
                 else if (_curSystemType == SystemType.Asynchronouss)
@@ -412,8 +412,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                ChangeSystemDisplayDele m = ChangeSystemDisplay;
-                Invoke(m);
+                ChangeSystemDisplayDele dele = ChangeSystemDisplay;
+                Invoke(dele);
             }
         }
 
@@ -497,16 +497,16 @@ namespace Nova.GigabitController
 
         private bool SaveScanProFile(string fileName, ScanBoardProperty _scanBdProp)
         {
-            ScanBoardProperty compironMid = new ScanBoardProperty();
+            ScanBoardProperty propCopy = new ScanBoardProperty();
             // The property is copied so that stamping ProgramVersion and filling ChipPropey never
             // alters the caller's object.
-            _scanBdProp.CopyTo(compironMid);//没有扩展.可以这样直接 copy.
-            compironMid.ProgramVersion = "V2.0";
+            _scanBdProp.CopyTo(propCopy);//没有扩展.可以这样直接 copy.
+            propCopy.ProgramVersion = "V2.0";
             // ChipPropey is derived from the driver chip type only when it is missing and a
             // standard module property exists.
-            if (compironMid.ChipPropey == null && compironMid.StandardLedModuleProp != null)
+            if (propCopy.ChipPropey == null && propCopy.StandardLedModuleProp != null)
             {
-                compironMid.ChipPropey = ScanBoardProperty.GetChipPropeyByChipType(compironMid.StandardLedModuleProp.DriverChipType);
+                propCopy.ChipPropey = ScanBoardProperty.GetChipPropeyByChipType(propCopy.StandardLedModuleProp.DriverChipType);
             }
             bool isSucceed = true;
             XmlSerializer serializer = null;
@@ -527,7 +527,7 @@ namespace Nova.GigabitController
                 // StreamWriter overwrites any existing file at this path.
                 writer = new StreamWriter(fileName);
                 XmlWriter writes = XmlWriter.Create(writer);
-                serializer.Serialize(writer, compironMid);
+                serializer.Serialize(writer, propCopy);
                 writer.Close();
                 isSucceed = true;
                 return isSucceed;
@@ -716,9 +716,9 @@ namespace Nova.GigabitController
             }
             else
             {
-                RegisterToServerDele m = RegisterToServer;
+                RegisterToServerDele dele = RegisterToServer;
                 // Invoke returns the delegate's bool boxed as object, which is unboxed here.
-                return (bool)Invoke(m, sysType);
+                return (bool)Invoke(dele, sysType);
             }
         }
 
@@ -745,8 +745,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                NotifyRegisterErrEventHandler m = OnNotifyRegisterErrEvent;
-                Invoke(m, sender, e);
+                NotifyRegisterErrEventHandler dele = OnNotifyRegisterErrEvent;
+                Invoke(dele, sender, e);
             }
         }
 
@@ -900,8 +900,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                CompletePackageRequestEventHandler m = CompleteRequestDealing;
-                Invoke(m, sender, e);
+                CompletePackageRequestEventHandler dele = CompleteRequestDealing;
+                Invoke(dele, sender, e);
             }
         }
     }

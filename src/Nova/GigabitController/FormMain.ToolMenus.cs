@@ -586,10 +586,10 @@ namespace Nova.GigabitController
                 // ComplexLEDDisplayInfo. Anything else shows a warning.
                 if (_ledDisplayInfoList != null && _ledDisplayInfoList.Count == 1 && _ledDisplayInfoList[0] is ComplexLEDDisplayInfo)
                 {
-                    Nova.LCT.GigabitSystem.UI.Frm_TVScreenConfig TVScreenConfigFrom = new
+                    Nova.LCT.GigabitSystem.UI.Frm_TVScreenConfig tvScreenConfigForm = new
                         Nova.LCT.GigabitSystem.UI.Frm_TVScreenConfig(_selectedPortName,
                         _proxy, (ComplexLEDDisplayInfo)_ledDisplayInfoList[0], _chipInherentPropertyDict, 60);
-                    TVScreenConfigFrom.ShowDialog();
+                    tvScreenConfigForm.ShowDialog();
                 }
                 else
                 {

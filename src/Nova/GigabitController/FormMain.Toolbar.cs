@@ -338,8 +338,8 @@ namespace Nova.GigabitController
                     // BeginInvoke followed at once by EndInvoke blocks the UI thread until the
                     // command finishes; EndInvoke rethrows any exception from the delegate into
                     // the catch below.
-                    IAsyncResult rr = onAsynMethod.BeginInvoke(null, null);
-                    onAsynMethod.EndInvoke(rr);
+                    IAsyncResult asyncResult = onAsynMethod.BeginInvoke(null, null);
+                    onAsynMethod.EndInvoke(asyncResult);
                 }
                 catch (Exception ex)
                 {

@@ -103,18 +103,18 @@ namespace Nova.GigabitController
             // Windows normally refuses SetForegroundWindow from a process that does not own the
             // foreground. Joining this thread's input queue to the other window's thread lets the
             // switch go through. The link is removed again after the window is brought forward.
-            bool temp = AttachThreadInput(curThreadId, instanceThreadId, true);
-            SystemLogCtrl.Info("LW---连接远程窗口线程输入，窗口Handle:" + instance.MainWindowHandle + ",res:" + temp);
+            bool result = AttachThreadInput(curThreadId, instanceThreadId, true);
+            SystemLogCtrl.Info("LW---连接远程窗口线程输入，窗口Handle:" + instance.MainWindowHandle + ",res:" + result);
 
             #region 先显示出来，再设置窗口
             // Shows the window in its normal state first, so a minimized copy is restored before
             // it is activated.
             ShowWindowAsync(instance.MainWindowHandle, WS_SHOWNORMAL);
-            temp = SetForegroundWindow(instance.MainWindowHandle);
+            result = SetForegroundWindow(instance.MainWindowHandle);
             #endregion
 
-            SystemLogCtrl.Info("LW---设置远程窗口，窗口Handle:" + instance.MainWindowHandle + ",res:" + temp);
-            temp = AttachThreadInput(curThreadId, instanceThreadId, false);
+            SystemLogCtrl.Info("LW---设置远程窗口，窗口Handle:" + instance.MainWindowHandle + ",res:" + result);
+            result = AttachThreadInput(curThreadId, instanceThreadId, false);
             // Flashes the title bar once to draw the eye, even if the foreground switch was
             // refused.
             FlashWindow((int)instance.MainWindowHandle, true);
@@ -345,9 +345,9 @@ namespace Nova.GigabitController
                 // Scans the current profile's allowed applications for the new entry. The entry is
                 // added a second time only when no entry with an equal ToString result is found.
                 bool isAdd = false;
-                foreach (INetFwAuthorizedApplication obj in manager.LocalPolicy.CurrentProfile.AuthorizedApplications)
+                foreach (INetFwAuthorizedApplication app in manager.LocalPolicy.CurrentProfile.AuthorizedApplications)
                 {
-                    if (item.ToString() == obj.ToString())
+                    if (item.ToString() == app.ToString())
                     {
                         isAdd = true;
                         break;
