@@ -247,8 +247,6 @@ namespace Nova.GigabitController
             // itself; it must run after every path field above is set, and before the font switch
             // below so the new font applies to the relabelled controls.
             UpdateLanguage(_frmMainLangFile, _protocalLangFile);
-            // The previous font is captured here but not read again in this method.
-            Font tmpFont = _softwareFont;
             // Comparison ignores case, so "ZH-cn" selects the Chinese font too; any language other
             // than Chinese or Korean falls back to the English font.
             if (langFlag.ToLower() == STR_LANG_ZHCN.ToLower())
@@ -704,7 +702,6 @@ namespace Nova.GigabitController
                     ConstValue._productName = (string)productds.Tables["CopyRightInfo"].Rows[0].ItemArray[0];
                     ConstValue._productVersion = (string)productds.Tables["CopyRightInfo"].Rows[0].ItemArray[1];
 
-                    string buildversion = Nova.GigabitController.Properties.Resources.BUILD_VERSION;
                     // The title is the name and version separated by a space, for example "Name
                     // 1.0".
                     _windowsName = String.Format("{0} {1}", ConstValue._productName, ConstValue._productVersion);//显示软件加版本号

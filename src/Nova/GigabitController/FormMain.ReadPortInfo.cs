@@ -493,8 +493,7 @@ namespace Nova.GigabitController
                     // see all port layouts together.
                     SupperDisplayConfigFile.LoadAllSupperDisplayInfo(ConfigFile.SUPPERDISPLAY_CONFIGSNFILE, out supperDisplayInfo);
 
-                    List<PhysicalDisplayInfo> tempPhyDiaplayInfoList = ConstructPhysicalDisplaynInfo.ConstructPhysicalDisplay(_tempCommPortLedDisplayDict, supperDisplayInfo, _commPortSNDic);
-                    this.PhyDisplayInfoList = tempPhyDiaplayInfoList;
+                    this.PhyDisplayInfoList = ConstructPhysicalDisplaynInfo.ConstructPhysicalDisplay(_tempCommPortLedDisplayDict, supperDisplayInfo, _commPortSNDic);
                     if (_tempCommPortLedDisplayDict.Count > 0)
                     {
                         bool isFind = false;
@@ -776,8 +775,7 @@ namespace Nova.GigabitController
             MonitorClient.Instance().SendCommand(31, SystemType.Nova.ToString(), null);
             // Unlike the UI path, this dereferences ex without a null check.
             SystemLogCtrl.Error(@"Error:" + ex.ToString());
-            bool ret = GetIsAlert(ex);
-            Form_ErrorNotice dialogErrorNotice = InitErrorWindow(exText, ret);
+            Form_ErrorNotice dialogErrorNotice = InitErrorWindow(exText, GetIsAlert(ex));
             dialogErrorNotice.ShowDialog();
         }
         private Form_ErrorNotice InitErrorWindow(string ExceptionMsg, bool isAlert)

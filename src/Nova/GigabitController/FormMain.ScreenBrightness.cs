@@ -530,8 +530,7 @@ namespace Nova.GigabitController
                 EmailPointDetectInfo e = obj as EmailPointDetectInfo;
                 // Throws NullReferenceException when obj is not an EmailPointDetectInfo, or when
                 // this ScreenName is null.
-                int result = this.ScreenName.CompareTo(e.ScreenName);
-                return result;
+                return this.ScreenName.CompareTo(e.ScreenName);
             }
         }
 

@@ -808,7 +808,7 @@ namespace Nova.GigabitController
                     {
                         foreach (string portName in _proxy.EquipmentTable.Keys)
                         {
-                            EquipmentInfo info = ((EquipmentInfo)_proxy.EquipmentTable[portName]);
+                            EquipmentInfo info = _proxy.EquipmentTable[portName];
                             NSCardType cardType = CustomTransform.ModelIdToNSCarType(info.ModuleID);
                             // Only system controllers are queued for screen, sender and modulation
                             // reads.
@@ -857,7 +857,6 @@ namespace Nova.GigabitController
         {
             //没有设备登陆进程会断开, 相当于RegisterToServer 方法开始初始化.
             SystemLogCtrl.Info(@"服务重启......");
-            LCTServerMessageProxy p = _proxy as LCTServerMessageProxy;
             // A service restart is handled exactly like a registration error. It runs the same
             // countdown and reconnect path.
             OnNotifyRegisterErrEvent(sender, null);

@@ -7,7 +7,6 @@ namespace Nova.GigabitController.Properties
     /// </summary>
     internal static class Resources
     {
-        internal static string BUILD_VERSION { get { return "1.0.0"; } }
         internal static Bitmap 注册 { get { return new Bitmap(32, 32); } }
         internal static Bitmap 注册_eng { get { return new Bitmap(32, 32); } }
     }
