@@ -65,8 +65,6 @@ namespace Nova.GigabitController
         private readonly string _pwdPingBossConfig = "pingboss";
         private readonly string _pwdPingBossConfigAll = "pingbossall";
 
-        /// <summary>Win32 WM_ACTIVATEAPP；也是默认 Gamma 2.8 的 28</summary>
-        private const int WM_ACTIVATEAPP = 0x1C;
         /// <summary>等待服务连接的最多轮数（每轮约 1 秒）</summary>
         private const int DELAYCYCTIME = 30;
         /// <summary>连上服务后等待设备信息的毫秒数</summary>

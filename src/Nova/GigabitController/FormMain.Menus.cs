@@ -426,8 +426,7 @@ namespace Nova.GigabitController
 
                     var pos = linkLabel_DetailInfo.Parent.PointToScreen(linkLabel_DetailInfo.Location);
                     var x = pos.X + 5;
-                    // The vertical offset reuses DELAYCYCTIME as a pixel distance.
-                    var y = pos.Y + DELAYCYCTIME;
+                    var y = pos.Y + 30;
                     var workingRectangle = Screen.GetWorkingArea(this);
                     var areaSize = new Point(workingRectangle.Width, workingRectangle.Height);
 

@@ -187,7 +187,7 @@ namespace Nova.GigabitController
         /// </summary>
         private void InitScanBDProp(ScanBoardProperty scanBDProp)
         {
-            scanBDProp.GammaValue = WM_ACTIVATEAPP;
+            scanBDProp.GammaValue = 28;
             scanBDProp.Brightness = 120;
             scanBDProp.RedBright = 120;
             scanBDProp.GreenBright = 120;
