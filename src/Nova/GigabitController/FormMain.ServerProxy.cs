@@ -706,8 +706,8 @@ namespace Nova.GigabitController
                         connectStatus = @"连接到底层服务,服务版本:";
                     }
                     connectStatus += _serverVersion;
-                    // -1 is Timeout.Infinite, so this stops further retries once connected.
-                    _reRegisterTimer.Change(-1, -1);
+                    // This stops further retries once connected.
+                    _reRegisterTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     CustomTransform.Delay(DELAYTIME, 5);
                     ChangeSystemDisplay();
                 }
