@@ -326,8 +326,8 @@ namespace Nova.GigabitController.Bll
             // The block goes to the working parameter area first and then to the matching table
             // record. Both writes use _originalData as the last read left it.
             addrs = 0x0200013A;//写口袋参数
-            bool isSuccese = TGDataManager.MarsDataSend.SendCommandByScanner(ServerProxy, model, addrs, nameof(SetBlackFieldParameter), _originalData);
-            if (!isSuccese)
+            bool isSuccess = TGDataManager.MarsDataSend.SendCommandByScanner(ServerProxy, model, addrs, nameof(SetBlackFieldParameter), _originalData);
+            if (!isSuccess)
             {
                 SystemLogCtrl.Error($"{GetType().Name} >> SetBlackFieldParameter >> 下发02地址数据失败！");
                 return false;
@@ -359,8 +359,8 @@ namespace Nova.GigabitController.Bll
             // Sends in list order and stops at the first failure, so earlier writes stay applied.
             for (int i = 0; i < infoList.Count; i++)
             {
-                bool isSuccese = TGDataManager.MarsDataSend.SendCommandByScanner(ServerProxy, scanBoardPosition, infoList[i].Addrs, nameof(SetBlackFieldALL), infoList[i].Data);
-                if (!isSuccese)
+                bool isSuccess = TGDataManager.MarsDataSend.SendCommandByScanner(ServerProxy, scanBoardPosition, infoList[i].Addrs, nameof(SetBlackFieldALL), infoList[i].Data);
+                if (!isSuccess)
                 {
                     SystemLogCtrl.Error($"{GetType().Name} >> SetBlackFieldALL >> 发送数据失败！[{infoList[i].Addrs}]");
                     return false;
