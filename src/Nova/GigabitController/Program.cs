@@ -316,7 +316,7 @@ namespace Nova.GigabitController
 
             MultiLanguageUtils.ReadLanguageResource(strLangFileName, STR_FORMMAIN + "_String", out _hsLangTable);//读主界面Resource的语言
 
-            CustomMessageBox.LangFileName = strLangFileName; ;
+            CustomMessageBox.LangFileName = strLangFileName;
         }
         #endregion
 
