@@ -110,7 +110,7 @@ namespace Nova.GigabitController
             _frmExternalProgramLangFile = langDir + STR_EXTERNALPROGRAM + "." + languageCultureName + ".resources";
             _frmLightPlankFlashLangFile = langDir + STR_LIGHTPLANKFLASH + "." + languageCultureName + ".resources";
             _frmVirtualModeLangFile = langDir + STR_VIRTUALMODE + "." + languageCultureName + ".resources";
-            _frmScanBdRelayLangFile = langDir + STR_SCANBDREPLAY + "." + languageCultureName + ".resources";
+            _frmScanBdRelayLangFile = langDir + STR_SCANBDRELAY + "." + languageCultureName + ".resources";
             _frmSender660LangFile = langDir + STR_SENDER660_CFG + "." + languageCultureName + ".resources";
             _multiBatchControlFile = langDir + STR_MULTIBATCHCONTROL + "." + languageCultureName + ".resources";
             _frm_LightspotCorrectionFile = langDir + STR_LIGHTSPOT_CORRECTION + "." + languageCultureName + ".resources";
@@ -479,7 +479,7 @@ namespace Nova.GigabitController
             DataManipulation.UpdateLanguage();
             // Monitoring is reopened asynchronously after the switch, so monitoring windows and
             // data use the new language.
-            AsyscOpenMonitor(false ,"UpdateLanguage");
+            AsyncOpenMonitor(false ,"UpdateLanguage");
             SetTestLang();
         }
 

@@ -281,9 +281,9 @@ namespace Nova.GigabitController
             CloudBuryPointManager.ShenceCommand.SendMessageBySC(operation, new List<object> { data });
         }
 
-        private void AsyscOpenMonitor(bool isDisplay, string commandText)
+        private void AsyncOpenMonitor(bool isDisplay, string commandText)
         {
-            AsyscOpenMonitorDel dele = (display, text) =>
+            AsyncOpenMonitorDel dele = (display, text) =>
             {
                 MonitorClient.Instance().OpenMonitor(display);
                 MonitorClient.Instance().SendCommand(1, text, null);
@@ -374,7 +374,7 @@ namespace Nova.GigabitController
         private void toolStripButton_sysMonitor_Click(object sender, EventArgs e)
         {
             ShenceDataTransfer.TransferData("监控", new Hashtable());
-            AsyscOpenMonitor(true, "OpenMonitoring");
+            AsyncOpenMonitor(true, "OpenMonitoring");
         }
 
         private void toolStripButton_functionCard_Click(object sender, EventArgs e)

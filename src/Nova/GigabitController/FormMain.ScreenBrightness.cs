@@ -177,7 +177,7 @@ namespace Nova.GigabitController
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                     return;
                 if (_scanBoardProp == null || _scanBoardProp.StandardLedModuleProp == null)
                 {
@@ -199,7 +199,7 @@ namespace Nova.GigabitController
 
         private void ReadBrightness(List<ScannerAddr> scanners, int selectedScreen)
         {
-            if (!DetectSeverWhenSetInfo())
+            if (!DetectServerWhenSetInfo())
                 return;
             if (scanners != null && scanners.Count>0)
             {
@@ -257,7 +257,7 @@ namespace Nova.GigabitController
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                     return;
                 if (_scanBoardProp == null || _scanBoardProp.StandardLedModuleProp == null)
                 {
@@ -385,7 +385,7 @@ namespace Nova.GigabitController
         }
         private void SendBrightness(List<ScannerAddr> scanners, int brightValuePercent)
         {
-            if (!DetectSeverWhenSetInfo())
+            if (!DetectServerWhenSetInfo())
                 return;
             var writeDataStruct = new WriteDataStruct(AddressMapping.GlobalBrightnessAddr,
                  new byte[] {(byte)Math.Round((brightValuePercent / 100f * 0xff))}, "", 1000);
@@ -452,7 +452,7 @@ namespace Nova.GigabitController
             }
             return specifySendScannerDatas;
         }
-        private bool DetectSeverWhenSetInfo()
+        private bool DetectServerWhenSetInfo()
         {
             bool isok = true;
             // A missing proxy or an empty equipment table means no hardware can be reached, so
@@ -605,7 +605,7 @@ namespace Nova.GigabitController
         private delegate void ChangeSoftwareModeDele(bool isNoHardware);
                 
 
-        private delegate void AsyscOpenMonitorDel(bool isDisplay, string commandText);
+        private delegate void AsyncOpenMonitorDel(bool isDisplay, string commandText);
         private delegate bool RegisterToServerDele(SystemType sysType);
         
         

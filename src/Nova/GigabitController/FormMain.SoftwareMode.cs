@@ -691,7 +691,7 @@ namespace Nova.GigabitController
             Action action = () =>
             {
                 CustomTransform.Delay(100, 20);
-                AsyscOpenMonitor(true, "OpenMonitoring|" + displayName + "," + (int)curType);
+                AsyncOpenMonitor(true, "OpenMonitoring|" + displayName + "," + (int)curType);
             };
             string strMsg = string.Empty;
             BeginInvoke(action);

@@ -193,7 +193,7 @@ namespace Nova.GigabitController
         private readonly string STR_EXTERNALPROGRAM = "Form_ExternalProgram";
         private readonly string STR_LIGHTPLANKFLASH = "Frm_LightPlankFlash";
         private readonly string STR_VIRTUALMODE = "Frm_VirtualMode";
-        private readonly string STR_SCANBDREPLAY = "Frm_ScanBdRelay";
+        private readonly string STR_SCANBDRELAY = "Frm_ScanBdRelay";
         private readonly string STR_SENDER660_CFG = "Frm_Sender660Setting";
         private readonly string STR_MULTIBATCHCONTROL = "Frm_MultiBatchControl";
         private readonly string STR_LIGHTSPOT_CORRECTION = "LightspotCorrectionTool";
