@@ -59,7 +59,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C05_VoltageMenu_HandsItsDialogAContextThatListsOnlyControllers()
+    public void VoltageMenu_HandsItsDialogAContextThatListsOnlyControllers()
     {
         string settings = "<Controller Version='1.0.0'>" + Sender("COM3", "0x1301") + Sender("COM5", "0x1401") + "</Controller>";
         WithSetting("DynamicHidingUI_ShowSolutionFile", "1", () => WithMainWindow(f =>
@@ -73,7 +73,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C06_IsSupport_FollowsTheVoltageBitOfTheLinkedCard()
+    public void IsSupport_FollowsTheVoltageBitOfTheLinkedCard()
     {
         var ctx = Voltage();
         Assert.False(ctx.IsSupport());
@@ -84,7 +84,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C07_VoltageSwitch_ReadsTheLinkedCardAndBroadcastsBit4()
+    public void VoltageSwitch_ReadsTheLinkedCardAndBroadcastsBit4()
     {
         var ctx = Voltage();
         Sim.Scanner(0, 0).Set(0x020001FF, 0x03);
@@ -98,7 +98,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C08_VoltageThreshold_InTenthsWithAValidBit_CappedAt127()
+    public void VoltageThreshold_InTenthsWithAValidBit_CappedAt127()
     {
         var ctx = Voltage();
         ctx.IsSupport();
@@ -112,7 +112,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C09_BlackFieldMenu_ContextReadsTheParametersOfTheLinkedCard()
+    public void BlackFieldMenu_ContextReadsTheParametersOfTheLinkedCard()
     {
         WithSetting("DynamicHidingUI_ShowPanelTesting", "1", () => WithMainWindow(f =>
         {
@@ -128,7 +128,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C10_SetBlackFieldParameter_WritesBlockAndTableRecord_StepsFourAndFiveKeepApart()
+    public void SetBlackFieldParameter_WritesBlockAndTableRecord_StepsFourAndFiveKeepApart()
     {
         var ctx = Voltage();
         BlackField(Sim.Scanner(0, 0));
@@ -150,7 +150,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C11_SolidBlackField_BroadcastsTheSaveAndWaitsForTheCard()
+    public void SolidBlackField_BroadcastsTheSaveAndWaitsForTheCard()
     {
         var ctx = Voltage();
         Sim.Scanner(1, 0).Set(0x02000200, 0xFF);
@@ -160,7 +160,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C12_BlackFieldPreset_SavedLoadedAndReplayedWithSetBlackFieldALL()
+    public void BlackFieldPreset_SavedLoadedAndReplayedWithSetBlackFieldALL()
     {
         var ctx = Voltage();
         BlackField(Sim.Scanner(0, 0));
@@ -202,7 +202,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C13_SendErrorNotify_PostsTheItemsToTheSmsAddressOnceTheSpanHasPassed()
+    public void SendErrorNotify_PostsTheItemsToTheSmsAddressOnceTheSpanHasPassed()
     {
         string log = Path.Combine(Application.StartupPath, "ProductionStartTime.log");
         File.WriteAllText(log, "");
@@ -227,7 +227,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C14_NotifyRules_CompareItemsInAnyOrderAndGateByTheMessageSpan()
+    public void NotifyRules_CompareItemsInAnyOrderAndGateByTheMessageSpan()
     {
         var rules = new NotifyRules();
         MonitorItem M(string i, string v) => new MonitorItem { Item = i, Value = v };

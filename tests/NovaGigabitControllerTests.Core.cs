@@ -63,7 +63,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A04_InitScanBDProp_FillsTheFactoryDefaults()
+    public void InitScanBDProp_FillsTheFactoryDefaults()
     {
         WithMainWindow(f =>
         {
@@ -76,7 +76,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A05_OnlineUpdate_StaysSwitchedOff()
+    public void OnlineUpdate_StaysSwitchedOff()
     {
         WithMainWindow(f =>
         {
@@ -86,7 +86,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A06_A07_KeySequences_ShowHiddenFunctionsAndTheEdidWriter()
+    public void KeySequences_ShowHiddenFunctionsAndTheEdidWriter()
     {
         WithMainWindow(f =>
         {
@@ -105,7 +105,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A08_ScreenConfig_OpensTheConfigModeDialogForTheControllerPort()
+    public void ScreenConfig_OpensTheConfigModeDialogForTheControllerPort()
     {
         WithMainWindow(f =>
         {
@@ -118,7 +118,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A09_DeviceInfo_ReadsTheReceivingCardFunctionsAndTheSendersWorkMode()
+    public void DeviceInfo_ReadsTheReceivingCardFunctionsAndTheSendersWorkMode()
     {
         string settings = File.ReadAllText(SimulatedController.SettingsFile).Replace("<Register Addr=\"0x08000100\">01</Register>",
             "<Register Addr=\"0x08000100\">03</Register><Register Addr=\"0x020001E0\">01</Register>"); // sender: 2-megapixel, Mode220W
@@ -135,7 +135,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A10_MonitorSettings_AreForwardedToTheAsyncController()
+    public void MonitorSettings_AreForwardedToTheAsyncController()
     {
         WithMainWindow(f =>
         {
@@ -155,7 +155,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A11_bH_bI_PortReads_CollectTheScreenBackupAndModulationOfEachPort()
+    public void PortReads_CollectTheScreenBackupAndModulationOfEachPort()
     {
         string settings = "<Controller Version='1.0.0'><Port Name='COM3'>"
             + "<Sender ModuleID='0x1301' SN='A'><Register Addr='0x02000380'>00 01</Register>" // a splitter module on output 1
@@ -181,7 +181,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A12_SenderSettings_AreReadIntoThePortsSenderProperty()
+    public void SenderSettings_AreReadIntoThePortsSenderProperty()
     {
         string settings = "<Controller Version='1.0.0'><Port Name='COM3'><Sender ModuleID='0x1301' SN='A'>"
             + "<Register Addr='0x00000002'>34 12</Register><Register Addr='0x02000040'>01 02 03</Register></Sender></Port></Controller>";
@@ -197,7 +197,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A13_UserDefinedMenu_ListsTheFilesOfTheFolder()
+    public void UserDefinedMenu_ListsTheFilesOfTheFolder()
     {
         Directory.CreateDirectory(ConstValue.User_Defined);
         string tool = Path.Combine(ConstValue.User_Defined, "MyTool.bat");
@@ -250,7 +250,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A14_FirstStart_ReportsTheInstallAndTheConnectedControllerAndClearsTheFlag()
+    public void FirstStart_ReportsTheInstallAndTheConnectedControllerAndClearsTheFlag()
     {
         // Mono reads appSettings once per process (RefreshSection does not reload them): the first start runs as its own process.
         string config = Path.Combine(Application.StartupPath, "GigabitController.exe.config");
@@ -273,7 +273,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A16_UnhandledException_ShowsTheErrorNotice()
+    public void UnhandledException_ShowsTheErrorNotice()
     {
         WithMainWindow(f =>
         {
@@ -286,7 +286,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A17_Click_BringsTheWindowToFront()
+    public void Click_BringsTheWindowToFront()
     {
         WithMainWindow(f =>
         {
@@ -296,7 +296,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bC_bN_bO_bW_ToolWindows_OpenOneAtATimeAndTakeFontAndSwitches()
+    public void ToolWindows_OpenOneAtATimeAndTakeFontAndSwitches()
     {
         WithMainWindow(f =>
         {
@@ -321,7 +321,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bF_bR_ServerLoss_CountsDownAndClosesTheToolWindowsThenReconnects()
+    public void ServerLoss_CountsDownAndClosesTheToolWindowsThenReconnects()
     {
         WithMainWindow(f =>
         {
@@ -350,7 +350,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bI_ScreenConfigChanges_UpdateThePortCachesAndTheNoScreenPanel()
+    public void ScreenConfigChanges_UpdateThePortCachesAndTheNoScreenPanel()
     {
         WithMainWindow(f =>
         {
@@ -385,7 +385,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bK_RequestResults_SetTheModelIdOrReportTheFailure()
+    public void RequestResults_SetTheModelIdOrReportTheFailure()
     {
         WithMainWindow(f =>
         {
@@ -399,7 +399,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bM_MessageList_ShowsTheCommunicationMessages()
+    public void MessageList_ShowsTheCommunicationMessages()
     {
         WithMainWindow(f =>
         {
@@ -409,7 +409,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bP_Calculator_NotFoundIsReported()
+    public void Calculator_NotFoundIsReported()
     {
         WithMainWindow(f =>
         {
@@ -420,7 +420,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bS_ProgressDialog_IsShownOnTheUIThreadFromAWorker()
+    public void ProgressDialog_IsShownOnTheUIThreadFromAWorker()
     {
         WithMainWindow(f =>
         {
@@ -436,7 +436,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bT_FaultClick_OpensMonitoringForThatDisplayAndClosesItsWaitBox()
+    public void FaultClick_OpensMonitoringForThatDisplayAndClosesItsWaitBox()
     {
         Listen("MonitorServerUrl", posted => WithOwnDialogs(f =>
         {
@@ -454,13 +454,13 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bU_PowerControl_StartsOnceConnected()
+    public void PowerControl_StartsOnceConnected()
     {
         WithMainWindow(f => Assert.True(Pump(() => Get<Frm_FuncCardManagement>(f, "_frmFuncCard") != null, 5000)));
     }
 
     [Fact]
-    public void C38_bV_ProgramUpload_PausesAutoConnectWhileItsWindowIsOpen()
+    public void ProgramUpload_PausesAutoConnectWhileItsWindowIsOpen()
     {
         WithMainWindow(f =>
         {
@@ -473,7 +473,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bX_ReleaseResources_UnregistersAndSavesTheConfig()
+    public void ReleaseResources_UnregistersAndSavesTheConfig()
     {
         WithMainWindow(f =>
         {

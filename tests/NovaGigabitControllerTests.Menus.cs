@@ -74,7 +74,7 @@ public partial class NovaGigabitControllerTests
         form.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).OfType<Button>().First(b => b.Text == text).PerformClick();
 
     [Fact]
-    public void C15_GlobalSetting_OpensOnTheProxyAndCanBeOpenedAgain()
+    public void GlobalSetting_OpensOnTheProxyAndCanBeOpenedAgain()
     {
         WithOwnDialogs(f =>
         {
@@ -87,7 +87,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C16_HardwareInfo_OpensModalWithTheModulationInfo()
+    public void HardwareInfo_OpensModalWithTheModulationInfo()
     {
         WithOwnDialogs(f =>
         {
@@ -100,7 +100,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C17_CombineManager_OpensAndIsClosedByTheNextModule()
+    public void CombineManager_OpensAndIsClosedByTheNextModule()
     {
         WithOwnDialogs(f =>
         {
@@ -112,7 +112,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C19_ScreenConfigEntries_ForAQ600ProOnlyOnAChineseUi()
+    public void ScreenConfigEntries_ForAQ600ProOnlyOnAChineseUi()
     {
         WithOwnDialogs(f =>
         {
@@ -127,7 +127,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C20_Debugger_IsOneModelessWindowOwnedByTheMainWindow()
+    public void Debugger_IsOneModelessWindowOwnedByTheMainWindow()
     {
         WithOwnDialogs(f =>
         {
@@ -139,7 +139,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C21_C22_ConnectionInfoOnLeftClick_ScanCardListWithRefreshOnRightClick()
+    public void ConnectionInfoOnLeftClick_ScanCardListWithRefreshOnRightClick()
     {
         WithOwnDialogs(f =>
         {
@@ -175,7 +175,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C23_PointDetectOpens_CareRegistrationReportsTheMissingProgram()
+    public void PointDetectOpens_CareRegistrationReportsTheMissingProgram()
     {
         WithOwnDialogs(f =>
         {
@@ -187,7 +187,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C24_PrestorePicture_EditsTheProgramConfigsDictionary()
+    public void PrestorePicture_EditsTheProgramConfigsDictionary()
     {
         WithOwnDialogs(f =>
         {
@@ -199,7 +199,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C26_ColorRestore_WaitsForAReceivingCardsAnswerThenOpensTheProfessorWindow()
+    public void ColorRestore_WaitsForAReceivingCardsAnswerThenOpensTheProfessorWindow()
     {
         WithOwnDialogs(f =>
         {
@@ -221,7 +221,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C27_ScreenEffectAdjust_OpensModalOnTheProxy()
+    public void ScreenEffectAdjust_OpensModalOnTheProxy()
     {
         WithOwnDialogs(f =>
         {
@@ -232,7 +232,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C28_ExternalPrograms_ReportAFailedRunAndAreSavedOnOk()
+    public void ExternalPrograms_ReportAFailedRunAndAreSavedOnOk()
     {
         string file = ConstValue.External_Program_CONFIG_FILE;
         File.Delete(file);
@@ -258,7 +258,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C29_ToolMenus_OpenTheirWindowsOnTheProxy()
+    public void ToolMenus_OpenTheirWindowsOnTheProxy()
     {
         WithOwnDialogs(f =>
         {
@@ -286,7 +286,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C30_SetStart_MovesTheWindowAndTheNextStartOpensThere()
+    public void SetStart_MovesTheWindowAndTheNextStartOpensThere()
     {
         string file = ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml";
         string original = File.ReadAllText(file);
@@ -312,7 +312,7 @@ public partial class NovaGigabitControllerTests
 public partial class NovaGigabitControllerTests
 {
     [Fact]
-    public void C22_C19_WithoutEquipment_RightClickStartsNoRefreshAndScreenConfigIsOn()
+    public void WithoutEquipment_RightClickStartsNoRefreshAndScreenConfigIsOn()
     {
         WithOwnDialogs(f =>
         {

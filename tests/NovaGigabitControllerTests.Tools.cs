@@ -57,7 +57,7 @@ public partial class NovaGigabitControllerTests
         File.ReadAllText(Path.Combine(Application.StartupPath, "LctLog", "Log", "Log", DateTime.Now.ToString("yyyyMMdd") + ".log"));
 
     [Fact]
-    public void T31_LightspotCorrection_ReadsBrightnessAtStartAndWritesItBackAtClose()
+    public void LightspotCorrection_ReadsBrightnessAtStartAndWritesItBackAtClose()
     {
         WithMainWindow(f =>
         {
@@ -84,7 +84,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T31_LightspotCorrection_AnotherPortChosen_TheToolIsMadeForThatPort()
+    public void LightspotCorrection_AnotherPortChosen_TheToolIsMadeForThatPort()
     {
         WithMainWindow(f =>
         {
@@ -115,15 +115,15 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T31_LightspotCorrection_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+    public void LightspotCorrection_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
         AfterDisplayAdjustmentStayedOpen("ToolStripMenuItem_LightspotCorrection_Click");
 
     [Fact]
-    public void T35_QuickScreenConfig_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
+    public void QuickScreenConfig_AfterTheBrightnessWindowStayedOpen_TheNextClickOpensItsDialog() =>
         AfterDisplayAdjustmentStayedOpen("toolStripButton_QuickScreenConfig_Click");
 
     [Fact]
-    public void T32_LightMenu_ShownWhenALightCardIsConnected()
+    public void LightMenu_ShownWhenALightCardIsConnected()
     {
         string xml = "<Controller>" + Sender("COM3", "0x1301") + Sender("COM4", "0x000E") + "</Controller>";
         WithMainWindow(f =>
@@ -137,7 +137,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T33_AutoUpdate_WithoutTheUpdaterStartsNothing()
+    public void AutoUpdate_WithoutTheUpdaterStartsNothing()
     {
         WithMainWindow(f =>
         {
@@ -147,7 +147,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T34_ImageQualityEngine_NotFoundReportsAndRestoresTheButtonAndAutoConnect()
+    public void ImageQualityEngine_NotFoundReportsAndRestoresTheButtonAndAutoConnect()
     {
         WithMainWindow(f =>
         {
@@ -164,7 +164,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T35_QuickScreenConfig_GoesToTheAdvancedConfigAndBack()
+    public void QuickScreenConfig_GoesToTheAdvancedConfigAndBack()
     {
         WithMainWindow(f =>
         {
@@ -207,7 +207,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T36_LogExport_CopiesTheLogTreeIntoTheChosenFolder()
+    public void LogExport_CopiesTheLogTreeIntoTheChosenFolder()
     {
         string src = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "NovaLCT 2012", "Config", "LogInfo");
         Directory.CreateDirectory(Path.Combine(src, "Sub"));
@@ -229,7 +229,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T37_SetDHCP_StartsTrackingWhenTheSettingIsOn()
+    public void SetDHCP_StartsTrackingWhenTheSettingIsOn()
     {
         SelveTra.Config.Config.SetSetting("IsOpenDHCP", "1");
         try
@@ -247,7 +247,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T40_LogCleaning_DeletesLogFoldersOlderThanFiveDays()
+    public void LogCleaning_DeletesLogFoldersOlderThanFiveDays()
     {
         string old = Path.Combine(Environment.CurrentDirectory, "log", "2000-01-01");
         string recent = Path.Combine(Environment.CurrentDirectory, "log", DateTime.Now.ToString("yyyy-MM-dd"));
@@ -258,7 +258,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void T41_Dispose_SavesTheWindowPosition()
+    public void Dispose_SavesTheWindowPosition()
     {
         string cfg = ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml";
         Point at = Point.Empty;

@@ -102,7 +102,7 @@ public partial class NovaGigabitControllerTests
         "<Port Name='" + port + "'><Sender ModuleID='" + moduleId + "' SN='SN-" + port + "'><Output Index='0' /></Sender></Port>";
 
     [Fact]
-    public void C01_Main_RunsOneElevatedCopyWithItsMainWindow()
+    public void Main_RunsOneElevatedCopyWithItsMainWindow()
     {
         SimulatedController.Instance.Load();
         bool sawConnected = false;
@@ -121,7 +121,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C02_ReadConfigFile_ReadsTheLanguageOfTheProgramConfig()
+    public void ReadConfigFile_ReadsTheLanguageOfTheProgramConfig()
     {
         Call(ProgramType, "ReadConfigFile");
         Hashtable table = Get<Hashtable>(ProgramType, "_hsLangTable");
@@ -130,7 +130,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C03_NetFwAddApps_LogsThatTheFirewallIsNotThere()
+    public void NetFwAddApps_LogsThatTheFirewallIsNotThere()
     {
         Call(ProgramType, "NetFwAddApps", "NovaLCT", "/tmp/none.exe");
         string log = Path.Combine(Application.StartupPath, "LctLog", "Log", "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
@@ -138,13 +138,13 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C04_RunningInstance_FindsNoOtherCopyOnMono()
+    public void RunningInstance_FindsNoOtherCopyOnMono()
     {
         Assert.Null(Call(ProgramType, "RunningInstance", Process.GetCurrentProcess()));
     }
 
     [Fact]
-    public void A01_Load_RunsTheStartUp()
+    public void Load_RunsTheStartUp()
     {
         WithMainWindow(f =>
         {
@@ -154,7 +154,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A02_Load_StartsTheMonitorClientAndRegistersTheProxy()
+    public void Load_StartsTheMonitorClientAndRegistersTheProxy()
     {
         WithMainWindow(f =>
         {
@@ -165,7 +165,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A03_Load_ReadsTheConfigFilesAndSetsReceivingCardDefaults()
+    public void Load_ReadsTheConfigFilesAndSetsReceivingCardDefaults()
     {
         WithMainWindow(f =>
         {
@@ -181,7 +181,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A03_HardwareInfoMissing_ReportedOnTheWindowsThreadOnceTheLoadHasWaited()
+    public void HardwareInfoMissing_ReportedOnTheWindowsThreadOnceTheLoadHasWaited()
     {
         string hw = Path.Combine(Application.StartupPath, "config", "HardwareInfo.xml");
         int shownOn = 0;
@@ -201,7 +201,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void A15_Password_ConfigTextFileComesBeforeTheDefaultFile()
+    public void Password_ConfigTextFileComesBeforeTheDefaultFile()
     {
         string txt = ConstValue.CONFIG_FOLDER + "PassWord.txt";
         File.WriteAllText(txt, "abc123\n");
@@ -221,7 +221,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bB_LanguageMenu_ListsTheLangFolders()
+    public void LanguageMenu_ListsTheLangFolders()
     {
         WithMainWindow(f =>
         {
@@ -232,13 +232,13 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bD_Title_ShowsNameAndVersionFromCopyRight()
+    public void Title_ShowsNameAndVersionFromCopyRight()
     {
         WithMainWindow(f => Assert.Equal("GigabitController 1.0.0", f.Text));
     }
 
     [Fact]
-    public void bE_Reregister_BuildsANewProxyAndShowsTheServerVersion()
+    public void Reregister_BuildsANewProxyAndShowsTheServerVersion()
     {
         string settings = "<Controller Version='2.5'>" + Sender("COM3", "0x1301") + "</Controller>";
         WithMainWindow(f =>
@@ -254,7 +254,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bE_AsynchronousSystem_InitializesANetProxy()
+    public void AsynchronousSystem_InitializesANetProxy()
     {
         WithMainWindow(f =>
         {
@@ -265,7 +265,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bG_DeviceCounters_FollowTheLayoutTheServerLoadsAgain()
+    public void DeviceCounters_FollowTheLayoutTheServerLoadsAgain()
     {
         WithMainWindow(f =>
         {
@@ -278,7 +278,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bJ_ConnectionPanel_ShowsTheLocalSystem()
+    public void ConnectionPanel_ShowsTheLocalSystem()
     {
         WithMainWindow(f =>
         {
@@ -291,7 +291,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C25_DemoMode_EnterAndLeaveThroughTheMenu()
+    public void DemoMode_EnterAndLeaveThroughTheMenu()
     {
         WithMainWindow(f =>
         {
@@ -309,7 +309,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C25_bA_AfterAdvancedLogin_LanguageAndDemoModeKeepTheLocalSystem()
+    public void AfterAdvancedLogin_LanguageAndDemoModeKeepTheLocalSystem()
     {
         WithMainWindow(f =>
         {
@@ -342,7 +342,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bA_LanguageItem_RelabelsTheWindow()
+    public void LanguageItem_RelabelsTheWindow()
     {
         WithMainWindow(f =>
         {
@@ -359,7 +359,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bL_Reconnect_ShowsTheEquipmentTheControllerHasNow()
+    public void Reconnect_ShowsTheEquipmentTheControllerHasNow()
     {
         WithMainWindow(f =>
         {
@@ -371,7 +371,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C18_AdvancedLogin_TakesTheStoredPasswordAndLogoutUndoesIt()
+    public void AdvancedLogin_TakesTheStoredPasswordAndLogoutUndoesIt()
     {
         WithMainWindow(f =>
         {
@@ -387,7 +387,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void C18_PingDrLogin_StandsOnlyWhenTheSelectedPortsSendingCardAnswers()
+    public void PingDrLogin_StandsOnlyWhenTheSelectedPortsSendingCardAnswers()
     {
         WithOwnDialogs(f =>
         {
@@ -404,7 +404,7 @@ public partial class NovaGigabitControllerTests
     }
 
     [Fact]
-    public void bQ_Logout_ReturnsToTheDefaultUser()
+    public void Logout_ReturnsToTheDefaultUser()
     {
         WithMainWindow(f =>
         {
