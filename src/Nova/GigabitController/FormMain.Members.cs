@@ -65,8 +65,6 @@ namespace Nova.GigabitController
         private readonly string _pwdPingBossConfig = "pingboss";
         private readonly string _pwdPingBossConfigAll = "pingbossall";
 
-        /// <summary>Win32 WM_ACTIVATEAPP；也是默认 Gamma 2.8 的 28</summary>
-        private const int WM_ACTIVATEAPP = 0x1C;
         /// <summary>等待服务连接的最多轮数（每轮约 1 秒）</summary>
         private const int DELAYCYCTIME = 30;
         /// <summary>连上服务后等待设备信息的毫秒数</summary>
@@ -262,7 +260,7 @@ namespace Nova.GigabitController
             _combineFileMonitorWatcher = new CombineDisplayFileWatcher();
         }
 
-        private void StartSerilaPortMatch()
+        private void StartSerialPortMatch()
         {
             _serialPortMatch = new SerialPortMatch();
         }
@@ -283,9 +281,9 @@ namespace Nova.GigabitController
             CloudBuryPointManager.ShenceCommand.SendMessageBySC(operation, new List<object> { data });
         }
 
-        private void AsyscOpenMonitor(bool isDisplay, string commandText)
+        private void AsyncOpenMonitor(bool isDisplay, string commandText)
         {
-            AsyscOpenMonitorDel dele = (display, text) =>
+            AsyncOpenMonitorDel dele = (display, text) =>
             {
                 MonitorClient.Instance().OpenMonitor(display);
                 MonitorClient.Instance().SendCommand(1, text, null);
@@ -376,7 +374,7 @@ namespace Nova.GigabitController
         private void toolStripButton_sysMonitor_Click(object sender, EventArgs e)
         {
             ShenceDataTransfer.TransferData("监控", new Hashtable());
-            AsyscOpenMonitor(true, "OpenMonitoring");
+            AsyncOpenMonitor(true, "OpenMonitoring");
         }
 
         private void toolStripButton_functionCard_Click(object sender, EventArgs e)

@@ -193,7 +193,7 @@ namespace Nova.GigabitController
         private readonly string STR_EXTERNALPROGRAM = "Form_ExternalProgram";
         private readonly string STR_LIGHTPLANKFLASH = "Frm_LightPlankFlash";
         private readonly string STR_VIRTUALMODE = "Frm_VirtualMode";
-        private readonly string STR_SCANBDREPLAY = "Frm_ScanBdRelay";
+        private readonly string STR_SCANBDRELAY = "Frm_ScanBdRelay";
         private readonly string STR_SENDER660_CFG = "Frm_Sender660Setting";
         private readonly string STR_MULTIBATCHCONTROL = "Frm_MultiBatchControl";
         private readonly string STR_LIGHTSPOT_CORRECTION = "LightspotCorrectionTool";
@@ -228,7 +228,7 @@ namespace Nova.GigabitController
         private string _frmCommunicationLangFile = "";
         private string _frmWriteEDIDLangFile = "";
         private string _frmPointDetectLangFile = "";
-        private string _frmStroeSettingFile = "";
+        private string _frmStoreSettingFile = "";
         private string _frmProfessorFile = "";
         private string _frmExternalProgramLangFile = "";
         private string _frmLightPlankFlashLangFile = "";
@@ -390,7 +390,7 @@ namespace Nova.GigabitController
         private UC_ErrInfo _uc_MonitorInfo = null;
         private Frm_GlobalSetting _frmGlobalSetting = null;
         private FrmPointDetect _frmPointDetect = null;
-        private FrmStoreSetting _frmStroeSetting = null;
+        private FrmStoreSetting _frmStoreSetting = null;
         private FrmDebuger _frmDebuger = null;
 
 

@@ -185,10 +185,10 @@ namespace Nova.GigabitController
             // Picture Prestore
             if (curDisplayModule != CurDisplayModule.PicturePrestore)
             {
-                if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+                if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
                 {
-                    _frmStroeSetting.Close();
-                    isAllowClose &= _frmStroeSetting.IsAllowCloseWin;
+                    _frmStoreSetting.Close();
+                    isAllowClose &= _frmStoreSetting.IsAllowCloseWin;
                 }
             }
 
@@ -305,18 +305,18 @@ namespace Nova.GigabitController
                 {
                     label_AsynTypeCountInfo.Text = @"0";
 
-                    string tmp = "";
-                    if (!CustomTransform.GetLanguageString(@"UnconnectedToServer", _hsLangTable, out tmp))
+                    string strMsg = "";
+                    if (!CustomTransform.GetLanguageString(@"UnconnectedToServer", _hsLangTable, out strMsg))
                     {
-                        tmp = @"未连接到底层服务，请打开服务！";
+                        strMsg = @"未连接到底层服务，请打开服务！";
                     }
-                    ChangeProcessStatus(tmp);
+                    ChangeProcessStatus(strMsg);
                 }
             }
             else
             {
-                UpdateAsynControlDele m = UpdateAsynControl;
-                Invoke(m, enable);
+                UpdateAsynControlDele dele = UpdateAsynControl;
+                Invoke(dele, enable);
             }
         }
 
@@ -343,22 +343,22 @@ namespace Nova.GigabitController
                     }
                     panel_Syn.Visible = true;
                     panel_Asyn.Visible = false;
-                    string tmp = "";
+                    string strMsg = "";
                     if (_curSystemType == SystemType.Demo)
                     {
-                        if (!CustomTransform.GetLanguageString(@"ExitDemoMode", _hsLangTable, out tmp))
+                        if (!CustomTransform.GetLanguageString(@"ExitDemoMode", _hsLangTable, out strMsg))
                         {
-                            tmp = @"退出演示模式";
+                            strMsg = @"退出演示模式";
                         }
-                        ToolStripMenuItem_enterDemo.Text = tmp;
+                        ToolStripMenuItem_enterDemo.Text = strMsg;
                     }
                     else
                     {
-                        if (!CustomTransform.GetLanguageString(@"EnterDemoMode", _hsLangTable, out tmp))
+                        if (!CustomTransform.GetLanguageString(@"EnterDemoMode", _hsLangTable, out strMsg))
                         {
-                            tmp = @"进入演示模式";
+                            strMsg = @"进入演示模式";
                         }
-                        ToolStripMenuItem_enterDemo.Text = tmp;
+                        ToolStripMenuItem_enterDemo.Text = strMsg;
                     }
                 }
                 else if (_curSystemType == SystemType.Asynchronouss)
@@ -412,8 +412,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                ChangeSystemDisplayDele m = ChangeSystemDisplay;
-                Invoke(m);
+                ChangeSystemDisplayDele dele = ChangeSystemDisplay;
+                Invoke(dele);
             }
         }
 
@@ -497,16 +497,16 @@ namespace Nova.GigabitController
 
         private bool SaveScanProFile(string fileName, ScanBoardProperty _scanBdProp)
         {
-            ScanBoardProperty compironMid = new ScanBoardProperty();
+            ScanBoardProperty propCopy = new ScanBoardProperty();
             // The property is copied so that stamping ProgramVersion and filling ChipPropey never
             // alters the caller's object.
-            _scanBdProp.CopyTo(compironMid);//没有扩展.可以这样直接 copy.
-            compironMid.ProgramVersion = "V2.0";
+            _scanBdProp.CopyTo(propCopy);//没有扩展.可以这样直接 copy.
+            propCopy.ProgramVersion = "V2.0";
             // ChipPropey is derived from the driver chip type only when it is missing and a
             // standard module property exists.
-            if (compironMid.ChipPropey == null && compironMid.StandardLedModuleProp != null)
+            if (propCopy.ChipPropey == null && propCopy.StandardLedModuleProp != null)
             {
-                compironMid.ChipPropey = ScanBoardProperty.GetChipPropeyByChipType(compironMid.StandardLedModuleProp.DriverChipType);
+                propCopy.ChipPropey = ScanBoardProperty.GetChipPropeyByChipType(propCopy.StandardLedModuleProp.DriverChipType);
             }
             bool isSucceed = true;
             XmlSerializer serializer = null;
@@ -527,7 +527,7 @@ namespace Nova.GigabitController
                 // StreamWriter overwrites any existing file at this path.
                 writer = new StreamWriter(fileName);
                 XmlWriter writes = XmlWriter.Create(writer);
-                serializer.Serialize(writer, compironMid);
+                serializer.Serialize(writer, propCopy);
                 writer.Close();
                 isSucceed = true;
                 return isSucceed;
@@ -706,8 +706,8 @@ namespace Nova.GigabitController
                         connectStatus = @"连接到底层服务,服务版本:";
                     }
                     connectStatus += _serverVersion;
-                    // -1 is Timeout.Infinite, so this stops further retries once connected.
-                    _reRegisterTimer.Change(-1, -1);
+                    // This stops further retries once connected.
+                    _reRegisterTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     CustomTransform.Delay(DELAYTIME, 5);
                     ChangeSystemDisplay();
                 }
@@ -716,9 +716,9 @@ namespace Nova.GigabitController
             }
             else
             {
-                RegisterToServerDele m = RegisterToServer;
+                RegisterToServerDele dele = RegisterToServer;
                 // Invoke returns the delegate's bool boxed as object, which is unboxed here.
-                return (bool)Invoke(m, sysType);
+                return (bool)Invoke(dele, sysType);
             }
         }
 
@@ -745,8 +745,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                NotifyRegisterErrEventHandler m = OnNotifyRegisterErrEvent;
-                Invoke(m, sender, e);
+                NotifyRegisterErrEventHandler dele = OnNotifyRegisterErrEvent;
+                Invoke(dele, sender, e);
             }
         }
 
@@ -808,7 +808,7 @@ namespace Nova.GigabitController
                     {
                         foreach (string portName in _proxy.EquipmentTable.Keys)
                         {
-                            EquipmentInfo info = ((EquipmentInfo)_proxy.EquipmentTable[portName]);
+                            EquipmentInfo info = _proxy.EquipmentTable[portName];
                             NSCardType cardType = CustomTransform.ModelIdToNSCarType(info.ModuleID);
                             // Only system controllers are queued for screen, sender and modulation
                             // reads.
@@ -848,7 +848,7 @@ namespace Nova.GigabitController
                     _userLoginInfo?.UserLoginType == UserLoginType.LightOnly)
                 {
                     //设计工具只读
-                    VisbleLightTool();
+                    VisibleLightTool();
                 }
             }
         }
@@ -857,7 +857,6 @@ namespace Nova.GigabitController
         {
             //没有设备登陆进程会断开, 相当于RegisterToServer 方法开始初始化.
             SystemLogCtrl.Info(@"服务重启......");
-            LCTServerMessageProxy p = _proxy as LCTServerMessageProxy;
             // A service restart is handled exactly like a registration error. It runs the same
             // countdown and reconnect path.
             OnNotifyRegisterErrEvent(sender, null);
@@ -900,8 +899,8 @@ namespace Nova.GigabitController
             }
             else
             {
-                CompletePackageRequestEventHandler m = CompleteRequestDealing;
-                Invoke(m, sender, e);
+                CompletePackageRequestEventHandler dele = CompleteRequestDealing;
+                Invoke(dele, sender, e);
             }
         }
     }

@@ -177,7 +177,7 @@ namespace Nova.GigabitController
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                     return;
                 if (_scanBoardProp == null || _scanBoardProp.StandardLedModuleProp == null)
                 {
@@ -199,7 +199,7 @@ namespace Nova.GigabitController
 
         private void ReadBrightness(List<ScannerAddr> scanners, int selectedScreen)
         {
-            if (!DetectSeverWhenSetInfo())
+            if (!DetectServerWhenSetInfo())
                 return;
             if (scanners != null && scanners.Count>0)
             {
@@ -209,12 +209,12 @@ namespace Nova.GigabitController
                 ScannerAddr scannerAddr = scanners.First(a => a.SenderIndex != 0xff);
                 // Only one card is read, on the assumption that all cards of a screen hold the
                 // same global brightness; writing uses the whole list.
-                List<ScannerAddr> aaa = new List<ScannerAddr>();
-                aaa.Add(scannerAddr);
+                List<ScannerAddr> readScanners = new List<ScannerAddr>();
+                readScanners.Add(scannerAddr);
                 ReadDataStruct readStruct = new ReadDataStruct(AddressMapping.GlobalBrightnessAddr, 1, "ReadGlobalBrightness", 1000);
                 // The read finishes asynchronously, so lastscreenLum may be updated only after
                 // ReadScreenLum has already returned.
-                ScannerReader.ReadAllScannerData(_proxy, aaa, readStruct)
+                ScannerReader.ReadAllScannerData(_proxy, readScanners, readStruct)
                     .Then(((List<PackageRequestReadData> res) => 
                     {
                     if (res != null && res.Count > 0)
@@ -257,7 +257,7 @@ namespace Nova.GigabitController
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                     return;
                 if (_scanBoardProp == null || _scanBoardProp.StandardLedModuleProp == null)
                 {
@@ -385,7 +385,7 @@ namespace Nova.GigabitController
         }
         private void SendBrightness(List<ScannerAddr> scanners, int brightValuePercent)
         {
-            if (!DetectSeverWhenSetInfo())
+            if (!DetectServerWhenSetInfo())
                 return;
             var writeDataStruct = new WriteDataStruct(AddressMapping.GlobalBrightnessAddr,
                  new byte[] {(byte)Math.Round((brightValuePercent / 100f * 0xff))}, "", 1000);
@@ -394,7 +394,7 @@ namespace Nova.GigabitController
                 {
                     // The save flag is set only when every target reported success; a partial
                     // failure leaves it unset.
-                    if (VertifyResIsOk(res))
+                    if (VerifyResIsOk(res))
                     {
                         if (_saveDataToHWInfo != null)
                         {
@@ -421,7 +421,7 @@ namespace Nova.GigabitController
             }
             return false;
         }
-        private bool VertifyResIsOk(List<bool> res)
+        private bool VerifyResIsOk(List<bool> res)
         {
             // An empty result list counts as a failure, not as "nothing failed".
             if (res == null || res.Count == 0)
@@ -452,7 +452,7 @@ namespace Nova.GigabitController
             }
             return specifySendScannerDatas;
         }
-        private bool DetectSeverWhenSetInfo()
+        private bool DetectServerWhenSetInfo()
         {
             bool isok = true;
             // A missing proxy or an empty equipment table means no hardware can be reached, so
@@ -518,20 +518,19 @@ namespace Nova.GigabitController
                 {
                     return false;
                 }
-                EmailPointDetectInfo temp = obj as EmailPointDetectInfo;
-                if (temp == null)
+                EmailPointDetectInfo other = obj as EmailPointDetectInfo;
+                if (other == null)
                 {
                     return false;
                 }
-                return this.Equals(temp);
+                return this.Equals(other);
             }
             public int CompareTo(object obj)
             {
                 EmailPointDetectInfo e = obj as EmailPointDetectInfo;
                 // Throws NullReferenceException when obj is not an EmailPointDetectInfo, or when
                 // this ScreenName is null.
-                int result = this.ScreenName.CompareTo(e.ScreenName);
-                return result;
+                return this.ScreenName.CompareTo(e.ScreenName);
             }
         }
 
@@ -606,7 +605,7 @@ namespace Nova.GigabitController
         private delegate void ChangeSoftwareModeDele(bool isNoHardware);
                 
 
-        private delegate void AsyscOpenMonitorDel(bool isDisplay, string commandText);
+        private delegate void AsyncOpenMonitorDel(bool isDisplay, string commandText);
         private delegate bool RegisterToServerDele(SystemType sysType);
         
         

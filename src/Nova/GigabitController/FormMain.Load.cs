@@ -167,7 +167,7 @@ namespace Nova.GigabitController
                     _commuMessageForm = new Form_CommunicationMessage(_proxy);
                 }
 
-                AddLaguaageItem();
+                AddLanguageItem();
                 string languageName = STR_LANG_ZHCN;
 
                 int zhCNItemIdx = -1;
@@ -290,13 +290,13 @@ namespace Nova.GigabitController
 
         private void DynamicHidingUI()
         {
-            int version;
+            int showSetting;
             // A key that is missing from the config defaults to 0, which hides the item. Only the
             // value 1 shows it.
-            version = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowSolutionFile, 0);
-            ToolStripMenuItem_VoltageDetection.Visible = (version == 1);
-            version = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowPanelTesting, 0);
-            ToolStripMenuItem_BlackField.Visible = (version == 1);
+            showSetting = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowSolutionFile, 0);
+            ToolStripMenuItem_VoltageDetection.Visible = (showSetting == 1);
+            showSetting = ConfigInformation.ConfigValue.GetValueByInt(ConfigInformation.ConfigKey.DynamicHidingUI_ShowPanelTesting, 0);
+            ToolStripMenuItem_BlackField.Visible = (showSetting == 1);
         }
 
         private void SetAutoUpgradeEnable()
@@ -403,7 +403,7 @@ namespace Nova.GigabitController
         /// 获取产品版本号
         /// </summary>
         /// <returns></returns>
-        private string getProduceVersion()
+        private string getProductVersion()
         {
             // 获取当前窗体的软件版本
             string nowpath = Application.StartupPath; //获取当前窗体的根目录
@@ -580,7 +580,7 @@ namespace Nova.GigabitController
                     _newAdjustLines.OnStopMonitorDataSend += StopMonitorDataSend;
 
                     CloudBuryPointManager.ShenceDataConfig.Instance().GetOSVersion(); //调用一次
-                    CloudBuryPointManager.ShenceDataConfig.Instance().SetLCTVersion("NovaLCT " + getProduceVersion());
+                    CloudBuryPointManager.ShenceDataConfig.Instance().SetLCTVersion("NovaLCT " + getProductVersion());
 
                     reportShenCeData("安装");
                     if (Directory.Exists(ConstValue.CONFIG_FOLDER + "CommonData\\Demonstrate"))
@@ -607,8 +607,8 @@ namespace Nova.GigabitController
                     _graphicsDVIPortInfo.GraphicsWidth = (ushort)size.Width;
                     _graphicsDVIPortInfo.GraphicsHeight = (ushort)size.Height;
 
-                    ProgramConfig programConfig1 = new ProgramConfig();
-                    programConfig1.SetDefaultResolution();
+                    ProgramConfig defaultConfig = new ProgramConfig();
+                    defaultConfig.SetDefaultResolution();
 
                     if (!File.Exists(ConstValue.APPLICATION_CONFIG_FILE))
                     {
@@ -628,7 +628,7 @@ namespace Nova.GigabitController
                             // A saved config whose resolution list differs in length from the
                             // default list has its resolutions reset. This keeps old files in line
                             // with the current set.
-                            if (_programConfig.DviResolutionInfoList.Count != programConfig1.DviResolutionInfoList.Count)
+                            if (_programConfig.DviResolutionInfoList.Count != defaultConfig.DviResolutionInfoList.Count)
                             {
                                 _programConfig.SetDefaultResolution();
                             }
@@ -732,7 +732,7 @@ namespace Nova.GigabitController
                     //启动监视
                     StartCombineDisplayFileMonitor();
                     //启动串口监视
-                    StartSerilaPortMatch();
+                    StartSerialPortMatch();
                     //添加服务
                     DataEngine.StartService();
                 }

@@ -105,12 +105,12 @@ namespace Nova.GigabitController
             _frmWriteEDIDLangFile = langDir + STR_EDID + "." + languageCultureName + ".resources";
             _frmScreenManagerLangFile = langDir + STR_SCREENMANAGER + "." + languageCultureName + ".resources";
             _frmPointDetectLangFile = langDir + STR_POINTDETECT + "." + languageCultureName + ".resources";
-            _frmStroeSettingFile = langDir + STR_STORESETTING + "." + languageCultureName + ".resources";
+            _frmStoreSettingFile = langDir + STR_STORESETTING + "." + languageCultureName + ".resources";
             _frmProfessorFile = langDir + STR_PROFESSOR + "." + languageCultureName + ".resources";
             _frmExternalProgramLangFile = langDir + STR_EXTERNALPROGRAM + "." + languageCultureName + ".resources";
             _frmLightPlankFlashLangFile = langDir + STR_LIGHTPLANKFLASH + "." + languageCultureName + ".resources";
             _frmVirtualModeLangFile = langDir + STR_VIRTUALMODE + "." + languageCultureName + ".resources";
-            _frmScanBdRelayLangFile = langDir + STR_SCANBDREPLAY + "." + languageCultureName + ".resources";
+            _frmScanBdRelayLangFile = langDir + STR_SCANBDRELAY + "." + languageCultureName + ".resources";
             _frmSender660LangFile = langDir + STR_SENDER660_CFG + "." + languageCultureName + ".resources";
             _multiBatchControlFile = langDir + STR_MULTIBATCHCONTROL + "." + languageCultureName + ".resources";
             _frm_LightspotCorrectionFile = langDir + STR_LIGHTSPOT_CORRECTION + "." + languageCultureName + ".resources";
@@ -206,9 +206,9 @@ namespace Nova.GigabitController
             {
                 _frmPointDetect.UpdateLanguage(_frmPointDetectLangFile, _protocalLangFile);
             }
-            if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+            if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
             {
-                _frmStroeSetting.UpdateLanguage(_frmStroeSettingFile, _protocalLangFile);
+                _frmStoreSetting.UpdateLanguage(_frmStoreSettingFile, _protocalLangFile);
             }
             if (_frmProfessor != null && !_frmProfessor.IsDisposed)
             {
@@ -247,8 +247,6 @@ namespace Nova.GigabitController
             // itself; it must run after every path field above is set, and before the font switch
             // below so the new font applies to the relabelled controls.
             UpdateLanguage(_frmMainLangFile, _protocalLangFile);
-            // The previous font is captured here but not read again in this method.
-            Font tmpFont = _softwareFont;
             // Comparison ignores case, so "ZH-cn" selects the Chinese font too; any language other
             // than Chinese or Korean falls back to the English font.
             if (langFlag.ToLower() == STR_LANG_ZHCN.ToLower())
@@ -359,9 +357,9 @@ namespace Nova.GigabitController
             {
                 _frmPointDetect.UpdateFont(font);
             }
-            if (_frmStroeSetting != null && !_frmStroeSetting.IsDisposed)
+            if (_frmStoreSetting != null && !_frmStoreSetting.IsDisposed)
             {
-                _frmStroeSetting.UpdateFont(font);
+                _frmStoreSetting.UpdateFont(font);
             }
             if (_frmProfessor != null && !_frmProfessor.IsDisposed)
             {
@@ -393,7 +391,7 @@ namespace Nova.GigabitController
         /// <summary>
         /// 添加语言选择菜单项
         /// </summary>
-        private void AddLaguaageItem()
+        private void AddLanguageItem()
         {
             // The menu is rebuilt from scratch on every call, so calling it again does not
             // duplicate entries.
@@ -481,14 +479,14 @@ namespace Nova.GigabitController
             DataManipulation.UpdateLanguage();
             // Monitoring is reopened asynchronously after the switch, so monitoring windows and
             // data use the new language.
-            AsyscOpenMonitor(false ,"UpdateLanguage");
+            AsyncOpenMonitor(false ,"UpdateLanguage");
             SetTestLang();
         }
 
         /// <summary>
         /// 添加用户帮助文档菜单项
         /// </summary>
-        private void AddHelpDoctumentItem()
+        private void AddHelpDocumentItem()
         {
             // 隐藏用户使用手册菜单
             ToolStripMenuItem_userDocument.Visible = false;
@@ -499,7 +497,7 @@ namespace Nova.GigabitController
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnHelpDoctumentItemClick(object sender, EventArgs e)
+        private void OnHelpDocumentItemClick(object sender, EventArgs e)
         {
             var item = (ToolStripMenuItem)sender;
             // The Tag holds the full path of the help document to open.
@@ -704,7 +702,6 @@ namespace Nova.GigabitController
                     ConstValue._productName = (string)productds.Tables["CopyRightInfo"].Rows[0].ItemArray[0];
                     ConstValue._productVersion = (string)productds.Tables["CopyRightInfo"].Rows[0].ItemArray[1];
 
-                    string buildversion = Nova.GigabitController.Properties.Resources.BUILD_VERSION;
                     // The title is the name and version separated by a space, for example "Name
                     // 1.0".
                     _windowsName = String.Format("{0} {1}", ConstValue._productName, ConstValue._productVersion);//显示软件加版本号

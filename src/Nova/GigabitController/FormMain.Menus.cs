@@ -61,7 +61,7 @@ namespace Nova.GigabitController
                 _frmGlobalSetting.IsDemoMode = _isNoHardware;
 
                 ////隐藏其他显示模块
-                bool b = HideOtherModules(CurDisplayModule.GlobalSetting);
+                bool isSuc = HideOtherModules(CurDisplayModule.GlobalSetting);
 
                 // When _isColseDisplayAdjustment is false, this click only flips it to true and
                 // releases the lock without showing the form.
@@ -73,7 +73,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         SetChildFrmShowCenter(this, _frmGlobalSetting);
                     }
@@ -140,7 +140,7 @@ namespace Nova.GigabitController
                 _frmCombineManager.UpdateFont(_softwareFont);
 
                 //当前显示模块               
-                bool b = HideOtherModules(CurDisplayModule.CombineManager);
+                bool isSuc = HideOtherModules(CurDisplayModule.CombineManager);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -149,7 +149,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         SetChildFrmShowCenter(this, _frmCombineManager);
                     }
@@ -240,7 +240,7 @@ namespace Nova.GigabitController
             {
                 toolStripButton_CareRegistration.Image = Properties.Resources.注册_eng;
             }
-            SenderRelayToolStripMenuItem.Visible = isVisbleSenderRelayToolStripMenuItem();
+            SenderRelayToolStripMenuItem.Visible = isVisibleSenderRelayToolStripMenuItem();
         }
 
         /// <summary>
@@ -426,20 +426,19 @@ namespace Nova.GigabitController
 
                     var pos = linkLabel_DetailInfo.Parent.PointToScreen(linkLabel_DetailInfo.Location);
                     var x = pos.X + 5;
-                    // The vertical offset reuses DELAYCYCTIME as a pixel distance.
-                    var y = pos.Y + DELAYCYCTIME;
+                    var y = pos.Y + 30;
                     var workingRectangle = Screen.GetWorkingArea(this);
-                    var p = new Point(workingRectangle.Width, workingRectangle.Height);
+                    var areaSize = new Point(workingRectangle.Width, workingRectangle.Height);
 
                     // Keeps the popup inside the working area, with a 5-pixel margin. For example,
                     // with a 1920 px wide working area, a 600 px form and x = 1500, x becomes 1920
                     // - 600 - 5 = 1315. The check compares against width and height only, not the
                     // area's origin.
-                    if (x + _frm_ComplexScanBoardList.Width > p.X)
-                    { x = p.X - _frm_ComplexScanBoardList.Width - 5; }
+                    if (x + _frm_ComplexScanBoardList.Width > areaSize.X)
+                    { x = areaSize.X - _frm_ComplexScanBoardList.Width - 5; }
 
-                    if (y + _frm_ComplexScanBoardList.Height > p.Y)
-                    { y = p.Y - _frm_ComplexScanBoardList.Height - 5; }
+                    if (y + _frm_ComplexScanBoardList.Height > areaSize.Y)
+                    { y = areaSize.Y - _frm_ComplexScanBoardList.Height - 5; }
 
                     _frm_ComplexScanBoardList.Location = new Point(x, y);
                     _frm_ComplexScanBoardList.Opacity = 0;
@@ -496,30 +495,30 @@ namespace Nova.GigabitController
             {
                 ShenceDataTransfer.TransferData("预存画面", new Hashtable());
                 //初始化预存画面界面
-                if (_frmStroeSetting == null || _frmStroeSetting.IsDisposed)
+                if (_frmStoreSetting == null || _frmStoreSetting.IsDisposed)
                 {
-                    _frmStroeSetting = new FrmStoreSetting();
+                    _frmStoreSetting = new FrmStoreSetting();
                     // Monitoring is paused while this form is loaded and resumed when it closes.
                     // Both handlers are attached only once, when the form is created.
-                    _frmStroeSetting.Load += OnOpenUIStopMonitor;
-                    _frmStroeSetting.FormClosed += OnClosedUIResumeMonitor;
-                    _frmStroeSetting.ServerProxy = _proxy;
+                    _frmStoreSetting.Load += OnOpenUIStopMonitor;
+                    _frmStoreSetting.FormClosed += OnClosedUIResumeMonitor;
+                    _frmStoreSetting.ServerProxy = _proxy;
                     // Creates the prestore dictionary on first use. The form then gets the same
                     // instance that _programConfig holds, so its edits land in the program config.
                     if (_programConfig.PicturePrestoreConfigDict == null)
                     {
                         _programConfig.PicturePrestoreConfigDict = new SerializableDictionary<string, PicturePrestoreConfig>();
                     }
-                    _frmStroeSetting.PicturePrestoreConfigDict = _programConfig.PicturePrestoreConfigDict;
-                    _frmStroeSetting.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
+                    _frmStoreSetting.PicturePrestoreConfigDict = _programConfig.PicturePrestoreConfigDict;
+                    _frmStoreSetting.AllCommPortLedDisplayDic = _allCommPortLedDisplayDic;
                 }
 
-                _frmStroeSetting.IsDemoMode = _isNoHardware;
-                _frmStroeSetting.UpdateLanguage(_frmStroeSettingFile, _protocalLangFile);
-                _frmStroeSetting.UpdateFont(_softwareFont);
+                _frmStoreSetting.IsDemoMode = _isNoHardware;
+                _frmStoreSetting.UpdateLanguage(_frmStoreSettingFile, _protocalLangFile);
+                _frmStoreSetting.UpdateFont(_softwareFont);
 
                 //当前显示模块
-                bool b = HideOtherModules(CurDisplayModule.PicturePrestore);
+                bool isSuc = HideOtherModules(CurDisplayModule.PicturePrestore);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -528,9 +527,9 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
-                        SetChildFrmShowCenter(this, _frmStroeSetting);
+                        SetChildFrmShowCenter(this, _frmStoreSetting);
                     }
 
                     Interlocked.Exchange(ref _stripBtLockState, 0);
@@ -635,7 +634,7 @@ namespace Nova.GigabitController
                     ShowProcessForm(notice, true);
                 }
 
-                bool b = HideOtherModules(CurDisplayModule.ProfessorSetting);
+                bool isSuc = HideOtherModules(CurDisplayModule.ProfessorSetting);
                 if (!_isColseDisplayAdjustment)
                 {
                     _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -644,7 +643,7 @@ namespace Nova.GigabitController
                 else
                 {
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         // Modal, so the guard stays held until the professor settings dialog
                         // closes.
@@ -675,7 +674,7 @@ namespace Nova.GigabitController
                     form_ScreenEffectAdjust.UpdateFont(_softwareFont);
                     form_ScreenEffectAdjust.Initialize(_proxy, _phyDisplayInfoList, _sysCOMSenderDict);
 
-                    bool b = HideOtherModules(CurDisplayModule.ScreenEffectAdjust);
+                    bool isSuc = HideOtherModules(CurDisplayModule.ScreenEffectAdjust);
                     if (!_isColseDisplayAdjustment)
                     {
                         _isColseDisplayAdjustment = !_isColseDisplayAdjustment;//修改判断窗口关闭bool值
@@ -684,7 +683,7 @@ namespace Nova.GigabitController
                     }
 
                     //显示
-                    if (b)
+                    if (isSuc)
                     {
                         form_ScreenEffectAdjust.ShowDialog(this);
                     }
@@ -832,9 +831,9 @@ namespace Nova.GigabitController
 
                 _multiBatchControl.UpdateFont(_softwareFont);
 
-                bool b = HideOtherModules(CurDisplayModule.MultiBatchControl);
+                bool isSuc = HideOtherModules(CurDisplayModule.MultiBatchControl);
                 //显示
-                if (b)
+                if (isSuc)
                 {
                     SetChildFrmShowCenter(this, _multiBatchControl);
                 }
@@ -907,9 +906,9 @@ namespace Nova.GigabitController
                 node.SetAttribute("Y", Location.Y.ToString());
                 xd.Save(ConstValue.CONFIG_FOLDER + "NovaLCTexeconfig.xml");
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                SystemLogCtrl.Error("Error:" + x.ToString());
+                SystemLogCtrl.Error("Error:" + ex.ToString());
             }
         }
 
